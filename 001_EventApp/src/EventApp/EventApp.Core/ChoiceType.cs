@@ -1,0 +1,8 @@
+namespace EventApp
+{
+    public enum ChoiceType
+    {
+        SingleChoice = 0,
+        FreeText = 1
+    }
+}

@@ -1,0 +1,7 @@
+namespace EventApp.Core.HelperClasses
+{
+    interface IDBVersionUpdateChainPart
+    {
+        void Execute(string dbPath);
+    }
+}

@@ -1,0 +1,7 @@
+namespace EventApp.RateTheApp
+{
+    public interface IValidateUserIdentifier
+    {
+        bool IsUserIdValid(string userId);
+    }
+}

@@ -1,0 +1,9 @@
+namespace EventApp
+{
+    public interface ITimeZoneSelection
+    {
+        void onSelectedEventTimeZone();
+
+        void onSelectedLocalTimeZone();
+    }
+}

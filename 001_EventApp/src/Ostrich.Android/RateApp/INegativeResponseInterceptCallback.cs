@@ -1,0 +1,7 @@
+namespace EventApp.RateTheApp
+{
+    public interface INegativeResponseInterceptCallback
+    {
+        bool OnNegativeUserResponse();
+    }
+}

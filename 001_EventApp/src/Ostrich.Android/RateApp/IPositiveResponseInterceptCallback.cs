@@ -1,0 +1,7 @@
+namespace EventApp.RateTheApp
+{
+    public interface IPositiveResponseInterceptCallback
+    {
+        bool OnPositiveUserResponse();
+    }
+}

@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace EventApp
+{
+    public interface ICustomTouchListener
+    {
+        void onSwipeDown();
+    }    
+  
+}

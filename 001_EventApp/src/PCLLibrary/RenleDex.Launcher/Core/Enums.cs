@@ -1,0 +1,10 @@
+namespace EventApp.Core.Model
+{
+    public enum DeviceType
+    {
+        IPhone,
+        Web,
+        AndroidFCM
+    }
+  
+}

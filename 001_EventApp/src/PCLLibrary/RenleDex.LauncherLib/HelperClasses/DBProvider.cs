@@ -1,0 +1,7 @@
+namespace RenleDex.LauncherLib.DB
+{
+    interface IDBVersionUpdateChainPart
+    {
+        void Execute(string dbPath);
+    }
+}

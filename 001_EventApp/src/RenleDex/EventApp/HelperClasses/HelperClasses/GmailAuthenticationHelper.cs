@@ -1,0 +1,18 @@
+using Microsoft.Identity.Client;
+using Newtonsoft.Json;
+using Plugin.Media;
+using System;
+using static Android.Provider.Telephony.Mms;
+using System.Net.Http;
+using System.Security.Cryptography;
+using Xamarin.Auth;
+
+namespace EventApp.Core.HelperClasses
+{
+    public interface IGoogleAuthenticationDelegate
+    {
+        void OnAuthenticationCompleted(GoogleOAuthToken token);
+        void OnAuthenticationFailed(string message, Exception exception);
+        void OnAuthenticationCanceled();
+    }
+}
