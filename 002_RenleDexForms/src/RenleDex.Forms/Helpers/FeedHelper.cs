@@ -7,7 +7,7 @@ using Xamarin.Forms;
 
 namespace RenleDex.Forms.Helpers
 {
-    internal class FeedHelper
+    internal static class FeedHelper
     {
         public static string GetLikesCount(ActivityFeedModel feedModel, ParticipantInfo myInfo)
         {
@@ -130,7 +130,7 @@ namespace RenleDex.Forms.Helpers
             return commentsCount.ToString() + " " + DependencyService.Get<ITranslationManager>().GetText("commentscounttxt");
         }
 
-        public static string GetTimeSinceLastPost(DateTime lastPost)
+        public static string GetTimeSinceLastPost(this DateTime lastPost)
         {
             TimeSpan difference = DateTime.Now - lastPost;
 

@@ -4,12 +4,10 @@ using System.Threading.Tasks;
 using EventApp.Models;
 using FFImageLoading.Forms;
 using RenleDex.Forms.Controls;
-using RenleDex.Forms.Effects;
 using RenleDex.Forms.Helpers;
 using RenleDex.Forms.Interfaces;
 using RenleDex.Forms.Models;
 using RenleDex.Forms.PageModels;
-using RenleDex.Forms.ValueConverter;
 using RenleDex.Forms.ViewModels;
 using Plugin.Connectivity;
 using Xamarin.Forms;
@@ -441,7 +439,7 @@ namespace RenleDex.Forms.Pages
 						ParticipantName = $"{myInfo.FirstName} {myInfo.LastName}",
 						Timestamp = $"{FeedHelper.GetTimeSinceLastPost(DateTime.Now)}",
 						CreatedOn = DateTime.Now,
-						ParticipantInitials = FeedHelper.GetParticipantNameInitials(myInfo: myInfo),
+						ParticipantInitials = FeedHelper.GetParticipantNameInitials(null, null, myInfo),
 						HasNoParticipantImage = string.IsNullOrWhiteSpace(myInfo.IconUrl),
 					};
 

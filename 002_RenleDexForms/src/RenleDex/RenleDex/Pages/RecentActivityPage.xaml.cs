@@ -12,7 +12,6 @@ using RenleDex.Forms.PageModels;
 using EventApp.Models;
 
 using RenleDex.Forms.ViewModels;
-using RenleDex.Forms.Templates;
 using FFImageLoading.Transformations;
 
 namespace RenleDex.Forms.Pages

@@ -1,0 +1,8 @@
+namespace RenleDex.Forms.Interfaces
+{
+    public interface IAnalyticsClient
+    {
+        void TrackActivityFeedLoading(string auth, int eventId);
+        void TrackOpeningPost(string auth, int eventId, string postId);
+    }
+}

@@ -1,0 +1,8 @@
+namespace RenleDex.Forms.Interfaces
+{
+    public interface ICheckSoftKeys
+    {
+        bool HasSoftKeys();
+        float CalculateNavigationBarHeight();
+    }
+}

@@ -1,0 +1,9 @@
+using EventApp.Models;
+
+namespace RenleDex.Forms.Interfaces
+{
+    public interface IDBManager
+    {
+        ParticipantInfo GetMyInfo();
+    }
+}

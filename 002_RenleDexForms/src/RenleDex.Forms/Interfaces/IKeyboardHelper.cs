@@ -1,0 +1,10 @@
+namespace RenleDex.Forms.Interfaces
+{
+    public interface IKeyboardHelper
+    {
+        void OpenKeyboard();
+        void HideKeyboard();
+        void AddKeyboardNotification();
+        void RemoveKeyboardNotification();
+    }
+}

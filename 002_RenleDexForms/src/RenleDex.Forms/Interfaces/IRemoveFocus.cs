@@ -1,0 +1,7 @@
+namespace RenleDex.Forms.Interfaces
+{
+    public interface IRemoveFocus
+    {
+        bool isAccessibilityON();
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenleDex.Forms.Interfaces
+{
+    public interface IServiceHelper
+    {
+        void StartChatService();
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenleDex.Forms.Interfaces
+{
+    public interface ITranslationManager
+    {
+        string GetText(string key);
+    }
+}

@@ -1,0 +1,6 @@
+namespace RenleDex.Forms.PageModels
+{
+    public class ChatMainPageModel : BasePageModel
+    {
+    }
+}

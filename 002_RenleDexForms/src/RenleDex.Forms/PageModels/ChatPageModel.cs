@@ -1,0 +1,7 @@
+namespace RenleDex.Forms.PageModels
+{
+    public class ChatPageModel : BasePageModel
+    {
+        public int ChatParticipantId { get; set; }
+    }
+}

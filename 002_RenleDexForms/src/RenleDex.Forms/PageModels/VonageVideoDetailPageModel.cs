@@ -1,0 +1,7 @@
+namespace RenleDex.Forms.PageModels
+{
+    public class VonageVideoDetailPageModel : BasePageModel
+    {
+        public string ProgramItemId { get; set; }
+    }
+}
