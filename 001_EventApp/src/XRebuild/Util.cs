@@ -211,7 +211,7 @@ namespace EventApp
                     stringBuilder.Remove(matches[i].Index, matches[i].Length);
                     Guid uniqueKey = Guid.NewGuid();
                     stringBuilder.Insert(matches[i].Index, uniqueKey);
-                    HelperClasses.LinkSpan span = new HelperClasses.LinkSpan(context, matches[i].Groups["href"].Value);
+                    HelperClasses.UrlsLinkSpan span = new HelperClasses.UrlsLinkSpan(context, matches[i].Groups["href"].Value);
                     Span newText = new Span { Guid = uniqueKey.ToString(), Text = Regex.Replace(matches[i].Groups["value"].Value, "<.*?>", string.Empty), LinkSpan = span };
                     texts.Add(newText);
                 }
@@ -246,7 +246,7 @@ namespace EventApp
                     int end = strBuilderswithoutModifyingHTML.GetSpanEnd(span);
                     char[] temp = new char[end - start + 1];
                     strBuilder.GetChars(start, end, temp, 0);
-                    HelperClasses.LinkSpan linkclickable = new HelperClasses.LinkSpan(context, new string(temp));
+                    HelperClasses.UrlsLinkSpan linkclickable = new HelperClasses.UrlsLinkSpan(context, new string(temp));
                     span_info.Add(new Span() { Start = start, End = end, LinkSpan = linkclickable });
                 }
                 foreach (Span info in span_info)
@@ -707,7 +707,7 @@ namespace EventApp
         public int Start { get; set; }
         public int End { get; set; }
         public string Text { get; set; }
-        public HelperClasses.LinkSpan LinkSpan { get; set; }
+        public HelperClasses.UrlsLinkSpan LinkSpan { get; set; }
     }
 
     public class DeepLink

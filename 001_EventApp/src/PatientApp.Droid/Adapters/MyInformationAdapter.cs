@@ -99,7 +99,7 @@ namespace EventApp
                         Guid guid = Guid.NewGuid();
                         sb.Insert(linkMatchesCollection[i].Index, guid);
 
-                        var linkSpan = new HelperClasses.LinkSpan(context, linkMatchesCollection[i].Groups["href"].Value);
+                        var linkSpan = new HelperClasses.UrlsLinkSpan(context, linkMatchesCollection[i].Groups["href"].Value);
                         Span span = new Span
                         {
                             Guid = guid.ToString(),

@@ -1,7 +1,6 @@
 using System.Text;
 using Android.App;
 using RenleDex.Forms;
-using EmptyApp.Droid;
 
 namespace EventApp.HelperClasses
 {

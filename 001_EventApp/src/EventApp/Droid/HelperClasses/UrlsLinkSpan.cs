@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Net;
 using Android.Text.Style;
 using Android.Views;
-using EmptyApp.Droid;
 
 namespace EventApp.HelperClasses
 {

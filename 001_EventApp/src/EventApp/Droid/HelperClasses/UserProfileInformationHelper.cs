@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using EmptyApp.Droid;
 using Android.Content;
 using EventApp.HelperClasses;
 using RenleDex.Forms.Interfaces;

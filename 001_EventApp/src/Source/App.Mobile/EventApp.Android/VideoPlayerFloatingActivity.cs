@@ -198,7 +198,7 @@ namespace EventApp
         protected override void OnStart()
         {
             base.OnStart();
-            IntentFilter filter = new IntentFilter("com.cyvafen.killpip");
+            IntentFilter filter = new IntentFilter("com.renledexevent.killpip");
             RegisterReceiver(reciever, filter);
             if (virtualMeetingType == "vonage" && !fromOnCreate)
             {

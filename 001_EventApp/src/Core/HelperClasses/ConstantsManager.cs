@@ -1,0 +1,29 @@
+namespace EventApp.Core.HelperClasses
+{
+    // The settings of the messaging (chat) service of the app.
+    public class ConstantsManager
+    {
+        private const string FirebaseApiKey = "YOUR_FIREBASE_API_KEY";
+        private const string FirebaseBaseUrl = "https://renledex-chat.firebaseio.example";
+
+        public string GetFirebaseApiKey()
+        {
+            return FirebaseApiKey;
+        }
+
+        public string GetFirebaseBaseUrl()
+        {
+            return FirebaseBaseUrl;
+        }
+
+        public string GetBaseUri()
+        {
+            return APIClient.BaseUrl;
+        }
+
+        public string GetAppId()
+        {
+            return Utils.SetAppId();
+        }
+    }
+}
