@@ -340,7 +340,7 @@ namespace EventApp
                             intent.PutExtra("title", BrandlistItems.Title);
                             intent.PutExtra("isAnonymous", BrandlistItems.EnableResponseAnonymously);
                             StartActivity(intent);
-							OverridePendingTransition(Resource.Animation.fadeIn, Resource.Animation.SlideOutToLeft);
+							OverridePendingTransition(Resource.Animation.fadein, Resource.Animation.SlideOutToLeft);
 						});
 					});
                 });
@@ -419,7 +419,7 @@ namespace EventApp
         public override void OnBackPressed()
         {
             Finish();
-            OverridePendingTransition(Resource.Animation.fadeIn, Resource.Animation.SlideRightOut);
+            OverridePendingTransition(Resource.Animation.fadein, Resource.Animation.SlideRightOut);
         }
 
         // listener for ExpandableTextView.IOnExpandStateChangeListener interface to implement expanded or collaps icon
