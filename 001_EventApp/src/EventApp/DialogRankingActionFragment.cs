@@ -571,7 +571,7 @@ namespace EventApp
 									}
 								}
 
-								IUserStateManagement stateManager = new StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(), "https://userstate.example/", "YOUR_USER_STATE_API_KEY"));
+								IUserStateManagement stateManager = new StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_USER_STATE_API_KEY"));
 								stateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
 
 								DialogHelper.ShowSuccessMsg(ctx, Resources.GetString(Resource.String.ThankYou), Resources.GetString(Resource.String.SuccessMessage), new Action<bool>(HandleClicked));
@@ -669,7 +669,7 @@ namespace EventApp
 										}
 									}
 
-									IUserStateManagement stateManager = new StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(), "https://userstate.example/", "YOUR_USER_STATE_API_KEY"));
+									IUserStateManagement stateManager = new StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_USER_STATE_API_KEY"));
 									stateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
 								}
 								else if (response != null || response.ErrorOccured)

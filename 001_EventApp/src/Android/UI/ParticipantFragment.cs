@@ -725,7 +725,7 @@ namespace EventApp
                     if ((activeConnection != null) && activeConnection.IsConnected)
                     {
                         System.Threading.Tasks.Task.Run(() => new StateManager(new StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(),
-                            "https://sync-store.example/", "YOUR_USER_STATE_KEY")).PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId)));
+                            APIClient.UserStateBaseUrl, "YOUR_USER_STATE_KEY")).PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId)));
                     }
                 });
                 alert.SetNegativeButton(Resources.GetString(Resource.String.lblcancel), (sndr, evnt) =>
@@ -761,7 +761,7 @@ namespace EventApp
                 if ((activeConnection != null) && activeConnection.IsConnected)
                 {
                     System.Threading.Tasks.Task.Run(() => new StateManager(new StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(),
-                                    "https://sync-store.example/", "YOUR_USER_STATE_KEY")).PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId)));
+                                    APIClient.UserStateBaseUrl, "YOUR_USER_STATE_KEY")).PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId)));
                 }
             }
             catch (Exception) { }

@@ -43,7 +43,7 @@ namespace EventApp {
                             && !string.IsNullOrEmpty(authToken)
                             && eventId > 0
                            ) {
-                               await new UserStateManagement.Standard.Helpers.StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(), "https://userstate.example/", "YOUR_USER_STATE_API_KEY")).GetStateEntityFromServer(authToken, eventId);
+                               await new UserStateManagement.Standard.Helpers.StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_USER_STATE_API_KEY")).GetStateEntityFromServer(authToken, eventId);
                         }
                     });
                 }

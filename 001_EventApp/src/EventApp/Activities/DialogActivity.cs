@@ -305,7 +305,7 @@ namespace EventApp
 								{
 									if (t2.Result == "success")
 									{
-										IUserStateManagement stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://state-api.example/", "YOUR_STATE_API_KEY"));
+										IUserStateManagement stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_API_KEY"));
 										await stateManager.GetStateEntityFromServer(AuthToken, Convert.ToInt32(GlobleEventId));
 										SetValuesFromDatabase();
 										refreshInProgress = false;

@@ -244,7 +244,7 @@ namespace EventApp
                                 // POST STATE TO SERVER ON MY PROGRAM CHANGE
                                 IUserStateManagement userState =
                                 new StateManager(new StateManagerParams(new UserStateLocalDB(),
-                                "https://state-api.example/",
+                                APIClient.UserStateBaseUrl,
                                 "YOUR_STATE_APP_ID"));
                                 userState.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
                             }

@@ -262,7 +262,7 @@ namespace EventApp
           if (((ConnectivityManager)context.GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo is NetworkInfo networkInfo && networkInfo.IsConnected)
           {
             var userState = new StateManager(new StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(),
-             "https://userstate.example/", "YOUR_USER_STATE_KEY"));
+             APIClient.UserStateBaseUrl, "YOUR_USER_STATE_KEY"));
 
             var MyProgramStatus = userState.PostStateEntityToServer(AuthToken,Convert.ToInt32( GlobleEventId));
 

@@ -76,7 +76,7 @@ namespace EventApp
                 {
                     await APIClient.getInstance().GetPrograms(authToken, eventId, string.Empty);
                     await APIClient.getInstance().GetNotifications(authToken, eventId);
-                    var stateManagerParams = new StateManagerParams(new UserStateLocalDB(), "https://userstate.example/", "YOUR_STATE_API_KEY");
+                    var stateManagerParams = new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_API_KEY");
                     IUserStateManagement stateManager = new StateManager(stateManagerParams);
                     await stateManager.GetStateEntityFromServer(authToken, Convert.ToInt32(eventId));
                     stateManager.PostStateEntityToServer(authToken, eventId);

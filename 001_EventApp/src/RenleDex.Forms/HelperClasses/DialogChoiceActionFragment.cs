@@ -746,7 +746,7 @@ namespace EventApp
                                      }
                                  }
 
-                                 IUserStateManagement UserStateManagement = new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://state-service.example/", "YOUR_API_KEY"));
+                                 IUserStateManagement UserStateManagement = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_API_KEY"));
                                  UserStateManagement.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
 
                                  DialogHelper.ShowSuccessMsg(ctx, Resources.GetString(Resource.String.success),

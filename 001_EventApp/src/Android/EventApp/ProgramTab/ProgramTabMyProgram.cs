@@ -257,7 +257,7 @@ namespace EventApp
                         bool isOnline = activeNetworkInfo != null && activeNetworkInfo.IsConnected;
                         if (isOnline)
                         {
-                            StateManager stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://userstate.example/", "YOUR_DEVICE_KEY"));
+                            StateManager stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_DEVICE_KEY"));
                             stateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
                         }
                     };
@@ -561,7 +561,7 @@ namespace EventApp
                     {
                         #region UserState GET
                         CustomAndHudDialog.Shared.Dismiss();
-                        StateManager stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://userstate.example/", "YOUR_DEVICE_KEY"));
+                        StateManager stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_DEVICE_KEY"));
                         await stateManager.GetStateEntityFromServer(AuthToken, Convert.ToInt32(GlobleEventId));
 
                         #endregion

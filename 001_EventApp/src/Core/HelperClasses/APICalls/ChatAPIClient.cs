@@ -15,7 +15,7 @@ namespace EventApp.Core.HelperClasses.APICalls
 
         public ChatAPIClient()
         {
-            _baseUrl = "https://api.events.example";
+            _baseUrl = System.Environment.GetEnvironmentVariable("EVENTAPP_SERVER") ?? "https://api.events.example";
         }
 
         public static ChatAPIClient Instance

@@ -798,7 +798,7 @@ namespace EventApp
                                                 CustomToastMessageRewards.DisplayRewardsToast(this);
                                             }
                                         }
-                                        IUserStateManagement userStateManagement = new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://userstate.example/", "YOUR_SUBSCRIPTION_KEY"));
+                                        IUserStateManagement userStateManagement = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_SUBSCRIPTION_KEY"));
                                         userStateManagement.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
                                     }
                                     else if (resp == null || resp.ErrorOccured == true)

@@ -815,7 +815,7 @@ namespace EventApp
 
                                     #region userstateAPI calls
                                     StateManagerParams stateManagerParams = new StateManagerParams(new UserStateLocalDB(),
-                                        "https://userstate.example/",
+                                        APIClient.UserStateBaseUrl,
                                         "YOUR_USER_STATE_CLIENT_ID");
 
                                     UserStateManagement.Standard.Interfaces.IUserStateManagement stateManager = new StateManager(stateManagerParams);

@@ -358,7 +358,7 @@ namespace EventApp
                                     DialogHelper.ShowSuccessMsg(ctx, GetString(Resource.String.toast_success), Resources.GetString(Resource.String.message_sent), HandleClicked, true);
                                 });
 
-                               new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://state.example/", "STATE_API_KEY_PLACEHOLDER")).PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                               new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "STATE_API_KEY_PLACEHOLDER")).PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
                             }
                         });
                     }

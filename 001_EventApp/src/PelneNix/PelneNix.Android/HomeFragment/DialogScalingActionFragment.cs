@@ -736,7 +736,7 @@ namespace EventApp
                                 }
 
 
-                                var stateManagerParams = new StateManagerParams(new UserStateLocalDB(), "https://state.example/", "YOUR_STATE_ACCOUNT_ID");
+                                var stateManagerParams = new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_ACCOUNT_ID");
                                 IUserStateManagement stateManager = new StateManager(stateManagerParams);
                                 stateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
 
@@ -863,7 +863,7 @@ namespace EventApp
                                         DialogHelper.ShowSuccessMsg(ctx, base.Resources.GetString(Resource.String.success), base.Resources.GetString(Resource.String.responceSuccess), this.HandleSurveyClicked, true);
                                         SQLClient.getInstance().IsTextAnswerNotification(DialoguelistItems.ParentQuestionnaireId, "Answered");
 
-                                        var stateManagerParams = new StateManagerParams(new UserStateLocalDB(), "https://state.example/", "YOUR_STATE_ACCOUNT_ID");
+                                        var stateManagerParams = new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_ACCOUNT_ID");
                                         IUserStateManagement stateManager = new StateManager(stateManagerParams);
                                         stateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
                                     }

@@ -318,7 +318,7 @@ namespace EventApp {
                         if (activeNetwork != null && activeNetwork.IsConnected)
                         {
 
-                            var authUrl = new System.Uri("https://auth-services.example/mobileauth/" + "Google");
+                            var authUrl = new System.Uri((System.Environment.GetEnvironmentVariable("EVENTAPP_SERVER") is string server ? server + "/mobileauth/" : "https://auth-services.example/mobileauth/") + "Google");
                             var callbackUrl = new System.Uri("eventapp://");
 
                             CustomAndHudDialog.Shared.Show(this, Resources.GetString(Resource.String.verifyingcode), maskType: CustomAndHudDialog.MaskType.Black);

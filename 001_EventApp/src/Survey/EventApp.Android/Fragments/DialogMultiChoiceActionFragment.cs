@@ -715,7 +715,7 @@ namespace EventApp
                                     }
                                 }
                                 UserStateManagement.Standard.Interfaces.IUserStateManagement _stateManager = new StateManager(new StateManagerParams
-                                    (new EventApp.Core.HelperClasses.UserStateAPI.UserStateLocalDB(), "https://userstate.example/", "<user-state-password>"));
+                                    (new EventApp.Core.HelperClasses.UserStateAPI.UserStateLocalDB(), APIClient.UserStateBaseUrl, "<user-state-password>"));
                                 _stateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
 
                                 DialogHelper.ShowSuccessMsg(ctx, Resources.GetString(Resource.String.lbl_thankyou), Resources.GetString(Resource.String.lbl_yourResponceSucesfully), HandleClicked);

@@ -465,7 +465,7 @@ namespace EventApp
 
                            IUserStateManagement stateManager = new StateManager(new StateManagerParams(
                                new UserStateLocalDB(),
-                               "https://userstate.example/",
+                               APIClient.UserStateBaseUrl,
                                "YOUR_STATE_API_KEY"));
 
                            await stateManager.GetStateEntityFromServer(AuthToken, Convert.ToInt32(GlobleEventId));

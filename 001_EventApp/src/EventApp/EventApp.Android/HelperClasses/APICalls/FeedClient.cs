@@ -19,7 +19,7 @@ namespace EventApp.Core.HelperClasses.APICalls
     {
         static bool isFeedInitialized;
         private static FeedClient Instance;
-        public const string BaseUrl = "https://manage.eventhost.example";
+        public static readonly string BaseUrl = Environment.GetEnvironmentVariable("EVENTAPP_SERVER") ?? "https://manage.eventhost.example";
         public static FeedClient getInstance()
         {
             if (Instance == null)

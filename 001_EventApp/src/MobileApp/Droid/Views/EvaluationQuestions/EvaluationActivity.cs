@@ -439,7 +439,7 @@ namespace EventApp
                         CustomAndHudDialog.Shared.Dismiss();
                         CallFinalMessage("Success");
 
-                        IUserStateManagement objUserStateManagement = new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://userstate.example/", "YOUR_STATE_API_KEY"));
+                        IUserStateManagement objUserStateManagement = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_API_KEY"));
                         objUserStateManagement.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
                     }
                     else

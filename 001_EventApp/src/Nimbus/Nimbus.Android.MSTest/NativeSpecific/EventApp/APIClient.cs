@@ -30,7 +30,9 @@ namespace EventApp
         }
         private static APIClient Instance;
         public bool GetParticipantsInProgress = false;
-        public const string BaseUrl = "https://manage.conferencehub.example";
+        public static readonly string BaseUrl = Environment.GetEnvironmentVariable("EVENTAPP_SERVER") ?? "https://manage.conferencehub.example";
+        public static readonly string UserStateBaseUrl = Environment.GetEnvironmentVariable("EVENTAPP_SERVER") is string server ? server + "/userstate/" : "https://userstate.example/";
+        public static readonly string hashKey = "YOUR_STATE_API_KEY";
         public static APIClient getInstance()
         {
             if (Instance == null)
@@ -1901,7 +1903,7 @@ namespace EventApp
                 var client = new HttpClient();
                 ;
                 var strBody = "auth=" + authToken + "&Id=" + Id.ToString();
-                dataString = "https://manage.conferencehub.example/Notification/ViewResponses?" + strBody;
+                dataString = BaseUrl + "/Notification/ViewResponses?" + strBody;
                 dataString += "&participantId=" + Utils.GetMyParticipantId() + "&message=" + noResponseMessage;
             }
             catch (Exception ex)
@@ -1920,7 +1922,7 @@ namespace EventApp
                 var client = new HttpClient();
                 ;
                 var strBody = "auth=" + authToken + "&Id=" + Id.ToString();
-                dataString = "https://manage.conferencehub.example/Notification/ViewMyResponses?" + strBody;
+                dataString = BaseUrl + "/Notification/ViewMyResponses?" + strBody;
                 dataString += "&participantId=" + Utils.GetMyParticipantId() + "&showmyresponse=true" + "&message=" + noResponseMessage;
             }
             catch (Exception ex)
@@ -2530,7 +2532,7 @@ namespace EventApp
                 var client = new HttpClient();
                 ;
                 var strBody = "auth=" + authToken + "&brandId=" + Id.ToString();
-                resp = "https://manage.conferencehub.example/brand/ViewResponses?" + strBody;
+                resp = BaseUrl + "/brand/ViewResponses?" + strBody;
                 resp += "&participantId=" + Utils.GetMyParticipantId() + "&message=" + noRespMsg;
             }
             catch (Exception ex)
@@ -2549,7 +2551,7 @@ namespace EventApp
                 var client = new HttpClient();
                 ;
                 var strBody = "auth=" + authToken + "&brandId=" + Id.ToString();
-                resp = "https://manage.conferencehub.example/brand/ViewMyResponses?" + strBody;
+                resp = BaseUrl + "/brand/ViewMyResponses?" + strBody;
                 resp += "&participantId=" + Utils.GetMyParticipantId() + "&showmyresponse=true" + "&message=" + noRespMsg;
             }
             catch (Exception ex)
