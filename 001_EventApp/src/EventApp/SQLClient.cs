@@ -5,21 +5,6 @@ using System.Text;
 using EventApp.Models;
 using EventApp.Core.Model;
 using SQLite;
-using Xamarin.Essentials;
-using Android.Graphics;
-using EventApp.Droid;
-using EventApp.Activities;
-using System.Security.Policy;
-using Xamarin.Forms.PlatformConfiguration.WindowsSpecific;
-using EventApp.ClassObjects;
-using EventApp.Helpers;
-using RenleDex.Core.Webservice;
-using EventApp.Fragments;
-using System.IO.Compression;
-using EventApp.Droid.Classes.Sessions;
-using EventApp.Activities.Speakers;
-using RenleDex.Core.Helpers;
-using RenleDex.Core;
 
 namespace EventApp
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Android.Content;
 using SQLite;
 using EventApp.Models;
 using SQLiteNetExtensions.Extensions;

@@ -3,11 +3,8 @@ using SQLite;
 using System;
 using System.IO;
 using RenleDex.Forms.Models;
-using Android.App;
 using EventApp.Core.Model;
 using System.Globalization;
-using Plugin.CurrentActivity;
-using EventApp.Core.AppUtils;
 using EventApp.HelperClasses;
 
 using RenleDex.Forms.Interfaces;

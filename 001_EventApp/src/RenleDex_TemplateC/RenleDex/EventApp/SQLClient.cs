@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EventApp.Core.HelperClasses;
-using EventApp.Core.Helpers;
 using EventApp.Core.Model;
 using EventApp.Models;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
-using Xamarin.Forms;
 using static SQLite.SQLite3;
 using Logger = EventApp.Core.HelperClasses.Logger;
 

@@ -1,32 +1,13 @@
 using EventApp;
 using EventApp.Core;
 using EventApp.Core.HelperClasses;
-using EventApp.Droid.Services;
-using EventApp.Helpers;
 using EventApp.Models;
-using EventApp.Services;
-using EventApp.ViewModels;
-using Java.Lang.Reflect;
-using Java.Util;
-using Org.Apache.Http.Client.Methods;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
-using SQLiteNetExtensions.Attributes;
-using Xamarin.Forms;
-using SlidingMenuSharp;
-using Xamarin.Auth;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.NetworkInformation;
-using System.Text.RegularExpressions;
 using System;
-using System.Timers;
-using Android.Net;
-using Java.Net;
-using Android.Content.Res;
 
-using Microsoft.Identity.Client;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
 namespace EventApp
 {

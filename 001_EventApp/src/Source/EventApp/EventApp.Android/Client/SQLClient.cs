@@ -5,7 +5,6 @@ using SQLite;
 using EventApp;
 using EventApp.Models;
 using SQLiteNetExtensions.Extensions;
-using Xamarin.Forms;
 
 namespace EventApp
 {

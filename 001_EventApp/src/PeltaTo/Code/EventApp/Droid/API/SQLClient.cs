@@ -2,18 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SQLite;
-using Android.App;
-using Android.OS;
-using Android.Widget;
-using Android.Views;
-using Android.Graphics;
-using Android.Content;
-using System.Security.Cryptography;
 using EventApp;
 using EventApp.Models;
 using EventApp.Core.HelperClasses;
 using EventApp.Core.VirtualTableModels;
-using Plugin.Connectivity;
 
 namespace EventApp
 {
@@ -35,7 +27,7 @@ namespace EventApp
             {
                 conn = null;
 
-                conn = new SQLiteConnection(DBFactory.dbPath, true, null);
+                conn = new SQLiteConnection(DBFactory.dbPath, true);
             }
             catch (Exception er)
             {
@@ -53,9 +45,9 @@ namespace EventApp
             return Instance;
         }
 
-        public static void DisposeSQLClient(bool closeConnection = false)
+        public static void DisposeSQLClient(bool dispose = false)
         {
-            if (closeConnection)
+            if (dispose)
             {
                 if (Instance != null && Instance.conn != null)
                 {
