@@ -51,7 +51,7 @@ namespace EventServer
                 var code = random.Next(100000, 1000000).ToString();
                 account["PendingCode"] = code;
                 Console.WriteLine("E-mail to " + email + ": your confirmation code is " + code);
-                return Store.J(new { Success = true, AccountResponse = "OK", Username = (string)account["Email"] });
+                return Store.J(new { Success = true, Username = (string)account["Email"] });
             });
 
             r.Post("/Client/VerifyAccountConfirmedEmail", req =>
@@ -109,21 +109,13 @@ namespace EventServer
                 return new Reply { Status = 302, Location = "eventapp://#access_token=" + token };
             });
 
-            // The launcher finds apps by their code or encoded name.
-            r.Get("/Launcher/GetContainerAppByCode", req =>
-            {
-                var app = store.Items("Apps").FirstOrDefault(a => string.Equals((string)a["AppCode"], req["code"], StringComparison.OrdinalIgnoreCase));
-                return new JValue(app == null ? string.Empty : (string)app["EncryptedAppId"]);
-            });
-            r.Get("/Launcher/GetContainerAppInfo", req =>
+            // The launcher finds apps by their code or encoded name, and reads an app's information.
+            r.Post("/Container/GetContainerAppByCode", req => Container(store.Items("Apps").FirstOrDefault(a => string.Equals((string)a["AppCode"], req["code"], StringComparison.OrdinalIgnoreCase))));
+            r.Post("/Container/GetAppByEncodedName", req => Container(store.Items("Apps").FirstOrDefault(a => (string)a["EncodedName"] == req["encodedName"])));
+            r.Post("/Container/GetContainerAppInfo", req =>
             {
                 var app = store.Items("Apps").FirstOrDefault(a => (string)a["EncryptedAppId"] == req["encryptedAppId"]);
-                return app == null ? null : Store.Out(req, app);
-            });
-            r.Get("/Launcher/GetAppByEncodedName", req =>
-            {
-                var app = store.Items("Apps").FirstOrDefault(a => (string)a["EncodedName"] == req["encodedName"]);
-                return Store.J(new { Success = app != null, ApplicationId = (string)app?["EncryptedAppId"] });
+                return app == null ? Store.J(new { Success = false }) : Store.Out(req, app);
             });
 
             // Privacy policy: the newest of the app's policies; accepting it is recorded on the account.
@@ -183,6 +175,11 @@ namespace EventServer
             });
         }
 
+        static JObject Container(JObject app)
+        {
+            return app == null ? Store.J(new { Success = false, ErrorMessage = "No app has this code." }) : Store.J(new { Success = true, ApplicationId = (string)app["EncryptedAppId"] });
+        }
+
         static JObject CreateAccount(Store store, Req req, string username, string password)
         {
             var appId = req.Int("appid");
@@ -224,7 +221,7 @@ namespace EventServer
                 return Store.J(new { Success = false, AccountResponse = "BlockedAccount", ErrorCode = "BlockedAccount" });
             if (account == null || !passed || (bool?)account["Confirmed"] != true)
                 return Store.J(new { Success = false, AccountResponse = "NotConfirmed", ErrorCode = error });
-            return Store.J(new { Success = true, AccountResponse = "OK", Password = (string)account["Password"] });
+            return Store.J(new { Success = true, AccountResponse = "Confirmed", Password = (string)account["Password"] });
         }
 
         static JObject CurrentPolicy(Store store, int appId)

@@ -243,17 +243,12 @@ namespace EventServer
                     var notification = Notification(store, notificationId);
                     if (notification == null)
                         continue;
-                    var optionIds = item.Properties().Select(p => p.Value).OfType<JArray>().FirstOrDefault(a => a.All(v => v.Type == JTokenType.Integer));
-                    var values = item.Properties().Select(p => p.Value).OfType<JArray>().FirstOrDefault(a => a.Any() && a.All(v => v is JObject));
-                    var answer = new JObject { ["Text"] = item.Properties().Select(p => p.Value).FirstOrDefault(v => v.Type == JTokenType.String) };
-                    if (values != null)
-                        answer["Values"] = values;
-                    else if (optionIds != null)
-                    {
-                        answer["OptionIds"] = optionIds;
-                        if (IsCorrect(notification, optionIds.Select(v => (int)v).ToList()))
-                            correct++;
-                    }
+                    var optionIds = Array(item, "OptionIds");
+                    var values = Values(Array(item, "RankingDialougeResponses"), "NotificationItemRank");
+                    values.Merge(Values(Array(item, "ScalingDialougeResponses"), "NotificationItemValue"));
+                    var answer = new JObject { ["OptionIds"] = optionIds, ["Values"] = values, ["Text"] = Text(item, "TextFeedback") };
+                    if (optionIds.Count > 0 && IsCorrect(notification, optionIds.Select(v => (int)v).ToList()))
+                        correct++;
                     Answer(store, "Notification", participantId, notificationId, answer);
                 }
                 return Store.J(new { ErrorOccured = false, CorrectQuestionCount = correct });
@@ -316,7 +311,7 @@ namespace EventServer
                 var frequency = ((string)rule["Frequency"] ?? string.Empty).Trim();
                 if ((frequency == "1" && earned.Any()) || (frequency == "N" && earned.Any(p => (string)p["ItemId"] == itemId)))
                     return Store.J(new { Success = false });
-                store.List("Points").Add(new JObject { ["EventId"] = req.Session.EventId, ["ParticipantId"] = participantId, ["RuleId"] = ruleId, ["ItemId"] = itemId, ["Points"] = (int)rule["Points"] });
+                store.Add("Points", new JObject { ["EventId"] = req.Session.EventId, ["ParticipantId"] = participantId, ["RuleId"] = ruleId, ["ItemId"] = itemId, ["Points"] = (int)rule["Points"] });
                 return Store.J(new { Success = true });
             });
 
@@ -328,9 +323,13 @@ namespace EventServer
                 var points = store.Items("Points").Where(p => (int)p["EventId"] == req.Session.EventId).ToList();
                 var ranked = points.GroupBy(p => (int)p["ParticipantId"]).Select(g => new { Id = g.Key, Points = g.Sum(p => (int)p["Points"]) })
                     .OrderByDescending(x => x.Points).Select((x, i) => Ranked(req, store.Find("Participants", x.Id), x.Points, i + 1)).ToList();
-                var myRank = (JObject)(ranked.FirstOrDefault(x => (int)x["ParticipantId"] == (int)me["Id"]) ?? Ranked(req, me, 0, 0)).DeepClone();
-                myRank["ParticipantGamificationPoints"] = new JArray(points.Where(p => (int)p["ParticipantId"] == (int)me["Id"]).Select(p => p.DeepClone()));
-                return new JObject { ["LeaderboardParticipants"] = new JArray(ranked.Take(10)), ["MyRank"] = myRank };
+                var myRank = new JObject
+                {
+                    ["EventId"] = req.Session.EventId,
+                    ["MyRank"] = (int?)ranked.FirstOrDefault(x => (int)x["ParticipantId"] == (int)me["Id"])?["Rank"] ?? 0,
+                    ["ParticipantGamificationPoints"] = new JArray(points.Where(p => (int)p["ParticipantId"] == (int)me["Id"]).Select(p => p.DeepClone())),
+                };
+                return new JObject { ["EventId"] = req.Session.EventId, ["LeaderboardParticipants"] = new JArray(ranked.Take(10)), ["MyRank"] = myRank };
             });
 
             r.Post("/Analytics/ReportAdvertisementClick", req =>
@@ -407,9 +406,14 @@ namespace EventServer
             var values = Array(req.Json, listName).OfType<JObject>().ToList();
             if (participantId == 0 || notification == null || values.Count == 0 || !values.All(v => Options(notification).Any(o => (int)o["Id"] == Number(v, "NotificationItemId"))))
                 return Store.J(new { ErrorOccured = true });
-            var answer = new JArray(values.Select(v => new JObject { ["NotificationItemId"] = Number(v, "NotificationItemId"), ["Value"] = Number(v, valueName) }));
-            Answer(store, "Notification", participantId, (int)notification["Id"], new JObject { ["Values"] = answer });
+            Answer(store, "Notification", participantId, (int)notification["Id"], new JObject { ["Values"] = Values(new JArray(values), valueName) });
             return Store.J(new { ErrorOccured = false });
+        }
+
+        // Ranks or scale values given to a dialogue's options, as { NotificationItemId, Value }.
+        static JArray Values(JArray given, string valueName)
+        {
+            return new JArray(given.OfType<JObject>().Select(v => new JObject { ["NotificationItemId"] = Number(v, "NotificationItemId"), ["Value"] = Number(v, valueName) }));
         }
 
         // The results page of a dialogue or brand: how many chose each option, the average rank or value, the texts.
@@ -427,8 +431,8 @@ namespace EventServer
                 var id = (int)option["Id"];
                 var chosen = responses.Count(x => x["OptionIds"] is JArray ids && ids.Any(v => (int)v == id));
                 var values = responses.SelectMany(x => x["Values"] as JArray ?? new JArray()).Where(v => (int)v["NotificationItemId"] == id).Select(v => (int)v["Value"]).ToList();
-                html.Append("<p>" + WebUtility.HtmlEncode((string)option["Text"]) + ": " + chosen + " of " + responses.Count
-                    + (values.Count > 0 ? ", average " + values.Average().ToString("0.0") : string.Empty) + "</p>");
+                html.Append("<p>" + WebUtility.HtmlEncode((string)option["Text"]) + ": "
+                    + (values.Count > 0 ? "average " + values.Average().ToString("0.0") : chosen + " of " + responses.Count) + "</p>");
             }
             foreach (var text in responses.Select(x => (string)x["Text"]).Where(t => !string.IsNullOrEmpty(t)))
                 html.Append("<p>\"" + WebUtility.HtmlEncode(text) + "\"</p>");
@@ -439,9 +443,13 @@ namespace EventServer
         {
             return new JObject
             {
+                ["Id"] = participant["Id"],
+                ["EventId"] = participant["EventId"],
                 ["ParticipantId"] = participant["Id"],
                 ["FirstName"] = participant["FirstName"],
                 ["LastName"] = participant["LastName"],
+                ["Title"] = participant["Title"],
+                ["Company"] = participant["Company"],
                 ["IconUrl"] = Store.Url(req, (string)participant["IconUrl"]),
                 ["Points"] = points,
                 ["Rank"] = rank,

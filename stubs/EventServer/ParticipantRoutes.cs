@@ -167,8 +167,8 @@ namespace EventServer
             });
 
             // The user-state service: the participant's state of an event, as the app last posted it.
-            r.Get("/userstate/EventUserState", req => UserState(store, req, null));
-            r.Post("/userstate/EventUserState", req => UserState(store, req, req.Json as JObject));
+            r.Get("/userstate/api/EventUserState", req => UserState(store, req, null));
+            r.Post("/userstate/api/EventUserState", req => UserState(store, req, req.Json as JObject));
         }
 
         static JObject Public(Req req, JObject participant)
