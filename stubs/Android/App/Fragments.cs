@@ -1,0 +1,427 @@
+// Stand-in for Mono.Android's Android.App.Fragment, FragmentManager, FragmentTransaction and DialogFragment (not served
+// by NuGet here; AndroidX.Fragment.App builds on them): a committed transaction attaches each fragment, runs its
+// lifecycle with its host activity's, and puts its view into the container; the back stack undoes transactions;
+// a dialog fragment shows its view in a dialog.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.App
+{
+    public class Fragment : Java.Lang.Object
+    {
+        FragmentManager childFragmentManager;
+        internal Activity.State State = Activity.State.Initialized;
+
+        public Fragment()
+        {
+        }
+
+        protected Fragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        internal FragmentManager Manager { get; set; }
+        internal int ContainerId { get; set; }
+        internal ViewGroup Container { get; set; }
+
+        public Activity Activity => Manager?.Activity;
+        public Context Context => Activity;
+        public FragmentManager FragmentManager => Manager;
+        public FragmentManager ChildFragmentManager => childFragmentManager ?? (childFragmentManager = NewChildManager());
+        public Bundle Arguments { get; set; }
+        public View View { get; private set; }
+        public string Tag { get; internal set; }
+        public int Id => ContainerId;
+        public bool IsAdded => Manager != null;
+        public bool IsVisible => IsAdded && View != null && View.Parent != null && View.Visibility == ViewStates.Visible;
+        public bool IsHidden { get; internal set; }
+        public bool RetainInstance { get; set; }
+        public virtual bool UserVisibleHint { get; set; } = true;
+        public Android.Content.Res.Resources Resources => Activity.Resources;
+
+        internal virtual FragmentManager NewChildManager() => new FragmentManager(Activity, this);
+
+        public string GetString(int resId) => Resources.GetString(resId);
+
+        public void StartActivity(Intent intent) => Activity.StartActivity(intent);
+
+        public void StartActivityForResult(Intent intent, int requestCode) => DeviceHost.StartActivity(Activity, intent, requestCode, Activity, this);
+
+        public void RequestPermissions(string[] permissions, int requestCode) => DeviceHost.RequestPermissions(Activity, permissions, requestCode, this);
+
+        public virtual void OnAttach(Context context)
+        {
+            if (context is Activity activity)
+                OnAttach(activity);
+        }
+
+        public virtual void OnAttach(Activity activity) { }
+        public virtual void OnCreate(Bundle savedInstanceState) { }
+        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
+        public virtual void OnActivityCreated(Bundle savedInstanceState) { }
+        public virtual void OnViewStateRestored(Bundle savedInstanceState) { }
+        public virtual void OnStart() { }
+        public virtual void OnResume() { }
+        public virtual void OnPause() { }
+        public virtual void OnStop() { }
+        public virtual void OnDestroyView() { }
+        public virtual void OnDestroy() { }
+        public virtual void OnDetach() { }
+        public virtual void OnSaveInstanceState(Bundle outState) { }
+        public virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
+        public virtual void SetMenuVisibility(bool menuVisible) { }
+
+        // Brings the fragment up to its host's state (created, started, resumed), or down to it.
+        internal void MoveToState(Activity.State target)
+        {
+            if (State == Activity.State.Initialized && target != Activity.State.Destroyed)
+            {
+                OnAttach(Activity);
+                OnCreate(null);
+                View = OnCreateView(Activity.LayoutInflater, Container, null);
+                if (View != null)
+                {
+                    if (Container != null)
+                        Container.AddView(View);
+                    OnViewCreated(View, null);
+                }
+                OnActivityCreated(null);
+                OnViewStateRestored(null);
+                State = Activity.State.Created;
+                AttachedView(View);
+            }
+            if (target == Activity.State.Started || target == Activity.State.Resumed)
+            {
+                if (State == Activity.State.Created || State == Activity.State.Stopped)
+                {
+                    OnStart();
+                    State = Activity.State.Started;
+                }
+                if (target == Activity.State.Resumed && (State == Activity.State.Started || State == Activity.State.Paused))
+                {
+                    OnResume();
+                    State = Activity.State.Resumed;
+                }
+            }
+            if (target == Activity.State.Paused || target == Activity.State.Stopped || target == Activity.State.Destroyed)
+            {
+                if (State == Activity.State.Resumed)
+                {
+                    OnPause();
+                    State = Activity.State.Paused;
+                }
+                if (target != Activity.State.Paused && (State == Activity.State.Paused || State == Activity.State.Started))
+                {
+                    OnStop();
+                    State = Activity.State.Stopped;
+                }
+                if (target == Activity.State.Destroyed && State != Activity.State.Initialized && State != Activity.State.Destroyed)
+                {
+                    OnDestroyView();
+                    if (View != null && View.Parent is ViewGroup parent)
+                        parent.RemoveView(View);
+                    DetachedView();
+                    View = null;
+                    OnDestroy();
+                    OnDetach();
+                    State = Activity.State.Destroyed;
+                }
+            }
+            childFragmentManager?.HostStateChanged();
+        }
+
+        internal virtual void AttachedView(View view) { }
+        internal virtual void DetachedView() { }
+    }
+
+    public class FragmentTransaction : Java.Lang.Object
+    {
+        internal enum OpKind { Add, Remove, Hide, Show }
+
+        internal readonly List<(OpKind Kind, Fragment Fragment, int ContainerId, string Tag)> Ops = new List<(OpKind, Fragment, int, string)>();
+        internal string BackStackName;
+        internal bool OnBackStack;
+        readonly FragmentManager manager;
+        bool committed;
+
+        internal FragmentTransaction(FragmentManager manager)
+        {
+            this.manager = manager;
+        }
+
+        internal FragmentTransaction Op(OpKind kind, Fragment fragment, int containerId, string tag)
+        {
+            Ops.Add((kind, fragment, containerId, tag));
+            return this;
+        }
+
+        public FragmentTransaction Add(int containerViewId, Fragment fragment) => Op(OpKind.Add, fragment, containerViewId, null);
+        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Op(OpKind.Add, fragment, containerViewId, tag);
+        public FragmentTransaction Add(Fragment fragment, string tag) => Op(OpKind.Add, fragment, 0, tag);
+        public FragmentTransaction Remove(Fragment fragment) => Op(OpKind.Remove, fragment, 0, null);
+        public FragmentTransaction Hide(Fragment fragment) => Op(OpKind.Hide, fragment, 0, null);
+        public FragmentTransaction Show(Fragment fragment) => Op(OpKind.Show, fragment, 0, null);
+
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
+
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
+        {
+            foreach (var existing in manager.Added.Where(f => f.ContainerId == containerViewId).ToArray())
+                Op(OpKind.Remove, existing, 0, null);
+            return Op(OpKind.Add, fragment, containerViewId, tag);
+        }
+
+        public FragmentTransaction AddToBackStack(string name)
+        {
+            OnBackStack = true;
+            BackStackName = name;
+            return this;
+        }
+
+        public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
+        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
+        public FragmentTransaction SetTransition(int transit) => this;
+
+        // Like Android, a commit runs on the main loop after the current work; CommitNow runs it at once.
+        public int Commit()
+        {
+            CheckCommitted();
+            Android.OS.Looper.MainLooper.Post(() => manager.Execute(this));
+            return 0;
+        }
+
+        public int CommitAllowingStateLoss() => Commit();
+
+        public void CommitNow()
+        {
+            CheckCommitted();
+            manager.Execute(this);
+        }
+
+        void CheckCommitted()
+        {
+            if (committed)
+                throw new Java.Lang.IllegalStateException("commit already called");
+            committed = true;
+        }
+    }
+
+    public class FragmentManager : Java.Lang.Object
+    {
+        internal readonly List<Fragment> Added = new List<Fragment>();
+        readonly List<FragmentTransaction> backStack = new List<FragmentTransaction>();
+        readonly Fragment parent;
+
+        internal FragmentManager(Activity activity, Fragment parent = null)
+        {
+            Activity = activity;
+            this.parent = parent;
+            activity?.FragmentManagers.Add(this);
+        }
+
+        internal Activity Activity { get; }
+
+        public IList<Fragment> Fragments => Added.ToList();
+        public int BackStackEntryCount => backStack.Count;
+
+        public virtual FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
+
+        public Fragment FindFragmentByTag(string tag) => Added.LastOrDefault(f => f.Tag == tag);
+
+        public Fragment FindFragmentById(int id) => Added.LastOrDefault(f => f.ContainerId == id);
+
+        public void PopBackStack() => Android.OS.Looper.MainLooper.Post(() => PopBackStackImmediate());
+
+        public bool ExecutePendingTransactions()
+        {
+            Android.OS.Looper.MainLooper.RunDue();
+            return true;
+        }
+
+        public bool PopBackStackImmediate()
+        {
+            if (backStack.Count == 0)
+                return false;
+            var transaction = backStack[backStack.Count - 1];
+            backStack.RemoveAt(backStack.Count - 1);
+            for (int i = transaction.Ops.Count - 1; i >= 0; i--)
+            {
+                var op = transaction.Ops[i];
+                switch (op.Kind)
+                {
+                    case FragmentTransaction.OpKind.Add: RemoveFragment(op.Fragment); break;
+                    case FragmentTransaction.OpKind.Remove: AddFragment(op.Fragment, op.Fragment.ContainerId, op.Fragment.Tag); break;
+                    case FragmentTransaction.OpKind.Hide: SetHidden(op.Fragment, false); break;
+                    case FragmentTransaction.OpKind.Show: SetHidden(op.Fragment, true); break;
+                }
+            }
+            return true;
+        }
+
+        internal void Execute(FragmentTransaction transaction)
+        {
+            foreach (var op in transaction.Ops)
+            {
+                switch (op.Kind)
+                {
+                    case FragmentTransaction.OpKind.Add: AddFragment(op.Fragment, op.ContainerId, op.Tag); break;
+                    case FragmentTransaction.OpKind.Remove: RemoveFragment(op.Fragment); break;
+                    case FragmentTransaction.OpKind.Hide: SetHidden(op.Fragment, true); break;
+                    case FragmentTransaction.OpKind.Show: SetHidden(op.Fragment, false); break;
+                }
+            }
+            if (transaction.OnBackStack)
+                backStack.Add(transaction);
+        }
+
+        View FindContainer(int containerId)
+        {
+            if (containerId == 0)
+                return null;
+            return parent != null ? parent.View?.FindViewById(containerId) : Activity.FindViewById(containerId);
+        }
+
+        internal void AddFragment(Fragment fragment, int containerId, string tag)
+        {
+            if (Added.Contains(fragment))
+                throw new Java.Lang.IllegalStateException("Fragment already added: " + fragment.GetType().Name);
+            fragment.Manager = this;
+            fragment.ContainerId = containerId;
+            fragment.Tag = tag ?? fragment.Tag;
+            fragment.Container = FindContainer(containerId) as ViewGroup;
+            if (containerId != 0 && fragment.Container == null)
+                throw new Java.Lang.IllegalArgumentException("No view found for id 0x" + containerId.ToString("x") + " for fragment " + fragment.GetType().Name);
+            fragment.State = Activity.State.Initialized;
+            Added.Add(fragment);
+            fragment.MoveToState(HostState);
+        }
+
+        internal void RemoveFragment(Fragment fragment)
+        {
+            if (!Added.Remove(fragment))
+                return;
+            fragment.MoveToState(Activity.State.Destroyed);
+            fragment.Manager = null;
+        }
+
+        void SetHidden(Fragment fragment, bool hidden)
+        {
+            fragment.IsHidden = hidden;
+            if (fragment.View != null)
+                fragment.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
+        }
+
+        Activity.State HostState
+        {
+            get
+            {
+                var state = parent != null ? parent.State : Activity.LifecycleState;
+                return state == Activity.State.Initialized ? Activity.State.Created : state;
+            }
+        }
+
+        internal void HostStateChanged(Activity.State? target = null)
+        {
+            foreach (var fragment in Added.ToArray())
+                fragment.MoveToState(target ?? HostState);
+        }
+    }
+
+    public class DialogFragment : Fragment, IDialogInterfaceOnDismissListener, IDialogInterfaceOnCancelListener
+    {
+        public const int StyleNormal = 0;
+        readonly DialogHost host;
+
+        public DialogFragment()
+        {
+            host = new DialogHost(this);
+        }
+
+        protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+            host = new DialogHost(this);
+        }
+
+        public Dialog Dialog => host.Dialog;
+        public bool Cancelable { get => host.Cancelable; set => host.Cancelable = value; }
+
+        public void SetStyle(int style, int theme) { }
+
+        public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
+
+        public virtual void OnDismiss(IDialogInterface dialog) => host.Dismissed();
+
+        public virtual void OnCancel(IDialogInterface dialog) { }
+
+        public void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
+
+        public int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
+
+        public void Dismiss() => host.Dismiss();
+
+        public void DismissAllowingStateLoss() => host.Dismiss();
+
+        internal override void AttachedView(View view) => host.Attach(view, () => OnCreateDialog(null));
+
+        internal override void DetachedView() => host.Detach();
+    }
+
+    // What a dialog fragment (Android.App's or AndroidX's) does with its dialog: the fragment's view goes into the
+    // dialog, shown while the fragment is added; dismissing the dialog removes the fragment.
+    internal sealed class DialogHost
+    {
+        readonly Fragment fragment;
+
+        public DialogHost(Fragment fragment)
+        {
+            this.fragment = fragment;
+        }
+
+        public Dialog Dialog { get; private set; }
+        public bool Cancelable { get; set; } = true;
+
+        public void Attach(View view, Func<Dialog> createDialog)
+        {
+            Dialog = createDialog();
+            if (view != null)
+                Dialog.SetContentView(view);
+            Dialog.SetCancelable(Cancelable);
+            Dialog.SetOnDismissListener((IDialogInterfaceOnDismissListener)fragment);
+            Dialog.SetOnCancelListener((IDialogInterfaceOnCancelListener)fragment);
+            Dialog.Show();
+        }
+
+        public void Detach()
+        {
+            if (Dialog != null && Dialog.IsShowing)
+            {
+                Dialog.SetOnDismissListener(null);
+                Dialog.Dismiss();
+            }
+        }
+
+        public void Dismissed() => fragment.Manager?.RemoveFragment(fragment);
+
+        public void Dismiss()
+        {
+            if (Dialog != null && !Dialog.Dismissed)
+                Dialog.Dismiss();
+            else
+                fragment.Manager?.RemoveFragment(fragment);
+        }
+    }
+
+    public enum DialogFragmentStyle
+    {
+        Normal = 0,
+        NoTitle = 1,
+        NoFrame = 2,
+    }
+}
