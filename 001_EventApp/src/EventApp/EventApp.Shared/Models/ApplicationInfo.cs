@@ -1,15 +1,11 @@
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using SQLite;
 
 namespace EventApp.Models
 {
     public class ApplicationInfo
     {
-        [PrimaryKey]
-        public int Id { get; set; }
-        public string Name { get; set; }
         public string IconUrl { get; set; }
         public string AuthenticationMode { get; set; }
         public bool DisplayPoweredByRenleDex { get; set; }
@@ -22,8 +18,6 @@ namespace EventApp.Models
         {
             return new ApplicationInfo
             {
-                Id = resObj["Id"] != null ? Convert.ToInt32(resObj["Id"].ToString()) : 0,
-                Name = resObj["Name"] != null ? resObj["Name"].ToString() : string.Empty,
                 IconUrl = resObj["IconUrl"] != null ? resObj["IconUrl"].ToString() : string.Empty,
                 AuthenticationMode = resObj["AuthenticationMode"] != null ? resObj["AuthenticationMode"].ToString() : string.Empty,
                 DisplayPoweredByRenleDex = resObj["DisplayPoweredByRenleDex"] != null && Convert.ToBoolean(resObj["DisplayPoweredByRenleDex"].ToString()),
