@@ -41,7 +41,7 @@ namespace EventApp.Models
                 customCategoryItemId = jObj["Id"] != null ? Convert.ToInt32(jObj["Id"].ToString()) : 0,
                 eventId = eventId,
                 ApplicationId = jObj["ApplicationId"] != null ? jObj["ApplicationId"].ToString() : string.Empty,
-                Name = jObj["Title"] != null ? jObj["Title"].ToString() : string.Empty,
+                Name = jObj["Name"] != null ? jObj["Name"].ToString() : string.Empty,
                 Description = jObj["Description"] != null ? jObj["Description"].ToString() : string.Empty,
                 Created = jObj.Value<DateTime?>("Created") ?? DateTime.MinValue,
                 Modified = jObj.Value<DateTime?>("Modified") ?? DateTime.MinValue,
@@ -61,8 +61,8 @@ namespace EventApp.Models
                 PinnedToMenu = folderObj["PinnedToMenu"] != null && Convert.ToBoolean(folderObj["PinnedToMenu"].ToString()),
                 folderId = folderObj["Id"] != null ? Convert.ToInt32(folderObj["Id"].ToString()) : 0,
                 folderName = folderObj["Name"] != null ? folderObj["Name"].ToString() : string.Empty,
-                folderIconUrl = folderObj["Icon"] != null ? folderObj["Icon"].ToString() : string.Empty,
-                folderIconUrlOriginal = folderObj["OriginalIcon"] != null ? folderObj["OriginalIcon"].ToString() : string.Empty
+                folderIconUrl = folderObj["IconUrl"] != null ? folderObj["IconUrl"].ToString() : string.Empty,
+                folderIconUrlOriginal = folderObj["OriginalIconUrl"] != null ? folderObj["OriginalIconUrl"].ToString() : string.Empty
             };
         }
     }

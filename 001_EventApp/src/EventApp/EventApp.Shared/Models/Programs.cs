@@ -47,6 +47,8 @@ namespace EventApp.Models
         {
             int id = jObj["Id"] != null ? Convert.ToInt32(jObj["Id"].ToString()) : 0;
             DateTime startDate = jObj.Value<DateTime?>("StartDate") ?? DateTime.MinValue;
+            string virtualMeetingType = jObj["VirtualMeetingType"] != null ? jObj["VirtualMeetingType"].ToString() : string.Empty;
+            Enum.TryParse(virtualMeetingType, true, out VirtualMeetingType meetingType);
             var program = new Programs
             {
                 Id = id,
@@ -70,10 +72,10 @@ namespace EventApp.Models
                 FeaturedImageUrl = jObj["FeaturedImageUrl"] != null ? jObj["FeaturedImageUrl"].ToString() : string.Empty,
                 ShowFeatureImageBelowTitle = jObj["ShowFeatureImageBelowTitle"] != null && Convert.ToBoolean(jObj["ShowFeatureImageBelowTitle"].ToString()),
                 HideEndTimeDuration = jObj["HideEndTimeDuration"] != null && Convert.ToBoolean(jObj["HideEndTimeDuration"].ToString()),
-                EQIDs = jObj["EQIDs"] != null ? jObj["EQIDs"].ToString() : string.Empty,
-                PQIDs = jObj["PQIDs"] != null ? jObj["PQIDs"].ToString() : string.Empty,
-                VirtualMeetingType = jObj["VirtualMeetingType"] != null ? jObj["VirtualMeetingType"].ToString() : string.Empty,
-                MeetingType = jObj["MeetingType"] != null ? (VirtualMeetingType)Convert.ToInt32(jObj["MeetingType"].ToString()) : 0,
+                EQIDs = jObj["EvaluationQuestionIds"] != null ? string.Join(",", jObj["EvaluationQuestionIds"].Values<int>()) : string.Empty,
+                PQIDs = jObj["ProgramQuestionIds"] != null ? string.Join(",", jObj["ProgramQuestionIds"].Values<int>()) : string.Empty,
+                VirtualMeetingType = virtualMeetingType,
+                MeetingType = meetingType,
                 VirtualMeetingLink = jObj["VirtualMeetingLink"] != null ? jObj["VirtualMeetingLink"].ToString() : string.Empty,
                 VirtualMeetingCode = jObj["VirtualMeetingCode"] != null ? jObj["VirtualMeetingCode"].ToString() : string.Empty,
                 VirtualMeetingAdminBaseUrl = jObj["VirtualMeetingAdminBaseUrl"] != null ? jObj["VirtualMeetingAdminBaseUrl"].ToString() : string.Empty

@@ -17,7 +17,7 @@ namespace EventApp.Models
             {
                 Id = jObj["Id"] != null ? Convert.ToInt32(jObj["Id"].ToString()) : 0,
                 ApplicationInstanceId = eventId,
-                TagName = jObj["Name"] != null ? jObj["Name"].ToString() : string.Empty
+                TagName = jObj["TagName"] != null ? jObj["TagName"].ToString() : string.Empty
             };
         }
     }
