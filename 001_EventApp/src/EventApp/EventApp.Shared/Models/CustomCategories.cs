@@ -70,6 +70,7 @@ namespace EventApp.Models
     public class CustomCategoryMedias
     {
         [PrimaryKey, AutoIncrement]
+        public int Id { get; set; }
         public int customCategoryMediaId { get; set; }
         public int eventId { get; set; }
         public int customCategoryItemId { get; set; }
