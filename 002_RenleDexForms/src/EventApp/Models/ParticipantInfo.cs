@@ -1,7 +1,10 @@
+using SQLite;
+
 namespace EventApp.Models
 {
     public class ParticipantInfo
     {
+        [PrimaryKey]
         public int participantId { get; set; }
         public string OwningUserId { get; set; }
         public string FirstName { get; set; }

@@ -26,5 +26,7 @@ namespace EventApp.Models
         public string Notes { get; set; }
         public bool IsFavorite { get; set; }
         public string Note { get; set; }
+        [Ignore]
+        public string Headerkey { get; set; }
     }
 }
