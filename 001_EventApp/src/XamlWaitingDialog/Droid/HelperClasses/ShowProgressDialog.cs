@@ -1,6 +1,6 @@
 using Android.Widget;
 using Xamarin.Forms;
-using RenleDex.Forms.Helpers;
+using RenleDex.Forms.Interfaces;
 
 using EventApp.CustomAndHud;
 
