@@ -3,7 +3,6 @@ using EventApp.Core;
 using EventApp.Core.HelperClasses;
 using EventApp.Models;
 using SQLite;
-using SQLiteNetExtensions.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using System;

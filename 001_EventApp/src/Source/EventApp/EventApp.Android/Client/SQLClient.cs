@@ -4,7 +4,6 @@ using System.Linq;
 using SQLite;
 using EventApp;
 using EventApp.Models;
-using SQLiteNetExtensions.Extensions;
 
 namespace EventApp
 {
