@@ -5,7 +5,7 @@ namespace EventApp
     // The items of the lists that the adapters show.
     public class ParticipantBaseClass
     {
-        public int ParticipantId { get; set; }
+        public string ParticipantId { get; set; }
         public string FirstName { get; set; }
         public string LastName { get; set; }
         public string Title { get; set; }

@@ -7,6 +7,7 @@ namespace EventApp.Core.Model
     {
         public bool ErrorOccured { get; set; }
         public string ErrorMessage { get; set; }
+        public int CorrectQuestionCount { get; set; }
     }
 
     public class RankingDialougeResponse
