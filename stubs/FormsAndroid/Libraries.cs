@@ -1,6 +1,6 @@
 // Stand-in for the Android side of the Forms libraries (not served by NuGet here): their Init calls, the
-// permission requests of Plugin.Permissions (asked of the device through the current activity), and
-// Rg.Plugins.Popup's back key.
+// permission requests of Plugin.Permissions (asked of the device through the current activity), Rg.Plugins.Popup's
+// back key, and Plugin.Media on a device with no camera and no photo gallery.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -133,6 +133,45 @@ namespace Plugin.Permissions
                 requests.Remove(requestCode);
             }
             request.TrySetResult(grantResults.All(r => r == AndroidPermission.Granted) ? PermissionStatus.Granted : PermissionStatus.Denied);
+        }
+    }
+}
+
+namespace Plugin.Media
+{
+    using Plugin.Media.Abstractions;
+
+    // The stand-in device has no camera and no photo gallery: nothing can be taken or picked.
+    public class MediaImplementation : IMedia
+    {
+        public bool IsCameraAvailable
+        {
+            get { return false; }
+        }
+
+        public bool IsTakePhotoSupported
+        {
+            get { return false; }
+        }
+
+        public bool IsPickPhotoSupported
+        {
+            get { return false; }
+        }
+
+        public Task<bool> Initialize()
+        {
+            return Task.FromResult(true);
+        }
+
+        public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null)
+        {
+            return Task.FromResult<MediaFile>(null);
+        }
+
+        public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
+        {
+            return Task.FromResult<MediaFile>(null);
         }
     }
 }

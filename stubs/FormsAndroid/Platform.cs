@@ -24,6 +24,7 @@ namespace Xamarin.Forms
             Context = activity;
             Device.MainThread = SynchronizationContext.Current;
             Plugin.Permissions.CrossPermissions.Current = Plugin.Permissions.PermissionsImplementation.Current;
+            Plugin.Media.CrossMedia.Current = new Plugin.Media.MediaImplementation();
             IsInitialized = true;
         }
     }
@@ -61,7 +62,11 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnResume()
         {
             base.OnResume();
-            FormsApplication?.MainPage?.SendAppearing();
+            if (FormsApplication != null)
+            {
+                FormsApplication.Current = FormsApplication;
+                FormsApplication.MainPage?.SendAppearing();
+            }
         }
 
         protected override void OnDestroy()
