@@ -23,7 +23,6 @@ using Android.Views.InputMethods;
 using Android.Gms.Common.Util;
 using Square.Picasso;
 using FFImageLoading;
-using FFImageLoading.Views;
 using System.Threading.Tasks;
 using EventApp.HelperClasses;
 using EventApp.CustomAndHud;

@@ -23,7 +23,6 @@ using Android.Net.Http;
 using FFImageLoading;
 using System.IO;
 using Java.IO;
-using FFImageLoading.Forms.Platform;
 using EventApp.EventSchedule;
 
 namespace EventApp
