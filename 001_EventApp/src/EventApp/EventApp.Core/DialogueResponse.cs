@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using SQLite;
+using SQLiteNetExtensions.Attributes;
 
 namespace EventApp.Core.Model
 {
@@ -75,7 +76,7 @@ namespace EventApp.Core.Model
         public int EventId { get; set; }
         public string QuestionTitle { get; set; }
         public ProgramQuestionType Type { get; set; }
-        [Ignore]
+        [OneToMany(CascadeOperations = CascadeOperation.All)]
         public List<ProgramQuestionOption> ProgramQuestionOptions { get; set; }
     }
 
@@ -83,6 +84,7 @@ namespace EventApp.Core.Model
     {
         [PrimaryKey]
         public int Id { get; set; }
+        [ForeignKey(typeof(ProgramQuestion))]
         public int ProgramQuestionId { get; set; }
         public string OptionName { get; set; }
         public int SortOrder { get; set; }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using SQLite;
+using SQLiteNetExtensions.Attributes;
 
 namespace EventApp.Core.Model
 {
@@ -35,18 +36,18 @@ namespace EventApp.Core.Model
     {
         [PrimaryKey]
         public int EventId { get; set; }
-        [Ignore]
+        [OneToOne(CascadeOperations = CascadeOperation.All)]
         public MyGamificationRank MyRank { get; set; }
-        [Ignore]
+        [OneToMany(CascadeOperations = CascadeOperation.All)]
         public List<LeaderboardParticipant> LeaderboardParticipants { get; set; }
     }
 
     public class MyGamificationRank
     {
-        [PrimaryKey]
+        [PrimaryKey, ForeignKey(typeof(EventLeaderboard))]
         public int EventId { get; set; }
         public int MyRank { get; set; }
-        [Ignore]
+        [OneToMany(CascadeOperations = CascadeOperation.All)]
         public List<ParticipantGamificationPoint> ParticipantGamificationPoints { get; set; }
     }
 
@@ -54,6 +55,7 @@ namespace EventApp.Core.Model
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }
+        [ForeignKey(typeof(EventLeaderboard))]
         public int EventId { get; set; }
         public int ParticipantId { get; set; }
         public string FirstName { get; set; }
@@ -69,6 +71,7 @@ namespace EventApp.Core.Model
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }
+        [ForeignKey(typeof(MyGamificationRank))]
         public int EventId { get; set; }
         public int RuleId { get; set; }
         public string ItemId { get; set; }

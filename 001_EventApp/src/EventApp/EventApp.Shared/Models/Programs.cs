@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SQLite;
+using SQLiteNetExtensions.Attributes;
 
 namespace EventApp.Models
 {
@@ -84,6 +85,8 @@ namespace EventApp.Models
             {
                 program.VirtualMeetingDetails = details.ToObject<VirtualMeetingDetails>();
                 program.VirtualMeetingDetails.ProgramId = id;
+                if (program.VirtualMeetingDetails.VODDetails != null)
+                    program.VirtualMeetingDetails.VODDetails.ProgramId = id;
             }
             return program;
         }
@@ -150,13 +153,13 @@ namespace EventApp.Models
         public int ProgramId { get; set; }
         public DateTime? VirtualMeetingItemStartUTC { get; set; }
         public DateTime? VirtualMeetingItemEndUTC { get; set; }
-        [Ignore]
+        [OneToOne(CascadeOperations = CascadeOperation.All)]
         public VODDetails VODDetails { get; set; }
     }
 
     public class VODDetails
     {
-        [PrimaryKey]
+        [PrimaryKey, ForeignKey(typeof(VirtualMeetingDetails))]
         public int ProgramId { get; set; }
     }
 
