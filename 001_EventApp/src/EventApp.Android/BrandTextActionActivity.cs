@@ -12,7 +12,6 @@ using Android.Util;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using AndroidX.Core.View;
 using AndroidX.Core.Widget;
 using EventApp.CustomAndHud;
 using EventApp.HelperClasses;

@@ -24,7 +24,6 @@ using Newtonsoft.Json;
 using System.Text;
 using Android.Text.Style;
 using Uri = Android.Net.Uri;
-using Android.Telephony;
 using Android.Text.Util;
 using Android.Content.Res;
 using Android.Util;
@@ -34,12 +33,10 @@ using Android.Views.Accessibility;
 using EventApp.Models;
 using Android.Net;
 using EventApp.Core.HelperClasses;
-using Java.Interop;
 using Newtonsoft.Json.Linq;
 using Org.Json;
 using RenleDex.Forms.Pages;
 using RenleDex.Forms.PageModels;
-using static Android.Media.Session.MediaSession;
 
 
 

@@ -261,6 +261,13 @@ namespace Android.Content
         }
     }
 
+    public class ActivityNotFoundException : Java.Lang.RuntimeException
+    {
+        public ActivityNotFoundException(string message) : base(message)
+        {
+        }
+    }
+
     public class IntentFilter : Java.Lang.Object
     {
         readonly List<string> actions = new List<string>();

@@ -316,6 +316,11 @@ namespace Android.Graphics.Drawables
             Bitmap = bitmap;
         }
 
+        public BitmapDrawable(Bitmap bitmap)
+        {
+            Bitmap = bitmap;
+        }
+
         public Bitmap Bitmap { get; }
     }
 }

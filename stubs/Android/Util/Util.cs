@@ -80,6 +80,8 @@ namespace Android.Util
             return 0;
         }
 
+        public static int Error(string tag, string message, Java.Lang.Throwable tr) => Error(tag, message + "\n" + tr);
+
         public static int Debug(string tag, string message)
         {
             Console.Error.WriteLine("D/" + tag + ": " + message);

@@ -46,6 +46,10 @@ namespace Android.Widget
         {
         }
 
+        public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs)
+        {
+        }
+
         protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }

@@ -13,7 +13,6 @@ using Android.Widget;
 using Android.Text.Style;
 using Android.Text;
 using System.Threading.Tasks;
-using Android.Media.Tv;
 using EventApp.Models;
 using EventApp.CustomView.RewardsToastMessages;
 using Android.Provider;

@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Hardware.Fingerprints;
 using Android.Net;
 using Android.OS;
 using AndroidX.SwipeRefreshLayout.Widget;

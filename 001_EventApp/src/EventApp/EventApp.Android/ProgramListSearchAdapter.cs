@@ -23,8 +23,6 @@ using UserStateManagement.Standard.Interfaces;
 using UserStateManagement.Standard.Model;
 using EventApp.Core.HelperClasses;
 using Android.Net;
-using Android.Graphics.Drawables.Shapes;
-using static Android.Graphics.ColorSpace;
 using static Android.Graphics.Paint;
 
 namespace EventApp

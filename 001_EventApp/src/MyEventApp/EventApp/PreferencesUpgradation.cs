@@ -5,8 +5,6 @@ using EventApp.Core.HelperClasses;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using EventApp.HelperClasses;
-using AndroidX.Lifecycle;
-using Java.Lang.Annotation;
 using EventApp.HelperClasses.EventApp;
 using EventApp.HelperClasses.EventApp.HelperClasses;
 using EventApp.Models;

@@ -16,7 +16,6 @@ using System.Text.RegularExpressions;
 using System.Text;
 using Android.Content;
 using System.Linq;
-using Android.Net.Wifi;
 
 namespace EventApp
 {

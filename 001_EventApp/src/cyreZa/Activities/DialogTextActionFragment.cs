@@ -37,7 +37,6 @@ using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Interfaces;
 using EventApp.Language;
 using Android.Graphics.Drawables;
-using Android.Graphics.Drawables.Shapes;
 
 namespace EventApp
 {

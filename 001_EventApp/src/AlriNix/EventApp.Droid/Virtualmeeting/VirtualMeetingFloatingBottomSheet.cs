@@ -7,7 +7,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Google.Android.Material.BottomSheet;
-using Java.Interop;
 using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
 using static EventApp.App;

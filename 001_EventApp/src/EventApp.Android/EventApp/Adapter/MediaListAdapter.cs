@@ -12,7 +12,6 @@ using System.Net;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Icu.Text;
 using Android.Media;
 using Android.Text.Format;
 using Android.Views;

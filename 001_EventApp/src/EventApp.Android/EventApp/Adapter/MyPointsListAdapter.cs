@@ -7,7 +7,6 @@ namespace EventApp.Adapter
     using Android.App;
     using Android.Content;
     using Android.Graphics;
-    using Android.Locations;
     using Android.Text;
     using Android.Text.Style;
     using Android.Views;

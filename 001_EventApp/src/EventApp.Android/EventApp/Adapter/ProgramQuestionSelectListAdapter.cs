@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
 using Android.Graphics;
-using Android.Icu.Text;
 using Android.Views;
 using Android.Widget;
 using EventApp.Core.Model;

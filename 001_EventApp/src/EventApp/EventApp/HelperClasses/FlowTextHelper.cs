@@ -1,7 +1,6 @@
 using System;
 using Android.Content;
 using Android.Graphics;
-using Android.Opengl;
 using Android.OS;
 using Android.Text;
 using Android.Text.Style;

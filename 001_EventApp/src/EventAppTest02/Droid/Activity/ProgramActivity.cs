@@ -27,7 +27,6 @@ using FFImageLoading.Views;
 using System.Threading.Tasks;
 using EventApp.HelperClasses;
 using EventApp.CustomAndHud;
-using NotificationManager = Android.App.NotificationManager;
 using Xamarin.Essentials;
 using static EventApp.HelperClasses.AndroidSecureStorage;
 using RenleDex.ChatLib;

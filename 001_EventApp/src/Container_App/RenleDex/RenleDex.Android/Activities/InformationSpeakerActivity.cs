@@ -19,7 +19,6 @@ using Android.Graphics.Drawables;
 using AndroidX.SwipeRefreshLayout.Widget;
 using System.Threading.Tasks;
 using Google.Android.Material.Tabs;
-using Android.Net.Http;
 using FFImageLoading;
 using System.IO;
 using Java.IO;

@@ -2,7 +2,6 @@ using Microsoft.Identity.Client;
 using Newtonsoft.Json;
 using Plugin.Media;
 using System;
-using static Android.Provider.Telephony.Mms;
 using System.Net.Http;
 using System.Security.Cryptography;
 using Xamarin.Auth;
