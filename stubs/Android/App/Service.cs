@@ -70,6 +70,19 @@ namespace Android.App
             return tasks;
         }
 
+        public IList<RunningServiceInfo> GetRunningServices(int maxNum)
+        {
+            var list = new List<RunningServiceInfo>();
+            foreach (var type in DeviceHost.RunningServiceTypes)
+                list.Add(new RunningServiceInfo { Service = new ComponentName(DeviceHost.Application, type) });
+            return list;
+        }
+
+        public class RunningServiceInfo : Java.Lang.Object
+        {
+            public ComponentName Service { get; set; }
+        }
+
         public class RunningAppProcessInfo : Java.Lang.Object
         {
             public Importance Importance { get; set; }

@@ -101,6 +101,7 @@ namespace Android.Widget
 
         public void Start() => player.Start();
         public void Pause() => player.Pause();
+        public void Resume() => player.Start();
 
         public void StopPlayback()
         {

@@ -422,6 +422,8 @@ namespace Android.Runtime
             return service;
         }
 
+        internal static IEnumerable<Type> RunningServiceTypes => services.Keys.ToArray();
+
         internal static void StartService(Intent intent) => Post(() => RunningService(intent)?.OnStartCommand(intent, StartCommandFlags.None, ++startId));
 
         // A job intent service's work runs off the main loop, as Android's job scheduler runs it.

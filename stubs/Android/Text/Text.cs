@@ -115,6 +115,8 @@ namespace Android.Text
 
         public static SpannableStringBuilder ValueOf(ICharSequence source) => source as SpannableStringBuilder ?? new SpannableStringBuilder(source);
 
+        public static SpannableStringBuilder ValueOf(string source) => new SpannableStringBuilder(source);
+
         public SpannableStringBuilder Append(string text) => Insert(Chars.Length, new Java.Lang.String(text));
 
         public SpannableStringBuilder Append(ICharSequence text) => Insert(Chars.Length, text);

@@ -90,7 +90,7 @@ namespace Android.Views
         public float ScaleY { get; set; } = 1f;
         public float Rotation { get; set; }
         public float Elevation { get; set; }
-        public int SystemUiVisibility { get; set; }
+        public StatusBarVisibility SystemUiVisibility { get; set; }
         public Drawable Background { get; set; }
         public int PaddingLeft { get; private set; }
         public int PaddingTop { get; private set; }

@@ -95,9 +95,11 @@ namespace Android.Views
         LightStatusBar = 8192,
     }
 
+    [Flags]
     public enum StatusBarVisibility
     {
         Visible = 0,
+        Hidden = 1,
     }
 
     [Flags]
@@ -390,6 +392,7 @@ namespace Android.Views.Accessibility
         public static AccessibilityEvent Obtain(EventTypes eventType) => new AccessibilityEvent { EventType = eventType };
 
         public EventTypes EventType { get; set; }
+        public string ContentDescription { get; set; }
         public string ClassName { get; set; }
         public string PackageName { get; set; }
         public IList<Java.Lang.ICharSequence> Text { get; } = new List<Java.Lang.ICharSequence>();

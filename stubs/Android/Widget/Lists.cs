@@ -231,6 +231,7 @@ namespace Android.Widget
         public int Count => RawAdapter?.Count ?? 0;
         public int FirstVisiblePosition => 0;
         public int SelectedItemPosition => selectedPosition;
+        public long SelectedItemId => selectedPosition >= 0 && selectedPosition < Count ? RawAdapter.GetItemId(selectedPosition) : long.MinValue;
         public Java.Lang.Object SelectedItem => selectedPosition >= 0 && selectedPosition < Count ? RawAdapter.GetItem(selectedPosition) : null;
 
         public event EventHandler<ItemClickEventArgs> ItemClick;

@@ -17,7 +17,7 @@ using EventApp.Models;
 namespace EventApp
 {
     [Activity(Label = "", SupportsPictureInPicture = true, AutoRemoveFromRecents = true,
-        LaunchMode = ActivityLaunchMode.SingleTask, ParentActivity = typeof(BrandActivity),
+        LaunchMode = Android.Content.PM.LaunchMode.SingleTask, ParentActivity = typeof(BrandActivity),
          Theme = "@style/Theme.MyAppTheme", TaskAffinity = "com.cyvafen.picureinpicture", ExcludeFromRecents = true, ResizeableActivity = true, AllowTaskReparenting = true, ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.ScreenSize | global::Android.Content.PM.ConfigChanges.ScreenLayout | global::Android.Content.PM.ConfigChanges.SmallestScreenSize)]
     public class VideoPlayerFloatingActivity : AppCompatActivity, Android.Views.View.IOnClickListener, ICustomTouchListener
     {

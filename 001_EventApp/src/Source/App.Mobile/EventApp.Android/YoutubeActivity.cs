@@ -11,7 +11,7 @@ using static Android.App.PictureInPictureParams;
 namespace EventApp
 {
     [Activity(Label = "", SupportsPictureInPicture = true, AutoRemoveFromRecents = true,
-    LaunchMode = ActivityLaunchMode.SingleTask,
+    LaunchMode = Android.Content.PM.LaunchMode.SingleTask,
     TaskAffinity = "com.cyvafen.renledexgo", AllowTaskReparenting = true, ResizeableActivity = true, Theme = "@style/Theme.NoOverlay", ExcludeFromRecents = true)]
     public class YoutubeActivity : YouTube.Player.YouTubeBaseActivity, IYouTubePlayerOnInitializedListener, View.IOnClickListener,
         YouTube.Player.IYouTubePlayerPlayerStateChangeListener, IYouTubePlayerPlaybackEventListener, IYouTubePlayerOnFullscreenListener
