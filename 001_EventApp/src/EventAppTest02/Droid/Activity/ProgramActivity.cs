@@ -26,7 +26,6 @@ using FFImageLoading;
 using System.Threading.Tasks;
 using EventApp.HelperClasses;
 using EventApp.CustomAndHud;
-using NotificationManager = Android.App.NotificationManager;
 using Xamarin.Essentials;
 using static EventApp.HelperClasses.AndroidSecureStorage;
 using RenleDex.ChatLib;
