@@ -1,0 +1,533 @@
+// Stand-in for the Android device (no Android here): the phone that EventApp runs on. It starts the app through
+// the Android stand-in's DeviceHost as Android does, pumps the app's main loop until the app settles, prints what is
+// on the screen (the activity or Forms page, its dialogs, menu and toast) and acts on it as a finger and a keyboard.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using AndroidX.RecyclerView.Widget;
+using AndroidX.ViewPager.Widget;
+using Xamarin.Forms.Platform.Android;
+using Element = Xamarin.Forms.Element;
+
+namespace Device
+{
+    public class Phone
+    {
+        static int requestsInFlight;
+        static readonly RequestCounter counter = new RequestCounter();
+        int crashesShown;
+        string toastShown;
+
+        // The app reads the server setting from its environment, as Xamarin.Android apps read their environment file.
+        public Phone(string server, string dataFolder)
+        {
+            Environment.SetEnvironmentVariable("EVENTAPP_SERVER", server.TrimEnd('/'));
+            if (dataFolder != null)
+            {
+                DeviceHost.DataFolder = dataFolder;
+            }
+            counter.Listen();
+        }
+
+        // Android's part: MyApp, then the MainLauncher activity.
+        public void Start()
+        {
+            DeviceHost.Start(Assembly.Load("EventApp"));
+            Settle();
+        }
+
+        // Runs the main loop until the app has nothing due and has had no request out for a while.
+        public void Settle(int quietMs = 800, int maxMs = 30000)
+        {
+            var clock = Stopwatch.StartNew();
+            long lastBusy = 0;
+            while (clock.ElapsedMilliseconds < maxMs)
+            {
+                int ran = DeviceHost.RunDue();
+                bool busy = ran > 0 || Volatile.Read(ref requestsInFlight) > 0;
+                if (busy)
+                {
+                    lastBusy = clock.ElapsedMilliseconds;
+                }
+                if (ran > 0)
+                {
+                    continue;
+                }
+                long? next = DeviceHost.NextDueIn;
+                if (next == 0)
+                {
+                    continue;
+                }
+                if (!busy && clock.ElapsedMilliseconds - lastBusy >= quietMs && (next == null || next > quietMs))
+                {
+                    break;
+                }
+                Thread.Sleep(10);
+            }
+        }
+
+        public string Command(string line)
+        {
+            var parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            string verb = parts[0];
+            string rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            switch (verb)
+            {
+                case "screen":
+                    break;
+                case "tap":
+                    Tap(rest);
+                    break;
+                case "type":
+                    var typed = rest.Split(' ', 2);
+                    Type(typed[0], typed.Length > 1 ? typed[1] : string.Empty);
+                    break;
+                case "item":
+                    var item = rest.Split(' ');
+                    Item(item[0], int.Parse(item[1]));
+                    break;
+                case "back":
+                    DeviceHost.Back();
+                    break;
+                case "wait":
+                    Settle(3000, 60000);
+                    break;
+                default:
+                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, back, wait, quit");
+            }
+            Settle();
+            return Screen();
+        }
+
+        public void Tap(string target)
+        {
+            var menu = DeviceHost.Menu;
+            if (menu != null)
+            {
+                for (int i = 0; i < menu.Items.Count; i++)
+                {
+                    if (string.Equals(menu.Items[i].TitleFormatted, target, StringComparison.OrdinalIgnoreCase))
+                    {
+                        DeviceHost.ChooseMenuItem(i);
+                        return;
+                    }
+                }
+            }
+            var found = Find(target);
+            if (found is View view)
+            {
+                DeviceHost.Tap(view);
+            }
+            else if (found is Xamarin.Forms.Button button)
+            {
+                button.SendClicked();
+            }
+            else if (found is Xamarin.Forms.View formsView)
+            {
+                foreach (var tap in TapsOf(formsView))
+                {
+                    tap.SendTapped(formsView);
+                }
+            }
+        }
+
+        public void Type(string target, string text)
+        {
+            var found = Find(target);
+            if (found is TextView view)
+            {
+                DeviceHost.TypeText(view, text);
+            }
+            else if (found is Xamarin.Forms.Entry entry)
+            {
+                entry.Text = text;
+            }
+            else if (found is Xamarin.Forms.Editor editor)
+            {
+                editor.Text = text;
+            }
+            else
+            {
+                throw new ArgumentException("no text field " + target);
+            }
+        }
+
+        public void Item(string list, int position)
+        {
+            var found = Find(list);
+            if (found is View view)
+            {
+                if (!DeviceHost.ClickItem(view, position))
+                {
+                    throw new ArgumentException(list + " has no item " + position);
+                }
+            }
+            else if (found is Xamarin.Forms.ListView listView)
+            {
+                listView.NotifyRowTapped(position);
+            }
+            else
+            {
+                throw new ArgumentException("no list " + list);
+            }
+        }
+
+        // ---- what is on the screen ----
+
+        public string Screen()
+        {
+            var text = new StringBuilder();
+            var activity = DeviceHost.CurrentActivity;
+            if (activity == null)
+            {
+                text.AppendLine("== (no activity: the app is closed)");
+            }
+            else if (activity is FormsApplicationActivity forms && forms.CurrentPage != null)
+            {
+                text.AppendLine("== " + activity.GetType().Name + " / " + forms.CurrentPage.GetType().Name);
+                var names = NamesOf(forms.CurrentPage);
+                WriteElement(text, forms.CurrentPage, 1, names);
+            }
+            else
+            {
+                text.AppendLine("== " + activity.GetType().Name);
+                WriteView(text, activity.Window.DecorView, 1);
+            }
+            foreach (var dialog in DeviceHost.Dialogs.Where(d => d.IsShowing).ToList())
+            {
+                text.AppendLine("-- dialog");
+                WriteView(text, dialog.Window.DecorView, 1);
+            }
+            if (DeviceHost.Menu != null)
+            {
+                text.AppendLine("-- menu: " + string.Join(", ", DeviceHost.Menu.Items.Select(i => i.TitleFormatted)));
+            }
+            if (DeviceHost.LastToast != null && !ReferenceEquals(DeviceHost.LastToast, toastShown))
+            {
+                toastShown = DeviceHost.LastToast;
+                text.AppendLine("-- toast: " + toastShown);
+            }
+            for (; crashesShown < DeviceHost.Crashes.Count; crashesShown++)
+            {
+                var crash = DeviceHost.Crashes[crashesShown];
+                text.AppendLine("!! the app stopped: " + crash.GetType().Name + ": " + crash.Message);
+            }
+            return text.ToString().TrimEnd();
+        }
+
+        static void WriteView(StringBuilder text, View view, int depth)
+        {
+            if (view.Visibility != ViewStates.Visible)
+            {
+                return;
+            }
+            string id = DeviceHost.IdName(view.Id);
+            string shown = Shown(view);
+            bool list = view is AdapterView || view is RecyclerView || view is ViewPager;
+            if (id != null || shown != null || list)
+            {
+                text.Append(' ', depth * 2).Append(view.GetType().Name);
+                if (id != null)
+                {
+                    text.Append(" #").Append(id);
+                }
+                if (shown != null)
+                {
+                    text.Append(' ').Append(shown);
+                }
+                if (!view.Enabled)
+                {
+                    text.Append(" (disabled)");
+                }
+                depth++;
+                if (list)
+                {
+                    var items = DeviceHost.Children(view);
+                    text.AppendLine(" (" + items.Count + " items)");
+                    for (int i = 0; i < items.Count; i++)
+                    {
+                        text.Append(' ', depth * 2).Append('[').Append(i).Append("] ").AppendLine(string.Join(" | ", TextsOf(items[i])));
+                    }
+                    return;
+                }
+                text.AppendLine();
+            }
+            foreach (var child in DeviceHost.Children(view))
+            {
+                WriteView(text, child, depth);
+            }
+        }
+
+        static string Shown(View view)
+        {
+            if (view is CompoundButton check)
+            {
+                return (check.Checked ? "[x] " : "[ ] ") + Quote(check.Text);
+            }
+            if (view is EditText field)
+            {
+                return string.IsNullOrEmpty(field.Text) ? "(" + field.Hint + ")" : Quote(field.Text);
+            }
+            if (view is TextView label)
+            {
+                return string.IsNullOrEmpty(label.Text) ? null : Quote(label.Text);
+            }
+            return null;
+        }
+
+        static string Quote(string value) => "\"" + (value ?? string.Empty).Replace("\n", " ") + "\"";
+
+        static IEnumerable<string> TextsOf(View view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+            {
+                yield break;
+            }
+            if (view is TextView label && !string.IsNullOrEmpty(label.Text))
+            {
+                yield return label.Text.Replace("\n", " ");
+            }
+            foreach (var child in DeviceHost.Children(view))
+            {
+                foreach (var value in TextsOf(child))
+                {
+                    yield return value;
+                }
+            }
+        }
+
+        // The Forms page's elements, named by the page's fields that hold them (its x:Name fields).
+        static Dictionary<Element, string> NamesOf(Xamarin.Forms.Page page)
+        {
+            var names = new Dictionary<Element, string>();
+            for (var type = page.GetType(); type != null && type != typeof(Xamarin.Forms.Page); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.GetValue(page) is Element element && !names.ContainsKey(element))
+                    {
+                        names[element] = field.Name;
+                    }
+                }
+            }
+            return names;
+        }
+
+        static void WriteElement(StringBuilder text, Element element, int depth, Dictionary<Element, string> names)
+        {
+            if (element is Xamarin.Forms.VisualElement visual && !visual.IsVisible)
+            {
+                return;
+            }
+            names.TryGetValue(element, out var name);
+            string shown = Shown(element);
+            var list = element as Xamarin.Forms.ListView;
+            if (name != null || shown != null || list != null)
+            {
+                text.Append(' ', depth * 2).Append(element.GetType().Name);
+                if (name != null)
+                {
+                    text.Append(" #").Append(name);
+                }
+                if (shown != null)
+                {
+                    text.Append(' ').Append(shown);
+                }
+                depth++;
+                if (list != null)
+                {
+                    var cells = list.TemplatedItems;
+                    text.AppendLine(" (" + cells.Count + " items)");
+                    for (int i = 0; i < cells.Count; i++)
+                    {
+                        text.Append(' ', depth * 2).Append('[').Append(i).Append("] ").AppendLine(string.Join(" | ", TextsOf(cells[i])));
+                    }
+                    return;
+                }
+                text.AppendLine();
+            }
+            foreach (var child in element.LogicalChildren)
+            {
+                WriteElement(text, child, depth, names);
+            }
+        }
+
+        static string Shown(Element element)
+        {
+            switch (element)
+            {
+                case Xamarin.Forms.Label label:
+                    return string.IsNullOrEmpty(label.Text) ? null : Quote(label.Text);
+                case Xamarin.Forms.Button button:
+                    return Quote(button.Text);
+                case Xamarin.Forms.Entry entry:
+                    return string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : Quote(entry.Text);
+                case Xamarin.Forms.Editor editor:
+                    return string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : Quote(editor.Text);
+                default:
+                    return null;
+            }
+        }
+
+        static IEnumerable<string> TextsOf(Element element)
+        {
+            if (element is Xamarin.Forms.VisualElement visual && !visual.IsVisible)
+            {
+                yield break;
+            }
+            var shown = element is Xamarin.Forms.Label || element is Xamarin.Forms.Button ? Shown(element) : null;
+            if (shown != null)
+            {
+                yield return shown.Trim('"');
+            }
+            foreach (var child in element.LogicalChildren)
+            {
+                foreach (var value in TextsOf(child))
+                {
+                    yield return value;
+                }
+            }
+        }
+
+        static IEnumerable<Xamarin.Forms.TapGestureRecognizer> TapsOf(Xamarin.Forms.View view)
+        {
+            for (Element element = view; element != null; element = element.Parent)
+            {
+                if (element is Xamarin.Forms.View target)
+                {
+                    var taps = target.GestureRecognizers.OfType<Xamarin.Forms.TapGestureRecognizer>().ToList();
+                    if (taps.Count > 0)
+                    {
+                        return taps;
+                    }
+                }
+            }
+            return Enumerable.Empty<Xamarin.Forms.TapGestureRecognizer>();
+        }
+
+        // ---- finding what a command names: an id (or a Forms page's field name), else a text ----
+
+        object Find(string target)
+        {
+            var roots = new List<object>();
+            foreach (var dialog in DeviceHost.Dialogs.Where(d => d.IsShowing).Reverse())
+            {
+                roots.Add(dialog.Window.DecorView);
+            }
+            var activity = DeviceHost.CurrentActivity;
+            if (activity is FormsApplicationActivity forms && forms.CurrentPage != null)
+            {
+                roots.Add(forms.CurrentPage);
+            }
+            else if (activity != null)
+            {
+                roots.Add(activity.Window.DecorView);
+            }
+            var candidates = roots.SelectMany(Visible).ToList();
+            var names = activity is FormsApplicationActivity page && page.CurrentPage != null ? NamesOf(page.CurrentPage) : new Dictionary<Element, string>();
+            return candidates.FirstOrDefault(c => c is View v ? DeviceHost.IdName(v.Id) == target : c is Element e && names.TryGetValue(e, out var n) && n == target)
+                ?? candidates.FirstOrDefault(c => string.Equals(TextOf(c), target, StringComparison.OrdinalIgnoreCase))
+                ?? candidates.FirstOrDefault(c => TextOf(c)?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0)
+                ?? throw new ArgumentException("nothing on the screen is " + target);
+        }
+
+        static string TextOf(object candidate)
+        {
+            switch (candidate)
+            {
+                case TextView view:
+                    return view.Text;
+                case Xamarin.Forms.Label label:
+                    return label.Text;
+                case Xamarin.Forms.Button button:
+                    return button.Text;
+                default:
+                    return null;
+            }
+        }
+
+        static IEnumerable<object> Visible(object root)
+        {
+            if (root is View view)
+            {
+                if (view.Visibility != ViewStates.Visible)
+                {
+                    yield break;
+                }
+                yield return view;
+                foreach (var child in DeviceHost.Children(view))
+                {
+                    foreach (var found in Visible(child))
+                    {
+                        yield return found;
+                    }
+                }
+            }
+            else if (root is Element element)
+            {
+                if (element is Xamarin.Forms.VisualElement visual && !visual.IsVisible)
+                {
+                    yield break;
+                }
+                yield return element;
+                foreach (var child in element.LogicalChildren)
+                {
+                    foreach (var found in Visible(child))
+                    {
+                        yield return found;
+                    }
+                }
+            }
+        }
+
+        // Counts the app's HTTP requests in flight (HttpClient reports them to DiagnosticListener), so that the
+        // device waits for the server's answers before it prints the screen.
+        sealed class RequestCounter : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            int listening;
+
+            public void Listen()
+            {
+                if (Interlocked.Exchange(ref listening, 1) == 0)
+                {
+                    DiagnosticListener.AllListeners.Subscribe(this);
+                }
+            }
+
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                {
+                    listener.Subscribe(this, name => name.StartsWith("System.Net.Http.HttpRequestOut"));
+                }
+            }
+
+            public void OnNext(KeyValuePair<string, object> value)
+            {
+                if (value.Key == "System.Net.Http.HttpRequestOut.Start")
+                {
+                    Interlocked.Increment(ref requestsInFlight);
+                }
+                else if (value.Key == "System.Net.Http.HttpRequestOut.Stop")
+                {
+                    Interlocked.Decrement(ref requestsInFlight);
+                }
+            }
+
+            public void OnCompleted()
+            {
+            }
+
+            public void OnError(Exception error)
+            {
+            }
+        }
+    }
+}
