@@ -14,7 +14,7 @@ using Android.Widget;
 using RenleDex.LauncherLib;
 using RenleDex.ProcessLib;
 using Newtonsoft.Json.Linq;
-using EventApp.CustomAndHud.CustomAndHudDialog;
+using static EventApp.CustomAndHud.CustomAndHudDialog;
 using EventApp.Core.HelperClasses;
 using EventApp.Core.Model;
 using EventApp.Droid;
