@@ -14,7 +14,6 @@ using Xamarin.Forms;
 using EventApp.Core.HelperClasses;
 using EventApp.Core.Model;
 using System.Threading.Tasks;
-using static EventApp.Core.AppConstants;
 using Android.Widget;
 using Android.Runtime;
 

@@ -11,7 +11,6 @@ using Android.Widget;
 using Android.Content.PM;
 using Android.Net;
 using Android.Gms.Extensions;
-using EventApp.Core.REST_Objects;
 using EventApp.Core.HelperClasses;
 using EventApp.HelperClasses;
 using EventApp.CustomAndHud;

@@ -18,10 +18,8 @@ using EventApp.Adapter;
 using EventApp.CustomAndHud;
 using EventApp.CustomView.RewardsToastMessages;
 using EventApp.Models;
-using RenleDex.HelperClasses;
 using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Interfaces;
-using Util = EventApp.HelperClasses.Util;
 // Ignore Spelling: App
 
 namespace EventApp

@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using EventApp.Models;
-using Utils = EventApp.Models.Utils;
 
 using ResourcesApp = Android.Content.Res;
 

@@ -11,7 +11,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Java.Net;
-using EventApp.CustomControls;
 using EventApp.HelperClasses;
 using Square.Picasso;
 using System;

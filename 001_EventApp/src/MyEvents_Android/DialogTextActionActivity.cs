@@ -21,7 +21,6 @@ using Color = Android.Graphics.Color;
 using Android.Util;
 using EventApp.Core.HelperClasses.APICalls;
 using EventApp.Core.Model;
-using INotification = EventApp.Core.Interfaces.INotification;
 using System.Linq;
 using EventApp.Core.HelperClasses;
 using UserStateManagement.Standard.Model;

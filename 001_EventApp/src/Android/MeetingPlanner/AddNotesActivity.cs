@@ -21,7 +21,6 @@ using Android.Net;
 using EventApp.HelperClasses;
 using EventApp.Core.Gamification;
 using static Xamarin.Essentials.Platform;
-using EventApp.CustomControls;
 namespace EventApp
 {
     #region Actvity for Add/ Edit notes

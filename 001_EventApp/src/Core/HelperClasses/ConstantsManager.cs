@@ -4,7 +4,7 @@ namespace EventApp.Core.HelperClasses
     public class ConstantsManager
     {
         private const string FirebaseApiKey = "YOUR_FIREBASE_API_KEY";
-        private const string FirebaseBaseUrl = "https://renledex-chat.firebaseio.example";
+        private static readonly string FirebaseBaseUrl = System.Environment.GetEnvironmentVariable("EVENTAPP_SERVER") is string server ? server + "/firebase" : "https://renledex-chat.firebaseio.example";
 
         public string GetFirebaseApiKey()
         {

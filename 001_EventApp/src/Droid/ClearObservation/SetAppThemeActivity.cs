@@ -17,7 +17,6 @@ using EventApp.Core.HelperClasses;
 using Android.Runtime;
 using Android.Views;
 using EventApp.CustomAndHud;
-using EventApp.Core.Droid.HelperClasses;
 using RenleDex.Forms.Models;
 using Xamarin.Forms;
 

@@ -13,10 +13,6 @@ using Android.Views;
 using Android.Views.Accessibility;
 using Android.Widget;
 using EventApp.Core.HelperClasses;
-using EventApp.Core.ViewModels;
-using EventApp.Core.ViewModels.Person;
-using EventApp.Droid;
-using EventApp.Droid.Services;
 using EventApp.HelperClasses;
 using EventApp.Models;
 using UserStateManagement.Standard.Helpers;
@@ -24,7 +20,6 @@ using UserStateManagement.Standard.Model;
 using static EventApp.TrackItemAdapter;
 using Android.Text.Format;
 using EventApp.Core.HelperClasses.UserStateAPI;
-using EventApp.HelperClasses.UserState;
 using Android.Net;
 using static Android.Net.ConnectivityManager;
 

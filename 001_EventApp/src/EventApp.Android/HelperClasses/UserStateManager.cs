@@ -13,7 +13,7 @@ namespace EventApp.HelperClasses
         public static IUserStateManagement GetInstance()
         {
             if (instance == null)
-                instance = new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://userstate.example/", "YOUR_STATE_API_KEY"));
+                instance = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_API_KEY"));
 
             return instance;
         }

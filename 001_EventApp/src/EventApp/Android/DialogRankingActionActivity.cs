@@ -6,7 +6,6 @@ using Android.Util;
 using AndroidX.AppCompat.App;
 using AndroidX.Core.Content;
 using EventApp.HelperClasses;
-using RenleDex.ChatLib.DAL;
 using System;
 using Android.Widget;
 namespace EventApp

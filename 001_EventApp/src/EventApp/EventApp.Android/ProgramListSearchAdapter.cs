@@ -1,7 +1,6 @@
 using System;
 using AndroidX.RecyclerView.Widget;
 using Android.Views;
-using EventApp.Shared.ItemModels;
 using System.Collections.Generic;
 using Square.Picasso;
 using Android.Widget;
@@ -12,8 +11,6 @@ using EventApp.HelperClasses;
 using Android.Content;
 using Android.Content.Res;
 using Android.Util;
-using EventApp.Droid;
-using EventApp.Custom_Controls;
 
 using Android.Graphics.Drawables;
 using Android.Graphics;

@@ -18,7 +18,6 @@ using EventApp.HelperClasses;
 using EventApp.Models;
 using RenleDex.Forms.PageModels;
 using RenleDex.Forms.Pages;
-using static EventApp.NewChatActivity;
 using static Android.Views.View;
 using Uri = Android.Net.Uri;
 

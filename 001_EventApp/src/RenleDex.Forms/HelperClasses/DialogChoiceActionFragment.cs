@@ -27,8 +27,6 @@ using EventApp.HelperClasses;
 using Com.MS.Square.Android.Expandabletextview;
 using EventApp.Core.HelperClasses.APICalls;
 using EventApp.Core.HelperClasses;
-using EventApp.Core.HelperClasses.APICalls.DTO;
-using EventApp.Core.Config;
 using Android.Views.InputMethods;
 using Android.Content.PM;
 using Android.Text.Util;

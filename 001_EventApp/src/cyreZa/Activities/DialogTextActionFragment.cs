@@ -17,10 +17,7 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using EventApp.Core.HelperClasses;
 using EventApp.CustomAndHud;
-using EventApp.CustomLoader;
-using EventApp.Fragments;
 using EventApp.HelperClasses;
-using EventApp.HelperClasses.APICalls;
 using EventApp.Models;
 using RenleDex.ChatLib;
 using Newtonsoft.Json;
@@ -35,7 +32,6 @@ using EventApp.CustomView.RewardsToastMessages;
 using UserStateManagement.Standard.Model;
 using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Interfaces;
-using EventApp.Language;
 using Android.Graphics.Drawables;
 using Android.Graphics.Drawables.Shapes;
 

@@ -9,7 +9,6 @@ using Android.Widget;
 using AndroidX.ConstraintLayout.Widget;
 using Google.Android.Material.BottomSheet;
 using Xamarin.Forms.Platform.Android;
-using static EventApp.App;
 using AndroidX.Core.App;
 using Xamarin.Essentials;
 

@@ -10,7 +10,6 @@ using Google.Android.Material.BottomSheet;
 using Java.Interop;
 using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
-using static EventApp.App;
 using AndroidX.Fragment.App;
 
 namespace EventApp

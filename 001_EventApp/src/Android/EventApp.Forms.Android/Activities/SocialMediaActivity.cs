@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.SwipeRefreshLayout.Widget;
 using EventApp.CustomAndHud;
-using EventApp.Helper;
 using EventApp.HelperClasses;
 using EventApp.Models;
 

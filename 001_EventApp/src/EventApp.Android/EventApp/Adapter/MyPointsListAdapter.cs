@@ -15,7 +15,6 @@ namespace EventApp.Adapter
     using EventApp.Core.Gamification;
     using EventApp.Core.HelperClasses;
     using EventApp.Core.Model;
-    using EventApp.Helper;
     using EventApp.HelperClasses;
 
 

@@ -17,7 +17,6 @@ using EventApp.Models;
 using Java.Util;
 using Plugin.CurrentActivity;
 using EventApp.Core.Model;
-using EventApp.Core.LogicHelpers;
 using Xamarin.Essentials;
 using Android.Gms.Common;
 using AndroidX.Core.Content;

@@ -15,7 +15,6 @@ using EventApp.Core.HelperClasses.APICalls;
 using EventApp.CustomAndHud;
 using EventApp.HelperClasses;
 using EventApp.Models;
-using EventApp.Utilities;
 using Newtonsoft.Json;
 
 namespace EventApp

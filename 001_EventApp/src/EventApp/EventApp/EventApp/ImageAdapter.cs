@@ -4,8 +4,6 @@ using System.Net;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using EventApp.GlobalClass;
-using EventApp.Utility;
 using FFImageLoading;
 
 using Xamarin.Essentials;

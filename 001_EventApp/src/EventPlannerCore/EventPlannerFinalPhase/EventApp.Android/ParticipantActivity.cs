@@ -25,7 +25,6 @@ using System.Threading.Tasks;
 using EventApp.Core.Gamification;
 using EventApp.Core.Model;
 using RenleDex.Forms.Models;
-using EventApp.Chat;
 using EventApp.Core.HelperClasses;
 using SQLite;
 using static EventApp.CustomAndHud.CustomAndHudDialog;

@@ -16,9 +16,7 @@ using EventApp.Core.HelperClasses.UserStateAPI;
 using EventApp.Core.Model;
 using EventApp.CustomAndHud;
 using EventApp.CustomView.RewardsToastMessages;
-using EventApp.Helper;
 using EventApp.HelperClasses;
-using EventApp.HelperClasses.UserStateAPI;
 using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Model;
 

@@ -15,8 +15,6 @@ using EventApp.HelperClasses;
 using EventApp.Models;
 using Plugin.CurrentActivity;
 using RenleDex.ChatLib;
-using UserStateManagement.Abstractions;
-using UserStateManagement.Standard.Main;
 
 namespace EventApp
 {

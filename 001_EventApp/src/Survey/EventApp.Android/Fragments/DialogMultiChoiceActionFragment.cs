@@ -18,7 +18,6 @@ using EventApp.Core.HelperClasses.APICalls;
 using EventApp.CustomAndHud;
 using EventApp.CustomView.RewardsToastMessages;
 using EventApp.Core.Gamification;
-using EventApp.Core.Common;
 using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Model;
 using EventApp.Core.HelperClasses;

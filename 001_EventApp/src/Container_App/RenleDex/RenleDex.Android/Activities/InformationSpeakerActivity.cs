@@ -24,7 +24,6 @@ using FFImageLoading;
 using System.IO;
 using Java.IO;
 using FFImageLoading.Forms.Platform;
-using EventApp.EventSchedule;
 
 namespace EventApp
 {

@@ -1,5 +1,4 @@
 using System.Text;
-using EventApp.Global;
 using RenleDex.LauncherLib.Models;
 using Android.Content;
 using Android.App;

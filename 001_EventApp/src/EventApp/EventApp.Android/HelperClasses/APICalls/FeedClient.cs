@@ -1,5 +1,3 @@
-using EventApp.Forms.Models;
-using EventApp.Helper;
 using EventApp.HelperClasses;
 using EventApp.Models;
 using RenleDex.Forms.Interfaces;

@@ -2,7 +2,6 @@ using System;
 using Android.Content;
 using RenleDex.LauncherLib.Models;
 using EventApp.HelperClasses;
-using EventApp.Shared.Helpers;
 
 namespace EventApp {
     internal class LauncherPreferences

@@ -26,10 +26,8 @@ using EventApp.CustomAndHud;
 using EventApp.CustomView.RewardsToastMessages;
 using EventApp.Core.Gamification;
 using EventApp.Core.HelperClasses.UserStateAPI;
-using EventApp.Droid.SQLite;
 using EventApp.Models;
 
-using UserStateManagement.Standard.Enums;
 using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Interfaces;
 using UserStateManagement.Standard.Model;

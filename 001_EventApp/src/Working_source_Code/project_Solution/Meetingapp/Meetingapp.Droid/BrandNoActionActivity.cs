@@ -2,7 +2,6 @@ using System;
 using Android.App;
 using Android.OS;
 using Android.Widget;
-using EventApp.Helpers;
 using EventApp.HelperClasses;
 using Android.Views;
 using Android.Content;
