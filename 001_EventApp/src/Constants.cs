@@ -2,13 +2,14 @@ namespace EventApp
 {
     public static class Constants
     {
+        // what the API calls answer (the screens compare them with "success", "failed", "retry")
         public static class ResponseStatusTypes
         {
-            public const string Success = "Success";
-            public const string Retry = "Retry";
-            public const string Failed = "Failed";
-            public const string Failure = "Failure";
-            public const string Error = "Error";
+            public const string Success = "success";
+            public const string Retry = "retry";
+            public const string Failed = "failed";
+            public const string Failure = "failure";
+            public const string Error = "error";
         }
 
         // the keys of the per-app values kept in AndroidSecureStorage
@@ -85,7 +86,7 @@ namespace EventApp
             public const string RequestTime = "RequestTime";
             public const string SortOrder = "SortOrder";
             public const string Source = "Source";
-            public const string Success = "Success";
+            public const string Success = "success";
             public const string TagIds = "TagIds";
             public const string Tags = "Tags";
             public const string Text = "Text";
@@ -113,7 +114,21 @@ namespace EventApp
     public static class ConstantsMessage
     {
         public const string OK = "OK";
-        public const string Retry = "Retry";
+        public const string Retry = "retry";
         public const string Cancel = "Cancel";
+    }
+
+    // The answers of the event and instance calls (their names are the strings the calls return).
+    public enum EventAPIStatus
+    {
+        success,
+        failed,
+        retry,
+        Auth_InvalidAppCode,
+        Auth_InvalidCredentials,
+        Auth_InvalidInstance,
+        Auth_RequiredAppTicketCode,
+        Participant_LimitReach,
+        Attendee_LimitReach_Application
     }
 }

@@ -28,7 +28,7 @@ namespace EventApp
         RelativeLayout RelativeTopNav, relativeHeaderBG;
         LinearLayout linearInformationMap, linearInforAddress, linearMediaImages, linearMediaImagesVr;
         NonScrollableListView gridview, LinkedProgramListView;
-        LinkedProgramStringAdapter adapter;
+        MediaListAdapter adapter;
         List<CustomCategoryMedias> listItemsImages;
         CustomCategories listItems;
         View ViewMedia, ViewRelatedInformation, ViewMediaVr;

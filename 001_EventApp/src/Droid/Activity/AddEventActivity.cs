@@ -104,7 +104,7 @@ namespace EventApp
                     var appID = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetCurrentAppId();
                     appId = Convert.ToString(appID);
                 }
-                AuthToken = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), EventApp.HelperClasses.Constants.Preferences.AuthToken)); ;
+                AuthToken = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), Constants.Preferences.AuthToken)); ;
                 PushEvent = Intent.GetStringExtra("ComeFrom");
                 DialogueId = Intent.GetStringExtra("DialogueId");
                 ProgramId = Intent.GetStringExtra("ProgramId");
@@ -112,9 +112,9 @@ namespace EventApp
                 ActivityType = Intent.GetStringExtra("ActivityType");
                 StartDate = Intent.GetStringExtra("StartDate");
                 Title = Intent.GetStringExtra("Title");
-                instanceId = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), EventApp.HelperClasses.Constants.Preferences.PushInstanceId));
-                GlobleEventCode = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), EventApp.HelperClasses.Constants.Preferences.GlobalEventCode));
-                GlobleEventId = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), EventApp.HelperClasses.Constants.Preferences.GlobalEventId));
+                instanceId = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), Constants.Preferences.PushInstanceId));
+                GlobleEventCode = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), Constants.Preferences.GlobalEventCode));
+                GlobleEventId = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), Constants.Preferences.GlobalEventId));
 
                 if (PushEvent == "Push")
                 {

@@ -66,7 +66,7 @@ namespace EventApp
         NonScrollableListView LinkedProgramListView;
         List<ProgramCustomCategories> LinkedProgramsItems = new List<ProgramCustomCategories>();
         List<CustomCategories> intesectedCustomCategories = new List<CustomCategories>();
-        LinkedProgramStringAdapter adapter;
+        MediaListAdapter adapter;
         List<LinkedProgramBaseClass> LinkItems = new List<LinkedProgramBaseClass>();
         List<Programs> myProgramItemList;
         List<EventApp.Core.Model.ProgramQuestion> listprogramquestions = new List<EventApp.Core.Model.ProgramQuestion>();

@@ -48,7 +48,7 @@ namespace EventApp
         DateTime startDateTime;
         DateTime endDateTime;
         NonScrollableListView LinkedProgramListView;
-        LinkedProgramStringAdapter adapter;
+        Adapter.MediaListAdapter adapter;
         string day = string.Empty;
         string month = string.Empty;
         string title;
