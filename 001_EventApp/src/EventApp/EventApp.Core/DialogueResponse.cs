@@ -68,26 +68,6 @@ namespace EventApp.Core.Model
         }
     }
 
-    public class ProgramQuestion
-    {
-        [PrimaryKey]
-        public int Id { get; set; }
-        public int EventId { get; set; }
-        public string QuestionTitle { get; set; }
-        public ProgramQuestionType Type { get; set; }
-        [Ignore]
-        public List<ProgramQuestionOption> ProgramQuestionOptions { get; set; }
-    }
-
-    public class ProgramQuestionOption
-    {
-        [PrimaryKey]
-        public int Id { get; set; }
-        public int ProgramQuestionId { get; set; }
-        public string OptionName { get; set; }
-        public int SortOrder { get; set; }
-    }
-
     public class ProgramQuestionResponse
     {
         [PrimaryKey, AutoIncrement]

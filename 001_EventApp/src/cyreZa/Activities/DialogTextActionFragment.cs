@@ -33,7 +33,6 @@ using UserStateManagement.Standard.Model;
 using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Interfaces;
 using Android.Graphics.Drawables;
-using Android.Graphics.Drawables.Shapes;
 
 namespace EventApp
 {
