@@ -36,7 +36,6 @@ using Android.Net;
 using EventApp.Core.HelperClasses;
 using Java.Interop;
 using Newtonsoft.Json.Linq;
-using Org.Json;
 using RenleDex.Forms.Pages;
 using RenleDex.Forms.PageModels;
 using static Android.Media.Session.MediaSession;

@@ -27,7 +27,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using AndroidX.AppCompat.App;
-using Ost.Ui;
 using SwipeRefreshLayout = AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout;
 
 namespace EventApp

@@ -14,7 +14,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using AndroidHUD;
 using SQLite;
 using AndroidX.Fragment.App;
 using AndroidX.ViewPager.Widget;

@@ -16,7 +16,6 @@ using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Model;
 using EventApp.Core.HelperClasses.UserStateAPI;
 using System.Text;
-using Xamarin.Auth;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Util;

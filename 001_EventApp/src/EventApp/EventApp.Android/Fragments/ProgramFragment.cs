@@ -19,7 +19,6 @@ using Plugin.CurrentActivity;
 using EventApp.Core.Model;
 using EventApp.Core.LogicHelpers;
 using Xamarin.Essentials;
-using Android.Gms.Common;
 using AndroidX.Core.Content;
 using AlertDialog = Android.App.AlertDialog;
 

@@ -24,7 +24,6 @@ using Android.OS;
 using Java.Util;
 using Square.Picasso;
 using Android.Text.Style;
-using Android.Gms.Common;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Android.Content.PM;

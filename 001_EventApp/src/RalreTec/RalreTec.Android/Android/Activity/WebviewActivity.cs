@@ -13,7 +13,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Bumptech.Glide;
-using Bumptech.Glide.Load.Resource.Gif;
 using EventApp.Fragment;
 using EventApp.HelperClasses;
 using EventApp.Shared.Common;

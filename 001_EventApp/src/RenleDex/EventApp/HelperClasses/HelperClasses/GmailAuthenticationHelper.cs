@@ -5,7 +5,6 @@ using System;
 using static Android.Provider.Telephony.Mms;
 using System.Net.Http;
 using System.Security.Cryptography;
-using Xamarin.Auth;
 
 namespace EventApp.Core.HelperClasses
 {
