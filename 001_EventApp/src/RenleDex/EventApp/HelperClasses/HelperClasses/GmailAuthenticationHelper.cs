@@ -4,7 +4,6 @@ using Plugin.Media;
 using System;
 using System.Net.Http;
 using System.Security.Cryptography;
-using Xamarin.Auth;
 
 namespace EventApp.Core.HelperClasses
 {
