@@ -34,7 +34,6 @@ using EventApp.Models;
 using Android.Net;
 using EventApp.Core.HelperClasses;
 using Newtonsoft.Json.Linq;
-using Org.Json;
 using RenleDex.Forms.Pages;
 using RenleDex.Forms.PageModels;
 

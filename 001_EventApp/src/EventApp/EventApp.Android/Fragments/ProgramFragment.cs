@@ -18,7 +18,6 @@ using Java.Util;
 using Plugin.CurrentActivity;
 using EventApp.Core.Model;
 using Xamarin.Essentials;
-using Android.Gms.Common;
 using AndroidX.Core.Content;
 using AlertDialog = Android.App.AlertDialog;
 

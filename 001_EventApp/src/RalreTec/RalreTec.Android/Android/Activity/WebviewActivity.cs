@@ -13,7 +13,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Bumptech.Glide;
-using Bumptech.Glide.Load.Resource.Gif;
 using EventApp.HelperClasses;
 using static Android.Views.View;
 using Button = Android.Widget.Button;
