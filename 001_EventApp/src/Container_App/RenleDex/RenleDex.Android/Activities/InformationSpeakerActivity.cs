@@ -22,7 +22,6 @@ using Google.Android.Material.Tabs;
 using FFImageLoading;
 using System.IO;
 using Java.IO;
-using EventApp.EventSchedule;
 
 namespace EventApp
 {
