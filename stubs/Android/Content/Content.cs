@@ -52,7 +52,15 @@ namespace Android.Content
 
         public virtual Java.Lang.Object GetSystemService(string name) => DeviceHost.GetSystemService(this, name);
 
-        public virtual void StartActivity(Intent intent) => DeviceHost.StartActivity(this, intent, -1, null);
+        // Android 10 refuses to start an activity from outside an activity unless it is a new task.
+        public virtual void StartActivity(Intent intent)
+        {
+            if (!intent.Flags.HasFlag(ActivityFlags.NewTask))
+                throw new Android.Util.AndroidRuntimeException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag. Is this really what you want?");
+            DeviceHost.StartActivity(this, intent, -1, null);
+        }
+
+        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 
         public virtual ComponentName StartService(Intent intent)
         {
@@ -114,6 +122,14 @@ namespace Android.Content
         internal void Attach(Context @base) => AttachBaseContext(@base);
 
         public override Resources Resources => baseContext != null && baseContext != this ? baseContext.Resources : base.Resources;
+
+        public override void StartActivity(Intent intent)
+        {
+            if (baseContext != null && baseContext != this)
+                baseContext.StartActivity(intent);
+            else
+                base.StartActivity(intent);
+        }
     }
 
     public enum FileCreationMode

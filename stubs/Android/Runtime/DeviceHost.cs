@@ -78,6 +78,7 @@ namespace Android.Runtime
                 var launcher = appAssembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
                 var intent = new Intent(Intent.ActionMain);
                 intent.AddCategory(Intent.CategoryLauncher);
+                intent.AddFlags(ActivityFlags.NewTask);
                 intent.SetClass(Application, launcher);
                 StartActivity(Application, intent, -1, null);
             }

@@ -127,7 +127,7 @@ namespace Android.Views
             {
                 if (viewTypes.TryGetValue(name, out var cached))
                     return cached;
-                var views = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+                var views = ViewAssemblies()
                     .SelectMany(a =>
                     {
                         try
@@ -157,6 +157,28 @@ namespace Android.Views
                 viewTypes[name] = type;
                 return type;
             }
+        }
+
+        // The app's assembly and the assemblies it references (the libraries' views), loaded if need be.
+        static IEnumerable<Assembly> ViewAssemblies()
+        {
+            var assemblies = new List<Assembly> { typeof(View).Assembly };
+            var app = DeviceHost.AppAssembly;
+            if (app != null)
+            {
+                assemblies.Add(app);
+                foreach (var name in app.GetReferencedAssemblies())
+                {
+                    try
+                    {
+                        assemblies.Add(Assembly.Load(name));
+                    }
+                    catch (System.IO.IOException)
+                    {
+                    }
+                }
+            }
+            return assemblies.Distinct();
         }
 
         // "@+id/name", "@id/name", "@android:id/name", "@layout/name" to the id the app's Resource class gives it.
