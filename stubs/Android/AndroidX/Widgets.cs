@@ -131,6 +131,20 @@ namespace AndroidX.RecyclerView.Widget
         public abstract class LayoutManager : Java.Lang.Object
         {
         }
+
+        readonly List<ItemDecoration> decorations = new List<ItemDecoration>();
+
+        public void AddItemDecoration(ItemDecoration decor) => decorations.Add(decor);
+
+        public abstract class ItemDecoration : Java.Lang.Object
+        {
+            public virtual void OnDraw(Android.Graphics.Canvas c, RecyclerView parent, State state) { }
+            public virtual void OnDrawOver(Android.Graphics.Canvas c, RecyclerView parent, State state) { }
+        }
+
+        public class State : Java.Lang.Object
+        {
+        }
     }
 
     public class LinearLayoutManager : RecyclerView.LayoutManager

@@ -23,6 +23,7 @@ namespace Android.Content
         public const string AccessibilityService = "accessibility";
         public const string AppOpsService = "appops";
         public const string NotificationService = "notification";
+        public const string AlarmService = "alarm";
         public const string ClipboardService = "clipboard";
 
         protected Context()

@@ -231,6 +231,9 @@ namespace Android.Graphics.Drawables
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new ColorFilter(color, mode);
 
         public void SetBounds(int left, int top, int right, int bottom) { }
+        public virtual int IntrinsicHeight => -1;
+        public virtual int IntrinsicWidth => -1;
+        public virtual void Draw(Canvas canvas) { }
     }
 
     public class ColorFilter : Java.Lang.Object

@@ -24,6 +24,7 @@ namespace Android.Runtime
         static readonly Dictionary<Type, Service> services = new Dictionary<Type, Service>();
         static readonly List<(Context Context, BroadcastReceiver Receiver, IntentFilter Filter)> receivers = new List<(Context, BroadcastReceiver, IntentFilter)>();
         static readonly HashSet<string> granted = new HashSet<string>();
+        static readonly Dictionary<int, Notification> notifications = new Dictionary<int, Notification>();
         static readonly string[] dangerousPermissions =
         {
             "android.permission.CAMERA", "android.permission.READ_EXTERNAL_STORAGE", "android.permission.WRITE_EXTERNAL_STORAGE",
@@ -95,6 +96,7 @@ namespace Android.Runtime
             services.Clear();
             receivers.Clear();
             granted.Clear();
+            notifications.Clear();
             Menu = null;
             LastToast = null;
             LastExternalIntent = null;
@@ -135,6 +137,22 @@ namespace Android.Runtime
         public static Intent LastExternalIntent { get; private set; }
 
         internal static IWindowManager WindowManager { get; } = new Android.Views.WindowManager();
+
+        // The notifications posted and not yet opened or cancelled, by id.
+        public static IReadOnlyDictionary<int, Notification> Notifications => notifications;
+
+        // Opening a notification sends its content intent (and takes it away if it cancels itself).
+        public static void OpenNotification(int id)
+        {
+            var notification = notifications[id];
+            if (notification.AutoCancel)
+                notifications.Remove(id);
+            notification.ContentIntent?.Send();
+        }
+
+        internal static void PostNotification(int id, Notification notification) => notifications[id] = notification;
+
+        internal static void CancelNotification(int id) => notifications.Remove(id);
 
         internal static void ShowToast(string text) => LastToast = text;
 
@@ -404,6 +422,8 @@ namespace Android.Runtime
                 case Context.DownloadService: return new DownloadManager();
                 case Context.AccessibilityService: return new Android.Views.Accessibility.AccessibilityManager();
                 case Context.AppOpsService: return new AppOpsManager();
+                case Context.AlarmService: return new AlarmManager();
+                case Context.NotificationService: return new NotificationManager();
                 default: return null;
             }
         }

@@ -208,7 +208,7 @@ namespace Android.Views
         }
 
         // A touch the device delivers: the touch listener or event first, then the view itself.
-        public bool DispatchTouchEvent(MotionEvent e)
+        public virtual bool DispatchTouchEvent(MotionEvent e)
         {
             if (touchListener != null && touchListener.OnTouch(this, e))
                 return true;
