@@ -22,6 +22,9 @@ namespace EventServer
 {
     public static class Program
     {
+        // Whether each request is written on the console (when the server runs on its own).
+        public static bool LogRequests;
+
         public static void Main(string[] args)
         {
             var url = "http://127.0.0.1:5080";
@@ -34,6 +37,7 @@ namespace EventServer
                     seedFile = args[i + 1];
             }
 
+            LogRequests = true;
             using (var server = Start(url, seedFile))
             {
                 Console.WriteLine("EventServer listening on " + server.Url + " (Ctrl+C stops it)");
@@ -193,7 +197,8 @@ namespace EventServer
                 req.Session = Store.SessionOf(req["auth"]);
                 result = handler(req);
             }
-            Console.WriteLine(request.Method + " " + request.Path);
+            if (Program.LogRequests)
+                Console.WriteLine(request.Method + " " + request.Path + request.QueryString);
 
             var reply = result as Reply ?? new Reply { Body = result == null ? string.Empty : ((JToken)result).ToString(Formatting.None) };
             context.Response.StatusCode = reply.Status;
