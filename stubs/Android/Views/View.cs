@@ -90,7 +90,7 @@ namespace Android.Views
         public float ScaleY { get; set; } = 1f;
         public float Rotation { get; set; }
         public float Elevation { get; set; }
-        public int SystemUiVisibility { get; set; }
+        public StatusBarVisibility SystemUiVisibility { get; set; }
         public Drawable Background { get; set; }
         public int PaddingLeft { get; private set; }
         public int PaddingTop { get; private set; }
@@ -208,7 +208,7 @@ namespace Android.Views
         }
 
         // A touch the device delivers: the touch listener or event first, then the view itself.
-        public bool DispatchTouchEvent(MotionEvent e)
+        public virtual bool DispatchTouchEvent(MotionEvent e)
         {
             if (touchListener != null && touchListener.OnTouch(this, e))
                 return true;

@@ -13,7 +13,6 @@ using Android.Widget;
 using Android.Text.Style;
 using Android.Text;
 using System.Threading.Tasks;
-using Android.Media.Tv;
 using EventApp.Models;
 using EventApp.CustomView.RewardsToastMessages;
 using Android.Provider;
@@ -21,7 +20,6 @@ using Android.Net;
 using EventApp.HelperClasses;
 using EventApp.Core.Gamification;
 using static Xamarin.Essentials.Platform;
-using EventApp.CustomControls;
 namespace EventApp
 {
     #region Actvity for Add/ Edit notes

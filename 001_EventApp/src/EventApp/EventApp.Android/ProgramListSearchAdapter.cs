@@ -1,7 +1,6 @@
 using System;
 using AndroidX.RecyclerView.Widget;
 using Android.Views;
-using EventApp.Shared.ItemModels;
 using System.Collections.Generic;
 using Square.Picasso;
 using Android.Widget;
@@ -12,8 +11,6 @@ using EventApp.HelperClasses;
 using Android.Content;
 using Android.Content.Res;
 using Android.Util;
-using EventApp.Droid;
-using EventApp.Custom_Controls;
 
 using Android.Graphics.Drawables;
 using Android.Graphics;
@@ -23,8 +20,6 @@ using UserStateManagement.Standard.Interfaces;
 using UserStateManagement.Standard.Model;
 using EventApp.Core.HelperClasses;
 using Android.Net;
-using Android.Graphics.Drawables.Shapes;
-using static Android.Graphics.ColorSpace;
 using static Android.Graphics.Paint;
 
 namespace EventApp

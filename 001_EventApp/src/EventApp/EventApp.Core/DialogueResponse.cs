@@ -7,6 +7,7 @@ namespace EventApp.Core.Model
     {
         public bool ErrorOccured { get; set; }
         public string ErrorMessage { get; set; }
+        public int CorrectQuestionCount { get; set; }
     }
 
     public class RankingDialougeResponse
@@ -65,26 +66,6 @@ namespace EventApp.Core.Model
             NotificationId = notificationId;
             ScalingDialougeResponses = scalingDialougeResponses;
         }
-    }
-
-    public class ProgramQuestion
-    {
-        [PrimaryKey]
-        public int Id { get; set; }
-        public int EventId { get; set; }
-        public string QuestionTitle { get; set; }
-        public ProgramQuestionType Type { get; set; }
-        [Ignore]
-        public List<ProgramQuestionOption> ProgramQuestionOptions { get; set; }
-    }
-
-    public class ProgramQuestionOption
-    {
-        [PrimaryKey]
-        public int Id { get; set; }
-        public int ProgramQuestionId { get; set; }
-        public string OptionName { get; set; }
-        public int SortOrder { get; set; }
     }
 
     public class ProgramQuestionResponse

@@ -7,10 +7,8 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Google.Android.Material.BottomSheet;
-using Java.Interop;
 using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
-using static EventApp.App;
 using AndroidX.Fragment.App;
 
 namespace EventApp

@@ -7,7 +7,6 @@ namespace EventApp.Adapter
     using Android.App;
     using Android.Content;
     using Android.Graphics;
-    using Android.Locations;
     using Android.Text;
     using Android.Text.Style;
     using Android.Views;
@@ -15,7 +14,6 @@ namespace EventApp.Adapter
     using EventApp.Core.Gamification;
     using EventApp.Core.HelperClasses;
     using EventApp.Core.Model;
-    using EventApp.Helper;
     using EventApp.HelperClasses;
 
 
