@@ -17,6 +17,7 @@ namespace Android
 
         public static class Layout
         {
+            public const int SimpleListItem1 = 17367043;
             public const int SimpleSpinnerDropDownItem = 17367049;
         }
 

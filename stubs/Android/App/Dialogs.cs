@@ -63,6 +63,8 @@ namespace Android.App
 
         public void SetCancelable(bool flag) => Cancelable = flag;
 
+        public bool RequestWindowFeature(int featureId) => Window.RequestFeature((WindowFeatures)featureId);
+
         public void SetCanceledOnTouchOutside(bool cancel) { }
 
         public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => dismissListener = listener;

@@ -250,6 +250,7 @@ namespace Android.Content
         public Intent SetPackage(string packageName) { return this; }
 
         public Intent PutExtras(Bundle bundle) { extras.PutAll(bundle); return this; }
+        public Intent PutExtras(Intent src) { extras.PutAll(src.extras); return this; }
         public Intent PutExtra(string name, string value) { extras.Put(name, value); return this; }
         public Intent PutExtra(string name, bool value) { extras.Put(name, value); return this; }
         public Intent PutExtra(string name, int value) { extras.Put(name, value); return this; }
@@ -573,11 +574,25 @@ namespace Android.Content.PM
     {
         Activities = 1,
         MetaData = 128,
+        MatchDefaultOnly = 65536,
+    }
+
+    public class ResolveInfo : Java.Lang.Object
+    {
+        public ComponentName Component { get; internal set; }
     }
 
     public class PackageManager : Java.Lang.Object
     {
         internal static readonly PackageManager Instance = new PackageManager();
+
+        // What handles an intent: the activity it names, else the device's handler of implicit intents (browser,
+        // dialer, share sheet), which takes any intent with an action (see DeviceHost.LastExternalIntent).
+        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
+        {
+            var component = intent.ResolveActivity(this);
+            return component == null ? new List<ResolveInfo>() : new List<ResolveInfo> { new ResolveInfo { Component = component } };
+        }
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {

@@ -53,6 +53,19 @@ namespace Java.IO
             return false;
         }
 
+        static readonly System.Collections.Generic.List<string> deleteOnExit = new System.Collections.Generic.List<string>();
+
+        // Deleted when the process ends, as Java's VM does.
+        public void DeleteOnExit()
+        {
+            lock (deleteOnExit)
+            {
+                if (deleteOnExit.Count == 0)
+                    AppDomain.CurrentDomain.ProcessExit += (s, e) => deleteOnExit.ForEach(p => new File(p).Delete());
+                deleteOnExit.Add(Path);
+            }
+        }
+
         public static File CreateTempFile(string prefix, string suffix, File directory)
         {
             System.IO.Directory.CreateDirectory(directory.Path);

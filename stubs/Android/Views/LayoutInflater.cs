@@ -66,7 +66,7 @@ namespace Android.Views
         // The framework's own layouts that the code names.
         View FrameworkLayout(int resource)
         {
-            if (resource != Android.Resource.Layout.SimpleSpinnerDropDownItem)
+            if (resource != Android.Resource.Layout.SimpleSpinnerDropDownItem && resource != Android.Resource.Layout.SimpleListItem1)
                 return null;
             return new Android.Widget.TextView(Context) { Id = Android.Resource.Id.Text1 };
         }

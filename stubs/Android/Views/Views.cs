@@ -183,6 +183,7 @@ namespace Android.Views
     {
         MotionEvent(MotionEventActions action, float x, float y)
         {
+            EventTime = Android.OS.SystemClock.UptimeMillis();
             Action = action;
             ActionMasked = action;
             RawX = X = x;
@@ -192,6 +193,7 @@ namespace Android.Views
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) => new MotionEvent(action, x, y);
 
         public MotionEventActions Action { get; }
+        public long EventTime { get; }
         public MotionEventActions ActionMasked { get; }
         public float X { get; }
         public float Y { get; }

@@ -116,7 +116,9 @@ namespace Android.Webkit
         public bool LoadWithOverviewMode { get; set; }
         public bool BuiltInZoomControls { get; set; }
         public bool DomStorageEnabled { get; set; }
-        public bool SupportZoom { get; set; }
+        bool supportZoom = true;
+        public bool SupportZoom() => supportZoom;
+        public void SetSupportZoom(bool support) => supportZoom = support;
         public bool AllowFileAccess { get; set; }
         public bool MediaPlaybackRequiresUserGesture { get; set; }
         public MixedContentHandling MixedContentMode { get; set; }

@@ -356,6 +356,11 @@ namespace Android.Widget
             observer = new Observer(this);
         }
 
+        protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+            observer = new Observer(this);
+        }
+
         public virtual T Adapter
         {
             get => adapter;
@@ -400,6 +405,10 @@ namespace Android.Widget
         }
 
         protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 
@@ -475,6 +484,10 @@ namespace Android.Widget
         }
 
         public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs)
+        {
+        }
+
+        protected ListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 
