@@ -82,6 +82,8 @@ namespace Android.Views
         public bool FocusableInTouchMode { get; set; }
         public virtual bool Selected { get; set; }
         public bool Activated { get; set; }
+        public bool VerticalScrollBarEnabled { get; set; } = true;
+        public bool HorizontalScrollBarEnabled { get; set; } = true;
         public string ContentDescription { get; set; }
         public float Alpha { get; set; } = 1f;
         public float TranslationX { get; set; }

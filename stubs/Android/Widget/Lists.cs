@@ -414,7 +414,6 @@ namespace Android.Widget
 
         public ChoiceMode ChoiceMode { get; set; }
         public bool FastScrollEnabled { get; set; }
-        public bool VerticalScrollBarEnabled { get; set; }
         public bool SmoothScrollbarEnabled { get; set; }
 
         public event EventHandler<ScrollEventArgs> Scroll;
