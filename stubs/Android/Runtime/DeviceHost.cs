@@ -189,9 +189,12 @@ namespace Android.Runtime
         // The resource name of a view id ("btnLogin"), from the app's Resource class.
         public static string IdName(int id) => id == View.NoId ? null : ResourceTable.Name(id);
 
-        // A group's children; lists, grids, recycler views and pagers make their item views from their adapters.
+        // A group's children; lists, grids, recycler views and pagers make their item views from their adapters
+        // (a pager shows its current page only).
         public static IReadOnlyList<View> Children(View view)
         {
+            if (view is AndroidX.ViewPager.Widget.ViewPager pager)
+                return pager.CurrentPageView == null ? new View[0] : new[] { pager.CurrentPageView };
             if (!(view is ViewGroup group))
                 return new View[0];
             group.EnsureLayout();
