@@ -1,6 +1,5 @@
 using System;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -23,10 +22,6 @@ namespace EventApp
         {
         }
 
-        public TouchImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
-        }
-
         public float CurrentZoom { get; private set; } = 1f;
 
         public void SetMaxZoom(float zoom)
@@ -40,14 +35,15 @@ namespace EventApp
         {
             if (e.Action == MotionEventActions.Up)
             {
-                if (e.EventTime - lastTapTime <= DoubleTapTimeout)
+                long now = Environment.TickCount64;
+                if (now - lastTapTime <= DoubleTapTimeout)
                 {
                     SetZoom(CurrentZoom > 1f ? 1f : maxZoom);
                     lastTapTime = 0;
                 }
                 else
                 {
-                    lastTapTime = e.EventTime;
+                    lastTapTime = now;
                 }
             }
             return true;

@@ -66,9 +66,9 @@ namespace EventApp
 				txtDialogTitle.SetTypeface (FontFactory.GetFontMedium (this), TypefaceStyle.Normal);
 				txtDescription.SetTypeface (FontFactory.GetFontRegular (this), TypefaceStyle.Normal);
 
-				RelativeTopNav.SetBackgroundColor (Android.Graphics.Color.ParseColor (Models.Utils.topNavBackgroundColor));
-				txtBackIcon.SetTextColor (Android.Graphics.Color.ParseColor (Models.Utils.topNavForegroundColor));
-				txtHeading.SetTextColor (Android.Graphics.Color.ParseColor (Models.Utils.topNavForegroundColor));
+				RelativeTopNav.SetBackgroundColor (Android.Graphics.Color.ParseColor (Utils.topNavBackgroundColor));
+				txtBackIcon.SetTextColor (Android.Graphics.Color.ParseColor (Utils.topNavForegroundColor));
+				txtHeading.SetTextColor (Android.Graphics.Color.ParseColor (Utils.topNavForegroundColor));
 
 				txtBackIcon.Click+= (sender, e) => {
 					OnBackPressed();

@@ -138,12 +138,12 @@ namespace EventApp
                                 {
                                     Task.Run(async () =>
                                     {
-                                        await GamificationClass.Instance.EarnPoints(AuthToken, (int)GamificationRewardsEnum.AddNotes, Convert.ToString(NoteId), Convert.ToInt32(GlobleEventId));
+                                        await GamificationClass.Instance.EarnPoints(AuthToken, (int)Core.Model.GamificationRule.AddNotes, Convert.ToString(NoteId), Convert.ToInt32(GlobleEventId));
                                     });
                                 }
                                 else
                                 {
-                                    GamificationClass.Instance.SavePointsToDB((int)GamificationRewardsEnum.AddNotes, Convert.ToInt32(GlobleEventId), Convert.ToString(NoteId), false, 1);
+                                    GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AddNotes, Convert.ToInt32(GlobleEventId), Convert.ToString(NoteId), false, 1);
                                 }
 
                                 if (GamificationClass.Instance.IsAThresHoldAchieved(Convert.ToInt32(GlobleEventId)))
@@ -274,12 +274,12 @@ namespace EventApp
                                 {
                                     Task.Run(async () =>
                                     {
-                                        await GamificationClass.Instance.EarnPoints(AuthToken, (int)GamificationRewardsEnum.AddNotes, Convert.ToString(NoteId), Convert.ToInt32(GlobleEventId));
+                                        await GamificationClass.Instance.EarnPoints(AuthToken, (int)Core.Model.GamificationRule.AddNotes, Convert.ToString(NoteId), Convert.ToInt32(GlobleEventId));
                                     });
                                 }
                                 else
                                 {
-                                    GamificationClass.Instance.SavePointsToDB((int)GamificationRewardsEnum.AddNotes, Convert.ToInt32(GlobleEventId), Convert.ToString(NoteId), false, 1);
+                                    GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AddNotes, Convert.ToInt32(GlobleEventId), Convert.ToString(NoteId), false, 1);
                                 }
 
                                 if (GamificationClass.Instance.IsAThresHoldAchieved(Convert.ToInt32(GlobleEventId)))
@@ -339,12 +339,12 @@ namespace EventApp
                                     {
                                         Task.Run(async () =>
                                         {
-                                            await GamificationClass.Instance.EarnPoints(AuthToken, (int)GamificationRewardsEnum.AddNotes, Convert.ToString(NoteId), Convert.ToInt32(GlobleEventId));
+                                            await GamificationClass.Instance.EarnPoints(AuthToken, (int)Core.Model.GamificationRule.AddNotes, Convert.ToString(NoteId), Convert.ToInt32(GlobleEventId));
                                         });
                                     }
                                     else
                                     {
-                                        GamificationClass.Instance.SavePointsToDB((int)GamificationRewardsEnum.AddNotes, Convert.ToInt32(GlobleEventId), Convert.ToString(NoteId), false, 1);
+                                        GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AddNotes, Convert.ToInt32(GlobleEventId), Convert.ToString(NoteId), false, 1);
                                     }
 
                                     if (GamificationClass.Instance.IsAThresHoldAchieved(Convert.ToInt32(GlobleEventId)))

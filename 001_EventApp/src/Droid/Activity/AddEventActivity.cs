@@ -910,19 +910,19 @@ namespace EventApp
         Android.Content.Context useCustomConfig(global::Android.Content.Context context)
         {
             var displayMetrics = context.Resources.DisplayMetrics;
-            if (EventApp.HelperClasses.Util.IsTablet(context, displayMetrics))
+            if (Util.IsTablet(context, displayMetrics))
             {
-                if (context.Resources.Configuration.FontScale > EventApp.HelperClasses.Util.TabFontScaleFactor)
+                if (context.Resources.Configuration.FontScale > Util.TabFontScaleFactor)
                 {
                     Android.Content.Res.Configuration configuration = new Android.Content.Res.Configuration();
-                    configuration.FontScale = EventApp.HelperClasses.Util.TabFontScaleFactor;
+                    configuration.FontScale = Util.TabFontScaleFactor;
                     return context.CreateConfigurationContext(configuration);
                 }
             }
-            else if (context.Resources.Configuration.FontScale > EventApp.HelperClasses.Util.MobileThresholdScaleFactor)
+            else if (context.Resources.Configuration.FontScale > Util.MobileThresholdScaleFactor)
             {
                 Android.Content.Res.Configuration configuration = new Android.Content.Res.Configuration();
-                configuration.FontScale = EventApp.HelperClasses.Util.MobileThresholdScaleFactor;
+                configuration.FontScale = Util.MobileThresholdScaleFactor;
                 return context.CreateConfigurationContext(configuration);
             }
             return context.CreateConfigurationContext(context.Resources.Configuration);

@@ -71,7 +71,6 @@ namespace EventApp.CustomAndHud
                             layout.Click += (sender, e) => clickCallback();
 
                         progressDialog = new Dialog(activity);
-                        progressDialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
                         progressDialog.SetContentView(layout);
                         progressDialog.SetCancelable(cancelCallback != null);
                         if (cancelCallback != null)

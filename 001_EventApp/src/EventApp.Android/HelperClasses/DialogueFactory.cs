@@ -105,7 +105,7 @@ namespace EventApp.HelperClasses
                     fragment = new DialogNoActionFragment(Convert.ToInt32(dialogueId), "\uF05A");
                     break;
                 case "CorrectAnswerChoice":
-                    fragment = new DialogPickCorrectActionFragment(Convert.ToInt32(dialogueId), "\uF00C");
+                    fragment = new DialogChoiceActionFragment(Convert.ToInt32(dialogueId), "\uF00C");
                     break;
             }
 

@@ -1,6 +1,5 @@
 using System;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -15,10 +14,6 @@ namespace EventApp.HelperClasses
         }
 
         public NonScrollableListView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public NonScrollableListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 

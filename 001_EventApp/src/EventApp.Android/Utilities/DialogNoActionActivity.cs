@@ -293,8 +293,8 @@ namespace EventApp
 									SQLClient.getInstance().IsTextAnswerNotification(listItems.ParentQuestionnaireId, "Answered");
 									if (GamificationClass.Instance.GetIfGamificationEnabled(GlobleEventId))
 									{
-										GamificationClass.Instance.SavePointsToDB((int)GamificationEnum.Attempted, GlobleEventId, Convert.ToString(listItems.ParentQuestionnaireId), true, 1);
-										GamificationClass.Instance.SavePointsToDB((int)GamificationEnum.Answered, GlobleEventId, Convert.ToString(listItems.ParentQuestionnaireId), true, resp.CorrectQuestionCount);
+										GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerSurvey, GlobleEventId, Convert.ToString(listItems.ParentQuestionnaireId), true, 1);
+										GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.QuizCompetition, GlobleEventId, Convert.ToString(listItems.ParentQuestionnaireId), true, resp.CorrectQuestionCount);
 										if (GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
 										{
 											CustomToastMessageRewards.DisplayRewardsToast(this);

@@ -10,7 +10,7 @@ namespace EventApp
 {
 
     [Activity(Label = "", ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
-    public class DialogListDetailWebViewActivity : Activity
+    public class DialogViewResponceActivity : Activity
     {
         private RelativeLayout RelativeTopNav;
         private TextView txtBackIcon;

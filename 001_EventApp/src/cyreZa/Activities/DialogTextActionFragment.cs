@@ -806,7 +806,7 @@ namespace EventApp
                                 bool isGamificationEnabled = GamificationClass.Instance.GetIfGamificationEnabled(GlobleEventId);
                                 if (isGamificationEnabled)
                                 {
-                                    GamificationClass.Instance.SavePointsToDB((int)GamificationType.Dialog, GlobleEventId, Convert.ToString(NotificationId), true);
+                                    GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerDialogue, GlobleEventId, Convert.ToString(NotificationId), true);
                                     if (GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
                                     {
                                         CustomToastMessageRewards.DisplayRewardsToast((Activity)ctx);

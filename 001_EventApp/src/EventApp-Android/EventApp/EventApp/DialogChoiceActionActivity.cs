@@ -791,8 +791,8 @@ namespace EventApp
                                         SQLClient.getInstance().IsTextAnswerNotification(DialoguelistItems.ParentQuestionnaireId, "Answered");
                                         if (GamificationClass.Instance.GetIfGamificationEnabled(GlobleEventId))
                                         {
-                                            GamificationClass.Instance.SavePointsToDB((int)BadgeTypes.CompleteASurvey, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, 1);
-                                            GamificationClass.Instance.SavePointsToDB((int)BadgeTypes.CorrectAnsweredChoice, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, resp.CorrectQuestionCount);
+                                            GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerSurvey, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, 1);
+                                            GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.QuizCompetition, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, resp.CorrectQuestionCount);
                                             if (GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
                                             {
                                                 CustomToastMessageRewards.DisplayRewardsToast(this);
