@@ -167,7 +167,7 @@ namespace EventApp {
 
                                         if (!verifyacccountconfirmedemailresponse.IsFaulted) {
 
-                                            if (verifyacccountconfirmedemailresponse.Result.Success && verifyacccountconfirmedemailresponse.Result.AccountResponse == AccountResponseEnum.OK) {
+                                            if (verifyacccountconfirmedemailresponse.Result.Success && verifyacccountconfirmedemailresponse.Result.AccountResponse == AccountResponseEnum.Confirmed) {
 
                                                 string mypwd = verifyacccountconfirmedemailresponse.Result.Password;
 
@@ -368,7 +368,7 @@ namespace EventApp {
 
 
                 var verifyResponse = await APIClient.getInstance().VerifyAccountConfirmedEmailByAuthService(AppId, myUsername, myUniqueId, authenticationservice, authtoken, authtokentype);
-                if (verifyResponse.Success && verifyResponse.AccountResponse == AccountResponseEnum.OK)
+                if (verifyResponse.Success && verifyResponse.AccountResponse == AccountResponseEnum.Confirmed)
                 {
                    
                         string mypwd = verifyResponse.Password;
