@@ -1,0 +1,33 @@
+// Stand-in for the Android-only pieces of the Microsoft sign-in library (Microsoft.Identity.Client itself is served;
+// its Android activity and result hand-off are not) and for Xamarin.Android.Net's HTTP handler. On this device no
+// browser tab returns to the app through an activity: the redirect activity closes, and an activity result has no
+// sign-in waiting for it. AndroidClientHandler hands on to .NET's HttpClientHandler.
+using Android.App;
+using Android.Content;
+using Android.OS;
+
+namespace Microsoft.Identity.Client
+{
+    public class BrowserTabActivity : Activity
+    {
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            Finish();
+        }
+    }
+
+    public static class AuthenticationContinuationHelper
+    {
+        public static void SetAuthenticationContinuationEventArgs(int requestCode, Result resultCode, Intent data)
+        {
+        }
+    }
+}
+
+namespace Xamarin.Android.Net
+{
+    public class AndroidClientHandler : System.Net.Http.HttpClientHandler
+    {
+    }
+}
