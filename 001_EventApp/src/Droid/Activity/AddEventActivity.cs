@@ -11,13 +11,10 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
 using RenleDex.LauncherLib;
-using RenleDex.ProcessLib;
 using Newtonsoft.Json.Linq;
-using EventApp.CustomAndHud.CustomAndHudDialog;
+using static EventApp.CustomAndHud.CustomAndHudDialog;
 using EventApp.Core.HelperClasses;
 using EventApp.Core.Model;
-using EventApp.Droid;
-using EventApp.Droid.HelperClasses;
 using EventApp.HelperClasses;
 using EventApp.Models;
 using System;
@@ -105,7 +102,7 @@ namespace EventApp
                     var appID = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetCurrentAppId();
                     appId = Convert.ToString(appID);
                 }
-                AuthToken = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), EventApp.HelperClasses.Constants.Preferences.AuthToken)); ;
+                AuthToken = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), Constants.Preferences.AuthToken)); ;
                 PushEvent = Intent.GetStringExtra("ComeFrom");
                 DialogueId = Intent.GetStringExtra("DialogueId");
                 ProgramId = Intent.GetStringExtra("ProgramId");
@@ -113,9 +110,9 @@ namespace EventApp
                 ActivityType = Intent.GetStringExtra("ActivityType");
                 StartDate = Intent.GetStringExtra("StartDate");
                 Title = Intent.GetStringExtra("Title");
-                instanceId = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), EventApp.HelperClasses.Constants.Preferences.PushInstanceId));
-                GlobleEventCode = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), EventApp.HelperClasses.Constants.Preferences.GlobalEventCode));
-                GlobleEventId = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), EventApp.HelperClasses.Constants.Preferences.GlobalEventId));
+                instanceId = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), Constants.Preferences.PushInstanceId));
+                GlobleEventCode = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), Constants.Preferences.GlobalEventCode));
+                GlobleEventId = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), Constants.Preferences.GlobalEventId));
 
                 if (PushEvent == "Push")
                 {

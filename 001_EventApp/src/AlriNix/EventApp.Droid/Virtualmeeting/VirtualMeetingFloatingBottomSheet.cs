@@ -9,7 +9,6 @@ using Android.Widget;
 using Google.Android.Material.BottomSheet;
 using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
-using static EventApp.App;
 using AndroidX.Fragment.App;
 
 namespace EventApp

@@ -17,7 +17,6 @@ using EventApp.Models;
 using Java.Util;
 using Plugin.CurrentActivity;
 using EventApp.Core.Model;
-using EventApp.Core.LogicHelpers;
 using Xamarin.Essentials;
 using AndroidX.Core.Content;
 using AlertDialog = Android.App.AlertDialog;
@@ -66,7 +65,7 @@ namespace EventApp
         NonScrollableListView LinkedProgramListView;
         List<ProgramCustomCategories> LinkedProgramsItems = new List<ProgramCustomCategories>();
         List<CustomCategories> intesectedCustomCategories = new List<CustomCategories>();
-        LinkedProgramStringAdapter adapter;
+        MediaListAdapter adapter;
         List<LinkedProgramBaseClass> LinkItems = new List<LinkedProgramBaseClass>();
         List<Programs> myProgramItemList;
         List<EventApp.Core.Model.ProgramQuestion> listprogramquestions = new List<EventApp.Core.Model.ProgramQuestion>();
