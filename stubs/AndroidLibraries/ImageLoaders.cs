@@ -90,6 +90,11 @@ namespace Square.Picasso
             return new RequestCreator(context, null, null, resourceId);
         }
 
+        // Nothing to forget: this stand-in keeps no images in memory.
+        public void Invalidate(Java.IO.File file)
+        {
+        }
+
         public class Builder : Java.Lang.Object
         {
             readonly Context context;

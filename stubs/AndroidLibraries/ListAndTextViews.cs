@@ -1,7 +1,7 @@
 // Stand-in for the list and text view libraries that 001 uses (not served by NuGet here), over the Android stand-in:
 // StickyListHeaders (a list whose rows start with their section's header where the section changes),
 // PinnedSectionListView (a list whose section rows stay pinned on scrolling: nothing scrolls on this device; the
-// app carried this port in its EventApp.Custom_Controls namespace, which its layouts name), ExpandableTextView
+// app names this port from its own namespace), ExpandableTextView
 // (Com.MS.Square.Android.Expandabletextview: its first child shows the text, its image button child expands and
 // collapses it) and ViewPagerIndicator (DK.Ostebaronen.Droid.ViewPagerIndicator: a title strip that follows a pager
 // and hands its page changes on).
@@ -90,7 +90,7 @@ namespace StickyListHeaders
     }
 }
 
-namespace EventApp.Custom_Controls
+namespace EventApp
 {
     public class PinnedSectionListView : ListView
     {

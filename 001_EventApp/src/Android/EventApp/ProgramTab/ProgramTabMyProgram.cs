@@ -7,7 +7,6 @@ using Android.Widget;
 using Android.Content;
 using EventApp.Models;
 using EventApp.HelperClasses;
-using EventApp.Custom_Controls;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using SQLite;

@@ -22,7 +22,6 @@ using Square.Picasso;
 using FFImageLoading;
 using System.Threading.Tasks;
 using EventApp.HelperClasses;
-using EventApp.Custom_Controls;
 using EventApp.CustomAndHud;
 using Xamarin.Essentials;
 using static EventApp.HelperClasses.AndroidSecureStorage;
