@@ -25,6 +25,7 @@ using INotification = EventApp.Core.Interfaces.INotification;
 using System.Linq;
 using EventApp.Core.HelperClasses;
 using UserStateManagement.Standard.Model;
+using DialogueResponse = EventApp.Core.Model.DialogueResponse;
 using UserStateManagement.Standard.Helpers;
 using EventApp.Core.HelperClasses.UserStateAPI;
 using EventApp.Core.Gamification;

@@ -20,6 +20,7 @@ using EventApp.HelperClasses;
 using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Interfaces;
 using UserStateManagement.Standard.Model;
+using ProgramQuestionResponse = EventApp.Core.Model.ProgramQuestionResponse;
 
 
 namespace EventApp

@@ -21,6 +21,7 @@ using Google.Android.Material.AppBar;
 using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Interfaces;
 using UserStateManagement.Standard.Model;
+using ProgramQuestionResponse = EventApp.Core.Model.ProgramQuestionResponse;
 using static Android.Views.ViewTreeObserver;
 
 
