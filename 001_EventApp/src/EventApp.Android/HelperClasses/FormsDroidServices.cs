@@ -71,7 +71,10 @@ namespace EventApp.HelperClasses
 
         public void ScreenChanged()
         {
-            CrossCurrentActivity.Current.Activity?.Window?.DecorView?.SendAccessibilityEvent(EventTypes.WindowStateChanged);
+            // the screen reader tells which screen is now shown
+            var activity = CrossCurrentActivity.Current.Activity;
+            if (activity != null && !string.IsNullOrEmpty(activity.Title))
+                Util.AnnounceTheEvent(activity, activity.Title);
         }
 
         public bool isAccessibilityON()

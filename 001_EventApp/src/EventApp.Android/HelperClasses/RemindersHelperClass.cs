@@ -93,7 +93,8 @@ namespace EventApp.HelperClasses
             DateTime startDate = Convert.ToDateTime(intent.GetStringExtra("StartDate"));
 
             var openIntent = new Intent(context, typeof(AddEventActivity));
-            openIntent.PutExtras(intent);
+            foreach (var name in new[] { "ProgramId", "IndexId", "Title", "StartDate", "ActivityType", "ApplicationId" })
+                openIntent.PutExtra(name, intent.GetStringExtra(name));
             openIntent.PutExtra("CameFromReminder", "true");
             openIntent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop);
             var contentIntent = PendingIntent.GetActivity(context, programItemId, openIntent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);

@@ -87,7 +87,7 @@ namespace EventApp
                     OnMessage(this, intent);
                 }
             }
-            StopSelf(startId);
+            StopSelf();
             return StartCommandResult.NotSticky;
         }
 

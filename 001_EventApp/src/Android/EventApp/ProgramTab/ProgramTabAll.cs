@@ -180,12 +180,12 @@ namespace EventApp
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             var item = GetItem(position);
-            var holder = convertView?.Tag as ProgramTabMyProgramItemHolder;
+            var holder = convertView?.Tag as ProgramTabAllItemHolder;
             var view = convertView;
             if (holder == null)
             {
                 view = _context.LayoutInflater.Inflate(Resource.Layout.ProgramTabMyProgramItemRow, null);
-                holder = new ProgramTabMyProgramItemHolder
+                holder = new ProgramTabAllItemHolder
                 {
                     HeaderMainLL = view.FindViewById<LinearLayout>(Resource.Id.header_main_ll),
                     SubMainLL = view.FindViewById<LinearLayout>(Resource.Id.subitem_main_ll),
@@ -200,9 +200,11 @@ namespace EventApp
                     durationtxt = view.FindViewById<TextView>(Resource.Id.durationtxt)
                 };
                 view.Tag = holder;
-                holder.txtFavIcon.Click += (sender, e) => ToggleMyProgram((ProgramItem)((TextView)sender).GetTag(Resource.Id.txtFavIcon), (TextView)sender);
+                var rowHolder = holder;
+                holder.txtFavIcon.Click += (sender, e) => ToggleMyProgram(rowHolder.Item, rowHolder.txtFavIcon);
             }
 
+            holder.Item = item;
             if (item.type == ProgramItem.SECTION)
             {
                 holder.HeaderMainLL.Visibility = ViewStates.Visible;
@@ -232,7 +234,6 @@ namespace EventApp
             holder.txtFavIcon.SetTypeface(FontFactory.GetFontAwesome(_context), TypefaceStyle.Normal);
             holder.txtFavIcon.Text = "\uF005";
             holder.txtFavIcon.ContentDescription = _context.Resources.GetString(Resource.String.Fav_Icon);
-            holder.txtFavIcon.SetTag(Resource.Id.txtFavIcon, item);
             holder.txtFavIcon.SetTextColor(Util.GetColorEx(_context, item.myProgramStatus == "1" ? Resource.Color.eventappfavouriteiconcolor : Resource.Color.FavIconColor));
             holder.ClickStatus.Text = item.myProgramStatus;
 
@@ -276,5 +277,11 @@ namespace EventApp
                 stateManager.PostStateEntityToServer(AuthToken, GlobleEventId);
             }
         }
+    }
+
+    // A row of the All tab: its views and the item it shows now.
+    public class ProgramTabAllItemHolder : ProgramTabMyProgramItemHolder
+    {
+        public ProgramItem Item { get; set; }
     }
 }
