@@ -43,7 +43,7 @@ namespace EventApp {
 
         public string getCurrentSplash()
         {
-            return AndroidSecureStorage.GetInstance().GetString("SplashUrl").Result;
+            return AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(GetCurrentAppId(), "SplashUrl")).Result;
         }
 
         public void SetEncryptedAppId(string appId)
