@@ -123,7 +123,7 @@ namespace Xamarin.Essentials
             add
             {
                 connectivityChanged += value;
-                StartListening();
+                new Handler(Looper.MainLooper).Post(StartListening);
             }
             remove
             {
@@ -131,7 +131,8 @@ namespace Xamarin.Essentials
             }
         }
 
-        // Listens on the running app's context (a new start of the app registers again).
+        // Listens on the running app's context, from the main loop: an app that subscribes while it is being made
+        // (in its constructor) has no context yet. A new start of the app registers again.
         static void StartListening()
         {
             var context = Application.Context;
