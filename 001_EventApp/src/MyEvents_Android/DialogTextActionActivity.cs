@@ -24,6 +24,7 @@ using EventApp.Core.Model;
 using System.Linq;
 using EventApp.Core.HelperClasses;
 using UserStateManagement.Standard.Model;
+using DialogueResponse = EventApp.Core.Model.DialogueResponse;
 using UserStateManagement.Standard.Helpers;
 using EventApp.Core.HelperClasses.UserStateAPI;
 using EventApp.Core.Gamification;
