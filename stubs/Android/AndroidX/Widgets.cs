@@ -31,7 +31,7 @@ namespace AndroidX.RecyclerView.Widget
         {
         }
 
-        public bool HasFixedSize { get; private set; }
+        public bool HasFixedSize { get; set; }
         public bool NestedScrollingEnabled { get; set; } = true;
         public LayoutManager GetLayoutManager() => layoutManager;
         LayoutManager layoutManager;
@@ -46,7 +46,11 @@ namespace AndroidX.RecyclerView.Widget
             Changed();
         }
 
-        public void SetLayoutManager(LayoutManager layout) => layoutManager = layout;
+        public void SetLayoutManager(LayoutManager layout)
+        {
+            layoutManager = layout;
+            layout.RecyclerView = this;
+        }
         public void SetHasFixedSize(bool hasFixedSize) => HasFixedSize = hasFixedSize;
         public void SetItemViewCacheSize(int size) { }
         public void ScrollToPosition(int position) { }
@@ -130,6 +134,9 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract class LayoutManager : Java.Lang.Object
         {
+            internal RecyclerView RecyclerView { get; set; }
+            public int ChildCount => RecyclerView?.ChildCount ?? 0;
+            public int ItemCount => RecyclerView?.GetAdapter()?.ItemCount ?? 0;
         }
 
         readonly List<ItemDecoration> decorations = new List<ItemDecoration>();

@@ -101,7 +101,6 @@ namespace Android.App
         public Intent Intent { get; set; }
         public Window Window => window ?? (window = new Window(this));
         public LayoutInflater LayoutInflater => new LayoutInflater(this);
-        public Application Application => DeviceHost.Application;
         public IWindowManager WindowManager => DeviceHost.WindowManager;
         public bool IsFinishing { get; internal set; }
         public bool IsDestroyed => LifecycleState == State.Destroyed;
@@ -133,6 +132,7 @@ namespace Android.App
         public virtual void OnPictureInPictureModeChanged(bool isInPictureInPictureMode, Configuration newConfig) { }
         public virtual void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
         public virtual bool OnContextItemSelected(IMenuItem item) => false;
+        public virtual bool DispatchPopulateAccessibilityEvent(Android.Views.Accessibility.AccessibilityEvent e) => false;
 
         // The base lifecycle methods mark that a subclass called through to them, as Android requires.
         bool called;
@@ -160,7 +160,7 @@ namespace Android.App
         {
             Run(() => OnCreate(savedInstanceState), "onCreate");
             LifecycleState = State.Created;
-            Application?.ForEachCallback(c => c.OnActivityCreated(this, savedInstanceState));
+            DeviceHost.Application?.ForEachCallback(c => c.OnActivityCreated(this, savedInstanceState));
             OnPostCreate(savedInstanceState);
         }
 
@@ -170,7 +170,7 @@ namespace Android.App
                 OnRestart();
             Run(OnStart, "onStart");
             LifecycleState = State.Started;
-            Application?.ForEachCallback(c => c.OnActivityStarted(this));
+            DeviceHost.Application?.ForEachCallback(c => c.OnActivityStarted(this));
             foreach (var manager in FragmentManagers.ToArray())
                 manager.HostStateChanged();
         }
@@ -179,7 +179,7 @@ namespace Android.App
         {
             Run(OnResume, "onResume");
             LifecycleState = State.Resumed;
-            Application?.ForEachCallback(c => c.OnActivityResumed(this));
+            DeviceHost.Application?.ForEachCallback(c => c.OnActivityResumed(this));
             foreach (var manager in FragmentManagers.ToArray())
                 manager.HostStateChanged();
             OnWindowFocusChanged(true);
@@ -191,7 +191,7 @@ namespace Android.App
                 manager.HostStateChanged(State.Paused);
             Run(OnPause, "onPause");
             LifecycleState = State.Paused;
-            Application?.ForEachCallback(c => c.OnActivityPaused(this));
+            DeviceHost.Application?.ForEachCallback(c => c.OnActivityPaused(this));
         }
 
         internal void PerformStop()
@@ -200,7 +200,7 @@ namespace Android.App
                 manager.HostStateChanged(State.Stopped);
             Run(OnStop, "onStop");
             LifecycleState = State.Stopped;
-            Application?.ForEachCallback(c => c.OnActivityStopped(this));
+            DeviceHost.Application?.ForEachCallback(c => c.OnActivityStopped(this));
         }
 
         internal void PerformDestroy()
@@ -209,7 +209,7 @@ namespace Android.App
                 manager.HostStateChanged(State.Destroyed);
             Run(OnDestroy, "onDestroy");
             LifecycleState = State.Destroyed;
-            Application?.ForEachCallback(c => c.OnActivityDestroyed(this));
+            DeviceHost.Application?.ForEachCallback(c => c.OnActivityDestroyed(this));
         }
 
         internal void PerformUserLeaving() => OnUserLeaveHint();

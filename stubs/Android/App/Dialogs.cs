@@ -138,6 +138,8 @@ namespace Android.App
 
     public class AlertDialog : Dialog
     {
+        public const int ThemeHoloLight = 3;
+
         readonly Dictionary<DialogButtonType, (string Text, EventHandler<DialogClickEventArgs> Handler)> buttons = new Dictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)>();
         readonly Dictionary<DialogButtonType, Button> buttonViews = new Dictionary<DialogButtonType, Button>();
         string[] items;

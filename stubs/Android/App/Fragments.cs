@@ -43,6 +43,7 @@ namespace Android.App
         public bool RetainInstance { get; set; }
         public virtual bool UserVisibleHint { get; set; } = true;
         public Android.Content.Res.Resources Resources => Activity.Resources;
+        public LayoutInflater LayoutInflater => Activity.LayoutInflater;
 
         internal virtual FragmentManager NewChildManager() => new FragmentManager(Activity, this);
 
@@ -352,7 +353,7 @@ namespace Android.App
         public Dialog Dialog => host.Dialog;
         public bool Cancelable { get => host.Cancelable; set => host.Cancelable = value; }
 
-        public void SetStyle(int style, int theme) { }
+        public void SetStyle(DialogFragmentStyle style, int theme) { }
 
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
 

@@ -34,8 +34,6 @@ namespace Android.App
         {
         }
 
-        public Application Application => DeviceHost.Application;
-
         public virtual void OnCreate() { }
         public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
         public virtual void OnDestroy() { }
@@ -143,6 +141,7 @@ namespace Android.App
             }
 
             public Request SetTitle(string title) => this;
+            public void AllowScanningByMediaScanner() { }
             public Request SetDescription(string description) => this;
             public Request SetMimeType(string mimeType) => this;
             public Request SetNotificationVisibility(DownloadVisibility visibility) => this;

@@ -248,6 +248,8 @@ namespace Android.Content
         public Intent SetComponent(ComponentName component) { Component = component; return this; }
         public Intent SetClass(Context packageContext, Type type) { Component = new ComponentName(packageContext, type); return this; }
         public Intent SetPackage(string packageName) { return this; }
+        public Intent SetClassName(string packageName, string className) { Component = new ComponentName(packageName, className); return this; }
+        public ClipData ClipData { get; set; }
 
         public Intent PutExtras(Bundle bundle) { extras.PutAll(bundle); return this; }
         public Intent PutExtras(Intent src) { extras.PutAll(src.extras); return this; }
@@ -325,6 +327,34 @@ namespace Android.Content
 
         ContentResolver()
         {
+        }
+
+        // file:// and the app's own content:// addresses (FileProvider's) are files under the data folder.
+        public System.IO.Stream OpenInputStream(Android.Net.Uri uri)
+        {
+            string path = uri.Scheme == "content" ? System.IO.Path.Combine(DeviceHost.DataFolder, uri.Path.TrimStart('/')) : uri.Path;
+            if (!System.IO.File.Exists(path))
+                throw new Java.IO.FileNotFoundException(uri.ToString());
+            return System.IO.File.OpenRead(path);
+        }
+    }
+
+    public class ClipData : Java.Lang.Object
+    {
+        readonly List<Item> items = new List<Item>();
+
+        public int ItemCount => items.Count;
+        public Item GetItemAt(int index) => items[index];
+        public void AddItem(Item item) => items.Add(item);
+
+        public class Item : Java.Lang.Object
+        {
+            public Item(Android.Net.Uri uri)
+            {
+                Uri = uri;
+            }
+
+            public Android.Net.Uri Uri { get; }
         }
     }
 
@@ -593,6 +623,9 @@ namespace Android.Content.PM
             var component = intent.ResolveActivity(this);
             return component == null ? new List<ResolveInfo>() : new List<ResolveInfo> { new ResolveInfo { Component = component } };
         }
+
+        // Only this app is installed on the device.
+        public Intent GetLaunchIntentForPackage(string packageName) => null;
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {

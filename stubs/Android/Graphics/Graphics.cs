@@ -228,6 +228,15 @@ namespace Android.Graphics.Drawables
 
         public Drawable Mutate() => this;
 
+        public bool IsVisible { get; private set; } = true;
+
+        public bool SetVisible(bool visible, bool restart)
+        {
+            bool changed = IsVisible != visible;
+            IsVisible = visible;
+            return changed;
+        }
+
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new ColorFilter(color, mode);
 
         public void SetBounds(int left, int top, int right, int bottom) { }
@@ -310,6 +319,19 @@ namespace Android.Graphics.Drawables
 
         // The drawable for a view in no particular state.
         public Drawable Current => states.Find(s => s.States.Length == 0).Drawable;
+    }
+
+    public class LayerDrawable : Drawable
+    {
+        readonly Drawable[] layers;
+
+        public LayerDrawable(Drawable[] layers)
+        {
+            this.layers = layers;
+        }
+
+        public int NumberOfLayers => layers.Length;
+        public Drawable GetDrawable(int index) => layers[index];
     }
 
     public class BitmapDrawable : Drawable

@@ -102,6 +102,7 @@ namespace Android.Widget
         public void Start() => player.Start();
         public void Pause() => player.Pause();
         public void Resume() => player.Start();
+        public bool CanPause() => true;
 
         public void StopPlayback()
         {

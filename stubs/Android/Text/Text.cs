@@ -113,6 +113,20 @@ namespace Android.Text
         {
         }
 
+        // The part start..end of the text, with the spans over it.
+        public SpannableStringBuilder(ICharSequence text, int start, int end) : base(text)
+        {
+            Chars.Remove(end, Chars.Length - end).Remove(0, start);
+            for (int i = Spans.Count - 1; i >= 0; i--)
+            {
+                var span = Spans[i];
+                if (span.End < start || span.Start > end)
+                    Spans.RemoveAt(i);
+                else
+                    Spans[i] = (span.What, System.Math.Max(span.Start, start) - start, System.Math.Min(span.End, end) - start, span.Flags);
+            }
+        }
+
         public static SpannableStringBuilder ValueOf(ICharSequence source) => source as SpannableStringBuilder ?? new SpannableStringBuilder(source);
 
         public static SpannableStringBuilder ValueOf(string source) => new SpannableStringBuilder(source);

@@ -11,6 +11,13 @@ using Android.Util;
 
 namespace Android.Views
 {
+    public enum ImportantForAccessibility
+    {
+        Auto = 0,
+        Yes = 1,
+        No = 2,
+    }
+
     public enum ViewStates
     {
         Visible = 0,
@@ -110,10 +117,11 @@ namespace Android.Views
         public int Height => LayoutParameters != null && LayoutParameters.Height > 0 ? LayoutParameters.Height : MeasuredHeight;
         public int MeasuredWidth { get; private set; }
         public int MeasuredHeight { get; private set; }
-        public int Left => 0;
-        public int Top => 0;
-        public int Right => Width;
-        public int Bottom => Height;
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public int Right { get; set; }
+        public int Bottom { get; set; }
+        public ImportantForAccessibility ImportantForAccessibility { get; set; }
 
         public View RootView
         {
@@ -142,6 +150,7 @@ namespace Android.Views
         public ViewTreeObserver ViewTreeObserver => viewTreeObserver ?? (viewTreeObserver = new ViewTreeObserver());
 
         public Android.OS.IBinder WindowToken => new Android.OS.Binder();
+        public Android.OS.IBinder ApplicationWindowToken => WindowToken;
 
         public Android.Content.Res.Resources Resources => Context.Resources;
 
@@ -162,6 +171,21 @@ namespace Android.Views
         public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : Context.Resources.GetDrawable(resid);
 
         public void SetBackgroundDrawable(Drawable background) => Background = background;
+
+        public void SetBackground(Drawable background) => Background = background;
+
+        public void SetScrollContainer(bool isScrollContainer) { }
+
+        public bool CanScrollVertically(int direction) => false;
+
+        // The whole display is visible: there is no on-screen keyboard on this device.
+        public void GetWindowVisibleDisplayFrame(Rect outRect)
+        {
+            outRect.Left = 0;
+            outRect.Top = 0;
+            outRect.Right = DisplayMetrics.Device.WidthPixels;
+            outRect.Bottom = DisplayMetrics.Device.HeightPixels;
+        }
 
         public void SetMinimumHeight(int minHeight) { }
 

@@ -142,8 +142,29 @@ namespace Android.Views
 
         public void GetRealSize(Point outSize) => GetSize(outSize);
 
+        public SurfaceOrientation Rotation => SurfaceOrientation.Rotation0;
         public int Width => DisplayMetrics.Device.WidthPixels;
         public int Height => DisplayMetrics.Device.HeightPixels;
+    }
+
+    public enum SurfaceOrientation
+    {
+        Rotation0 = 0,
+        Rotation90 = 1,
+        Rotation180 = 2,
+        Rotation270 = 3,
+    }
+
+    // The device has no hardware keys: back and menu are on screen.
+    public class ViewConfiguration : Java.Lang.Object
+    {
+        public static ViewConfiguration Get(Context context) => new ViewConfiguration();
+        public bool HasPermanentMenuKey => false;
+    }
+
+    public static class KeyCharacterMap
+    {
+        public static bool DeviceHasKey(Keycode keyCode) => false;
     }
 
     public enum Keycode
@@ -336,6 +357,7 @@ namespace Android.Views.InputMethods
     {
         None = 0,
         Implicit = 1,
+        Forced = 2,
     }
 
     public enum ImeAction
@@ -350,6 +372,7 @@ namespace Android.Views.InputMethods
         public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags) => true;
         public bool ShowSoftInput(View view, ShowSoftInputFlags flags) => true;
         public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) { }
+        public void ToggleSoftInputFromWindow(Android.OS.IBinder windowToken, ShowSoftInputFlags showFlags, HideSoftInputFlags hideFlags) { }
     }
 }
 
@@ -392,6 +415,7 @@ namespace Android.Views.Accessibility
     public class AccessibilityEvent : Java.Lang.Object
     {
         public static AccessibilityEvent Obtain(EventTypes eventType) => new AccessibilityEvent { EventType = eventType };
+        public static AccessibilityEvent Obtain() => new AccessibilityEvent();
 
         public EventTypes EventType { get; set; }
         public string ContentDescription { get; set; }
@@ -403,6 +427,7 @@ namespace Android.Views.Accessibility
     public class AccessibilityManager : Java.Lang.Object
     {
         public bool IsEnabled => false;
+        public bool IsTouchExplorationEnabled => false;
         public void SendAccessibilityEvent(AccessibilityEvent e) { }
     }
 }

@@ -9,6 +9,12 @@ using Android.Views;
 
 namespace Android.Widget
 {
+    public enum AutoSizeTextType
+    {
+        None = 0,
+        Uniform = 1,
+    }
+
     public enum Orientation
     {
         Horizontal = 0,
@@ -221,6 +227,7 @@ namespace Android.Widget
         public int Max { get; set; } = 100;
         public bool Indeterminate { get; set; }
         public Drawable ProgressDrawable { get; set; } = new Drawable();
+        public Android.Content.Res.ColorStateList ProgressTintList { get; set; }
 
         public virtual int Progress
         {
@@ -291,15 +298,19 @@ namespace Android.Widget
     {
         float rating;
 
+        // Its stars drawable has Android's three layers: background, secondary progress, progress.
         public RatingBar(Context context) : base(context)
         {
+            ProgressDrawable = new LayerDrawable(new[] { new Drawable(), new Drawable(), new Drawable() });
         }
 
         public RatingBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+            ProgressDrawable = new LayerDrawable(new[] { new Drawable(), new Drawable(), new Drawable() });
         }
 
         public int NumStars { get; set; } = 5;
+        public float StepSize { get; set; } = 0.5f;
 
         public float Rating
         {

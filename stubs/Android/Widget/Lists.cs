@@ -118,6 +118,12 @@ namespace Android.Widget
         {
         }
 
+        public ArrayAdapter(Context context, int resource, int textViewResourceId) : this(context, resource, textViewResourceId, new List<object>())
+        {
+        }
+
+        public static ArrayAdapter CreateFromResource(Context context, int textArrayResId, int textViewResId) => new ArrayAdapter(context, textViewResId, context.Resources.GetStringArray(textArrayResId));
+
         public ArrayAdapter(Context context, int resource, int textViewResourceId, System.Collections.IList objects)
         {
             Context = context;
@@ -177,6 +183,12 @@ namespace Android.Widget
         {
         }
 
+        public ArrayAdapter(Context context, int resource, int textViewResourceId) : base(context, resource, textViewResourceId)
+        {
+        }
+
+        public void Add(T item) => Add(Java.Lang.Object.FromValue(item));
+
         public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects) : base(context, resource, textViewResourceId, (System.Collections.IList)objects.ToList())
         {
         }
@@ -229,7 +241,8 @@ namespace Android.Widget
 
         public View EmptyView { get; set; }
         public int Count => RawAdapter?.Count ?? 0;
-        public int FirstVisiblePosition => 0;
+        internal int FirstVisible;
+        public int FirstVisiblePosition => FirstVisible;
         public int SelectedItemPosition => selectedPosition;
         public long SelectedItemId => selectedPosition >= 0 && selectedPosition < Count ? RawAdapter.GetItemId(selectedPosition) : long.MinValue;
         public Java.Lang.Object SelectedItem => selectedPosition >= 0 && selectedPosition < Count ? RawAdapter.GetItem(selectedPosition) : null;
@@ -422,6 +435,16 @@ namespace Android.Widget
 
         public void InvalidateViews() => AdapterChanged();
 
+        // The list's state is its scroll position.
+        public Android.OS.IParcelable OnSaveInstanceState()
+        {
+            var state = new Android.OS.Bundle();
+            state.PutInt("position", FirstVisible);
+            return state;
+        }
+
+        public void OnRestoreInstanceState(Android.OS.IParcelable state) => OnScrolled(((Android.OS.Bundle)state).GetInt("position"));
+
         public void SmoothScrollToPosition(int position) => OnScrolled(position);
 
         public void SetSelectionFromTop(int position, int y) => OnScrolled(position);
@@ -430,6 +453,7 @@ namespace Android.Widget
 
         internal void OnScrolled(int firstVisibleItem)
         {
+            FirstVisible = firstVisibleItem;
             int total = Count;
             scrollListener?.OnScroll(this, firstVisibleItem, total - firstVisibleItem, total);
             Scroll?.Invoke(this, new ScrollEventArgs(this, firstVisibleItem, total - firstVisibleItem, total));
@@ -509,6 +533,12 @@ namespace Android.Widget
         public int NumColumns { get; set; }
     }
 
+    public enum SpinnerMode
+    {
+        Dialog = 0,
+        Dropdown = 1,
+    }
+
     public class Spinner : AdapterView<ISpinnerAdapter>
     {
         public Spinner(Context context) : base(context)
@@ -516,6 +546,10 @@ namespace Android.Widget
         }
 
         public Spinner(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public Spinner(Context context, SpinnerMode mode) : base(context)
         {
         }
 

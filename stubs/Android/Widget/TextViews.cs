@@ -100,6 +100,15 @@ namespace Android.Widget
 
         public void Append(string value) => ChangeText(new Java.Lang.String(text.ToString() + value));
 
+        public void Append(ICharSequence value) => ChangeText(new SpannableStringBuilder(text).Append(value));
+
+        public int TotalPaddingTop => PaddingTop;
+
+        // Android's layout pass before drawing; this device draws nothing.
+        public virtual bool OnPreDraw() => true;
+
+        public void SetHint(int resid) => Hint = Context.Resources.GetString(resid);
+
         // Like Android, every setText tells the watchers.
         internal virtual void ChangeText(ICharSequence value)
         {
@@ -172,11 +181,15 @@ namespace Android.Widget
 
         public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
 
-        public enum BufferType
+        public sealed class BufferType : Java.Lang.Object
         {
-            Normal = 0,
-            Spannable = 1,
-            Editable = 2,
+            BufferType()
+            {
+            }
+
+            public static BufferType Normal { get; } = new BufferType();
+            public static BufferType Spannable { get; } = new BufferType();
+            public static BufferType Editable { get; } = new BufferType();
         }
 
         public class EditorActionEventArgs : EventArgs
@@ -217,6 +230,7 @@ namespace Android.Widget
         public int SelectionStart { get; private set; }
         public int SelectionEnd { get; private set; }
         public string Error { get; set; }
+        public bool ShowSoftInputOnFocus { get; set; } = true;
         public IEditable EditableText => new SpannableStringBuilder(TextFormatted);
 
         internal override void ChangeText(ICharSequence value)

@@ -11,6 +11,7 @@ using Android.Net;
 using Android.OS;
 using Android.Runtime;
 using Android.Text;
+using Android.Text.Util;
 using Android.Util;
 using Android.Views;
 using Android.Views.InputMethods;
