@@ -642,7 +642,7 @@ namespace EventApp
                         AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(AppId, "MyUniqueId"), myUniqueId);
                     }
 
-                    await EventApp.HelperClasses.APIClient.getInstance().LogOnConfirmedEmail(Convert.ToString(AppId), myUsername, myUniqueId, myPassword).ContinueWith((t =>
+                    await APIClient.getInstance().LogOnConfirmedEmail(Convert.ToString(AppId), myUsername, myUniqueId, myPassword).ContinueWith((t =>
                     {
                         if (!t.IsFaulted)
                         {

@@ -191,8 +191,12 @@ namespace EventApp.HelperClasses
     // The participant's own profile, from the feed.
     public class ShowProfileHelper : IShowProfileHelper
     {
+        // The profile was opened from the feed (the menu clears it when it opens a screen itself).
+        public static bool isOpeningProfile;
+
         public void OpenProfilePage(Page page)
         {
+            isOpeningProfile = true;
             var activity = CrossCurrentActivity.Current.Activity;
             var intent = new Intent(activity, typeof(ProfileListActivity));
             intent.PutExtra("needbackpress", "true");

@@ -378,7 +378,7 @@ namespace EventApp.HelperClasses
                     ChatHelperDroid.IsChatInitialized = false;
                     ChatHelperDroid.IsChatInitializing = false;
                     SQLClient.DisposeSQLClient(true);
-                    EventApp.Core.HelperClasses.ChatSQLClient.DisposeSQLClient(true);
+                    Core.HelperClasses.ChatSQLClient.DisposeSQLClient(true);
                     if ((int)Build.VERSION.SdkInt > 25)
                     {
                         Intent i = new Intent("com.renledexevent.killpip");
@@ -398,7 +398,7 @@ namespace EventApp.HelperClasses
                 Toast.MakeText(_activity, "base activity screen"+ex.Message, ToastLength.Short).Show();
             }
 
-            if (Utils.IsLauncherApp() && Activities.AppSplachActivity.isSwitchApp)
+            if (Utils.IsLauncherApp() && AppSplachActivity.isSwitchApp)
             {
                 string EvendIdString = await AndroidSecureStorage.GetInstance()
                                                     .GetString(AndroidSecureStorage.
@@ -414,7 +414,7 @@ namespace EventApp.HelperClasses
                     await APIClient.getInstance().GetCurrentInstanceInformation(AuthToken, eventCode, string.Empty);
                     listItems = SQLClient.getInstance().GetItemFromMenuEventList(Convert.ToInt32(EvendIdString));
                 }
-                Activities.AppSplachActivity.isSwitchApp = false;
+                AppSplachActivity.isSwitchApp = false;
             }
         }
 
@@ -1042,7 +1042,7 @@ namespace EventApp.HelperClasses
                 }
 
                 txtIconChatCounter.SetTextColor(Color.White);
-                int count = EventApp.Core.HelperClasses.ChatSQLClient.getInstance().UnreadMessageCount();
+                int count = Core.HelperClasses.ChatSQLClient.getInstance().UnreadMessageCount();
                 txtIconChatCounter.Text = count.ToString();
                 if (applicationInfo.EnableMessaging && listItems.EnableMessaging && count > 0)
                 {
@@ -1060,7 +1060,7 @@ namespace EventApp.HelperClasses
                         {
                             string id = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.
                                                          GetFormattedAppString(AppId, StaticVariables.GlobalEventId)).Result;
-                            count = EventApp.Core.HelperClasses.ChatSQLClient.getInstance().UnreadMessageCount();
+                            count = Core.HelperClasses.ChatSQLClient.getInstance().UnreadMessageCount();
                             txtIconChatCounter.Text = count.ToString();
                             if (listItems == null)
                             {
@@ -1090,9 +1090,9 @@ namespace EventApp.HelperClasses
                 relativeActivityFeed.Click += (sender, e) =>
                 {
                     ShowProfileHelper.isOpeningProfile = false;
-                    if (EventApp.Core.HelperClasses.ChatSQLClient.getInstance() != null)
+                    if (Core.HelperClasses.ChatSQLClient.getInstance() != null)
                     {
-                        EventApp.Core.HelperClasses.ChatSQLClient.DisposeSQLClient(false);
+                        Core.HelperClasses.ChatSQLClient.DisposeSQLClient(false);
                     }
                     Util.NavigateAndroid<RenleDex.Forms.Pages.ActivityFeedPage>(_activity, new RenleDex.Forms.PageModels.ActivityFeedPageModel() { Title = _activity.Resources.GetString(Resource.String.msg_activityfeed_title), OverrideBackButton = false, OverrideRightButton = 2 ,IsPosting =Utils.isActivityFeedPosting});
                    

@@ -708,9 +708,9 @@ namespace EventApp
         private void LinearvirtualmeetingLink_Click(object sender, EventArgs e)
         {
             EventApp.Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackVirtualMeetingClick(ProgramListItem.Id,AuthToken,ProgramListItem.VirtualMeetingType);
-            AndroidX.Fragment.App.DialogFragment progressOverlay = new VirtualMeetingOverlayFragment(globleEventId: GlobleEventId, VodFragment: virtualMeetingfragment,
-                virtualMeetingLink: ProgramListItem.VirtualMeetingLink, meetingType: ProgramListItem.MeetingType, virtualMeetingCode: ProgramListItem.VirtualMeetingCode,
-                virtualMeetingAdminBaseUrl: ProgramListItem.VirtualMeetingAdminBaseUrl, programId: ProgramListItem.Id, privateEventCode: privateEventCode);
+            AndroidX.Fragment.App.DialogFragment progressOverlay = new VirtualMeetingOverlayFragment(GlobleEventId, virtualMeetingfragment,
+                ProgramListItem.VirtualMeetingLink, ProgramListItem.MeetingType, ProgramListItem.VirtualMeetingCode,
+                ProgramListItem.VirtualMeetingAdminBaseUrl, ProgramListItem.Id, privateEventCode);
             progressOverlay.SetStyle(DialogFragment.StyleNormal, Resource.Style.AppTheme);
             FragmentTransaction transaction = ChildFragmentManager.BeginTransaction();
             progressOverlay.Show(transaction, "mydialog");

@@ -64,7 +64,7 @@ namespace EventApp
             string negativeText,
             string body,
             Action<bool> clicked,
-            bool isCancelable)
+            bool isCancelable = false)
         {
             AlertDialog adDialog = null;
             activity.RunOnUiThread(() => {
@@ -109,7 +109,7 @@ namespace EventApp
             string positiveText,
             string body,
             Action<bool> clicked,
-            bool isCancelable)
+            bool isCancelable = false)
         {
             AlertDialog adDialog = null;
             try { 

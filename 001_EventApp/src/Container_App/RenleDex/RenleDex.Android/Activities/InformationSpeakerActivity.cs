@@ -175,7 +175,7 @@ namespace EventApp
                     intent.PutExtra("ActivityType", "FolderNormal");
 
                     int id = textitem.Id;
-                    _ = AnalyticsClient.Instance.TrackInfoView(id, AuthToken);
+                    AnalyticsClient.Instance.TrackInfoView(id, AuthToken);
                     StartActivity(intent);
                 }
                 OverridePendingTransition(Resource.Animation.anim_scale_up, Resource.Animation.anim_scale_down);
