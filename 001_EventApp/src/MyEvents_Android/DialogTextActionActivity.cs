@@ -862,9 +862,9 @@ namespace EventApp
                                 SQLClient.getInstance().IsTextAnswerNotification(listItems.ParentQuestionnaireId, "Answered");
                                 if(GamificationClass.Instance.GetIfGamificationEnabled(GlobleEventId))
                                 {
-                                    GamificationClass.Instance.SavePointsToDB((int)EventApp.Core.Enums.GamificationActionItemsEnum.SurveryResponse, GlobleEventId, listItems.ParentQuestionnaireId.ToString(), true, 1);
+                                    GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerSurvey, GlobleEventId, listItems.ParentQuestionnaireId.ToString(), true, 1);
 
-                                    GamificationClass.Instance.SavePointsToDB((int)EventApp.Core.Enums.GamificationActionItemsEnum.CorrectSurveryResponse, GlobleEventId, listItems.ParentQuestionnaireId.ToString(), true, resp.CorrectQuestionCount);
+                                    GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.QuizCompetition, GlobleEventId, listItems.ParentQuestionnaireId.ToString(), true, resp.CorrectQuestionCount);
 
                                     if(GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
                                     {                                      
@@ -873,7 +873,7 @@ namespace EventApp
                                 }
 
                                 var UserStateManager = new StateManager(new StateManagerParams
-                                (new UserStateLocalDB(), UserStateAPI.url, UserStateAPI.apiKey));
+                                (new UserStateLocalDB(), APIClient.UserStateBaseUrl, APIClient.hashKey));
                                 UserStateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId.ToString()));
 
 

@@ -52,6 +52,7 @@ namespace EventApp
         public static bool isSegmentUpdated = false;
         public static bool IsShowOkDialogOnScannerClose = false;
         public static bool IsComeFromPush = false;
+        public static Android.Content.Context currentContext => Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity;
 
 
         public static Android.Content.PM.ScreenOrientation SetOrientation()

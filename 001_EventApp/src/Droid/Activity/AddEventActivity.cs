@@ -12,6 +12,7 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using RenleDex.LauncherLib;
 using Newtonsoft.Json.Linq;
+using EventApp.CustomAndHud;
 using static EventApp.CustomAndHud.CustomAndHudDialog;
 using EventApp.Core.HelperClasses;
 using EventApp.Core.Model;

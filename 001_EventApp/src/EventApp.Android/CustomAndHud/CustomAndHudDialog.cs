@@ -28,7 +28,7 @@ namespace EventApp.CustomAndHud
 
         public void Show(Context context, string status = null, int progress = -1, MaskType maskType = MaskType.Black,
             TimeSpan? timeout = null, Action clickCallback = null, bool centered = true, Action cancelCallback = null,
-            Action<Dialog> prepareDialogCallback = null, Action<Dialog> dialogShownCallback = null, bool isLoading = true)
+            Action<Dialog> prepareDialogCallback = null, Action<Dialog> dialogShownCallback = null, bool isLoading = true, bool isCancellable = false)
         {
             var activity = context as Activity ?? Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity;
             if (activity == null)
@@ -72,7 +72,7 @@ namespace EventApp.CustomAndHud
 
                         progressDialog = new Dialog(activity);
                         progressDialog.SetContentView(layout);
-                        progressDialog.SetCancelable(cancelCallback != null);
+                        progressDialog.SetCancelable(isCancellable || cancelCallback != null);
                         if (cancelCallback != null)
                             progressDialog.CancelEvent += (sender, e) => cancelCallback();
 

@@ -862,7 +862,7 @@ namespace EventApp
                                 if (ViewResponce.Text == Resources.GetString(Resource.String.PreviousTxt))
                                 {
                                     mRelPrev.ContentDescription = Resources.GetString(Resource.String.PreviousTxtUpper) + " " + Resources.GetString(Resource.String.TabBtn);
-                                    Util.AnnocuneTheEvent(mRelPrev);
+                                    Util.AnnounceTheEvent(mRelPrev);
                                     this.ctx.OnBackPressed();
                                 }
 
@@ -890,7 +890,7 @@ namespace EventApp
 
                             mRelNext.ContentDescription = Resources.GetString(Resource.String.NextCapital) + " " + Resources.GetString(Resource.String.TabBtn);
 
-                            Util.AnnocuneTheEvent(mRelNext);
+                            Util.AnnounceTheEvent(mRelNext);
                             this.ctx.OnBackPressed();
                             break;
 
@@ -906,7 +906,7 @@ namespace EventApp
                                 if (ViewResponce.Text == Resources.GetString(Resource.String.PreviousTxt))
                                 {
                                     mRelPrev.ContentDescription = Resources.GetString(Resource.String.PreviousTxtUpper) + " " + Resources.GetString(Resource.String.TabBtn);
-                                    Util.AnnocuneTheEvent(mRelPrev);
+                                    Util.AnnounceTheEvent(mRelPrev);
                                     this.ctx.OnBackPressed();
                                 }
                             }

@@ -424,7 +424,7 @@ namespace EventApp
                         SQLClient.getInstance().UpdateProgramEvaluatedQuestionStatus(programItemId, eventId);
                         if (GamificationClass.Instance.GetIfGamificationEnabled(GlobleEventId))
                         {
-                            GamificationClass.Instance.SavePointsToDB((int)RuleId.EvaluationAnswer, GlobleEventId, Convert.ToString(programItemId), true);
+                            GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerEvaluationQuestion, GlobleEventId, Convert.ToString(programItemId), true);
                         }
 
                         // If threshold is acheived - Show Reward on app
