@@ -13,7 +13,14 @@ using Xunit;
 
 namespace EventApp.Tests
 {
+    // The app's database and data folder are the process's: these tests run alone, after the parallel ones.
+    [CollectionDefinition("AppDatabase", DisableParallelization = true)]
+    public class AppDatabaseCollection
+    {
+    }
+
     // The event's data as the app stores it: SQLClient on the database that DBFactory makes in the app's data folder.
+    [Collection("AppDatabase")]
     public class DataTests
     {
         const int EventId = 10;
