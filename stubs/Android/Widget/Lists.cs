@@ -356,6 +356,11 @@ namespace Android.Widget
             observer = new Observer(this);
         }
 
+        protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+            observer = new Observer(this);
+        }
+
         public virtual T Adapter
         {
             get => adapter;
@@ -403,9 +408,12 @@ namespace Android.Widget
         {
         }
 
+        protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
         public ChoiceMode ChoiceMode { get; set; }
         public bool FastScrollEnabled { get; set; }
-        public bool VerticalScrollBarEnabled { get; set; }
         public bool SmoothScrollbarEnabled { get; set; }
 
         public event EventHandler<ScrollEventArgs> Scroll;
@@ -475,6 +483,10 @@ namespace Android.Widget
         }
 
         public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs)
+        {
+        }
+
+        protected ListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 
