@@ -862,7 +862,7 @@ namespace EventApp
                                 if (ViewResponce.Text == Resources.GetString(Resource.String.PreviousTxt))
                                 {
                                     mRelPrev.ContentDescription = Resources.GetString(Resource.String.PreviousTxtUpper) + " " + Resources.GetString(Resource.String.TabBtn);
-                                    Util.AnnounceTheEvent(mRelPrev);
+                                    Util.AnnounceTheEvent(mRelPrev.Context, mRelPrev.ContentDescription);
                                     this.ctx.OnBackPressed();
                                 }
 
@@ -890,7 +890,7 @@ namespace EventApp
 
                             mRelNext.ContentDescription = Resources.GetString(Resource.String.NextCapital) + " " + Resources.GetString(Resource.String.TabBtn);
 
-                            Util.AnnounceTheEvent(mRelNext);
+                            Util.AnnounceTheEvent(mRelNext.Context, mRelNext.ContentDescription);
                             this.ctx.OnBackPressed();
                             break;
 
@@ -906,7 +906,7 @@ namespace EventApp
                                 if (ViewResponce.Text == Resources.GetString(Resource.String.PreviousTxt))
                                 {
                                     mRelPrev.ContentDescription = Resources.GetString(Resource.String.PreviousTxtUpper) + " " + Resources.GetString(Resource.String.TabBtn);
-                                    Util.AnnounceTheEvent(mRelPrev);
+                                    Util.AnnounceTheEvent(mRelPrev.Context, mRelPrev.ContentDescription);
                                     this.ctx.OnBackPressed();
                                 }
                             }

@@ -820,7 +820,7 @@ namespace EventApp
                                     txtAnswer.Text = string.Empty;
                                 }
 
-                                var stateManagerParams = new StateManagerParams(new UserStateAPI.UserStateLocalDB(), APIClient.UserStateBaseUrl, APIClient.hashKey);
+                                var stateManagerParams = new StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(), APIClient.UserStateBaseUrl, APIClient.hashKey);
                                 IUserStateManagement stateManger = new StateManager(stateManagerParams);
                                 stateManger.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
                             }

@@ -706,7 +706,7 @@ namespace EventApp
 
                                 if (GamificationClass.Instance.GetIfGamificationEnabled(GlobleEventId))
                                 {
-                                    GamificationClass.Instance.SavePointsToDB((int)GamificationConditions.Dialogues, (int)GlobleEventId, Convert.ToString(NotificationId), true, 1);
+                                    GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerDialogue, (int)GlobleEventId, Convert.ToString(NotificationId), true, 1);
 
                                     if (GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
                                     {
