@@ -8,7 +8,7 @@ using Android.Content.Res;
 
 namespace EventApp
 {
-    public static class DialogHelper
+    public static partial class DialogHelper
     {
         public static TextView tdb, tdb1;
         public static AlertDialog ShowQuestion(
@@ -146,14 +146,5 @@ namespace EventApp
             return adDialog;
         }
 
-        // Opens the question of the survey being answered that has this place in it (previous or next question).
-        public static void NavigateToSurveyDialog(Activity activity, int identityId, bool isBack = false)
-        {
-            var dialogue = System.Linq.Enumerable.FirstOrDefault(Core.HelperClasses.SurveyUtility.surveyList, x => x.IndentityId == identityId);
-            if (dialogue == null)
-                return;
-
-            activity.StartActivity(new HelperClasses.DialogueFactory(activity).GetDialogActivityIntent(dialogue.NotificationType, dialogue.NotificationId.ToString()));
-        }
     }
 }
