@@ -13,14 +13,7 @@ using Xunit;
 
 namespace EventApp.Tests
 {
-    // The app's database and data folder are the process's: these tests run alone, after the parallel ones.
-    [CollectionDefinition("AppDatabase", DisableParallelization = true)]
-    public class AppDatabaseCollection
-    {
-    }
-
     // The event's data as the app stores it: SQLClient on the database that DBFactory makes in the app's data folder.
-    [Collection("AppDatabase")]
     public class DataTests
     {
         const int EventId = 10;
@@ -35,6 +28,35 @@ namespace EventApp.Tests
             before?.Invoke(folder);
             DBFactory.Database().Wait();
             return folder;
+        }
+
+        [Fact]
+        public void ANewSyncUpdatesProgramsAndParticipantsInPlaceAndKeepsTheUsersChoices()
+        {
+            NewDatabase();
+            var api = new APIClient();
+            string programs = @"{ 'DeletedPrograms': [], 'RequestTime': '2030-05-01T08:00:00', 'ProgramItems': [
+                { 'Id': 1001, 'Title': 'TITLE', 'StartDate': '2030-06-10T11:00:00', 'Track': 'Workshops', 'EvaluationQuestionIds': [ 1, 2 ] },
+                { 'Id': 1000, 'Title': 'Opening keynote', 'StartDate': '2030-06-10T09:00:00', 'Track': 'Main stage' } ] }";
+            api.Program(JObject.Parse(programs.Replace("TITLE", "AI workshop")), EventId, string.Empty);
+            SQLClient.getInstance().IsMyProgram(1001, 1, EventId);
+            api.Program(JObject.Parse(programs.Replace("TITLE", "Building with AI")), EventId, string.Empty);
+
+            var stored = SQLClient.getInstance().GetProgramList(EventId);
+            Assert.Equal(new[] { "Opening keynote", "Building with AI" }, stored.Select(p => p.Title));
+            Assert.Equal("1,2", stored[1].EQIDs);
+            Assert.Equal(new[] { 1001 }, SQLClient.getInstance().GetMyProgramList(EventId).Select(p => p.Id));
+
+            var participants = JObject.Parse(@"{ 'DeletedParticipants': [], 'RequestTime': '2030-05-01T08:00:00', 'Participants': [
+                { 'Id': 100, 'FirstName': 'anna', 'LastName': 'berg' }, { 'Id': 101, 'FirstName': 'Ben', 'LastName': 'Okafor' } ] }");
+            api.Patrticipants(participants, EventId);
+            var anna = SQLClient.getInstance().GetItemFromParticipantList(100, EventId);
+            anna.IsFavorite = true;
+            SQLClient.getInstance().InsertOrReplaceParticipants(anna);
+            api.Patrticipants(participants, EventId);
+
+            Assert.Equal(new[] { "Anna", "Ben" }, SQLClient.getInstance().GetParticipants(EventId).Select(p => p.FirstName).OrderBy(n => n));
+            Assert.Equal(new[] { 100 }, SQLClient.getInstance().GetParticipants(EventId, true).Select(p => p.ParticipantId));
         }
 
         [Fact]
