@@ -50,12 +50,6 @@ namespace AndroidX.Fragment.App
         public new FragmentActivity Activity => base.Activity as FragmentActivity;
         public new FragmentManager FragmentManager => (FragmentManager)base.FragmentManager;
         public new FragmentManager ChildFragmentManager => (FragmentManager)base.ChildFragmentManager;
-        public FragmentManager ParentFragmentManager => FragmentManager;
-
-        public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException("Fragment " + GetType().Name + " not attached to an activity.");
-
-        public Android.Content.Context RequireContext() => RequireActivity();
-
         internal override Android.App.FragmentManager NewChildManager() => new FragmentManager(base.Activity, this);
     }
 
@@ -68,8 +62,6 @@ namespace AndroidX.Fragment.App
         public override FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
         public new Fragment FindFragmentByTag(string tag) => base.FindFragmentByTag(tag) as Fragment;
-
-        public new Fragment FindFragmentById(int id) => base.FindFragmentById(id) as Fragment;
     }
 
     public class FragmentTransaction : Android.App.FragmentTransaction
@@ -88,9 +80,6 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction Show(Fragment fragment) => Op(OpKind.Show, fragment, 0, null);
         public FragmentTransaction Replace(int containerViewId, Fragment fragment) => (FragmentTransaction)base.Replace(containerViewId, fragment, null);
         public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) => (FragmentTransaction)base.Replace(containerViewId, fragment, tag);
-        public new FragmentTransaction AddToBackStack(string name) => (FragmentTransaction)base.AddToBackStack(name);
-        public new FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
-        public new FragmentTransaction SetTransition(int transit) => this;
     }
 
     public class DialogFragment : Fragment, Android.Content.IDialogInterfaceOnDismissListener, Android.Content.IDialogInterfaceOnCancelListener
@@ -109,7 +98,6 @@ namespace AndroidX.Fragment.App
         }
 
         public Dialog Dialog => host.Dialog;
-        public bool Cancelable { get => host.Cancelable; set => host.Cancelable = value; }
 
         public void SetStyle(int style, int theme) { }
 
@@ -124,8 +112,6 @@ namespace AndroidX.Fragment.App
         public int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
 
         public void Dismiss() => host.Dismiss();
-
-        public void DismissAllowingStateLoss() => host.Dismiss();
 
         internal override void AttachedView(View view) => host.Attach(view, () => OnCreateDialog(null));
 
@@ -144,8 +130,6 @@ namespace AndroidX.AppCompat.App
         protected AppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
-
-        public bool SupportRequestWindowFeature(int featureId) => true;
     }
 
     public class AppCompatDialogFragment : AndroidX.Fragment.App.DialogFragment

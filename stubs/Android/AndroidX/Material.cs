@@ -1,5 +1,5 @@
-// Stand-in for Google's Material library, Google.Android.Material (not served by NuGet here): the app bar, the bottom
-// sheet dialog (a dialog on this device) and tabs that follow a ViewPager (each tab a clickable TextView).
+// Stand-in for Google's Material library, Google.Android.Material (not served by NuGet here): the app bar and the bottom
+// sheet dialog (a dialog on this device).
 using System;
 using Android.Content;
 using Android.OS;
@@ -18,8 +18,6 @@ namespace Google.Android.Material.AppBar
         public AppBarLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public void SetExpanded(bool expanded) { }
     }
 }
 
@@ -39,35 +37,5 @@ namespace Google.Android.Material.BottomSheet
     public class BottomSheetDialogFragment : AndroidX.AppCompat.App.AppCompatDialogFragment
     {
         public override global::Android.App.Dialog OnCreateDialog(Bundle savedInstanceState) => new BottomSheetDialog(Activity);
-    }
-}
-
-namespace Google.Android.Material.Tabs
-{
-    public class TabLayout : LinearLayout
-    {
-        AndroidX.ViewPager.Widget.ViewPager pager;
-
-        public TabLayout(Context context) : base(context)
-        {
-        }
-
-        public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager)
-        {
-            pager = viewPager;
-            RemoveAllViews();
-            var adapter = viewPager?.Adapter;
-            for (int i = 0; adapter != null && i < adapter.Count; i++)
-            {
-                int position = i;
-                var tab = new TextView(Context) { Text = adapter.GetPageTitle(i), Clickable = true };
-                tab.Click += (s, e) => pager.CurrentItem = position;
-                AddView(tab);
-            }
-        }
     }
 }

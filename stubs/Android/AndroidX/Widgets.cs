@@ -33,7 +33,6 @@ namespace AndroidX.RecyclerView.Widget
 
         public bool HasFixedSize { get; set; }
         public bool NestedScrollingEnabled { get; set; } = true;
-        public LayoutManager GetLayoutManager() => layoutManager;
         LayoutManager layoutManager;
 
         public Adapter GetAdapter() => adapter;
@@ -51,10 +50,8 @@ namespace AndroidX.RecyclerView.Widget
             layoutManager = layout;
             layout.RecyclerView = this;
         }
-        public void SetHasFixedSize(bool hasFixedSize) => HasFixedSize = hasFixedSize;
         public void SetItemViewCacheSize(int size) { }
         public void ScrollToPosition(int position) { }
-        public void SmoothScrollToPosition(int position) { }
 
         internal void Changed() => dirty = true;
 
@@ -71,7 +68,8 @@ namespace AndroidX.RecyclerView.Widget
             for (int position = 0; position < adapter.ItemCount; position++)
             {
                 var holder = adapter.OnCreateViewHolder(this, adapter.GetItemViewType(position));
-                holder.AdapterPosition = holder.LayoutPosition = position;
+
+                holder.AdapterPosition = position;
                 holder.ItemViewType = adapter.GetItemViewType(position);
                 adapter.OnBindViewHolder(holder, position);
                 Holders.Add(holder);
@@ -112,11 +110,7 @@ namespace AndroidX.RecyclerView.Widget
             }
 
             public void NotifyDataSetChanged() => Changed();
-            public void NotifyItemChanged(int position) => Changed();
-            public void NotifyItemInserted(int position) => Changed();
-            public void NotifyItemRemoved(int position) => Changed();
             public void NotifyItemMoved(int fromPosition, int toPosition) => Changed();
-            public void NotifyItemRangeChanged(int positionStart, int itemCount) => Changed();
         }
 
         public abstract class ViewHolder : Java.Lang.Object
@@ -128,7 +122,6 @@ namespace AndroidX.RecyclerView.Widget
 
             public View ItemView { get; }
             public int AdapterPosition { get; internal set; } = -1;
-            public int LayoutPosition { get; internal set; } = -1;
             public int ItemViewType { get; internal set; }
         }
 
@@ -145,7 +138,6 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract class ItemDecoration : Java.Lang.Object
         {
-            public virtual void OnDraw(Android.Graphics.Canvas c, RecyclerView parent, State state) { }
             public virtual void OnDrawOver(Android.Graphics.Canvas c, RecyclerView parent, State state) { }
         }
 
@@ -497,8 +489,6 @@ namespace AndroidX.CardView.Widget
         {
         }
 
-        public float Radius { get; set; }
-        public void SetCardBackgroundColor(Android.Graphics.Color color) => SetBackgroundColor(color);
     }
 }
 
@@ -549,7 +539,6 @@ namespace AndroidX.Core.Widget
 
     public static class TextViewCompat
     {
-        public const int AutoSizeTextTypeNone = 0;
         public const int AutoSizeTextTypeUniform = 1;
 
         public static void SetAutoSizeTextTypeWithDefaults(TextView textView, int autoSizeTextType) { }

@@ -103,12 +103,9 @@ namespace Android.App
         public LayoutInflater LayoutInflater => new LayoutInflater(this);
         public IWindowManager WindowManager => DeviceHost.WindowManager;
         public bool IsFinishing { get; internal set; }
-        public bool IsDestroyed => LifecycleState == State.Destroyed;
         public string Title { get; set; }
         public ScreenOrientation RequestedOrientation { get; set; }
         public bool IsInPictureInPictureMode { get; private set; }
-        public ComponentName CallingActivity => ResultTo == null ? null : new ComponentName(this, ResultTo.GetType());
-        public View CurrentFocus { get; internal set; }
 
         public FragmentManager FragmentManager => fragmentManager ?? (fragmentManager = new FragmentManager(this));
 
@@ -128,7 +125,6 @@ namespace Android.App
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
         public virtual bool OnKeyUp([GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
-        public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
         public virtual void OnPictureInPictureModeChanged(bool isInPictureInPictureMode, Configuration newConfig) { }
         public virtual void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
         public virtual bool OnContextItemSelected(IMenuItem item) => false;
@@ -227,8 +223,6 @@ namespace Android.App
 
         public virtual void SetContentView(View view, ViewGroup.LayoutParams @params) => Window.SetContentView(view, @params);
 
-        public void AddContentView(View view, ViewGroup.LayoutParams @params) => Window.Content.AddView(view, @params);
-
         public virtual View FindViewById(int id) => Window.FindViewById(id);
 
         public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
@@ -248,10 +242,6 @@ namespace Android.App
         public virtual void Finish() => DeviceHost.Finish(this);
 
         public void FinishAffinity() => DeviceHost.FinishAll();
-
-        public bool MoveTaskToBack(bool nonRoot) => true;
-
-        public void Recreate() => DeviceHost.Recreate(this);
 
         public void RunOnUiThread(Action action)
         {
@@ -319,11 +309,6 @@ namespace Android.Util
     {
         public Rational(int numerator, int denominator)
         {
-            Numerator = numerator;
-            Denominator = denominator;
         }
-
-        public int Numerator { get; }
-        public int Denominator { get; }
     }
 }

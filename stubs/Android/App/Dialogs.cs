@@ -36,9 +36,7 @@ namespace Android.App
         internal bool Cancelable { get; private set; } = true;
         internal bool Dismissed { get; private set; }
 
-        public event EventHandler DismissEvent;
         public event EventHandler CancelEvent;
-        public event EventHandler ShowEvent;
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
@@ -86,7 +84,6 @@ namespace Android.App
             Dismissed = false;
             OnStart();
             DeviceHost.ShowDialog(this);
-            ShowEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public virtual void Hide()
@@ -104,7 +101,6 @@ namespace Android.App
             DeviceHost.HideDialog(this);
             OnStop();
             dismissListener?.OnDismiss(this);
-            DismissEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public void Cancel()
@@ -141,7 +137,6 @@ namespace Android.App
         public const int ThemeHoloLight = 3;
 
         readonly Dictionary<DialogButtonType, (string Text, EventHandler<DialogClickEventArgs> Handler)> buttons = new Dictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)>();
-        readonly Dictionary<DialogButtonType, Button> buttonViews = new Dictionary<DialogButtonType, Button>();
         string[] items;
         EventHandler<DialogClickEventArgs> itemsHandler;
         View view;
@@ -169,8 +164,6 @@ namespace Android.App
             this.items = items;
             itemsHandler = handler;
         }
-
-        public Button GetButton(int whichButton) => buttonViews.TryGetValue((DialogButtonType)whichButton, out var button) ? button : null;
 
         // The alert's content as views: title, message, the caller's view, items, then the buttons.
         protected override void OnCreate(Bundle savedInstanceState)
@@ -203,7 +196,6 @@ namespace Android.App
                     entry.Handler?.Invoke(this, new DialogClickEventArgs((int)type));
                     Dismiss();
                 };
-                buttonViews[type] = button;
                 content.AddView(button);
             }
             SetContentView(content);
@@ -233,7 +225,6 @@ namespace Android.App
             public Builder SetView(View view) { dialog.SetView(view); return this; }
             public Builder SetView(int layoutResId) { dialog.SetView(LayoutInflater.From(Context).Inflate(layoutResId, null)); return this; }
             public Builder SetCancelable(bool cancelable) { dialog.SetCancelable(cancelable); return this; }
-            public Builder SetIcon(int iconId) => this;
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton((int)DialogButtonType.Positive, text, handler); return this; }
             public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(Context.Resources.GetString(textId), handler);
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton((int)DialogButtonType.Negative, text, handler); return this; }

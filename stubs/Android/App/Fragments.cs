@@ -39,7 +39,6 @@ namespace Android.App
         public int Id => ContainerId;
         public bool IsAdded => Manager != null;
         public bool IsVisible => IsAdded && View != null && View.Parent != null && View.Visibility == ViewStates.Visible;
-        public bool IsHidden { get; internal set; }
         public bool RetainInstance { get; set; }
         public virtual bool UserVisibleHint { get; set; } = true;
         public Android.Content.Res.Resources Resources => Activity.Resources;
@@ -64,20 +63,16 @@ namespace Android.App
         public virtual void OnAttach(Activity activity) { }
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
         public virtual void OnActivityCreated(Bundle savedInstanceState) { }
         public virtual void OnViewStateRestored(Bundle savedInstanceState) { }
         public virtual void OnStart() { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
         public virtual void OnStop() { }
-        public virtual void OnDestroyView() { }
         public virtual void OnDestroy() { }
-        public virtual void OnDetach() { }
         public virtual void OnSaveInstanceState(Bundle outState) { }
         public virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
-        public virtual void SetMenuVisibility(bool menuVisible) { }
 
         // Brings the fragment up to its host's state (created, started, resumed), or down to it.
         internal void MoveToState(Activity.State target)
@@ -91,7 +86,6 @@ namespace Android.App
                 {
                     if (Container != null)
                         Container.AddView(View);
-                    OnViewCreated(View, null);
                 }
                 OnActivityCreated(null);
                 OnViewStateRestored(null);
@@ -125,13 +119,11 @@ namespace Android.App
                 }
                 if (target == Activity.State.Destroyed && State != Activity.State.Initialized && State != Activity.State.Destroyed)
                 {
-                    OnDestroyView();
                     if (View != null && View.Parent is ViewGroup parent)
                         parent.RemoveView(View);
                     DetachedView();
                     View = null;
                     OnDestroy();
-                    OnDetach();
                     State = Activity.State.Destroyed;
                 }
             }
@@ -186,11 +178,8 @@ namespace Android.App
             return this;
         }
 
-        public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
-        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
-        public FragmentTransaction SetTransition(int transit) => this;
 
-        // Like Android, a commit runs on the main loop after the current work; CommitNow runs it at once.
+        // Like Android, a commit runs on the main loop after the current work.
         public int Commit()
         {
             CheckCommitted();
@@ -198,13 +187,6 @@ namespace Android.App
             return 0;
         }
 
-        public int CommitAllowingStateLoss() => Commit();
-
-        public void CommitNow()
-        {
-            CheckCommitted();
-            manager.Execute(this);
-        }
 
         void CheckCommitted()
         {
@@ -230,21 +212,10 @@ namespace Android.App
         internal Activity Activity { get; }
 
         public IList<Fragment> Fragments => Added.ToList();
-        public int BackStackEntryCount => backStack.Count;
 
         public virtual FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
         public Fragment FindFragmentByTag(string tag) => Added.LastOrDefault(f => f.Tag == tag);
-
-        public Fragment FindFragmentById(int id) => Added.LastOrDefault(f => f.ContainerId == id);
-
-        public void PopBackStack() => Android.OS.Looper.MainLooper.Post(() => PopBackStackImmediate());
-
-        public bool ExecutePendingTransactions()
-        {
-            Android.OS.Looper.MainLooper.RunDue();
-            return true;
-        }
 
         public bool PopBackStackImmediate()
         {
@@ -314,7 +285,6 @@ namespace Android.App
 
         void SetHidden(Fragment fragment, bool hidden)
         {
-            fragment.IsHidden = hidden;
             if (fragment.View != null)
                 fragment.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
         }
@@ -351,7 +321,6 @@ namespace Android.App
         }
 
         public Dialog Dialog => host.Dialog;
-        public bool Cancelable { get => host.Cancelable; set => host.Cancelable = value; }
 
         public void SetStyle(DialogFragmentStyle style, int theme) { }
 
@@ -366,8 +335,6 @@ namespace Android.App
         public int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
 
         public void Dismiss() => host.Dismiss();
-
-        public void DismissAllowingStateLoss() => host.Dismiss();
 
         internal override void AttachedView(View view) => host.Attach(view, () => OnCreateDialog(null));
 

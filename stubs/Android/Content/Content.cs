@@ -24,7 +24,6 @@ namespace Android.Content
         public const string AppOpsService = "appops";
         public const string NotificationService = "notification";
         public const string AlarmService = "alarm";
-        public const string ClipboardService = "clipboard";
 
         protected Context()
         {
@@ -42,7 +41,6 @@ namespace Android.Content
         public virtual PackageManager PackageManager => PackageManager.Instance;
         public virtual ContentResolver ContentResolver => ContentResolver.Instance;
         public virtual AssetManager Assets => AssetManager.Instance;
-        public virtual Java.IO.File FilesDir => DeviceHost.DataFolderFile("files");
         public virtual Java.IO.File CacheDir => DeviceHost.DataFolderFile("cache");
         public virtual Java.IO.File GetExternalFilesDir(string type) => DeviceHost.DataFolderFile(type == null ? "sdcard/Android/data/files" : "sdcard/Android/data/files/" + type);
 
@@ -245,9 +243,7 @@ namespace Android.Content
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent AddCategory(string category) { categories.Add(category); return this; }
-        public Intent SetComponent(ComponentName component) { Component = component; return this; }
         public Intent SetClass(Context packageContext, Type type) { Component = new ComponentName(packageContext, type); return this; }
-        public Intent SetPackage(string packageName) { return this; }
         public Intent SetClassName(string packageName, string className) { Component = new ComponentName(packageName, className); return this; }
         public ClipData ClipData { get; set; }
 
@@ -266,9 +262,7 @@ namespace Android.Content
         public string GetStringExtra(string name) => extras.Get<string>(name, null);
         public bool GetBooleanExtra(string name, bool defaultValue) => extras.Get(name, defaultValue);
         public int GetIntExtra(string name, int defaultValue) => extras.Get(name, defaultValue);
-        public long GetLongExtra(string name, long defaultValue) => extras.Get(name, defaultValue);
         public double GetDoubleExtra(string name, double defaultValue) => extras.Get(name, defaultValue);
-        public string[] GetStringArrayExtra(string name) => extras.Get<string[]>(name, null);
 
         public ComponentName ResolveActivity(PackageManager packageManager) => Component ?? (Action != null ? new ComponentName("android", Action) : null);
 
@@ -300,8 +294,6 @@ namespace Android.Content
         {
             actions.Add(action);
         }
-
-        public void AddAction(string action) => actions.Add(action);
 
         public bool HasAction(string action) => actions.Contains(action);
     }
@@ -345,7 +337,6 @@ namespace Android.Content
 
         public int ItemCount => items.Count;
         public Item GetItemAt(int index) => items[index];
-        public void AddItem(Item item) => items.Add(item);
 
         public class Item : Java.Lang.Object
         {
@@ -365,7 +356,6 @@ namespace Android.Content
         int GetInt(string key, int defValue);
         long GetLong(string key, long defValue);
         bool GetBoolean(string key, bool defValue);
-        float GetFloat(string key, float defValue);
         bool Contains(string key);
         IDictionary<string, object> All { get; }
     }
@@ -374,9 +364,7 @@ namespace Android.Content
     {
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor PutLong(string key, long value);
         ISharedPreferencesEditor PutBoolean(string key, bool value);
-        ISharedPreferencesEditor PutFloat(string key, float value);
         ISharedPreferencesEditor Remove(string key);
         ISharedPreferencesEditor Clear();
         bool Commit();
@@ -431,7 +419,6 @@ namespace Android.Content
         public int GetInt(string key, int defValue) => Get(key, defValue);
         public long GetLong(string key, long defValue) => Get(key, defValue);
         public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
-        public float GetFloat(string key, float defValue) => Get(key, defValue);
 
         public bool Contains(string key)
         {
@@ -498,9 +485,7 @@ namespace Android.Content
 
             public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
             public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
-            public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
             public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
-            public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
             public ISharedPreferencesEditor Remove(string key) => Put(key, null);
 
             public ISharedPreferencesEditor Clear()
@@ -594,16 +579,12 @@ namespace Android.Content.PM
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string VersionName { get; internal set; }
         public int VersionCode { get; internal set; }
-        public string PackageName { get; internal set; }
     }
 
     [Flags]
     public enum PackageInfoFlags
     {
-        Activities = 1,
-        MetaData = 128,
         MatchDefaultOnly = 65536,
     }
 
@@ -630,7 +611,7 @@ namespace Android.Content.PM
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
             var version = DeviceHost.AppVersion;
-            return new PackageInfo { PackageName = packageName, VersionName = version.ToString(), VersionCode = version.Major * 10000 + version.Minor * 100 + Math.Max(version.Build, 0) };
+            return new PackageInfo { VersionCode = version.Major * 10000 + version.Minor * 100 + Math.Max(version.Build, 0) };
         }
     }
 }

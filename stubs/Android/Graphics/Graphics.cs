@@ -89,7 +89,6 @@ namespace Android.Graphics
         public TypefaceStyle Style { get; }
 
         public static Typeface Default => new Typeface("sans-serif", TypefaceStyle.Normal);
-        public static Typeface DefaultBold => new Typeface("sans-serif", TypefaceStyle.Bold);
 
         public static Typeface CreateFromAsset(AssetManager mgr, string path) => new Typeface(path, TypefaceStyle.Normal);
 
@@ -165,8 +164,6 @@ namespace Android.Graphics
         public Canvas(Bitmap bitmap)
         {
         }
-
-        public void DrawColor(Color color) { }
     }
 
     public class Bitmap : Java.Lang.Object
@@ -190,8 +187,6 @@ namespace Android.Graphics
             await stream.WriteAsync(Data, 0, Data.Length);
             return true;
         }
-
-        public void Recycle() { }
 
         public enum CompressFormat
         {
@@ -224,7 +219,6 @@ namespace Android.Graphics.Drawables
         // The drawable resource it was made from, if any.
         public int ResourceId { get; internal set; }
         public int Alpha { get; set; } = 255;
-        public ColorFilter ColorFilter { get; private set; }
 
         public Drawable Mutate() => this;
 
@@ -237,22 +231,11 @@ namespace Android.Graphics.Drawables
             return changed;
         }
 
-        public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new ColorFilter(color, mode);
+        public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
 
         public void SetBounds(int left, int top, int right, int bottom) { }
         public virtual int IntrinsicHeight => -1;
-        public virtual int IntrinsicWidth => -1;
         public virtual void Draw(Canvas canvas) { }
-    }
-
-    public class ColorFilter : Java.Lang.Object
-    {
-        internal ColorFilter(Color color, PorterDuff.Mode mode)
-        {
-            Color = color;
-        }
-
-        public Color Color { get; }
     }
 
     public class ColorDrawable : Drawable
@@ -288,21 +271,13 @@ namespace Android.Graphics.Drawables
 
         public int[] Colors { get; private set; }
         public Color Color { get; private set; }
-        public ShapeType Shape { get; private set; }
         public float CornerRadius { get; private set; }
-        public int StrokeWidth { get; private set; }
-        public Color StrokeColor { get; private set; }
 
         public void SetColor(int argb) => Color = new Color(argb);
-        public void SetShape(ShapeType shape) => Shape = shape;
+        public void SetShape(ShapeType shape) { }
         public void SetCornerRadius(float radius) => CornerRadius = radius;
-        public void SetCornerRadii(float[] radii) => CornerRadius = radii.Length > 0 ? radii[0] : 0;
 
-        public void SetStroke(int width, Color color)
-        {
-            StrokeWidth = width;
-            StrokeColor = color;
-        }
+        public void SetStroke(int width, Color color) { }
 
         public enum Orientation
         {
@@ -330,7 +305,6 @@ namespace Android.Graphics.Drawables
             this.layers = layers;
         }
 
-        public int NumberOfLayers => layers.Length;
         public Drawable GetDrawable(int index) => layers[index];
     }
 

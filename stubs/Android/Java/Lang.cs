@@ -89,7 +89,6 @@ namespace Java.Lang
     public interface ICharSequence : IJavaObject, System.Collections.Generic.IEnumerable<char>
     {
         int Length();
-        char CharAt(int index);
         string ToString();
     }
 
@@ -103,7 +102,6 @@ namespace Java.Lang
         }
 
         public int Length() => value.Length;
-        public char CharAt(int index) => value[index];
         public override string ToString() => value;
         public override bool Equals(object obj) => obj is String s ? s.value == value : obj is string t && t == value;
         public override int GetHashCode() => value.GetHashCode();
@@ -115,7 +113,6 @@ namespace Java.Lang
     {
         public Integer(int value) { Value = value; }
         public int Value { get; }
-        public int IntValue() => Value;
         public override string ToString() => Value.ToString();
         public override bool Equals(object obj) => obj is Integer i && i.Value == Value;
         public override int GetHashCode() => Value;
@@ -126,7 +123,6 @@ namespace Java.Lang
     {
         public Long(long value) { Value = value; }
         public long Value { get; }
-        public long LongValue() => Value;
         public override string ToString() => Value.ToString();
         public override bool Equals(object obj) => obj is Long l && l.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
@@ -136,7 +132,6 @@ namespace Java.Lang
     {
         public Boolean(bool value) { Value = value; }
         public bool Value { get; }
-        public bool BooleanValue() => Value;
         public override string ToString() => Value ? "true" : "false";
         public override bool Equals(object obj) => obj is Boolean b && b.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
@@ -170,8 +165,6 @@ namespace Java.Lang
             return new Reflect.Method(method);
         }
 
-        public Reflect.Method GetDeclaredMethod(string name, params Class[] parameterTypes) => GetMethod(name, parameterTypes);
-
         public Reflect.Field GetDeclaredField(string name)
         {
             var field = Type.GetField(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static);
@@ -189,8 +182,6 @@ namespace Java.Lang
         public Throwable() { }
         public Throwable(string message) : base(message) { }
         public Throwable(string message, System.Exception inner) : base(message, inner) { }
-        public void PrintStackTrace() => Console.Error.WriteLine(ToString());
-        public string LocalizedMessage => Message;
     }
 
     public class Exception : Throwable

@@ -13,13 +13,11 @@ namespace Android.Media
         public bool IsPlaying { get; internal set; }
         public int VideoWidth { get; internal set; } = 1280;
         public int VideoHeight { get; internal set; } = 720;
-        public bool Looping { get; set; }
 
         public void Start() => IsPlaying = true;
         public void Pause() => IsPlaying = false;
         public void Stop() => IsPlaying = false;
         public void Release() => IsPlaying = false;
-        public void SetVolume(float leftVolume, float rightVolume) { }
 
         public interface IOnPreparedListener : Java.Lang.IJavaObject
         {
@@ -80,7 +78,6 @@ namespace Android.Widget
         public bool IsPlaying => player.IsPlaying;
 
         public event EventHandler Prepared;
-        public event EventHandler Completion;
 
         public void SetOnPreparedListener(Android.Media.MediaPlayer.IOnPreparedListener listener) => preparedListener = listener;
         public void SetOnCompletionListener(Android.Media.MediaPlayer.IOnCompletionListener listener) => completionListener = listener;
@@ -97,8 +94,6 @@ namespace Android.Widget
             });
         }
 
-        public void SetVideoPath(string path) => SetVideoURI(Android.Net.Uri.Parse(path));
-
         public void Start() => player.Start();
         public void Pause() => player.Pause();
         public void Resume() => player.Start();
@@ -108,7 +103,6 @@ namespace Android.Widget
         {
             player.Stop();
             completionListener?.OnCompletion(player);
-            Completion?.Invoke(player, EventArgs.Empty);
         }
     }
 
@@ -182,10 +176,7 @@ namespace Android.Graphics.Pdf
             var text = System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(input.Path));
             if (!text.StartsWith("%PDF"))
                 throw new Java.IO.IOException("file not in PDF format or corrupted");
-            PageCount = Math.Max(1, System.Text.RegularExpressions.Regex.Matches(text, @"/Type\s*/Page\b").Count);
         }
-
-        public int PageCount { get; }
 
         public Page OpenPage(int index) => new Page();
 
@@ -225,38 +216,21 @@ namespace AndroidX.AppCompat.Widget
         public string Query => query;
 
         public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
-        public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
 
         public void SetQuery(string text, bool submit)
         {
             query = text ?? "";
             QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false, query));
-            if (submit)
-                QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(false, query));
         }
 
         public class QueryTextChangeEventArgs : EventArgs
         {
             public QueryTextChangeEventArgs(bool handled, string newText)
             {
-                Handled = handled;
                 NewText = newText;
             }
 
-            public bool Handled { get; set; }
             public string NewText { get; }
-        }
-
-        public class QueryTextSubmitEventArgs : EventArgs
-        {
-            public QueryTextSubmitEventArgs(bool handled, string query)
-            {
-                Handled = handled;
-                Query = query;
-            }
-
-            public bool Handled { get; set; }
-            public string Query { get; }
         }
 
         public class SearchAutoComplete : Android.Widget.EditText

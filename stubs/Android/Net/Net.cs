@@ -45,17 +45,9 @@ namespace Android.Net
         public override int GetHashCode() => text.GetHashCode();
     }
 
-    public enum ConnectivityType
-    {
-        Mobile = 0,
-        Wifi = 1,
-    }
-
     public class NetworkInfo : Java.Lang.Object
     {
         public bool IsConnected => DeviceHost.NetworkConnected;
-        public bool IsAvailable => DeviceHost.NetworkConnected;
-        public ConnectivityType Type => ConnectivityType.Wifi;
     }
 
     public class ConnectivityManager : Java.Lang.Object

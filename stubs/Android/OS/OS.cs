@@ -32,7 +32,6 @@ namespace Android.OS
 
         public bool ContainsKey(string key) => Values.ContainsKey(key);
         public void Remove(string key) => Values.Remove(key);
-        public ICollection<string> KeySet() => Values.Keys;
         public bool IsEmpty => Values.Count == 0;
         public int Size() => Values.Count;
         public Java.Lang.Object Get(string key) => Java.Lang.Object.FromValue(Get<object>(key, null));
@@ -46,12 +45,8 @@ namespace Android.OS
 
         public void PutString(string key, string value) => Put(key, value);
         public void PutInt(string key, int value) => Put(key, value);
-        public void PutLong(string key, long value) => Put(key, value);
         public void PutBoolean(string key, bool value) => Put(key, value);
         public void PutDouble(string key, double value) => Put(key, value);
-        public void PutFloat(string key, float value) => Put(key, value);
-        public void PutStringArray(string key, string[] value) => Put(key, value);
-        public void PutParcelable(string key, IParcelable value) => Put(key, value);
 
         public string GetString(string key) => Get<string>(key, null);
         public string GetString(string key, string defaultValue) => Get(key, defaultValue);
@@ -63,9 +58,7 @@ namespace Android.OS
         public bool GetBoolean(string key, bool defaultValue) => Get(key, defaultValue);
         public double GetDouble(string key) => Get(key, 0d);
         public double GetDouble(string key, double defaultValue) => Get(key, defaultValue);
-        public float GetFloat(string key) => Get(key, 0f);
         public string[] GetStringArray(string key) => Get<string[]>(key, null);
-        public IParcelable GetParcelable(string key) => Get<IParcelable>(key, null);
     }
 
     public interface IParcelable : Java.Lang.IJavaObject
@@ -95,7 +88,6 @@ namespace Android.OS
 
     public static class Build
     {
-        public static string Manufacturer => "EventApp";
         public static string Model => "Device";
 
         public static class VERSION
@@ -119,7 +111,6 @@ namespace Android.OS
     public static class Process
     {
         public static int MyUid() => 10001;
-        public static int MyPid() => System.Environment.ProcessId;
     }
 
     public static class SystemClock
@@ -127,7 +118,6 @@ namespace Android.OS
         static readonly Stopwatch clock = Stopwatch.StartNew();
 
         public static long UptimeMillis() => clock.ElapsedMilliseconds;
-        public static long ElapsedRealtime() => clock.ElapsedMilliseconds;
     }
 
     // The main loop: one queue of due actions, posted from any thread, run by the thread that pumps it.
@@ -286,11 +276,6 @@ namespace Android.OS
         {
             looper.Post(action, delayMillis, this);
             return true;
-        }
-
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token)
-        {
-            looper.Remove(this);
         }
     }
 

@@ -217,22 +217,17 @@ namespace Android.Runtime
             return false;
         }
 
-        // A long press: a view registered for a context menu opens it, a list row makes an item long click.
+        // A long press opens the context menu of the view (or of the list whose row it is) registered for one.
         public static bool LongPress(View view)
         {
-            for (var target = view; target != null; target = target.Parent as View)
+            for (var target = view; target != null && CurrentActivity != null; target = target.Parent as View)
             {
                 if (target.Parent is AdapterView list)
                 {
                     int position = list.IndexOfChild(target);
-                    long id = list.RawAdapter.GetItemId(position);
-                    if (CurrentActivity != null && CurrentActivity.OpenContextMenu(list, new AdapterView.AdapterContextMenuInfo(target, position, id)))
-                        return true;
-                    return list.PerformItemLongClick(target, position, id);
+                    return CurrentActivity.OpenContextMenu(list, new AdapterView.AdapterContextMenuInfo(target, position, list.RawAdapter.GetItemId(position)));
                 }
-                if (CurrentActivity != null && CurrentActivity.OpenContextMenu(target, null))
-                    return true;
-                if (target.PerformLongClick())
+                if (CurrentActivity.OpenContextMenu(target, null))
                     return true;
             }
             return false;
@@ -349,12 +344,6 @@ namespace Android.Runtime
         {
             foreach (var activity in activities.ToArray())
                 Finish(activity);
-        }
-
-        internal static void Recreate(Activity activity)
-        {
-            StartActivity(activity, activity.Intent, -1, null);
-            Finish(activity);
         }
 
         static void FinishNow(Activity activity, bool resumeNext)

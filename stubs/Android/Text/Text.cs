@@ -282,7 +282,6 @@ namespace Android.Text
             }
 
             public static TruncateAt End { get; } = new TruncateAt();
-            public static TruncateAt Marquee { get; } = new TruncateAt();
         }
     }
 
@@ -294,37 +293,23 @@ namespace Android.Text
         TextFlagMultiLine = 131072,
     }
 
-    public interface ITextWatcher : IJavaObject
-    {
-        void AfterTextChanged(IEditable s);
-        void BeforeTextChanged(ICharSequence s, int start, int count, int after);
-        void OnTextChanged(ICharSequence s, int start, int before, int count);
-    }
-
     public class TextChangedEventArgs : EventArgs
     {
         public TextChangedEventArgs(ICharSequence text, int start, int beforeCount, int afterCount)
         {
             Text = text;
             Start = start;
-            BeforeCount = beforeCount;
-            AfterCount = afterCount;
         }
 
         public ICharSequence Text { get; }
         public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
     }
 
     public class AfterTextChangedEventArgs : EventArgs
     {
         public AfterTextChangedEventArgs(IEditable editable)
         {
-            Editable = editable;
         }
-
-        public IEditable Editable { get; }
     }
 
     public class TextPaint : Paint
@@ -404,6 +389,14 @@ namespace Android.Text.Style
         }
     }
 
+    // A span that indents the first lines of a paragraph; this device lays out no text, so nothing calls it.
+    public abstract class LeadingMarginSpan
+    {
+        public interface ILeadingMarginSpan2 : IJavaObject
+        {
+        }
+    }
+
     public class StyleSpan : CharacterStyle
     {
         public StyleSpan(TypefaceStyle style)
@@ -422,10 +415,7 @@ namespace Android.Text.Style
     {
         public ForegroundColorSpan(Color color)
         {
-            ForegroundColor = color.ToArgb();
         }
-
-        public int ForegroundColor { get; }
     }
 }
 

@@ -16,7 +16,6 @@ namespace Android.Util
         {
             WidthPixels = 1080;
             HeightPixels = 1920;
-            DensityDpi = DisplayMetricsDensity.D420;
             Density = 2.625f;
             ScaledDensity = 2.625f;
             Xdpi = 420;
@@ -26,7 +25,6 @@ namespace Android.Util
         public int WidthPixels { get; set; }
         public int HeightPixels { get; set; }
         public float Density { get; set; }
-        public DisplayMetricsDensity DensityDpi { get; set; }
         public float ScaledDensity { get; set; }
         public float Xdpi { get; set; }
         public float Ydpi { get; set; }
@@ -36,20 +34,10 @@ namespace Android.Util
             WidthPixels = other.WidthPixels;
             HeightPixels = other.HeightPixels;
             Density = other.Density;
-            DensityDpi = other.DensityDpi;
             ScaledDensity = other.ScaledDensity;
             Xdpi = other.Xdpi;
             Ydpi = other.Ydpi;
         }
-    }
-
-    public enum DisplayMetricsDensity
-    {
-        Medium = 160,
-        High = 240,
-        Xhigh = 320,
-        D420 = 420,
-        Xxhigh = 480,
     }
 
     public enum ComplexUnitType
@@ -91,30 +79,20 @@ namespace Android.Util
 
     public interface IAttributeSet : Java.Lang.IJavaObject
     {
-        int AttributeCount { get; }
-        string GetAttributeName(int index);
-        string GetAttributeValue(int index);
-        string GetAttributeValue(string namespaceUri, string name);
     }
 
     // The attributes of one element of a layout file, as the view's (Context, IAttributeSet) constructor gets them.
     internal sealed class XmlAttributeSet : Java.Lang.Object, IAttributeSet
     {
         internal const string AndroidNamespace = "http://schemas.android.com/apk/res/android";
-        readonly XAttribute[] attributes;
-
         public XmlAttributeSet(XElement element)
         {
             Element = element;
-            attributes = element.Attributes().Where(a => !a.IsNamespaceDeclaration).ToArray();
         }
 
         internal XElement Element { get; }
 
-        public int AttributeCount => attributes.Length;
-        public string GetAttributeName(int index) => attributes[index].Name.LocalName;
-        public string GetAttributeValue(int index) => attributes[index].Value;
-        public string GetAttributeValue(string namespaceUri, string name) => (string)Element.Attribute(XName.Get(name, namespaceUri ?? ""));
+        internal string GetAttributeValue(string namespaceUri, string name) => (string)Element.Attribute(XName.Get(name, namespaceUri ?? ""));
 
         // An android: attribute, with a "@string/…" or "@color/…" reference resolved.
         internal string Android(string name) => ResourceTable.Resolve(GetAttributeValue(AndroidNamespace, name));

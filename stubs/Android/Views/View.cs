@@ -86,19 +86,14 @@ namespace Android.Views
         public bool Clickable { get; set; }
         public bool LongClickable { get; set; }
         public bool Focusable { get; set; }
-        public bool FocusableInTouchMode { get; set; }
         public virtual bool Selected { get; set; }
-        public bool Activated { get; set; }
         public bool VerticalScrollBarEnabled { get; set; } = true;
         public bool HorizontalScrollBarEnabled { get; set; } = true;
         public string ContentDescription { get; set; }
         public float Alpha { get; set; } = 1f;
-        public float TranslationX { get; set; }
-        public float TranslationY { get; set; }
         public float ScaleX { get; set; } = 1f;
         public float ScaleY { get; set; } = 1f;
         public float Rotation { get; set; }
-        public float Elevation { get; set; }
         public StatusBarVisibility SystemUiVisibility { get; set; }
         public Drawable Background { get; set; }
         public int PaddingLeft { get; private set; }
@@ -108,9 +103,6 @@ namespace Android.Views
         public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
         public IViewParent Parent { get; internal set; }
         public bool HasFocus { get; private set; }
-        public bool IsFocused => HasFocus;
-        public Android.Views.Animations.Animation Animation { get; private set; }
-        public AccessibilityDelegate AccessibilityDelegateCompat { get; private set; }
 
         // The device has no real layout pass: a view's size is what its layout parameters ask for.
         public int Width => LayoutParameters != null && LayoutParameters.Width > 0 ? LayoutParameters.Width : MeasuredWidth;
@@ -131,19 +123,6 @@ namespace Android.Views
                 while (view.Parent is View parent)
                     view = parent;
                 return view;
-            }
-        }
-
-        public bool IsShown
-        {
-            get
-            {
-                for (View view = this; view != null; view = view.Parent as View)
-                {
-                    if (view.Visibility != ViewStates.Visible)
-                        return false;
-                }
-                return true;
             }
         }
 
@@ -187,15 +166,11 @@ namespace Android.Views
             outRect.Bottom = DisplayMetrics.Device.HeightPixels;
         }
 
-        public void SetMinimumHeight(int minHeight) { }
-
         public void SetFitsSystemWindows(bool fitSystemWindows) { }
 
-        public void SetAccessibilityDelegate(AccessibilityDelegate @delegate) => AccessibilityDelegateCompat = @delegate;
+        public void SetAccessibilityDelegate(AccessibilityDelegate @delegate) { }
 
         public event EventHandler Click;
-        public event EventHandler<LongClickEventArgs> LongClick;
-        public event EventHandler<TouchEventArgs> Touch;
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
         public void SetOnClickListener(IOnClickListener listener)
@@ -224,27 +199,11 @@ namespace Android.Views
             return handled;
         }
 
-        public bool PerformLongClick()
-        {
-            if (LongClick == null)
-                return false;
-            var args = new LongClickEventArgs(true);
-            LongClick(this, args);
-            return args.Handled;
-        }
-
         // A touch the device delivers: the touch listener or event first, then the view itself.
         public virtual bool DispatchTouchEvent(MotionEvent e)
         {
             if (touchListener != null && touchListener.OnTouch(this, e))
                 return true;
-            if (Touch != null)
-            {
-                var args = new TouchEventArgs(true, e);
-                Touch(this, args);
-                if (args.Handled)
-                    return true;
-            }
             return OnTouchEvent(e);
         }
 
@@ -260,8 +219,6 @@ namespace Android.Views
             SetFocus(true);
             return true;
         }
-
-        public void ClearFocus() => SetFocus(false);
 
         void SetFocus(bool focus)
         {
@@ -317,16 +274,7 @@ namespace Android.Views
         internal void DetachedFromWindow() => OnDetachedFromWindow();
 
         public void Invalidate() { }
-        public void RequestLayout() { }
         public void BringToFront() { }
-
-        public void StartAnimation(Android.Views.Animations.Animation animation)
-        {
-            Animation = animation;
-            animation?.Run(this);
-        }
-
-        public void ClearAnimation() => Animation = null;
 
         public interface IOnClickListener : Java.Lang.IJavaObject
         {
@@ -338,23 +286,9 @@ namespace Android.Views
             bool OnTouch(View v, MotionEvent e);
         }
 
-        public class LongClickEventArgs : EventArgs
-        {
-            public LongClickEventArgs(bool handled) { Handled = handled; }
-            public bool Handled { get; set; }
-        }
-
-        public class TouchEventArgs : EventArgs
-        {
-            public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
-            public bool Handled { get; set; }
-            public MotionEvent Event { get; }
-        }
-
         public class FocusChangeEventArgs : EventArgs
         {
-            public FocusChangeEventArgs(bool handled, bool hasFocus) { Handled = handled; HasFocus = hasFocus; }
-            public bool Handled { get; set; }
+            public FocusChangeEventArgs(bool handled, bool hasFocus) { HasFocus = hasFocus; }
             public bool HasFocus { get; }
         }
 
@@ -457,15 +391,11 @@ namespace Android.Views
             }
         }
 
-        public void RemoveViewAt(int index) => RemoveView(children[index]);
-
         public virtual void RemoveAllViews()
         {
             foreach (var child in children.ToArray())
                 RemoveView(child);
         }
-
-        public void UpdateViewLayout(View view, LayoutParams @params) => view.LayoutParameters = @params;
 
         public void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
 
@@ -503,7 +433,6 @@ namespace Android.Views
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
-            public const int FillParent = -1;
             public const int WrapContent = -2;
 
             public LayoutParams(int width, int height)
@@ -588,8 +517,6 @@ namespace Android.Views
     {
         readonly List<IOnGlobalLayoutListener> globalLayoutListeners = new List<IOnGlobalLayoutListener>();
 
-        public bool IsAlive => true;
-
         // Layout happens at once on the device: a listener is called on the next turn of the main loop.
         public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener)
         {
@@ -604,26 +531,6 @@ namespace Android.Views
         public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener listener) => globalLayoutListeners.Remove(listener);
 
         public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener listener) => globalLayoutListeners.Remove(listener);
-
-        public event EventHandler GlobalLayout
-        {
-            add => AddOnGlobalLayoutListener(new GlobalLayoutHandler(value, this));
-            remove { }
-        }
-
-        sealed class GlobalLayoutHandler : Java.Lang.Object, IOnGlobalLayoutListener
-        {
-            readonly EventHandler handler;
-            readonly object sender;
-
-            public GlobalLayoutHandler(EventHandler handler, object sender)
-            {
-                this.handler = handler;
-                this.sender = sender;
-            }
-
-            public void OnGlobalLayout() => handler(sender, EventArgs.Empty);
-        }
 
         public interface IOnGlobalLayoutListener : Java.Lang.IJavaObject
         {

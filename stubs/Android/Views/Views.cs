@@ -1,6 +1,6 @@
 // Stand-in for Mono.Android's Android.Views (not served by NuGet here): the window that holds an activity's or a
 // dialog's content, the device's display, key and touch events, context menus, the input method (there is no
-// on-screen keyboard on this device), animations and accessibility events.
+// on-screen keyboard on this device) and accessibility events.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -45,7 +45,6 @@ namespace Android.Views
         public void SetSoftInputMode(SoftInput mode) { }
         public void SetLayout(int width, int height) { }
         public void SetBackgroundDrawable(Drawable drawable) => DecorView.Background = drawable;
-        public void SetGravity(GravityFlags gravity) { }
         public bool RequestFeature(WindowFeatures featureId) => true;
     }
 
@@ -56,7 +55,6 @@ namespace Android.Views
         }
 
         public GravityFlags Gravity { get; set; }
-        public float DimAmount { get; set; }
     }
 
     [Flags]
@@ -184,12 +182,9 @@ namespace Android.Views
         public KeyEvent(KeyEventActions action, Keycode code)
         {
             Action = action;
-            KeyCode = code;
         }
 
         public KeyEventActions Action { get; }
-        public Keycode KeyCode { get; }
-        public int RepeatCount => 0;
     }
 
     public enum MotionEventActions
@@ -204,22 +199,18 @@ namespace Android.Views
     {
         MotionEvent(MotionEventActions action, float x, float y)
         {
-            EventTime = Android.OS.SystemClock.UptimeMillis();
             Action = action;
             ActionMasked = action;
-            RawX = X = x;
-            RawY = Y = y;
+            X = x;
+            Y = y;
         }
 
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) => new MotionEvent(action, x, y);
 
         public MotionEventActions Action { get; }
-        public long EventTime { get; }
         public MotionEventActions ActionMasked { get; }
         public float X { get; }
         public float Y { get; }
-        public float RawX { get; }
-        public float RawY { get; }
         public float GetX() => X;
         public float GetY() => Y;
     }
@@ -267,7 +258,6 @@ namespace Android.Views
     public interface IMenuItem : Java.Lang.IJavaObject
     {
         int ItemId { get; }
-        int GroupId { get; }
         string TitleFormatted { get; }
         IContextMenuContextMenuInfo MenuInfo { get; }
     }
@@ -324,14 +314,12 @@ namespace Android.Views
         {
             public MenuItem(int groupId, int itemId, string title, IContextMenuContextMenuInfo menuInfo)
             {
-                GroupId = groupId;
                 ItemId = itemId;
                 TitleFormatted = title;
                 MenuInfo = menuInfo;
             }
 
             public int ItemId { get; }
-            public int GroupId { get; }
             public string TitleFormatted { get; }
             public IContextMenuContextMenuInfo MenuInfo { get; }
             public override string ToString() => TitleFormatted;
@@ -373,35 +361,6 @@ namespace Android.Views.InputMethods
         public bool ShowSoftInput(View view, ShowSoftInputFlags flags) => true;
         public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) { }
         public void ToggleSoftInputFromWindow(Android.OS.IBinder windowToken, ShowSoftInputFlags showFlags, HideSoftInputFlags hideFlags) { }
-    }
-}
-
-namespace Android.Views.Animations
-{
-    // An animation from the app's anim resources; the device shows its end state at once.
-    public class Animation : Java.Lang.Object
-    {
-        public long Duration { get; set; }
-        public bool FillAfter { get; set; }
-
-        public event EventHandler<AnimationEndEventArgs> AnimationEnd;
-
-        internal void Run(View view)
-        {
-            if (AnimationEnd != null)
-                Android.OS.Looper.MainLooper.Post(() => AnimationEnd(this, new AnimationEndEventArgs(this)));
-        }
-
-        public class AnimationEndEventArgs : EventArgs
-        {
-            public AnimationEndEventArgs(Animation animation) { Animation = animation; }
-            public Animation Animation { get; }
-        }
-    }
-
-    public static class AnimationUtils
-    {
-        public static Animation LoadAnimation(Context context, int id) => new Animation();
     }
 }
 

@@ -116,9 +116,7 @@ namespace Android.Webkit
         public bool LoadWithOverviewMode { get; set; }
         public bool BuiltInZoomControls { get; set; }
         public bool DomStorageEnabled { get; set; }
-        bool supportZoom = true;
-        public bool SupportZoom() => supportZoom;
-        public void SetSupportZoom(bool support) => supportZoom = support;
+        public bool SupportZoom() => true;
         public bool AllowFileAccess { get; set; }
         public bool MediaPlaybackRequiresUserGesture { get; set; }
         public MixedContentHandling MixedContentMode { get; set; }
@@ -147,7 +145,7 @@ namespace Android.Webkit
     {
         public virtual void OnProgressChanged(WebView view, int newProgress) { }
         public virtual bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams) => false;
-        public virtual void OnPermissionRequest(PermissionRequest request) => request.Deny();
+        public virtual void OnPermissionRequest(PermissionRequest request) { }
 
         public abstract class FileChooserParams : Java.Lang.Object
         {
@@ -172,20 +170,14 @@ namespace Android.Webkit
 
     public abstract class PermissionRequest : Java.Lang.Object
     {
-        public abstract string[] GetResources();
-        public abstract void Grant(string[] resources);
-        public abstract void Deny();
     }
 
+    // No page sets cookies on this device.
     public sealed class CookieManager : Java.Lang.Object
     {
-        readonly Dictionary<string, string> cookies = new Dictionary<string, string>();
-
         public static CookieManager Instance { get; } = new CookieManager();
 
-        public void SetCookie(string url, string value) => cookies[url] = value;
-        public string GetCookie(string url) => cookies.TryGetValue(url, out var value) ? value : null;
-        public void SetAcceptCookie(bool accept) { }
+        public string GetCookie(string url) => null;
     }
 
     public static class URLUtil

@@ -42,10 +42,7 @@ namespace Android.Widget
         }
 
         public Orientation Orientation { get; set; }
-        public float WeightSum { get; set; }
         public GravityFlags Gravity { get; set; }
-
-        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
 
         internal override ViewGroup.LayoutParams GenerateLayoutParams(XmlAttributeSet attrs) => new LayoutParams(attrs);
 
@@ -189,7 +186,6 @@ namespace Android.Widget
         public int ScrollY { get; private set; }
 
         public void ScrollTo(int x, int y) => ScrollY = y;
-        public void SmoothScrollTo(int x, int y) => ScrollY = y;
         public bool FullScroll(FocusSearchDirection direction)
         {
             ScrollY = direction == FocusSearchDirection.Up ? 0 : ScrollY;
@@ -255,8 +251,6 @@ namespace Android.Widget
 
         public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l) => listener = l;
 
-        public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
-
         // The device dragging the bar to a value.
         public void SeekTo(int value)
         {
@@ -269,7 +263,6 @@ namespace Android.Widget
         {
             base.SetProgress(value, fromUser);
             listener?.OnProgressChanged(this, Progress, fromUser);
-            ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress, fromUser));
         }
 
         public interface IOnSeekBarChangeListener : Java.Lang.IJavaObject
@@ -277,20 +270,6 @@ namespace Android.Widget
             void OnProgressChanged(SeekBar seekBar, int progress, bool fromUser);
             void OnStartTrackingTouch(SeekBar seekBar);
             void OnStopTrackingTouch(SeekBar seekBar);
-        }
-
-        public class ProgressChangedEventArgs : EventArgs
-        {
-            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
-            {
-                SeekBar = seekBar;
-                Progress = progress;
-                FromUser = fromUser;
-            }
-
-            public SeekBar SeekBar { get; }
-            public int Progress { get; }
-            public bool FromUser { get; }
         }
     }
 
@@ -330,12 +309,10 @@ namespace Android.Widget
             {
                 RatingBar = ratingBar;
                 Rating = rating;
-                FromUser = fromUser;
             }
 
             public RatingBar RatingBar { get; }
             public float Rating { get; }
-            public bool FromUser { get; }
         }
     }
 

@@ -25,7 +25,6 @@ namespace Android.Widget
     public interface IAdapter : IJavaObject
     {
         int Count { get; }
-        bool HasStableIds { get; }
         bool IsEmpty { get; }
         int ViewTypeCount { get; }
         Java.Lang.Object GetItem(int position);
@@ -38,7 +37,6 @@ namespace Android.Widget
 
     public interface IListAdapter : IAdapter
     {
-        bool AreAllItemsEnabled();
         bool IsEnabled(int position);
     }
 
@@ -68,11 +66,9 @@ namespace Android.Widget
         public abstract Java.Lang.Object GetItem(int position);
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
-        public virtual bool HasStableIds => false;
         public virtual bool IsEmpty => Count == 0;
         public virtual int ViewTypeCount => 1;
         public virtual int GetItemViewType(int position) => 0;
-        public virtual bool AreAllItemsEnabled() => true;
         public virtual bool IsEnabled(int position) => true;
         public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
 
@@ -83,12 +79,6 @@ namespace Android.Widget
         {
             foreach (var observer in observers.ToArray())
                 observer.OnChanged();
-        }
-
-        public void NotifyDataSetInvalidated()
-        {
-            foreach (var observer in observers.ToArray())
-                observer.OnInvalidated();
         }
     }
 
@@ -243,12 +233,10 @@ namespace Android.Widget
         public int Count => RawAdapter?.Count ?? 0;
         internal int FirstVisible;
         public int FirstVisiblePosition => FirstVisible;
-        public int SelectedItemPosition => selectedPosition;
         public long SelectedItemId => selectedPosition >= 0 && selectedPosition < Count ? RawAdapter.GetItemId(selectedPosition) : long.MinValue;
         public Java.Lang.Object SelectedItem => selectedPosition >= 0 && selectedPosition < Count ? RawAdapter.GetItem(selectedPosition) : null;
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
-        public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
         internal void AdapterChanged()
@@ -287,15 +275,6 @@ namespace Android.Widget
             return true;
         }
 
-        public bool PerformItemLongClick(View view, int position, long id)
-        {
-            if (ItemLongClick == null)
-                return false;
-            var args = new ItemLongClickEventArgs(true, this, view, position, id);
-            ItemLongClick(this, args);
-            return args.Handled;
-        }
-
         public virtual void SetSelection(int position)
         {
             if (position == selectedPosition || position < 0 || position >= Count)
@@ -322,16 +301,6 @@ namespace Android.Widget
             public long Id { get; }
         }
 
-        public class ItemLongClickEventArgs : ItemClickEventArgs
-        {
-            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
-            {
-                Handled = handled;
-            }
-
-            public bool Handled { get; set; }
-        }
-
         public class ItemSelectedEventArgs : ItemClickEventArgs
         {
             public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
@@ -343,12 +312,10 @@ namespace Android.Widget
         {
             public AdapterContextMenuInfo(View targetView, int position, long id)
             {
-                TargetView = targetView;
                 Position = position;
                 Id = id;
             }
 
-            public View TargetView { get; }
             public int Position { get; }
             public long Id { get; }
         }
@@ -425,9 +392,6 @@ namespace Android.Widget
         {
         }
 
-        public ChoiceMode ChoiceMode { get; set; }
-        public bool FastScrollEnabled { get; set; }
-        public bool SmoothScrollbarEnabled { get; set; }
 
         public event EventHandler<ScrollEventArgs> Scroll;
 
@@ -444,8 +408,6 @@ namespace Android.Widget
         }
 
         public void OnRestoreInstanceState(Android.OS.IParcelable state) => OnScrolled(((Android.OS.Bundle)state).GetInt("position"));
-
-        public void SmoothScrollToPosition(int position) => OnScrolled(position);
 
         public void SetSelectionFromTop(int position, int y) => OnScrolled(position);
 
@@ -471,14 +433,10 @@ namespace Android.Widget
             {
                 View = view;
                 FirstVisibleItem = firstVisibleItem;
-                VisibleItemCount = visibleItemCount;
-                TotalItemCount = totalItemCount;
             }
 
             public AbsListView View { get; }
             public int FirstVisibleItem { get; }
-            public int VisibleItemCount { get; }
-            public int TotalItemCount { get; }
         }
 
         public new class LayoutParams : ViewGroup.LayoutParams
@@ -487,13 +445,6 @@ namespace Android.Widget
             {
             }
         }
-    }
-
-    public enum ChoiceMode
-    {
-        None = 0,
-        Single = 1,
-        Multiple = 2,
     }
 
     public class ListView : AbsListView
@@ -514,7 +465,6 @@ namespace Android.Widget
         {
         }
 
-        public Android.Graphics.Drawables.Drawable Divider { get; set; }
         public int DividerHeight { get; set; }
 
         public override void SetSelection(int position) => OnScrolled(position);
@@ -529,8 +479,6 @@ namespace Android.Widget
         public GridView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public int NumColumns { get; set; }
     }
 
     public enum SpinnerMode

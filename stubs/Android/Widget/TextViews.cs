@@ -22,7 +22,6 @@ namespace Android.Widget
     public class TextView : View
     {
         ICharSequence text = new Java.Lang.String("");
-        readonly List<ITextWatcher> watchers = new List<ITextWatcher>();
 
         public TextView(Context context) : base(context)
         {
@@ -68,7 +67,6 @@ namespace Android.Widget
 
         public string Hint { get; set; }
         public int CurrentTextColor { get; private set; } = unchecked((int)0xff000000);
-        public int CurrentHintTextColor { get; private set; }
         public float TextSize { get; set; } = 14f;
         public Typeface Typeface { get; set; }
         public int MaxLines { get; private set; } = int.MaxValue;
@@ -81,7 +79,6 @@ namespace Android.Widget
         public bool LinksClickable { get; set; } = true;
         public PaintFlags PaintFlags { get; set; }
         public Paint Paint { get; } = new Paint();
-        public ITransformationMethod TransformationMethod { get; set; }
 
         // No line breaking on this device: one line per line of the text, up to MaxLines.
         public int LineCount => System.Math.Min(text.ToString().Split('\n').Length, MaxLines);
@@ -109,24 +106,15 @@ namespace Android.Widget
 
         public void SetHint(int resid) => Hint = Context.Resources.GetString(resid);
 
-        // Like Android, every setText tells the watchers.
+        // Like Android, every setText tells the text's listeners.
         internal virtual void ChangeText(ICharSequence value)
         {
             var old = text.ToString();
-            BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(text, 0, old.Length, value.Length()));
-            foreach (var watcher in watchers.ToArray())
-                watcher.BeforeTextChanged(text, 0, old.Length, value.Length());
             text = value;
             TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, old.Length, value.Length()));
-            foreach (var watcher in watchers.ToArray())
-                watcher.OnTextChanged(value, 0, old.Length, value.Length());
-            var editable = new SpannableStringBuilder(value);
-            AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(editable));
-            foreach (var watcher in watchers.ToArray())
-                watcher.AfterTextChanged(editable);
+            AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(new SpannableStringBuilder(value)));
         }
 
-        public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
         public event EventHandler<EditorActionEventArgs> EditorAction;
@@ -141,15 +129,11 @@ namespace Android.Widget
             return args.Handled;
         }
 
-        public void AddTextChangedListener(ITextWatcher watcher) => watchers.Add(watcher);
-
-        public void RemoveTextChangedListener(ITextWatcher watcher) => watchers.Remove(watcher);
-
         public void SetTextColor(Color color) => CurrentTextColor = color.ToArgb();
 
         public void SetTextColor(ColorStateList colors) => CurrentTextColor = colors.DefaultColor;
 
-        public void SetHintTextColor(Color color) => CurrentHintTextColor = color.ToArgb();
+        public void SetHintTextColor(Color color) { }
 
         public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
 
@@ -160,10 +144,6 @@ namespace Android.Widget
         public void SetMaxLines(int maxLines) => MaxLines = maxLines;
 
         public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
-
-        public void SetLines(int lines) => MaxLines = lines;
-
-        public void SetMinLines(int minLines) { }
 
         public void SetMaxWidth(int maxPixels) { }
 
@@ -176,10 +156,6 @@ namespace Android.Widget
         public void SetShadowLayer(float radius, float dx, float dy, Color color) { }
 
         public void SetHighlightColor(Color color) { }
-
-        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }
-
-        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
 
         public sealed class BufferType : Java.Lang.Object
         {
@@ -231,7 +207,6 @@ namespace Android.Widget
         public int SelectionEnd { get; private set; }
         public string Error { get; set; }
         public bool ShowSoftInputOnFocus { get; set; } = true;
-        public IEditable EditableText => new SpannableStringBuilder(TextFormatted);
 
         internal override void ChangeText(ICharSequence value)
         {
@@ -240,8 +215,6 @@ namespace Android.Widget
         }
 
         public void SetSelection(int index) => SelectionStart = SelectionEnd = index;
-
-        public void SetError(string error, Drawable icon) => Error = error;
     }
 
     public class Button : TextView
@@ -368,8 +341,6 @@ namespace Android.Widget
                 ChildChecked(null);
         }
 
-        public void ClearCheck() => ChildChecked(null);
-
         internal void ChildChecked(CompoundButton button)
         {
             if (button != null && !button.Checked)
@@ -423,7 +394,6 @@ namespace Android.Widget
 
         public Drawable Drawable { get; private set; }
         public Android.Net.Uri ImageUri { get; private set; }
-        public ScaleType ScaleTypeValue { get; private set; }
 
         public virtual void SetImageResource(int resId)
         {
@@ -437,19 +407,13 @@ namespace Android.Widget
             Drawable = bitmap == null ? null : new BitmapDrawable(Resources, bitmap);
         }
 
-        public virtual void SetImageDrawable(Drawable drawable)
-        {
-            ImageUri = null;
-            Drawable = drawable;
-        }
-
         public virtual void SetImageURI(Android.Net.Uri uri)
         {
             ImageUri = uri;
             Drawable = null;
         }
 
-        public void SetScaleType(ScaleType scaleType) => ScaleTypeValue = scaleType;
+        public void SetScaleType(ScaleType scaleType) { }
 
         public void SetColorFilter(Color color) { }
 
@@ -463,9 +427,6 @@ namespace Android.Widget
             }
 
             public static ScaleType CenterCrop { get; } = new ScaleType("CENTER_CROP");
-            public static ScaleType CenterInside { get; } = new ScaleType("CENTER_INSIDE");
-            public static ScaleType FitCenter { get; } = new ScaleType("FIT_CENTER");
-            public static ScaleType FitXy { get; } = new ScaleType("FIT_XY");
             public static ScaleType Center { get; } = new ScaleType("CENTER");
             public override string ToString() => name;
         }
@@ -497,16 +458,13 @@ namespace Android.Widget
         }
 
         public string Text { get; private set; }
-        public ToastLength Duration { get; set; }
         public View View { get; set; }
 
-        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context) { Text = text, Duration = duration };
+        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context) { Text = text };
 
         public static Toast MakeText(Context context, ICharSequence text, ToastLength duration) => MakeText(context, text?.ToString(), duration);
 
         public static Toast MakeText(Context context, int resId, ToastLength duration) => MakeText(context, context.Resources.GetString(resId), duration);
-
-        public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { }
 
         public void SetText(string text) => Text = text;
 

@@ -18,7 +18,6 @@ using EventApp.Core.HelperClasses.APICalls;
 using Android.Graphics.Drawables;
 using AndroidX.SwipeRefreshLayout.Widget;
 using System.Threading.Tasks;
-using Google.Android.Material.Tabs;
 using FFImageLoading;
 using System.IO;
 using Java.IO;
