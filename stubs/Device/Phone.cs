@@ -33,6 +33,9 @@ namespace Device
             {
                 DeviceHost.DataFolder = dataFolder;
             }
+            // Android's SpecialFolder.Personal is the app's files folder.
+            var files = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(DeviceHost.DataFolder, "files")).FullName;
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", files);
             counter.Listen();
         }
 
