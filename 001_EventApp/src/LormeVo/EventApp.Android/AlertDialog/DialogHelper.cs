@@ -145,6 +145,5 @@ namespace EventApp
             }
             return adDialog;
         }
-
     }
 }
