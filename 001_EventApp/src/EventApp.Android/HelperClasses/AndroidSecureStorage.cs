@@ -74,6 +74,17 @@ namespace EventApp.HelperClasses
             }
         }
 
+        public void RemovePreferenceByKey(string key)
+        {
+            lock (lockObj)
+            {
+                SecureStorage.Remove(key);
+                var keys = ReadKeys();
+                if (keys.Remove(key))
+                    SecureStorage.SetAsync(KeysKey, JsonConvert.SerializeObject(keys)).Wait();
+            }
+        }
+
         // The app whose values the screens read: 0 until one is chosen.
         public async Task<int> GetCurrentAppId()
         {
