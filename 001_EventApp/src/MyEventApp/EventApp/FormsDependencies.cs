@@ -11,8 +11,15 @@ namespace EventApp
     // implementations; the app's own singletons are handed over as they are, so both sides share them.
     public static class FormsDependencies
     {
+        private static bool registered;
+
+        // Once, when the Forms pages are first shown (FormsEntryActivity).
         public static void Register()
         {
+            if (registered)
+                return;
+            registered = true;
+
             DependencyService.RegisterSingleton<IApiClient>(APIClient.getInstance());
             DependencyService.RegisterSingleton<IFeedClient>(FeedClient.getInstance());
             DependencyService.RegisterSingleton<IAnalyticsClient>(AnalyticsClient.Instance);

@@ -89,7 +89,6 @@ namespace EventApp
         {
             base.OnCreate();
             RegisterActivityLifecycleCallbacks(this);
-            FormsDependencies.Register();
             
             EventApp.RateTheApp.AndroidPlaystoreAudit.Instance.UsesUntilPrompt = 7;
             EventApp.RateTheApp.AndroidPlaystoreAudit.Instance.TimeUntilPrompt = new TimeSpan(1, 0, 0, 0); //1 day

@@ -270,6 +270,7 @@ namespace EventApp
             _pageName = Type.GetType(string.Format("{0}, RenleDex.Forms", pageName));
 
             Xamarin.Forms.Forms.Init(this, savedInstanceState);
+            FormsDependencies.Register();
             CachedImageRenderer.Init();
             var cachingConfiguration = new Configuration
             {
