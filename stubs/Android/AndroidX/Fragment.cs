@@ -75,9 +75,6 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction Add(int containerViewId, Fragment fragment) => Op(OpKind.Add, fragment, containerViewId, null);
         public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Op(OpKind.Add, fragment, containerViewId, tag);
         public FragmentTransaction Add(Fragment fragment, string tag) => Op(OpKind.Add, fragment, 0, tag);
-        public FragmentTransaction Remove(Fragment fragment) => Op(OpKind.Remove, fragment, 0, null);
-        public FragmentTransaction Hide(Fragment fragment) => Op(OpKind.Hide, fragment, 0, null);
-        public FragmentTransaction Show(Fragment fragment) => Op(OpKind.Show, fragment, 0, null);
         public FragmentTransaction Replace(int containerViewId, Fragment fragment) => (FragmentTransaction)base.Replace(containerViewId, fragment, null);
         public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) => (FragmentTransaction)base.Replace(containerViewId, fragment, tag);
     }

@@ -167,10 +167,7 @@ namespace AndroidX.RecyclerView.Widget
     {
         public GridLayoutManager(Context context, int spanCount) : base(context)
         {
-            SpanCount = spanCount;
         }
-
-        public int SpanCount { get; set; }
     }
 
     // Drag to reorder: the device moves an item (DeviceHost.DragItem) and the callback decides.
@@ -251,7 +248,6 @@ namespace AndroidX.ViewPager.Widget
         public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object) => throw new Java.Lang.RuntimeException("Required method destroyItem was not overridden");
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
         public string GetPageTitle(int position) => GetPageTitleFormatted(position)?.ToString();
-        public virtual void FinishUpdate(ViewGroup container) { }
 
         public void NotifyDataSetChanged()
         {
@@ -275,7 +271,7 @@ namespace AndroidX.ViewPager.Widget
         {
         }
 
-        public int OffscreenPageLimit { get; set; } = 1;
+        const int OffscreenPageLimit = 1;
 
         public PagerAdapter Adapter
         {
@@ -358,7 +354,6 @@ namespace AndroidX.ViewPager.Widget
                 if (!pages.ContainsKey(position))
                     pages[position] = adapter.InstantiateItem(this, position);
             }
-            adapter.FinishUpdate(this);
         }
 
         // The view of the page on screen.
@@ -390,12 +385,10 @@ namespace AndroidX.ViewPager.Widget
             {
                 Position = position;
                 PositionOffset = positionOffset;
-                PositionOffsetPixels = positionOffsetPixels;
             }
 
             public int Position { get; }
             public float PositionOffset { get; }
-            public int PositionOffsetPixels { get; }
         }
     }
 }

@@ -142,15 +142,7 @@ namespace Android.App
                 throw new Android.Util.AndroidRuntimeException("Activity " + GetType().FullName + " did not call through to super." + name + "()");
         }
 
-        public virtual void OnBackPressed()
-        {
-            foreach (var manager in FragmentManagers)
-            {
-                if (manager.PopBackStackImmediate())
-                    return;
-            }
-            Finish();
-        }
+        public virtual void OnBackPressed() => Finish();
 
         internal void PerformCreate(Bundle savedInstanceState)
         {
@@ -262,7 +254,6 @@ namespace Android.App
 
         public void RegisterForContextMenu(View view)
         {
-            view.LongClickable = true;
             contextMenuViews.Add((view, null));
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android's Android.App.Fragment, FragmentManager, FragmentTransaction and DialogFragment (not served
 // by NuGet here; AndroidX.Fragment.App builds on them): a committed transaction attaches each fragment, runs its
-// lifecycle with its host activity's, and puts its view into the container; the back stack undoes transactions;
-// a dialog fragment shows its view in a dialog.
+// lifecycle with its host activity's, and puts its view into the container; a dialog fragment shows its view in a
+// dialog.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,12 +33,10 @@ namespace Android.App
         public Context Context => Activity;
         public FragmentManager FragmentManager => Manager;
         public FragmentManager ChildFragmentManager => childFragmentManager ?? (childFragmentManager = NewChildManager());
-        public Bundle Arguments { get; set; }
         public View View { get; private set; }
         public string Tag { get; internal set; }
         public int Id => ContainerId;
-        public bool IsAdded => Manager != null;
-        public bool IsVisible => IsAdded && View != null && View.Parent != null && View.Visibility == ViewStates.Visible;
+        public bool IsVisible => Manager != null && View != null && View.Parent != null && View.Visibility == ViewStates.Visible;
         public bool RetainInstance { get; set; }
         public virtual bool UserVisibleHint { get; set; } = true;
         public Android.Content.Res.Resources Resources => Activity.Resources;
@@ -136,11 +134,9 @@ namespace Android.App
 
     public class FragmentTransaction : Java.Lang.Object
     {
-        internal enum OpKind { Add, Remove, Hide, Show }
+        internal enum OpKind { Add, Remove }
 
         internal readonly List<(OpKind Kind, Fragment Fragment, int ContainerId, string Tag)> Ops = new List<(OpKind, Fragment, int, string)>();
-        internal string BackStackName;
-        internal bool OnBackStack;
         readonly FragmentManager manager;
         bool committed;
 
@@ -158,9 +154,6 @@ namespace Android.App
         public FragmentTransaction Add(int containerViewId, Fragment fragment) => Op(OpKind.Add, fragment, containerViewId, null);
         public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Op(OpKind.Add, fragment, containerViewId, tag);
         public FragmentTransaction Add(Fragment fragment, string tag) => Op(OpKind.Add, fragment, 0, tag);
-        public FragmentTransaction Remove(Fragment fragment) => Op(OpKind.Remove, fragment, 0, null);
-        public FragmentTransaction Hide(Fragment fragment) => Op(OpKind.Hide, fragment, 0, null);
-        public FragmentTransaction Show(Fragment fragment) => Op(OpKind.Show, fragment, 0, null);
 
         public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
 
@@ -169,13 +162,6 @@ namespace Android.App
             foreach (var existing in manager.Added.Where(f => f.ContainerId == containerViewId).ToArray())
                 Op(OpKind.Remove, existing, 0, null);
             return Op(OpKind.Add, fragment, containerViewId, tag);
-        }
-
-        public FragmentTransaction AddToBackStack(string name)
-        {
-            OnBackStack = true;
-            BackStackName = name;
-            return this;
         }
 
 
@@ -199,7 +185,6 @@ namespace Android.App
     public class FragmentManager : Java.Lang.Object
     {
         internal readonly List<Fragment> Added = new List<Fragment>();
-        readonly List<FragmentTransaction> backStack = new List<FragmentTransaction>();
         readonly Fragment parent;
 
         internal FragmentManager(Activity activity, Fragment parent = null)
@@ -217,26 +202,6 @@ namespace Android.App
 
         public Fragment FindFragmentByTag(string tag) => Added.LastOrDefault(f => f.Tag == tag);
 
-        public bool PopBackStackImmediate()
-        {
-            if (backStack.Count == 0)
-                return false;
-            var transaction = backStack[backStack.Count - 1];
-            backStack.RemoveAt(backStack.Count - 1);
-            for (int i = transaction.Ops.Count - 1; i >= 0; i--)
-            {
-                var op = transaction.Ops[i];
-                switch (op.Kind)
-                {
-                    case FragmentTransaction.OpKind.Add: RemoveFragment(op.Fragment); break;
-                    case FragmentTransaction.OpKind.Remove: AddFragment(op.Fragment, op.Fragment.ContainerId, op.Fragment.Tag); break;
-                    case FragmentTransaction.OpKind.Hide: SetHidden(op.Fragment, false); break;
-                    case FragmentTransaction.OpKind.Show: SetHidden(op.Fragment, true); break;
-                }
-            }
-            return true;
-        }
-
         internal void Execute(FragmentTransaction transaction)
         {
             foreach (var op in transaction.Ops)
@@ -245,12 +210,8 @@ namespace Android.App
                 {
                     case FragmentTransaction.OpKind.Add: AddFragment(op.Fragment, op.ContainerId, op.Tag); break;
                     case FragmentTransaction.OpKind.Remove: RemoveFragment(op.Fragment); break;
-                    case FragmentTransaction.OpKind.Hide: SetHidden(op.Fragment, true); break;
-                    case FragmentTransaction.OpKind.Show: SetHidden(op.Fragment, false); break;
                 }
             }
-            if (transaction.OnBackStack)
-                backStack.Add(transaction);
         }
 
         View FindContainer(int containerId)
@@ -281,12 +242,6 @@ namespace Android.App
                 return;
             fragment.MoveToState(Activity.State.Destroyed);
             fragment.Manager = null;
-        }
-
-        void SetHidden(Fragment fragment, bool hidden)
-        {
-            if (fragment.View != null)
-                fragment.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
         }
 
         Activity.State HostState

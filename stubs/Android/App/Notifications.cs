@@ -22,7 +22,7 @@ namespace Android.App
 
     public sealed class PendingIntent : Java.Lang.Object
     {
-        enum Kind { Activity, Broadcast, Service }
+        enum Kind { Activity, Broadcast }
 
         readonly Kind kind;
         readonly Context context;
@@ -40,7 +40,6 @@ namespace Android.App
 
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Activity, context, requestCode, new Intent(intent));
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Broadcast, context, requestCode, new Intent(intent));
-        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Service, context, requestCode, new Intent(intent));
 
         public void Send()
         {
@@ -52,9 +51,6 @@ namespace Android.App
                     break;
                 case Kind.Broadcast:
                     DeviceHost.SendBroadcast(Intent);
-                    break;
-                case Kind.Service:
-                    DeviceHost.Application.StartService(Intent);
                     break;
             }
         }
@@ -129,7 +125,6 @@ namespace Android.App
         public string ChannelId { get; internal set; }
         public string Title { get; internal set; }
         public string Text { get; internal set; }
-        public int SmallIcon { get; internal set; }
         public bool AutoCancel { get; internal set; }
         public PendingIntent ContentIntent { get; internal set; }
     }
@@ -157,7 +152,7 @@ namespace AndroidX.Core.App
                 notification.ChannelId = channelId;
             }
 
-            public Builder SetSmallIcon(int icon) { notification.SmallIcon = icon; return this; }
+            public Builder SetSmallIcon(int icon) => this;
             public Builder SetContentTitle(string title) { notification.Title = title; return this; }
             public Builder SetContentText(string text) { notification.Text = text; return this; }
             public Builder SetAutoCancel(bool autoCancel) { notification.AutoCancel = autoCancel; return this; }

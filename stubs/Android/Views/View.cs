@@ -84,7 +84,6 @@ namespace Android.Views
         public virtual ViewStates Visibility { get; set; }
         public virtual bool Enabled { get; set; } = true;
         public bool Clickable { get; set; }
-        public bool LongClickable { get; set; }
         public bool Focusable { get; set; }
         public virtual bool Selected { get; set; }
         public bool VerticalScrollBarEnabled { get; set; } = true;
@@ -99,7 +98,6 @@ namespace Android.Views
         public int PaddingLeft { get; private set; }
         public int PaddingTop { get; private set; }
         public int PaddingRight { get; private set; }
-        public int PaddingBottom { get; private set; }
         public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
         public IViewParent Parent { get; internal set; }
         public bool HasFocus { get; private set; }
@@ -142,7 +140,6 @@ namespace Android.Views
             PaddingLeft = left;
             PaddingTop = top;
             PaddingRight = right;
-            PaddingBottom = bottom;
         }
 
         public virtual void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);

@@ -251,14 +251,6 @@ namespace Android.Widget
 
         public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l) => listener = l;
 
-        // The device dragging the bar to a value.
-        public void SeekTo(int value)
-        {
-            listener?.OnStartTrackingTouch(this);
-            SetProgress(value, true);
-            listener?.OnStopTrackingTouch(this);
-        }
-
         internal override void SetProgress(int value, bool fromUser)
         {
             base.SetProgress(value, fromUser);

@@ -35,9 +35,6 @@ namespace Android.Widget
                 if (value != null)
                     text = new Java.Lang.String(value);
                 Hint = xml.Android("hint");
-                var color = xml.Android("textColor");
-                if (color != null && color.StartsWith("#"))
-                    CurrentTextColor = ResourceTable.ParseColor(color);
             }
         }
 
@@ -66,7 +63,6 @@ namespace Android.Widget
         }
 
         public string Hint { get; set; }
-        public int CurrentTextColor { get; private set; } = unchecked((int)0xff000000);
         public float TextSize { get; set; } = 14f;
         public Typeface Typeface { get; set; }
         public int MaxLines { get; private set; } = int.MaxValue;
@@ -119,19 +115,9 @@ namespace Android.Widget
         public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
         public event EventHandler<EditorActionEventArgs> EditorAction;
 
-        // The device pressing the keyboard's action key in this field.
-        public bool OnEditorAction(Android.Views.InputMethods.ImeAction actionCode)
-        {
-            if (EditorAction == null)
-                return false;
-            var args = new EditorActionEventArgs(false, actionCode, null);
-            EditorAction(this, args);
-            return args.Handled;
-        }
+        public void SetTextColor(Color color) { }
 
-        public void SetTextColor(Color color) => CurrentTextColor = color.ToArgb();
-
-        public void SetTextColor(ColorStateList colors) => CurrentTextColor = colors.DefaultColor;
+        public void SetTextColor(ColorStateList colors) { }
 
         public void SetHintTextColor(Color color) { }
 
@@ -165,21 +151,16 @@ namespace Android.Widget
 
             public static BufferType Normal { get; } = new BufferType();
             public static BufferType Spannable { get; } = new BufferType();
-            public static BufferType Editable { get; } = new BufferType();
         }
 
         public class EditorActionEventArgs : EventArgs
         {
             public EditorActionEventArgs(bool handled, Android.Views.InputMethods.ImeAction actionId, KeyEvent e)
             {
-                Handled = handled;
                 ActionId = actionId;
-                Event = e;
             }
 
-            public bool Handled { get; set; }
             public Android.Views.InputMethods.ImeAction ActionId { get; }
-            public KeyEvent Event { get; }
         }
     }
 
@@ -203,18 +184,10 @@ namespace Android.Widget
         {
         }
 
-        public int SelectionStart { get; private set; }
-        public int SelectionEnd { get; private set; }
         public string Error { get; set; }
         public bool ShowSoftInputOnFocus { get; set; } = true;
 
-        internal override void ChangeText(ICharSequence value)
-        {
-            base.ChangeText(value);
-            SelectionStart = SelectionEnd = value.Length();
-        }
-
-        public void SetSelection(int index) => SelectionStart = SelectionEnd = index;
+        public void SetSelection(int index) { }
     }
 
     public class Button : TextView
@@ -328,43 +301,22 @@ namespace Android.Widget
         {
         }
 
-        public int CheckedRadioButtonId { get; private set; } = NoId;
-
-        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
-
         public void Check(int id)
         {
             var button = FindViewById<RadioButton>(id);
             if (button != null)
                 button.Checked = true;
-            else
-                ChildChecked(null);
         }
 
         internal void ChildChecked(CompoundButton button)
         {
-            if (button != null && !button.Checked)
+            if (!button.Checked)
                 return;
             foreach (var other in Children.OfType<RadioButton>())
             {
                 if (other != button)
                     other.Checked = false;
             }
-            int id = button?.Id ?? NoId;
-            if (id == CheckedRadioButtonId)
-                return;
-            CheckedRadioButtonId = id;
-            CheckedChange?.Invoke(this, new CheckedChangeEventArgs(id));
-        }
-
-        public class CheckedChangeEventArgs : EventArgs
-        {
-            public CheckedChangeEventArgs(int checkedId)
-            {
-                CheckedId = checkedId;
-            }
-
-            public int CheckedId { get; }
         }
     }
 
