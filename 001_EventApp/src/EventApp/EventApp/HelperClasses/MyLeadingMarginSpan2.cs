@@ -20,7 +20,7 @@ namespace EventApp.HelperClasses
 
         public int GetLeadingMargin(bool first) => first ? margin : 0;
 
-        public void DrawLeadingMargin(Canvas c, Paint p, int x, int dir, int top, int baseline, int bottom, ICharSequence text, int start, int end, bool first, Layout layout)
+        public void DrawLeadingMargin(Canvas c, Paint p, int x, int dir, int top, int baseline, int bottom, Java.Lang.ICharSequence text, int start, int end, bool first, Layout layout)
         {
         }
     }
