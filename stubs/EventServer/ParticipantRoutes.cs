@@ -160,7 +160,7 @@ namespace EventServer
             r.Post("/WebAccess/PushWebAccessAuthTokenWithGUIDFromMobile", req =>
             {
                 var guid = req.Value("GUID") ?? req["guid"];
-                if (store.Participant(req.Session) == null && store.Account(req.Session) == null || string.IsNullOrWhiteSpace(guid))
+                if (store.Account(req.Session) == null || string.IsNullOrWhiteSpace(guid))
                     return new JValue("false");
                 store.List("WebAccess").Add(new JObject { ["GUID"] = guid, ["Auth"] = req.Session.Token, ["Module"] = req.Value("WebAccessModule"), ["EntityId"] = req.Value("EntityId") });
                 return new JValue("true");
