@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android's Android.App.Fragment, FragmentManager, FragmentTransaction and DialogFragment (not served
 // by NuGet here; AndroidX.Fragment.App builds on them): a committed transaction attaches each fragment, runs its
-// lifecycle with its host activity's, and puts its view into the container; the back stack undoes transactions;
-// a dialog fragment shows its view in a dialog.
+// lifecycle with its host activity's, and puts its view into the container; a dialog fragment shows its view in a
+// dialog.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,13 +33,10 @@ namespace Android.App
         public Context Context => Activity;
         public FragmentManager FragmentManager => Manager;
         public FragmentManager ChildFragmentManager => childFragmentManager ?? (childFragmentManager = NewChildManager());
-        public Bundle Arguments { get; set; }
         public View View { get; private set; }
         public string Tag { get; internal set; }
         public int Id => ContainerId;
-        public bool IsAdded => Manager != null;
-        public bool IsVisible => IsAdded && View != null && View.Parent != null && View.Visibility == ViewStates.Visible;
-        public bool IsHidden { get; internal set; }
+        public bool IsVisible => Manager != null && View != null && View.Parent != null && View.Visibility == ViewStates.Visible;
         public bool RetainInstance { get; set; }
         public virtual bool UserVisibleHint { get; set; } = true;
         public Android.Content.Res.Resources Resources => Activity.Resources;
@@ -64,20 +61,16 @@ namespace Android.App
         public virtual void OnAttach(Activity activity) { }
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
         public virtual void OnActivityCreated(Bundle savedInstanceState) { }
         public virtual void OnViewStateRestored(Bundle savedInstanceState) { }
         public virtual void OnStart() { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
         public virtual void OnStop() { }
-        public virtual void OnDestroyView() { }
         public virtual void OnDestroy() { }
-        public virtual void OnDetach() { }
         public virtual void OnSaveInstanceState(Bundle outState) { }
         public virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
-        public virtual void SetMenuVisibility(bool menuVisible) { }
 
         // Brings the fragment up to its host's state (created, started, resumed), or down to it.
         internal void MoveToState(Activity.State target)
@@ -91,7 +84,6 @@ namespace Android.App
                 {
                     if (Container != null)
                         Container.AddView(View);
-                    OnViewCreated(View, null);
                 }
                 OnActivityCreated(null);
                 OnViewStateRestored(null);
@@ -125,13 +117,11 @@ namespace Android.App
                 }
                 if (target == Activity.State.Destroyed && State != Activity.State.Initialized && State != Activity.State.Destroyed)
                 {
-                    OnDestroyView();
                     if (View != null && View.Parent is ViewGroup parent)
                         parent.RemoveView(View);
                     DetachedView();
                     View = null;
                     OnDestroy();
-                    OnDetach();
                     State = Activity.State.Destroyed;
                 }
             }
@@ -144,11 +134,9 @@ namespace Android.App
 
     public class FragmentTransaction : Java.Lang.Object
     {
-        internal enum OpKind { Add, Remove, Hide, Show }
+        internal enum OpKind { Add, Remove }
 
         internal readonly List<(OpKind Kind, Fragment Fragment, int ContainerId, string Tag)> Ops = new List<(OpKind, Fragment, int, string)>();
-        internal string BackStackName;
-        internal bool OnBackStack;
         readonly FragmentManager manager;
         bool committed;
 
@@ -166,9 +154,6 @@ namespace Android.App
         public FragmentTransaction Add(int containerViewId, Fragment fragment) => Op(OpKind.Add, fragment, containerViewId, null);
         public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Op(OpKind.Add, fragment, containerViewId, tag);
         public FragmentTransaction Add(Fragment fragment, string tag) => Op(OpKind.Add, fragment, 0, tag);
-        public FragmentTransaction Remove(Fragment fragment) => Op(OpKind.Remove, fragment, 0, null);
-        public FragmentTransaction Hide(Fragment fragment) => Op(OpKind.Hide, fragment, 0, null);
-        public FragmentTransaction Show(Fragment fragment) => Op(OpKind.Show, fragment, 0, null);
 
         public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
 
@@ -179,18 +164,8 @@ namespace Android.App
             return Op(OpKind.Add, fragment, containerViewId, tag);
         }
 
-        public FragmentTransaction AddToBackStack(string name)
-        {
-            OnBackStack = true;
-            BackStackName = name;
-            return this;
-        }
 
-        public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
-        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
-        public FragmentTransaction SetTransition(int transit) => this;
-
-        // Like Android, a commit runs on the main loop after the current work; CommitNow runs it at once.
+        // Like Android, a commit runs on the main loop after the current work.
         public int Commit()
         {
             CheckCommitted();
@@ -198,13 +173,6 @@ namespace Android.App
             return 0;
         }
 
-        public int CommitAllowingStateLoss() => Commit();
-
-        public void CommitNow()
-        {
-            CheckCommitted();
-            manager.Execute(this);
-        }
 
         void CheckCommitted()
         {
@@ -217,7 +185,6 @@ namespace Android.App
     public class FragmentManager : Java.Lang.Object
     {
         internal readonly List<Fragment> Added = new List<Fragment>();
-        readonly List<FragmentTransaction> backStack = new List<FragmentTransaction>();
         readonly Fragment parent;
 
         internal FragmentManager(Activity activity, Fragment parent = null)
@@ -230,41 +197,10 @@ namespace Android.App
         internal Activity Activity { get; }
 
         public IList<Fragment> Fragments => Added.ToList();
-        public int BackStackEntryCount => backStack.Count;
 
         public virtual FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
         public Fragment FindFragmentByTag(string tag) => Added.LastOrDefault(f => f.Tag == tag);
-
-        public Fragment FindFragmentById(int id) => Added.LastOrDefault(f => f.ContainerId == id);
-
-        public void PopBackStack() => Android.OS.Looper.MainLooper.Post(() => PopBackStackImmediate());
-
-        public bool ExecutePendingTransactions()
-        {
-            Android.OS.Looper.MainLooper.RunDue();
-            return true;
-        }
-
-        public bool PopBackStackImmediate()
-        {
-            if (backStack.Count == 0)
-                return false;
-            var transaction = backStack[backStack.Count - 1];
-            backStack.RemoveAt(backStack.Count - 1);
-            for (int i = transaction.Ops.Count - 1; i >= 0; i--)
-            {
-                var op = transaction.Ops[i];
-                switch (op.Kind)
-                {
-                    case FragmentTransaction.OpKind.Add: RemoveFragment(op.Fragment); break;
-                    case FragmentTransaction.OpKind.Remove: AddFragment(op.Fragment, op.Fragment.ContainerId, op.Fragment.Tag); break;
-                    case FragmentTransaction.OpKind.Hide: SetHidden(op.Fragment, false); break;
-                    case FragmentTransaction.OpKind.Show: SetHidden(op.Fragment, true); break;
-                }
-            }
-            return true;
-        }
 
         internal void Execute(FragmentTransaction transaction)
         {
@@ -274,12 +210,8 @@ namespace Android.App
                 {
                     case FragmentTransaction.OpKind.Add: AddFragment(op.Fragment, op.ContainerId, op.Tag); break;
                     case FragmentTransaction.OpKind.Remove: RemoveFragment(op.Fragment); break;
-                    case FragmentTransaction.OpKind.Hide: SetHidden(op.Fragment, true); break;
-                    case FragmentTransaction.OpKind.Show: SetHidden(op.Fragment, false); break;
                 }
             }
-            if (transaction.OnBackStack)
-                backStack.Add(transaction);
         }
 
         View FindContainer(int containerId)
@@ -310,13 +242,6 @@ namespace Android.App
                 return;
             fragment.MoveToState(Activity.State.Destroyed);
             fragment.Manager = null;
-        }
-
-        void SetHidden(Fragment fragment, bool hidden)
-        {
-            fragment.IsHidden = hidden;
-            if (fragment.View != null)
-                fragment.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
         }
 
         Activity.State HostState
@@ -351,7 +276,6 @@ namespace Android.App
         }
 
         public Dialog Dialog => host.Dialog;
-        public bool Cancelable { get => host.Cancelable; set => host.Cancelable = value; }
 
         public void SetStyle(DialogFragmentStyle style, int theme) { }
 
@@ -366,8 +290,6 @@ namespace Android.App
         public int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
 
         public void Dismiss() => host.Dismiss();
-
-        public void DismissAllowingStateLoss() => host.Dismiss();
 
         internal override void AttachedView(View view) => host.Attach(view, () => OnCreateDialog(null));
 
