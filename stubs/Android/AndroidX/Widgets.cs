@@ -55,6 +55,20 @@ namespace AndroidX.RecyclerView.Widget
 
         internal void Changed() => dirty = true;
 
+        // A row moved by a drag; the adapter, if told, rebuilds the rows instead.
+        internal void MoveHolder(int from, int to)
+        {
+            if (dirty)
+                return;
+            var holder = Holders[from];
+            Holders[from] = Holders[to];
+            Holders[to] = holder;
+            Holders[from].AdapterPosition = from;
+            holder.AdapterPosition = to;
+            Children[from] = Holders[from].ItemView;
+            Children[to] = holder.ItemView;
+        }
+
         internal override void EnsureLayout()
         {
             if (!dirty)
@@ -204,18 +218,16 @@ namespace AndroidX.RecyclerView.Widget
             int direction = step > 0 ? Down : Up;
             if (((flags >> 16) & direction) == 0)
                 return false;
-            for (int position = from; position != to; position += step)
+            int at = from;
+            for (; at != to; at += step)
             {
-                var holder = view.FindViewHolderForAdapterPosition(position);
-                var target = view.FindViewHolderForAdapterPosition(position + step);
+                var holder = view.FindViewHolderForAdapterPosition(at);
+                var target = view.FindViewHolderForAdapterPosition(at + step);
                 if (!callback.OnMove(view, holder, target))
                     break;
-                holder.AdapterPosition = position + step;
-                target.AdapterPosition = position;
-                view.Holders[position] = target;
-                view.Holders[position + step] = holder;
+                view.MoveHolder(at, at + step);
             }
-            callback.ClearView(view, source);
+            callback.ClearView(view, view.FindViewHolderForAdapterPosition(at));
             return true;
         }
 

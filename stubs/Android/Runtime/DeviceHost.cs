@@ -251,6 +251,14 @@ namespace Android.Runtime
             return Tap(row);
         }
 
+        // Dragging a row of a recycler view to another place, where the list lets its rows be moved (ranking).
+        public static bool DragItem(View list, int from, int to)
+        {
+            return list is AndroidX.RecyclerView.Widget.RecyclerView recycler
+                && AndroidX.RecyclerView.Widget.ItemTouchHelper.Attached.TryGetValue(recycler, out var helper)
+                && helper.Drag(recycler, from, to);
+        }
+
         // ---- activities ----
 
         internal static void StartActivity(Context from, Intent intent, int requestCode, Activity resultTo, Android.App.Fragment resultFragment = null)
