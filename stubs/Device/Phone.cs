@@ -276,7 +276,7 @@ namespace Device
             }
             if (view is EditText field)
             {
-                return string.IsNullOrEmpty(field.Text) ? "(" + field.Hint + ")" : Quote(field.Text);
+                return (string.IsNullOrEmpty(field.Text) ? "(" + field.Hint + ")" : Quote(field.Text)) + (field.Error == null ? string.Empty : " error: " + field.Error);
             }
             if (view is TextView label)
             {

@@ -11,6 +11,7 @@ using Android.Graphics.Drawables;
 using Android.Net;
 using Android.Runtime;
 using Android.Util;
+using Xamarin.Auth;
 using EventApp.HelperClasses;
 using EventApp.CustomAndHud;
 using EventApp.Models;
