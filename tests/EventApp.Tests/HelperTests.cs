@@ -25,12 +25,12 @@ namespace EventApp.Tests
             storage.SetString(AndroidSecureStorage.GetFormattedEventString(1, 10, AndroidSecureStorage.CurrentPointsCount), "3").Wait();
 
             Assert.Equal("token-of-app-1", storage.GetString(AndroidSecureStorage.GetFormattedAppString(1, AndroidSecureStorage.AuthToken)).Result);
-            Assert.Equal("", storage.GetString(AndroidSecureStorage.GetFormattedAppString(2, AndroidSecureStorage.AuthToken)).Result);
+            Assert.Null(storage.GetString(AndroidSecureStorage.GetFormattedAppString(2, AndroidSecureStorage.AuthToken)).Result);
 
             storage.DeleteAllPreferencesForApp(1, "10");
 
-            Assert.Equal("", storage.GetString(AndroidSecureStorage.GetFormattedAppString(1, AndroidSecureStorage.AuthToken)).Result);
-            Assert.Equal("", storage.GetString(AndroidSecureStorage.GetFormattedEventString(1, 10, AndroidSecureStorage.CurrentPointsCount)).Result);
+            Assert.Null(storage.GetString(AndroidSecureStorage.GetFormattedAppString(1, AndroidSecureStorage.AuthToken)).Result);
+            Assert.Null(storage.GetString(AndroidSecureStorage.GetFormattedEventString(1, 10, AndroidSecureStorage.CurrentPointsCount)).Result);
             Assert.Equal("token-of-app-11", storage.GetString(AndroidSecureStorage.GetFormattedAppString(11, AndroidSecureStorage.AuthToken)).Result);
         }
 

@@ -48,16 +48,17 @@ namespace EventApp.HelperClasses
             return GetFormattedEventString(appId, Convert.ToString(eventId), key);
         }
 
+        // The value stored under the key; null when there is none (as the secure storage answers).
         public async Task<string> GetString(string key)
         {
             try
             {
-                return await SecureStorage.GetAsync(key).ConfigureAwait(false) ?? string.Empty;
+                return await SecureStorage.GetAsync(key).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
                 Core.HelperClasses.Logger.PrintErrorMessage("SecureStorage get " + key + " Error : " + ex?.Message);
-                return string.Empty;
+                return null;
             }
         }
 

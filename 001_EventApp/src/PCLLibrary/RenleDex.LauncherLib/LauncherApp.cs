@@ -19,6 +19,12 @@ namespace RenleDex.LauncherLib
             return instance;
         }
 
+        // The launcher's database holds my apps from the first use on (the branded app asks it too).
+        private LauncherApp()
+        {
+            LauncherDBFactory.CreateDatabase();
+        }
+
         // Adds the app to my apps; false when it is there already.
         public bool AddAppToMyApps(MySubscribedApp app)
         {
