@@ -86,6 +86,9 @@ namespace EventApp.Tests
         // Every interface of 002 answers with defaults; texts are their keys; I am Ann; the chat knows People.
         static void Setup()
         {
+            // A test that started the app leaves its MyApp listening for the chat's start and stop.
+            MessagingCenter.Unsubscribe<ChatStartMessage>(Android.Runtime.DeviceHost.Application, "ChatStartMessage");
+            MessagingCenter.Unsubscribe<ChatStartMessage>(Android.Runtime.DeviceHost.Application, "ChatStopMessage");
             foreach (var type in typeof(IApiClient).Assembly.GetTypes().Where(t => t.IsInterface && t.Namespace == "RenleDex.Forms.Interfaces"))
             {
                 typeof(Fake<>).MakeGenericType(type).GetMethod("Register").Invoke(null, new object[] { new (string, Func<object[], object>)[0] });
