@@ -86,7 +86,7 @@ namespace EventApp
             public const string RequestTime = "RequestTime";
             public const string SortOrder = "SortOrder";
             public const string Source = "Source";
-            public const string Success = "success";
+            public const string Success = "Success";
             public const string TagIds = "TagIds";
             public const string Tags = "Tags";
             public const string Text = "Text";

@@ -29,6 +29,8 @@ namespace Device
         public Phone(string server, string dataFolder)
         {
             Environment.SetEnvironmentVariable("EVENTAPP_SERVER", server.TrimEnd('/'));
+            // a phone's cores: the app blocks pool threads on its requests' results
+            ThreadPool.SetMinThreads(Math.Max(8, Environment.ProcessorCount), Math.Max(8, Environment.ProcessorCount));
             if (dataFolder != null)
             {
                 DeviceHost.DataFolder = dataFolder;
@@ -74,6 +76,12 @@ namespace Device
                 }
                 Thread.Sleep(10);
             }
+        }
+
+        // Between commands the app goes on: what is due on its main loop runs.
+        public void Idle()
+        {
+            DeviceHost.RunDue();
         }
 
         public string Command(string line)
@@ -165,7 +173,11 @@ namespace Device
         public void Item(string list, int position)
         {
             var found = Find(list);
-            if (found is View view)
+            if (found is Spinner spinner && position < spinner.Count)
+            {
+                spinner.SetSelection(position);
+            }
+            else if (found is View view)
             {
                 if (!DeviceHost.ClickItem(view, position))
                 {
@@ -435,9 +447,13 @@ namespace Device
             }
             var candidates = roots.SelectMany(Visible).ToList();
             var names = activity is FormsApplicationActivity page && page.CurrentPage != null ? NamesOf(page.CurrentPage) : new Dictionary<Element, string>();
+            // a view with no id and no text is named by its type and its place among those on the screen: EditText:2
+            var typed = target.Split(':');
+            int nth = typed.Length == 2 && int.TryParse(typed[1], out var n2) ? n2 : 1;
             return candidates.FirstOrDefault(c => c is View v ? DeviceHost.IdName(v.Id) == target : c is Element e && names.TryGetValue(e, out var n) && n == target)
                 ?? candidates.FirstOrDefault(c => string.Equals(TextOf(c), target, StringComparison.OrdinalIgnoreCase))
                 ?? candidates.FirstOrDefault(c => TextOf(c)?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0)
+                ?? candidates.Where(c => c.GetType().Name == typed[0]).Skip(nth - 1).FirstOrDefault()
                 ?? throw new ArgumentException("nothing on the screen is " + target);
         }
 
@@ -445,6 +461,8 @@ namespace Device
         {
             switch (candidate)
             {
+                case EditText field:
+                    return string.IsNullOrEmpty(field.Text) ? field.Hint : field.Text;
                 case TextView view:
                     return view.Text;
                 case Xamarin.Forms.Label label:

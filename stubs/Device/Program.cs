@@ -22,9 +22,24 @@ namespace Device
             var phone = new Phone(server, data);
             phone.Start();
             Console.WriteLine(phone.Screen());
-            string line;
-            while ((line = Console.ReadLine()) != null)
+            // the user types while the app goes on running on its main loop
+            var lines = new System.Collections.Concurrent.BlockingCollection<string>();
+            new System.Threading.Thread(() =>
             {
+                string typed;
+                while ((typed = Console.ReadLine()) != null)
+                {
+                    lines.Add(typed);
+                }
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+            while (!lines.IsCompleted)
+            {
+                if (!lines.TryTake(out var line, 10))
+                {
+                    phone.Idle();
+                    continue;
+                }
                 line = line.Trim();
                 if (line.Length == 0)
                     continue;
