@@ -147,7 +147,7 @@ namespace EventServer
         {
             var copy = item.DeepClone();
             var values = copy is JContainer container ? container.DescendantsAndSelf() : new[] { copy };
-            foreach (var value in values.OfType<JValue>().Where(v => v.Type == JTokenType.String && ((string)v).StartsWith("~/")).ToList())
+            foreach (var value in values.OfType<JValue>().Where(v => v.Type == JTokenType.String && ((string)v)?.StartsWith("~/") == true).ToList())
                 value.Value = Url(req, (string)value);
             return copy;
         }

@@ -50,8 +50,8 @@ namespace EventApp.Tests
         public void SigningInAndEnteringTheEventReadsItsProgramsAndParticipants()
         {
             var api = NewClient();
-            Assert.Equal("The user name or password is incorrect.", api.Login("1", "anna", "wrong").Result);
-            var auth = EnterEvent(api, "anna");
+            Assert.Equal("The user name or password is incorrect.", api.Login("1", "anna@example.com", "wrong").Result);
+            var auth = EnterEvent(api, "anna@example.com");
 
             Assert.Equal("success", api.GetPrograms(auth, 10, string.Empty).Result);
             Assert.Equal(new[] { "Building with AI", "Opening keynote", "Secure by design" }, SQLClient.getInstance().GetProgramList(10).Select(p => p.Title).OrderBy(t => t));
