@@ -16,8 +16,10 @@ namespace EventApp.Tests
         [Fact]
         public void SecureStorageKeepsValuesPerAppAndDeletesOneAppsValues()
         {
+            // the device's application context, without starting the app (whose start the other tests don't want)
             DeviceHost.DataFolder = Path.Combine(Path.GetTempPath(), "eventapp-helpers-" + Guid.NewGuid().ToString("N"));
-            DeviceHost.Start(typeof(Utils).Assembly, launch: false);
+            if (DeviceHost.Application == null)
+                typeof(DeviceHost).GetProperty(nameof(DeviceHost.Application)).SetValue(null, new Android.App.Application());
             var storage = AndroidSecureStorage.GetInstance();
 
             storage.SetString(AndroidSecureStorage.GetFormattedAppString(1, AndroidSecureStorage.AuthToken), "token-of-app-1").Wait();
