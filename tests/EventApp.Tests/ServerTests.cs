@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -50,13 +51,25 @@ namespace EventApp.Tests
         public void SigningInAndEnteringTheEventReadsItsProgramsAndParticipants()
         {
             var api = NewClient();
-            Assert.Equal("The user name or password is incorrect.", api.Login("1", "anna", "wrong").Result);
-            var auth = EnterEvent(api, "anna");
+            Assert.Equal("The user name or password is incorrect.", api.Login("1", "anna@example.com", "wrong").Result);
+            var auth = EnterEvent(api, "anna@example.com");
 
             Assert.Equal("success", api.GetPrograms(auth, 10, string.Empty).Result);
             Assert.Equal(new[] { "Building with AI", "Opening keynote", "Secure by design" }, SQLClient.getInstance().GetProgramList(10).Select(p => p.Title).OrderBy(t => t));
             Assert.Equal("success", api.GetParticipants(auth, 10).Result);
             Assert.Contains(SQLClient.getInstance().GetParticipants(10), p => p.FirstName == "Clara" && p.Company == "Nordic Health");
+        }
+
+        [Fact]
+        public void InterestsTheParticipantSetsComeBackInTheNextParticipantList()
+        {
+            var api = NewClient();
+            var auth = EnterEvent(api, "ben@example.com");
+            Assert.Equal("success", api.GetParticipants(auth, 10).Result);
+
+            Assert.Equal("Success", api.UpdateIntrest(auth, 101, new List<string> { "Security" }, 10).Result);
+            Assert.Equal("success", api.GetParticipants(auth, 10).Result);
+            Assert.Equal(new[] { "Security" }, SQLClient.getInstance().GetParticipantIntrest(101, 10).Select(i => i.title));
         }
     }
 }
