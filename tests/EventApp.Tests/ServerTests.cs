@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -57,6 +58,18 @@ namespace EventApp.Tests
             Assert.Equal(new[] { "Building with AI", "Opening keynote", "Secure by design" }, SQLClient.getInstance().GetProgramList(10).Select(p => p.Title).OrderBy(t => t));
             Assert.Equal("success", api.GetParticipants(auth, 10).Result);
             Assert.Contains(SQLClient.getInstance().GetParticipants(10), p => p.FirstName == "Clara" && p.Company == "Nordic Health");
+        }
+
+        [Fact]
+        public void InterestsTheParticipantSetsComeBackInTheNextParticipantList()
+        {
+            var api = NewClient();
+            var auth = EnterEvent(api, "ben@example.com");
+            Assert.Equal("success", api.GetParticipants(auth, 10).Result);
+
+            Assert.Equal("Success", api.UpdateIntrest(auth, 101, new List<string> { "Security" }, 10).Result);
+            Assert.Equal("success", api.GetParticipants(auth, 10).Result);
+            Assert.Equal(new[] { "Security" }, SQLClient.getInstance().GetParticipantIntrest(101, 10).Select(i => i.title));
         }
     }
 }
