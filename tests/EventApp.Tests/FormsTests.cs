@@ -86,6 +86,12 @@ namespace EventApp.Tests
         // Every interface of 002 answers with defaults; texts are their keys; I am Ann; the chat knows People.
         static void Setup()
         {
+            // Forms set up with no main loop: Device runs its main-thread work at once (a test that started the app
+            // had tied it to the device's main loop).
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            Xamarin.Forms.Forms.Init(null, null);
+            SynchronizationContext.SetSynchronizationContext(context);
             // A test that started the app leaves its MyApp listening for the chat's start and stop.
             MessagingCenter.Unsubscribe<ChatStartMessage>(Android.Runtime.DeviceHost.Application, "ChatStartMessage");
             MessagingCenter.Unsubscribe<ChatStartMessage>(Android.Runtime.DeviceHost.Application, "ChatStopMessage");
