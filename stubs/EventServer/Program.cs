@@ -29,31 +29,35 @@ namespace EventServer
         {
             var url = "http://127.0.0.1:5080";
             var seedFile = Path.Combine(AppContext.BaseDirectory, "seed.json");
+            string stateFile = null;
             for (int i = 0; i < args.Length - 1; i++)
             {
                 if (args[i] == "--urls")
                     url = args[i + 1];
                 if (args[i] == "--seed")
                     seedFile = args[i + 1];
+                if (args[i] == "--state")
+                    stateFile = args[i + 1];
             }
 
             LogRequests = true;
-            using (var server = Start(url, seedFile))
+            using (var server = Start(url, seedFile, stateFile))
             {
                 Console.WriteLine("EventServer listening on " + server.Url + " (Ctrl+C stops it)");
                 server.App.WaitForShutdown();
             }
         }
 
-        // Starts the server on the given URL (port 0 picks a free port) with the data of the seed file.
-        public static RunningServer Start(string url, string seedFile)
+        // Starts the server on the given URL (port 0 picks a free port) with the data of the seed file, or with the
+        // state that an earlier run kept in the state file (which then keeps what changes).
+        public static RunningServer Start(string url, string seedFile, string stateFile = null)
         {
             var builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls(url);
             var app = builder.Build();
 
-            var store = new Store(seedFile);
+            var store = new Store(seedFile, stateFile);
             var routes = new Routes(app, store);
             AccountRoutes.Map(routes);
             EventRoutes.Map(routes);
@@ -196,6 +200,7 @@ namespace EventServer
             {
                 req.Session = Store.SessionOf(req["auth"]);
                 result = handler(req);
+                Store.Save();
             }
             if (Program.LogRequests)
                 Console.WriteLine(request.Method + " " + request.Path + request.QueryString);

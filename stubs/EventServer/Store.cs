@@ -1,5 +1,5 @@
 // Part of the stand-in event platform server (see Program.cs): the data it holds, loaded from the seed file and
-// changed by what the app posts, and the sessions it has issued.
+// changed by what the app posts, and the sessions it has issued; with a state file, all of it is kept between runs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,14 +23,32 @@ namespace EventServer
         public readonly Dictionary<string, Session> Sessions = new Dictionary<string, Session>();
         public readonly Dictionary<string, byte[]> Media = new Dictionary<string, byte[]>();
 
-        public Store(string seedFile)
+        readonly string stateFile;
+
+        public Store(string seedFile, string stateFile = null)
         {
+            this.stateFile = stateFile;
+            if (stateFile != null && File.Exists(stateFile))
+            {
+                var state = JObject.Parse(File.ReadAllText(stateFile));
+                Data = (JObject)state["Data"];
+                foreach (var session in state["Sessions"].ToObject<List<Session>>())
+                    Sessions[session.Token] = session;
+                return;
+            }
             Data = JObject.Parse(File.ReadAllText(seedFile));
             // Items the app lists "modified since" carry the time they last changed; the seed's count from the start.
             var start = Now();
             foreach (var name in new[] { "Programs", "EvaluationQuestions", "CustomCategories", "Notifications", "Brands", "Participants" })
                 foreach (var item in Items(name).Where(x => x["Modified"] == null))
                     item["Modified"] = start;
+        }
+
+        // Keeps the data and the sessions issued in the state file, when the server has one.
+        public void Save()
+        {
+            if (stateFile != null)
+                File.WriteAllText(stateFile, new JObject { ["Data"] = Data, ["Sessions"] = JArray.FromObject(Sessions.Values) }.ToString());
         }
 
         public static JObject J(object value)

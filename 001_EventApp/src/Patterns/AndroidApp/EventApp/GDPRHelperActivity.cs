@@ -44,7 +44,7 @@ namespace EventApp
                 {
                     var policyId = Convert.ToInt32(POLICYId);
                     CustomAndHudDialog.Shared.Show(this, this.Resources.GetString(Resource.String.updating_privacy_policy));
-                    await APIClient.getInstance().PostAcceptPolicy(AndroidSecureStorage.GetFormattedAppString(currentapp, "AuthToken"), policyId);
+                    await APIClient.getInstance().PostAcceptPolicy(await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(currentapp, "AuthToken")), policyId);
                     CustomAndHudDialog.Shared.Dismiss();
                 }
             }
