@@ -1,5 +1,6 @@
 // Stand-in for the Android device (no Android here): starts EventApp as Android would and lets a user drive it
-// from standard input, printing the screen after each command.
+// from standard input, printing the screen after each command (each screen ends with an empty line). What the app
+// writes on its console goes to standard error, as an Android app's goes to the device's log, not its screen.
 //   dotnet run --project stubs/Device -- [--server http://127.0.0.1:5080] [--data <folder>]
 // Commands: screen | tap <id or text> | type <id> <text> | item <list id> <n> | back | wait | quit
 using System;
@@ -19,9 +20,11 @@ namespace Device
                 else if (args[i] == "--data")
                     data = args[i + 1];
             }
+            var screen = Console.Out;
+            Console.SetOut(Console.Error);
             var phone = new Phone(server, data);
             phone.Start();
-            Console.WriteLine(phone.Screen());
+            screen.WriteLine(phone.Screen() + "\n");
             // the user types while the app goes on running on its main loop
             var lines = new System.Collections.Concurrent.BlockingCollection<string>();
             new System.Threading.Thread(() =>
@@ -47,11 +50,11 @@ namespace Device
                     break;
                 try
                 {
-                    Console.WriteLine(phone.Command(line));
+                    screen.WriteLine(phone.Command(line) + "\n");
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine("! " + ex.Message);
+                    screen.WriteLine("! " + ex.Message + "\n");
                 }
             }
             return 0;
