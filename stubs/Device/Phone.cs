@@ -104,6 +104,11 @@ namespace Device
                     var item = rest.Split(' ');
                     Item(item[0], int.Parse(item[1]));
                     break;
+                case "drag":
+                    var drag = rest.Split(' ');
+                    if (!(Find(drag[0]) is View rows) || !DeviceHost.DragItem(rows, int.Parse(drag[1]), int.Parse(drag[2])))
+                        throw new ArgumentException(drag[0] + " has no rows to drag");
+                    break;
                 case "back":
                     DeviceHost.Back();
                     break;
@@ -111,7 +116,7 @@ namespace Device
                     Settle(3000, 60000);
                     break;
                 default:
-                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, back, wait, quit");
+                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, drag <list id> <from> <to>, back, wait, quit");
             }
             Settle();
             return Screen();
@@ -176,6 +181,10 @@ namespace Device
             if (found is Spinner spinner && position < spinner.Count)
             {
                 spinner.SetSelection(position);
+            }
+            else if (found is SeekBar seekBar)
+            {
+                DeviceHost.Slide(seekBar, position);
             }
             else if (found is View view)
             {

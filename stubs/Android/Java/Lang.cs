@@ -44,7 +44,8 @@ namespace Java.Lang
         public static implicit operator Object(double value) => new Double(value);
         public static implicit operator Object(Object[] value) => value == null ? null : new JavaObjectWrapper(value);
         public static explicit operator string(Object value) => value?.ToString();
-        public static explicit operator int(Object value) => ((Integer)value).Value;
+        // as the binding converts (Convert.ToInt32): no object is 0
+        public static explicit operator int(Object value) => value == null ? 0 : ((Integer)value).Value;
         public static explicit operator long(Object value) => ((Long)value).Value;
         public static explicit operator bool(Object value) => ((Boolean)value).Value;
 

@@ -251,6 +251,13 @@ namespace Android.Runtime
             return Tap(row);
         }
 
+        // Sliding a seek bar to a value: a touch goes down on it, moves to the value and lets go.
+        public static void Slide(Android.Widget.SeekBar bar, int progress)
+        {
+            foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Move, MotionEventActions.Up })
+                bar.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, progress, 0, 0));
+        }
+
         // Dragging a row of a recycler view to another place, where the list lets its rows be moved (ranking).
         public static bool DragItem(View list, int from, int to)
         {

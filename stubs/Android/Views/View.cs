@@ -167,7 +167,35 @@ namespace Android.Views
 
         public void SetAccessibilityDelegate(AccessibilityDelegate @delegate) { }
 
-        public event EventHandler Click;
+        // A view has one click listener. As the binding does it, the first Click handler sets a listener that raises
+        // the event; a listener set later (SetOnClickListener) takes its place, and the handlers no longer hear clicks.
+        public event EventHandler Click
+        {
+            add
+            {
+                if (clickEvents == null)
+                {
+                    clickEvents = new ClickEvents();
+                    SetOnClickListener(clickEvents);
+                }
+                clickEvents.Handlers += value;
+            }
+            remove
+            {
+                if (clickEvents != null)
+                    clickEvents.Handlers -= value;
+            }
+        }
+
+        ClickEvents clickEvents;
+
+        sealed class ClickEvents : Java.Lang.Object, IOnClickListener
+        {
+            public EventHandler Handlers;
+
+            public void OnClick(View v) => Handlers?.Invoke(v, EventArgs.Empty);
+        }
+
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
         public void SetOnClickListener(IOnClickListener listener)
@@ -178,22 +206,14 @@ namespace Android.Views
 
         public void SetOnTouchListener(IOnTouchListener listener) => touchListener = listener;
 
-        internal bool HasClickHandlers => clickListener != null || Click != null;
+        internal bool HasClickHandlers => clickListener != null;
 
         public virtual bool PerformClick()
         {
-            bool handled = false;
-            if (clickListener != null)
-            {
-                clickListener.OnClick(this);
-                handled = true;
-            }
-            if (Click != null)
-            {
-                Click(this, EventArgs.Empty);
-                handled = true;
-            }
-            return handled;
+            if (clickListener == null)
+                return false;
+            clickListener.OnClick(this);
+            return true;
         }
 
         // A touch the device delivers: the touch listener or event first, then the view itself.

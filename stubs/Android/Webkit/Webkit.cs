@@ -40,6 +40,9 @@ namespace Android.Webkit
 
         public void LoadUrl(string url)
         {
+            // a javascript: address runs in the page shown, as on Android: no page loads
+            if (url != null && url.StartsWith("javascript:", System.StringComparison.OrdinalIgnoreCase))
+                return;
             history.RemoveRange(index + 1, history.Count - index - 1);
             history.Add(url);
             index++;

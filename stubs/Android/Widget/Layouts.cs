@@ -251,10 +251,27 @@ namespace Android.Widget
 
         public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l) => listener = l;
 
+        // As on Android, the listener hears of a change only.
         internal override void SetProgress(int value, bool fromUser)
         {
+            int old = Progress;
             base.SetProgress(value, fromUser);
-            listener?.OnProgressChanged(this, Progress, fromUser);
+            if (Progress != old)
+                listener?.OnProgressChanged(this, Progress, fromUser);
+        }
+
+        // A touch slides the thumb: down starts tracking, a move sets the progress (X stands for it), up stops.
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (!Enabled)
+                return false;
+            if (e.Action == MotionEventActions.Down)
+                listener?.OnStartTrackingTouch(this);
+            else if (e.Action == MotionEventActions.Move)
+                SetProgress((int)e.X, true);
+            else if (e.Action == MotionEventActions.Up)
+                listener?.OnStopTrackingTouch(this);
+            return true;
         }
 
         public interface IOnSeekBarChangeListener : Java.Lang.IJavaObject
