@@ -48,7 +48,11 @@ namespace EventServer
                 if ((bool?)ev["RequiresApplicationCode"] == true && !joined && !string.Equals((string)ev["EventCode"], req["code"]?.Trim(), StringComparison.OrdinalIgnoreCase))
                     return Store.J(new { Valid = false, ErrorMessage = "The event code is not correct." });
                 var token = store.NewSession(account, (int)ev["Id"]);
-                store.Participant(store.SessionOf(token));
+                var me = store.Participant(store.SessionOf(token));
+                // the event's welcome points (rule 9) are given as its participant first enters it: the app books them as given
+                var welcome = store.Items("GamificationRules").FirstOrDefault(x => (int)x["EventId"] == (int)ev["Id"] && (int)x["RuleId"] == 9);
+                if (welcome != null && !store.Items("Points").Any(p => (int)p["ParticipantId"] == (int)me["Id"] && (int)p["RuleId"] == 9))
+                    store.Add("Points", new JObject { ["EventId"] = ev["Id"], ["ParticipantId"] = me["Id"], ["RuleId"] = 9, ["ItemId"] = "", ["Points"] = welcome["Points"] });
                 return Store.J(new { Valid = true, SessionIdentifier = token });
             });
 

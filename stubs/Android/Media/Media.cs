@@ -2,6 +2,7 @@
 // Android.Widget (not served by NuGet here). This device plays nothing: a video view keeps its address, is "prepared"
 // on the next turn of the main loop, and plays or pauses as it is told.
 using System;
+using System.Linq;
 using Android.Content;
 using Android.Util;
 using Android.Views;
@@ -214,6 +215,13 @@ namespace AndroidX.AppCompat.Widget
         }
 
         public string Query => query;
+
+        // What is typed into its text field is its query.
+        protected override void OnFinishInflate()
+        {
+            foreach (var field in Children.OfType<SearchAutoComplete>())
+                field.TextChanged += (sender, e) => SetQuery(field.Text, false);
+        }
 
         public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
 

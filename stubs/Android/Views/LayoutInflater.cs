@@ -103,7 +103,7 @@ namespace Android.Views
         {
             string name = element.Name.LocalName;
             if (name == "view")
-                name = (string)element.Attribute("class");
+                name = ((string)element.Attribute("class")).Replace('$', '+');
             var type = ViewType(name) ?? (element.HasElements ? typeof(Android.Widget.FrameLayout) : typeof(View));
             var attrs = new XmlAttributeSet(element);
             var constructor = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
