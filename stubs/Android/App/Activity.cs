@@ -124,7 +124,14 @@ namespace Android.App
         public virtual void OnWindowFocusChanged(bool hasFocus) { }
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
-        public virtual bool OnKeyUp([GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
+        // The back key's release makes the back press, unless the activity takes it first.
+        public virtual bool OnKeyUp([GeneratedEnum] Keycode keyCode, KeyEvent e)
+        {
+            if (keyCode != Keycode.Back)
+                return false;
+            OnBackPressed();
+            return true;
+        }
         public virtual void OnPictureInPictureModeChanged(bool isInPictureInPictureMode, Configuration newConfig) { }
         public virtual void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
         public virtual bool OnContextItemSelected(IMenuItem item) => false;

@@ -181,7 +181,7 @@ namespace Android.Runtime
             else if (dialogs.Count > 0)
                 dialogs[dialogs.Count - 1].Back();
             else
-                CurrentActivity?.OnBackPressed();
+                CurrentActivity?.OnKeyUp(Keycode.Back, new KeyEvent(KeyEventActions.Up, Keycode.Back));
         }
 
         // ---- views ----
