@@ -32,15 +32,14 @@ namespace EventApp.Tests
         }
 
         [Fact]
-        public void TheUserSeesTheirInformationAndUpdatesTheirProfileOnTheServer()
+        public void TheUserUpdatesTheirProfileOnTheServerAndSeesTheirInformation()
         {
             using var phone = DeviceProcess.AtEventMenu();
-            Assert.Contains("Grand Hotel, room 512 | Hotel", phone.Do("tap Profile", "MyInformationActivity"));
-            phone.Do("back", "BrandActivity");
             Assert.Contains("EditText \"+47 400 00 001\"", phone.Do("tap txtIconProfile", "ProfileListActivity"));
             phone.Do("type EditText:6 +47 400 00 099", "ProfileListActivity");
             Assert.Contains("-- toast: Your profile was saved.", phone.Do("tap Save", "BrandActivity"));
             Assert.Equal("+47 400 00 099", OnServer(s => (string)s.Find("Participants", 100)["Phone"]));
+            Assert.Contains("Grand Hotel, room 512 | Hotel", phone.Do("tap Profile", "MyInformationActivity"));
         }
 
         [Fact]
