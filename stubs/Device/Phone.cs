@@ -104,6 +104,10 @@ namespace Device
                     var item = rest.Split(' ');
                     Item(item[0], int.Parse(item[1]));
                     break;
+                case "scan":
+                    var scanner = (ZXing.Net.Mobile.Forms.ZXingScannerView)Find("ZXingScannerView");
+                    scanner.RaiseScanResult(new ZXing.Result(rest, ZXing.BarcodeFormat.QR_CODE));
+                    break;
                 case "back":
                     DeviceHost.Back();
                     break;
@@ -111,7 +115,7 @@ namespace Device
                     Settle(3000, 60000);
                     break;
                 default:
-                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, back, wait, quit");
+                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, scan <text>, back, wait, quit");
             }
             Settle();
             return Screen();

@@ -407,7 +407,7 @@ namespace RenleDex.Forms.Helpers
                 else
                 {
                     peopleCount--;
-                    result += " " + DependencyService.Get<ITranslationManager>().GetText("andTxt") + " " + peopleCount.ToString() + DependencyService.Get<ITranslationManager>().GetText("PeopleCommentPost");
+                    result += " " + DependencyService.Get<ITranslationManager>().GetText("andTxt") + " " + peopleCount.ToString() + " " + DependencyService.Get<ITranslationManager>().GetText("PeopleCommentPost");
                 }
             }
 

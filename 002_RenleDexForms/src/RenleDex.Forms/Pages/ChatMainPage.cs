@@ -66,11 +66,13 @@ namespace RenleDex.Forms.Pages
         {
             var chatSQLClient = DependencyService.Get<IChatSQLClient>();
             var conversations = new ObservableCollection<ChatParticipantViewModel>();
+            var myInfo = DependencyService.Get<IDBManager>().GetMyInfo();
 
             foreach (var chatParticipant in chatSQLClient.ListChatParticipants().OrderByDescending(x => x.LastMessageReceived))
             {
                 var participant = chatSQLClient.GetParticipant(chatParticipant.Id);
-                if (participant == null)
+                // the user's own messages come back from the messaging service too: no conversation with oneself
+                if (participant == null || chatParticipant.Id == myInfo?.participantId)
                 {
                     continue;
                 }
