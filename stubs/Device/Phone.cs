@@ -213,6 +213,8 @@ namespace Device
                 text.AppendLine("== " + activity.GetType().Name + " / " + forms.CurrentPage.GetType().Name);
                 var names = NamesOf(forms.CurrentPage);
                 WriteElement(text, forms.CurrentPage, 1, names);
+                // the window's own views around the page (a menu that slides in)
+                WriteView(text, activity.Window.DecorView, 1);
             }
             else
             {
@@ -444,6 +446,7 @@ namespace Device
             if (activity is FormsApplicationActivity forms && forms.CurrentPage != null)
             {
                 roots.Add(forms.CurrentPage);
+                roots.Add(activity.Window.DecorView);
             }
             else if (activity != null)
             {
