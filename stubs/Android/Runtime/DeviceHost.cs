@@ -201,9 +201,20 @@ namespace Android.Runtime
             return group.Children.ToArray();
         }
 
-        // A tap on a view: the nearest clickable view from it up acts (a row of a list makes an item click).
+        // A tap on a view: a link in its text, else the nearest clickable view from it up acts (a row of a list makes an
+        // item click).
         public static bool Tap(View view)
         {
+            // a text whose links the movement method follows: the tap is on its (first) link
+            if (view is TextView text && text.MovementMethod is Android.Text.Method.LinkMovementMethod && text.TextFormatted is Android.Text.ISpanned spanned)
+            {
+                var link = spanned.GetSpans(0, spanned.Length(), Java.Lang.Class.FromType(typeof(Android.Text.Style.ClickableSpan))).FirstOrDefault() as Android.Text.Style.ClickableSpan;
+                if (link != null)
+                {
+                    link.OnClick(view);
+                    return true;
+                }
+            }
             for (var target = view; target != null; target = target.Parent as View)
             {
                 if (target.Parent is AdapterView list && !target.HasClickHandlers)
