@@ -173,7 +173,11 @@ namespace Device
         public void Item(string list, int position)
         {
             var found = Find(list);
-            if (found is Spinner spinner && position < spinner.Count)
+            if (found is RatingBar stars && position <= stars.NumStars)
+            {
+                stars.Rating = position;
+            }
+            else if (found is Spinner spinner && position < spinner.Count)
             {
                 spinner.SetSelection(position);
             }
@@ -282,6 +286,10 @@ namespace Device
 
         static string Shown(View view)
         {
+            if (view is RatingBar stars)
+            {
+                return stars.Rating + " of " + stars.NumStars + " stars";
+            }
             if (view is CompoundButton check)
             {
                 return (check.Checked ? "[x] " : "[ ] ") + Quote(check.Text);

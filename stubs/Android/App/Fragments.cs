@@ -77,7 +77,7 @@ namespace Android.App
         {
             if (State == Activity.State.Initialized && target != Activity.State.Destroyed)
             {
-                OnAttach(Activity);
+                OnAttach((Context)Activity);
                 OnCreate(null);
                 View = OnCreateView(Activity.LayoutInflater, Container, null);
                 if (View != null)

@@ -76,6 +76,9 @@ namespace Android.Views
             if (tag != null)
                 Tag = tag;
             ContentDescription = attrs.Android("contentDescription");
+            var background = attrs.Android("background");
+            if (background != null && background.StartsWith("@"))
+                Background = Context.Resources.GetDrawable(LayoutInflater.IdOf(background));
         }
 
         public Context Context { get; private set; }

@@ -76,6 +76,7 @@ namespace EventApp
 			this.items = items;
       this.EventId = EventId;
       this.GlobleEventId = Convert.ToInt32(EventId);
+      this.AuthToken = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(AndroidSecureStorage.GetInstance().GetCurrentAppId().Result, "AuthToken")).Result;
     }
 		public override long GetItemId(int position)
 		{

@@ -301,6 +301,8 @@ namespace Android.Content.Res
             EnsureLoaded();
             if (names.TryGetValue(id, out var entry) && entry.Kind == "color")
                 return new Android.Graphics.Drawables.ColorDrawable(new Android.Graphics.Color(Color(id)));
+            if (File(id)?.Root.Name.LocalName == "shape")
+                return new Android.Graphics.Drawables.GradientDrawable { ResourceId = id };
             return new Android.Graphics.Drawables.Drawable { ResourceId = id };
         }
 

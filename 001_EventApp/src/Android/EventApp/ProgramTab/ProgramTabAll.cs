@@ -154,7 +154,9 @@ namespace EventApp
                     item.sectionPosition = sectionPosition;
                     item.listPosition = listPosition++;
                     Add(item);
-                    count++;
+                    // A program's number is its page among the programs outside a track (ProgramDetailsSlideActivity).
+                    if (string.IsNullOrEmpty(noOfItems))
+                        count++;
                 }
             }
             catch (Exception ex)
