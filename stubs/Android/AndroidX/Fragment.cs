@@ -110,7 +110,9 @@ namespace AndroidX.Fragment.App
 
         public void Dismiss() => host.Dismiss();
 
-        internal override void AttachedView(View view) => host.Attach(view, () => OnCreateDialog(null));
+        internal override void CreatingView() => host.Create(() => OnCreateDialog(null));
+
+        internal override void AttachedView(View view) => host.Attach(view);
 
         internal override void DetachedView() => host.Detach();
     }

@@ -79,6 +79,7 @@ namespace Android.App
             {
                 OnAttach((Context)Activity);
                 OnCreate(null);
+                CreatingView();
                 View = OnCreateView(Activity.LayoutInflater, Container, null);
                 if (View != null)
                 {
@@ -128,6 +129,7 @@ namespace Android.App
             childFragmentManager?.HostStateChanged();
         }
 
+        internal virtual void CreatingView() { }
         internal virtual void AttachedView(View view) { }
         internal virtual void DetachedView() { }
     }
@@ -291,7 +293,10 @@ namespace Android.App
 
         public void Dismiss() => host.Dismiss();
 
-        internal override void AttachedView(View view) => host.Attach(view, () => OnCreateDialog(null));
+        // As on Android, the dialog is made before the fragment's view, which goes into it.
+        internal override void CreatingView() => host.Create(() => OnCreateDialog(null));
+
+        internal override void AttachedView(View view) => host.Attach(view);
 
         internal override void DetachedView() => host.Detach();
     }
@@ -310,9 +315,10 @@ namespace Android.App
         public Dialog Dialog { get; private set; }
         public bool Cancelable { get; set; } = true;
 
-        public void Attach(View view, Func<Dialog> createDialog)
+        public void Create(Func<Dialog> createDialog) => Dialog = createDialog();
+
+        public void Attach(View view)
         {
-            Dialog = createDialog();
             if (view != null)
                 Dialog.SetContentView(view);
             Dialog.SetCancelable(Cancelable);
@@ -330,14 +336,19 @@ namespace Android.App
             }
         }
 
-        public void Dismissed() => fragment.Manager?.RemoveFragment(fragment);
+        // As on Android, the fragment is removed by a transaction, which runs on the main loop after the current work.
+        public void Dismissed()
+        {
+            var manager = fragment.Manager;
+            Android.OS.Looper.MainLooper.Post(() => manager?.RemoveFragment(fragment));
+        }
 
         public void Dismiss()
         {
             if (Dialog != null && !Dialog.Dismissed)
                 Dialog.Dismiss();
             else
-                fragment.Manager?.RemoveFragment(fragment);
+                Dismissed();
         }
     }
 
