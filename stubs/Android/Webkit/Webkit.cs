@@ -40,6 +40,9 @@ namespace Android.Webkit
 
         public void LoadUrl(string url)
         {
+            // a "javascript:" address runs a script in the page on screen: it loads no page, and this device runs no script
+            if (url.StartsWith("javascript:"))
+                return;
             history.RemoveRange(index + 1, history.Count - index - 1);
             history.Add(url);
             index++;
