@@ -109,6 +109,10 @@ namespace Device
                     if (!(Find(drag[0]) is View rows) || !DeviceHost.DragItem(rows, int.Parse(drag[1]), int.Parse(drag[2])))
                         throw new ArgumentException(drag[0] + " has no rows to drag");
                     break;
+                case "scan":
+                    var scanner = (ZXing.Net.Mobile.Forms.ZXingScannerView)Find("ZXingScannerView");
+                    scanner.RaiseScanResult(new ZXing.Result(rest, ZXing.BarcodeFormat.QR_CODE));
+                    break;
                 case "back":
                     DeviceHost.Back();
                     break;
@@ -116,7 +120,7 @@ namespace Device
                     Settle(3000, 60000);
                     break;
                 default:
-                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, drag <list id> <from> <to>, back, wait, quit");
+                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, drag <list id> <from> <to>, scan <text>, back, wait, quit");
             }
             Settle();
             return Screen();
@@ -178,7 +182,11 @@ namespace Device
         public void Item(string list, int position)
         {
             var found = Find(list);
-            if (found is Spinner spinner && position < spinner.Count)
+            if (found is RatingBar stars && position <= stars.NumStars)
+            {
+                stars.Rating = position;
+            }
+            else if (found is Spinner spinner && position < spinner.Count)
             {
                 spinner.SetSelection(position);
             }
@@ -218,6 +226,8 @@ namespace Device
                 text.AppendLine("== " + activity.GetType().Name + " / " + forms.CurrentPage.GetType().Name);
                 var names = NamesOf(forms.CurrentPage);
                 WriteElement(text, forms.CurrentPage, 1, names);
+                // the window's own views around the page (a menu that slides in)
+                WriteView(text, activity.Window.DecorView, 1);
             }
             else
             {
@@ -291,6 +301,10 @@ namespace Device
 
         static string Shown(View view)
         {
+            if (view is RatingBar stars)
+            {
+                return stars.Rating + " of " + stars.NumStars + " stars";
+            }
             if (view is CompoundButton check)
             {
                 return (check.Checked ? "[x] " : "[ ] ") + Quote(check.Text);
@@ -449,6 +463,7 @@ namespace Device
             if (activity is FormsApplicationActivity forms && forms.CurrentPage != null)
             {
                 roots.Add(forms.CurrentPage);
+                roots.Add(activity.Window.DecorView);
             }
             else if (activity != null)
             {

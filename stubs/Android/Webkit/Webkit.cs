@@ -40,8 +40,8 @@ namespace Android.Webkit
 
         public void LoadUrl(string url)
         {
-            // a javascript: address runs in the page shown, as on Android: no page loads
-            if (url != null && url.StartsWith("javascript:", System.StringComparison.OrdinalIgnoreCase))
+            // a "javascript:" address runs a script in the page on screen: it loads no page, and this device runs no script
+            if (url.StartsWith("javascript:"))
                 return;
             history.RemoveRange(index + 1, history.Count - index - 1);
             history.Add(url);
