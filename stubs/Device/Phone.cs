@@ -315,7 +315,7 @@ namespace Device
             }
             if (view is TextView label)
             {
-                return string.IsNullOrEmpty(label.Text) ? null : Quote(label.Text);
+                return !string.IsNullOrEmpty(label.Text) ? Quote(label.Text) : string.IsNullOrEmpty(label.Hint) ? null : "(" + label.Hint + ")";
             }
             return null;
         }

@@ -142,9 +142,10 @@ namespace EventServer
             });
 
             // Messaging: a token for the chat library, messages between participants, and blocks.
+            // A messaging token is the account's, in an event or not yet (it then has no messages).
             r.Post("/Messaging/GetUserToken", req =>
             {
-                if (store.Participant(req.Session) == null)
+                if (store.Account(req.Session) == null)
                     return Store.J(new { Success = false });
                 var token = Guid.NewGuid().ToString("N");
                 store.Sessions[token] = req.Session;
@@ -181,7 +182,7 @@ namespace EventServer
             {
                 var me = store.Participant(req.Session);
                 if (me == null)
-                    return new Reply { Status = 401 };
+                    return store.Account(req.Session) == null ? new Reply { Status = 401 } : new JArray();
                 var messages = store.Items("Messages").Where(m => ((int)m["FrPId"] == (int)me["Id"] || (int)m["ToPId"] == (int)me["Id"])
                     && (string.IsNullOrEmpty(req["after"]) || string.CompareOrdinal((string)m["Key"], req["after"]) > 0));
                 return new JArray(messages.OrderBy(m => (string)m["Key"]).Select(m => m.DeepClone()));

@@ -32,6 +32,23 @@ namespace EventApp.Tests
         }
 
         [Fact]
+        public void TheImageGalleryOpensAPictureOfTheEvent()
+        {
+            using var phone = DeviceProcess.AtEventMenu();
+            Assert.Contains("GridView #GridView (1 items)\n    [0] Hall A before the opening\n", phone.Do("tap Image gallery", "ImageGalleryActivity"));
+            Assert.Contains("#ImageTitle \"Hall A before the opening\"", phone.Do("item GridView 0", "ImageGalleryDetailActivity"));
+        }
+
+        [Fact]
+        public void TheEventsNameOpensWhatTheEventIsAndWhere()
+        {
+            using var phone = DeviceProcess.AtEventMenu();
+            var about = phone.Do("tap linearEventName", "AboutTheEventActivity");
+            Assert.Contains("#lblDescText \"Three days of talks, workshops and meetings.\"", about);
+            Assert.Contains("#txtLocation \"Oslo\"", about);
+        }
+
+        [Fact]
         public void SocialMediaOpensAnItemOfTheEventsNewsFeed()
         {
             using var phone = DeviceProcess.AtEventMenu();
