@@ -113,6 +113,12 @@ namespace Device
                     var scanner = (ZXing.Net.Mobile.Forms.ZXingScannerView)Find("ZXingScannerView");
                     scanner.RaiseScanResult(new ZXing.Result(rest, ZXing.BarcodeFormat.QR_CODE));
                     break;
+                case "network":
+                    // the phone goes off line (or back on): its connectivity services report it, and Android tells the app
+                    DeviceHost.NetworkConnected = rest != "off";
+                    ((Plugin.Connectivity.ConnectivityImplementation)Plugin.Connectivity.CrossConnectivity.Current).IsConnected = DeviceHost.NetworkConnected;
+                    DeviceHost.SendBroadcast(new Android.Content.Intent("android.net.conn.CONNECTIVITY_CHANGE"));
+                    break;
                 case "back":
                     DeviceHost.Back();
                     break;
@@ -120,7 +126,7 @@ namespace Device
                     Settle(3000, 60000);
                     break;
                 default:
-                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, drag <list id> <from> <to>, scan <text>, back, wait, quit");
+                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, drag <list id> <from> <to>, scan <text>, network on|off, back, wait, quit");
             }
             Settle();
             return Screen();

@@ -18,6 +18,7 @@ namespace EventApp.Tests
 
         static int Value(JObject answer, int optionId) => (int)answer["Values"].First(v => (int)v["NotificationItemId"] == optionId)["Value"];
 
+        // (off line, an answer is not sent until the phone is back on line)
         [Fact]
         public void ChoiceMultipleChoiceAndTextDialoguesAreAnsweredInTheirPages()
         {
@@ -31,6 +32,10 @@ namespace EventApp.Tests
             phone.Do("item pollsListview 2", "DialoguesDetailActivity");
             phone.Do("tap AI", "DialoguesDetailActivity");
             phone.Do("tap Security", "DialoguesDetailActivity");
+            phone.Do("network off", "DialoguesDetailActivity");
+            Assert.Contains("-- toast: No internet connection.", phone.Do("tap Submit response", "DialoguesDetailActivity"));
+            Assert.Null(Answer("Notification", 501));
+            phone.Do("network on", "DialoguesDetailActivity");
             Assert.Contains("\"Your response was sent successfully.\"", phone.Do("tap Submit response", "DialoguesDetailActivity"));
             phone.Do("tap Thank you!", "DialoguesDetailActivity");
             phone.Do("back", "DialogActivity");
