@@ -307,6 +307,10 @@ namespace Device
 
         static string Shown(View view)
         {
+            if (view is Android.Webkit.WebView page)
+            {
+                return page.Url == null ? null : "<" + page.Url + ">";
+            }
             if (view is RatingBar stars)
             {
                 return stars.Rating + " of " + stars.NumStars + " stars";

@@ -40,6 +40,14 @@ namespace EventApp.Tests
         }
 
         [Fact]
+        public void TheLiveStreamPlaysTheEventsVideo()
+        {
+            using var phone = DeviceProcess.AtEventMenu();
+            var player = phone.Do("tap Live stream", "VideoPlayerFloatingActivity");
+            Assert.Contains("WebView #webview <file:///android_asset/youtubeplayer.html?videoId=summit30-live>", player);
+        }
+
+        [Fact]
         public void TheEventsNameOpensWhatTheEventIsAndWhere()
         {
             using var phone = DeviceProcess.AtEventMenu();
