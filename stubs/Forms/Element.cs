@@ -41,6 +41,17 @@ namespace Xamarin.Forms
             }
         }
 
+        // A single-child slot (a page's or view's Content): the old child is let go and the new one adopted.
+        internal T ReplaceChild<T>(T old, T child) where T : Element
+        {
+            if (old != null)
+            {
+                old.Parent = null;
+            }
+            AdoptChild(child);
+            return child;
+        }
+
         protected override void OnBindingContextChanged()
         {
             foreach (var child in LogicalChildren.ToList())

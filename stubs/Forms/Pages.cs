@@ -161,15 +161,7 @@ namespace Xamarin.Forms
         public View Content
         {
             get { return content; }
-            set
-            {
-                if (content != null)
-                {
-                    content.Parent = null;
-                }
-                content = value;
-                AdoptChild(value);
-            }
+            set { content = ReplaceChild(content, value); }
         }
 
         public override IEnumerable<Element> LogicalChildren
