@@ -101,9 +101,6 @@ namespace Xamarin.Essentials
 
     public static class Connectivity
     {
-        // Android's broadcast when the network changes (ConnectivityManager.CONNECTIVITY_ACTION).
-        const string ConnectivityAction = "android.net.conn.CONNECTIVITY_CHANGE";
-
         static EventHandler<ConnectivityChangedEventArgs> connectivityChanged;
         static Context listeningOn;
         static NetworkAccess lastAccess;
@@ -142,7 +139,7 @@ namespace Xamarin.Essentials
             }
             listeningOn = context;
             lastAccess = NetworkAccess;
-            context.RegisterReceiver(new ConnectivityBroadcastReceiver(), new IntentFilter(ConnectivityAction));
+            context.RegisterReceiver(new ConnectivityBroadcastReceiver(), new IntentFilter(ConnectivityManager.ConnectivityAction));
         }
 
         class ConnectivityBroadcastReceiver : BroadcastReceiver

@@ -114,10 +114,9 @@ namespace Device
                     scanner.RaiseScanResult(new ZXing.Result(rest, ZXing.BarcodeFormat.QR_CODE));
                     break;
                 case "network":
-                    // the phone goes off line (or back on): its connectivity services report it, and Android tells the app
+                    // the phone goes off line (or back on): Android and Plugin.Connectivity report it
                     DeviceHost.NetworkConnected = rest != "off";
                     ((Plugin.Connectivity.ConnectivityImplementation)Plugin.Connectivity.CrossConnectivity.Current).IsConnected = DeviceHost.NetworkConnected;
-                    DeviceHost.SendBroadcast(new Android.Content.Intent("android.net.conn.CONNECTIVITY_CHANGE"));
                     break;
                 case "back":
                     DeviceHost.Back();

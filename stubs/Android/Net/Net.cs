@@ -52,6 +52,9 @@ namespace Android.Net
 
     public class ConnectivityManager : Java.Lang.Object
     {
+        // The broadcast Android sends when the network changes.
+        public const string ConnectivityAction = "android.net.conn.CONNECTIVITY_CHANGE";
+
         public NetworkInfo ActiveNetworkInfo => DeviceHost.NetworkConnected ? new NetworkInfo() : null;
     }
 }

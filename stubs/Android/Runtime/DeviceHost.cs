@@ -53,8 +53,21 @@ namespace Android.Runtime
 
         public static Version AppVersion => AppAssembly?.GetName().Version ?? new Version(1, 0);
 
-        // Whether the device has a network connection (ConnectivityManager reports it).
-        public static bool NetworkConnected { get; set; } = true;
+        // Whether the device has a network connection (ConnectivityManager reports it); a change is broadcast, as
+        // Android does.
+        public static bool NetworkConnected
+        {
+            get { return networkConnected; }
+            set
+            {
+                if (networkConnected == value)
+                    return;
+                networkConnected = value;
+                SendBroadcast(new Intent(Android.Net.ConnectivityManager.ConnectivityAction));
+            }
+        }
+
+        static bool networkConnected = true;
 
         internal static Java.IO.File DataFolderFile(string path)
         {
