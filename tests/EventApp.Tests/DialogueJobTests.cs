@@ -64,12 +64,12 @@ namespace EventApp.Tests
             phone.Do("tap Thank you!", "DialoguesDetailActivity");
             phone.Do("back", "DialogActivity");
             phone.Do("item pollsListview 5", "DialoguesDetailActivity");
-            Assert.Contains("| 5 Good | Food |", phone.Do("item SeekBar:2 4", "DialoguesDetailActivity"));
+            Assert.Contains("| 4 | Food |", phone.Do("item SeekBar:2 3", "DialoguesDetailActivity"));
             Assert.Contains("\"Your response was sent.\"", phone.Do("tap Submit response", "DialoguesDetailActivity"));
 
             var ranks = Answer("Notification", 503);
             Assert.Equal(new[] { 1, 2, 3 }, new[] { Value(ranks, 8), Value(ranks, 6), Value(ranks, 7) });
-            Assert.Equal(5, Value(Answer("Notification", 504), 10));
+            Assert.Equal(4, Value(Answer("Notification", 504), 10));
         }
 
         [Fact]
