@@ -182,7 +182,7 @@ namespace EventApp
                     {
                         string announce;
                         var item = tableItems[e.Position];
-                        if (selectedRows.Exists(x => x.Contains(item.Id.ToString())))
+                        if (selectedRows.Exists(x => x == item.Id.ToString()))
                         {
                             selectedRows.Remove(item.Id.ToString());
                             item.Selected = "false";

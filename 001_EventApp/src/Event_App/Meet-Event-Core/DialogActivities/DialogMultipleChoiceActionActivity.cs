@@ -358,7 +358,7 @@ namespace EventApp
                     try
                     {
                         var item = tableItems[e.Position];
-                        if (selectedRows.Exists(x => x.Contains(item.Id.ToString())))
+                        if (selectedRows.Exists(x => x == item.Id.ToString()))
                         {
                             deletedRows.Add(item.Id.ToString());
                             selectedRows.Remove(item.Id.ToString());
