@@ -224,9 +224,10 @@ namespace EventServer
             r.Post("/Notification/PostTextFeedback", req =>
             {
                 var participantId = store.ParticipantId(req.Session);
-                if (participantId == 0 || Notification(store, req.Int("notificationId")) == null || string.IsNullOrWhiteSpace(req["text"]))
+                var notification = Notification(store, req.Int("notificationId"));
+                if (participantId == 0 || notification == null || string.IsNullOrWhiteSpace(req["text"]))
                     return Store.J(new { ErrorOccured = true });
-                Answer(store, "Notification", participantId, req.Int("notificationId"), new JObject { ["Text"] = req["text"] });
+                Answer(store, "Notification", participantId, req.Int("notificationId"), new JObject { ["Text"] = req["text"] }, (string)notification["NotificationType"] == "TextMultipleAnswersOption");
                 return Store.J(new { ErrorOccured = false });
             });
 
@@ -391,10 +392,10 @@ namespace EventServer
             return correct.Any() && correct.SequenceEqual(optionIds.OrderBy(x => x));
         }
 
-        // A participant's answer to an item; a new answer replaces the old one.
-        static void Answer(Store store, string kind, int participantId, int itemId, JObject answer)
+        // A participant's answer to an item; a new answer replaces the old one, unless the item keeps each answer.
+        static void Answer(Store store, string kind, int participantId, int itemId, JObject answer, bool keepsEach = false)
         {
-            foreach (var old in store.Items("Responses").Where(x => (string)x["Kind"] == kind && (int)x["ParticipantId"] == participantId && (int)x["ItemId"] == itemId).ToList())
+            foreach (var old in store.Items("Responses").Where(x => !keepsEach && (string)x["Kind"] == kind && (int)x["ParticipantId"] == participantId && (int)x["ItemId"] == itemId).ToList())
                 old.Remove();
             answer["Kind"] = kind;
             answer["ParticipantId"] = participantId;
