@@ -71,6 +71,21 @@ namespace EventApp
             return results;
         }
 
+        public void FillFTS(int eventId)
+        {
+            lock (conn)
+            {
+                conn.Execute("DELETE FROM programsvt");
+                conn.Execute("INSERT INTO programsvt SELECT 0, 0, programItemId, Title, Description, FeaturedImageUrl, StartDate, '', '' FROM Programs WHERE eventId = ?", eventId);
+                conn.Execute("INSERT INTO programsvt SELECT 1, 0, customCategoryItemId, Name, Description, IconUrl, 0, '', '' FROM CustomCategories WHERE eventId = ?", eventId);
+                conn.Execute("INSERT INTO programsvt SELECT 2, 0, ParticipantId, '', Title, IconUrl, 0, FirstName, LastName FROM Participants WHERE eventId = ?", eventId);
+                conn.Execute("INSERT INTO programsvt SELECT 3, 0, NotificationId, Title, Description, ThumbnailUrl, Created, '', '' FROM Dialogue WHERE eventId = ? AND ParentQuestionnaireId = 0 AND NotificationType != 'Questionnaire'", eventId);
+                conn.Execute("INSERT INTO programsvt SELECT 4, 0, Id, KeyValue, KeyInformation, '', 0, '', '' FROM MyInformation");
+                conn.Execute("DELETE FROM ApplicationInstanceTagsvt");
+                conn.Execute("INSERT INTO ApplicationInstanceTagsvt SELECT Id, TagName FROM ApplicationInstanceTags WHERE ApplicationInstanceId = ?", eventId);
+            }
+        }
+
 
         public int SaveApplicationInfo(ApplicationInfo applicationInfo)
         {
