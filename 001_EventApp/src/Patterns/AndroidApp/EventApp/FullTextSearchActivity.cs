@@ -48,6 +48,7 @@ namespace EventApp
             SetContentView(Resource.Layout.FullTextSearchView);
             var appId = AndroidSecureStorage.GetInstance().GetCurrentAppId().Result;
             GlobleEventId = Convert.ToInt32(AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventId")).Result);
+            SQLClient.getInstance().FillFTS(GlobleEventId);
             InitializeViews();
             SetColors();
             HandleClicks();
@@ -164,6 +165,28 @@ namespace EventApp
             ProgramVT S = listprogramname[e.Position];
             var Intent = new Intent(this, typeof(ProgramDetailActivity));
             Intent.PutExtra("ProgramId", S.programItemId.ToString());
+            switch (S.type)
+            {
+                case VTType.Information:
+                    var information = SQLClient.getInstance().GetItemFromCustomCategories(S.programItemId);
+                    Intent = new Intent(this, information.ContentType == "ExternalUrl" ? typeof(InformationItemDetailWebViewActivity) : typeof(InformationItemDetailListPageActivity));
+                    Intent.PutExtra("subId", S.programItemId.ToString());
+                    Intent.PutExtra("InfoTitle", information.Name);
+                    Intent.PutExtra("ExternalUrl", information.ContentUrl);
+                    break;
+                case VTType.Participant:
+                    Intent = new Intent(this, typeof(ParticipantDetailsSlideActivity));
+                    Intent.PutExtra("ParticipantId", S.programItemId.ToString());
+                    break;
+                case VTType.Dialogue:
+                    Intent = new Intent(this, typeof(DialoguesDetailActivity));
+                    Intent.PutExtra("GroupName", SQLClient.getInstance().GetItemFromDialogues(S.programItemId).Group);
+                    Intent.PutExtra("NotificationId", S.programItemId.ToString());
+                    break;
+                case VTType.MyInformation:
+                    Intent = new Intent(this, typeof(MyInformationActivity));
+                    break;
+            }
             StartActivity(Intent);
         }
         private void SearchView_QueryTextChange(object sender, SearchView.QueryTextChangeEventArgs e)
@@ -175,7 +198,7 @@ namespace EventApp
             else
             {
                 listprogramname.Clear();
-                listprogramname = Data();
+                listprogramname = SQLClient.getInstance().SearchFTS(e.NewText);
                 adapter = new FullTextSearchListAdapter(this, listprogramname);
                 searchlistview.Adapter = adapter;
             }
