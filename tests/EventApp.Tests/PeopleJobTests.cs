@@ -56,7 +56,7 @@ namespace EventApp.Tests
         {
             using var phone = DeviceProcess.AtEventMenu();
             Assert.Contains("#searchlistview (0 items)", phone.Do("tap searchEditText", "FullTextSearchActivity"));
-            Assert.Contains("(16 items)\n    [0] Gathering at Airport", phone.Do("type search_src_text hotel", "FullTextSearchActivity"));
+            Assert.Contains("#searchlistview (1 items)\n    [0] Opening keynote\n", phone.Do("type search_src_text keynote", "FullTextSearchActivity"));
         }
     }
 }
