@@ -144,9 +144,7 @@ namespace EventApp.Core.HelperClasses
 
                     conn.CreateTable<VODDetails>();
 
-                    conn.Execute("CREATE VIRTUAL TABLE IF NOT EXISTS programsvt USING fts5(type UNINDEXED, dialogueType UNINDEXED, programItemId UNINDEXED, Title, Description, IconUrl UNINDEXED, StartDate UNINDEXED, FirstName, LastName)");
-
-                    conn.Execute("CREATE VIRTUAL TABLE IF NOT EXISTS ApplicationInstanceTagsvt USING fts5(Id UNINDEXED, TagName)");
+                    SQLClient.CreateFTSTables(conn);
                 }
             }
             else

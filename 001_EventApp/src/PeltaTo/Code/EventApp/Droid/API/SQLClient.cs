@@ -71,6 +71,13 @@ namespace EventApp
             return results;
         }
 
+        // The full-text tables that SearchFTS reads and FillFTS fills.
+        public static void CreateFTSTables(SQLiteConnection conn)
+        {
+            conn.Execute("CREATE VIRTUAL TABLE IF NOT EXISTS programsvt USING fts5(type UNINDEXED, dialogueType UNINDEXED, programItemId UNINDEXED, Title, Description, IconUrl UNINDEXED, StartDate UNINDEXED, FirstName, LastName)");
+            conn.Execute("CREATE VIRTUAL TABLE IF NOT EXISTS ApplicationInstanceTagsvt USING fts5(Id UNINDEXED, TagName)");
+        }
+
         public void FillFTS(int eventId)
         {
             lock (conn)
