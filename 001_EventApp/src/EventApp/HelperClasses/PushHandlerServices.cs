@@ -8,6 +8,7 @@ using Android.Media;
 using Environment = Android.OS.Environment;
 using Android.Content.PM;
 using Android.Graphics;
+using AndroidX.Core.App;
 
 namespace EventApp
 {
@@ -44,7 +45,9 @@ namespace EventApp
 
         protected override async void OnRegistered(Context context, string registrationId)
         {
-
+            int appId = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
+            string authToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, Constants.Preferences.AuthToken));
+            await APIClient.getInstance().RegisterAndroidFCM(authToken, registrationId);
         }
         public static void enqueueWork(Context context, Intent work)
         {
@@ -57,7 +60,16 @@ namespace EventApp
 
         protected override void OnMessage(Context context, Intent intent)
         {
-
+            applicationId = Convert.ToString(AndroidSecureStorage.GetInstance().GetCurrentAppId().Result);
+            GlobleEventId = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(applicationId), Constants.Preferences.GlobalEventId)).Result;
+            eventId = Convert.ToInt32(GlobleEventId);
+            message = intent.GetStringExtra("message");
+            instancename = intent.GetStringExtra("instancename");
+            instanceid = Convert.ToInt32(intent.GetStringExtra("instanceid"));
+            itemId = intent.GetStringExtra("itemId");
+            Utils.comeFromPush = Constants.NotificationConstants.Push;
+            Util.IsComeFromPush = IsAppIsInBackground(context);
+            createNotification(context, instancename, message);
         }
         protected override void OnError(Context context, string errorId)
         {
@@ -66,6 +78,25 @@ namespace EventApp
 
         private void createNotification(Context context, string title, string desc)
         {
+            Intent intent = Util.NavigateStartPage(context, Constants.NotificationConstants.Push, itemId);
+            // the push of another of the user's events opens that event (AddEventActivity changes to it)
+            if (instanceid > 0 && instanceid != eventId)
+            {
+                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(applicationId), Constants.Preferences.PushInstanceId), Convert.ToString(instanceid)).Wait();
+                intent = new Intent(context, typeof(AddEventActivity));
+                intent.PutExtra("ComeFrom", Constants.NotificationConstants.Push);
+            }
+
+            var notificationManager = (NotificationManager)context.GetSystemService(NotificationService);
+            notificationManager.CreateNotificationChannel(new NotificationChannel(Constants.NotificationConstants.Push, context.Resources.GetString(Resource.String.settings_push_notifications), NotificationImportance.High));
+            var notification = new NotificationCompat.Builder(context, Constants.NotificationConstants.Push)
+                .SetSmallIcon(Resource.Drawable.default_notification)
+                .SetContentTitle(title)
+                .SetContentText(desc)
+                .SetAutoCancel(true)
+                .SetContentIntent(PendingIntent.GetActivity(context, instanceid, intent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable))
+                .Build();
+            notificationManager.Notify(instanceid, notification);
         }
 
         private bool IsAppIsInBackground(Context context)
