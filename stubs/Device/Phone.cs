@@ -1,6 +1,7 @@
 // Stand-in for the Android device (no Android here): the phone that EventApp runs on. It starts the app through
 // the Android stand-in's DeviceHost as Android does, pumps the app's main loop until the app settles, prints what is
-// on the screen (the activity or Forms page, its dialogs, menu and toast) and acts on it as a finger and a keyboard.
+// on the screen (the activity or Forms page, its dialogs, menu and toast, the notifications and alarms) and acts on
+// it as a finger and a keyboard.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -118,6 +119,21 @@ namespace Device
                     DeviceHost.NetworkConnected = rest != "off";
                     ((Plugin.Connectivity.ConnectivityImplementation)Plugin.Connectivity.CrossConnectivity.Current).IsConnected = DeviceHost.NetworkConnected;
                     break;
+                case "push":
+                    // a push message with the values given (key=value ...): the push service's RECEIVE broadcast
+                    var push = new Android.Content.Intent(EventApp.MyNewPushService.ActionReceive);
+                    foreach (var pair in System.Text.RegularExpressions.Regex.Split(rest, @"\s+(?=\w+=)").Select(p => p.Split('=', 2)))
+                    {
+                        push.PutExtra(pair[0], pair[1]);
+                    }
+                    DeviceHost.SendBroadcast(push);
+                    break;
+                case "notification":
+                    DeviceHost.OpenNotification(int.Parse(rest));
+                    break;
+                case "timezone":
+                    DeviceHost.SetTimeZone(rest);
+                    break;
                 case "back":
                     DeviceHost.Back();
                     break;
@@ -125,7 +141,7 @@ namespace Device
                     Settle(3000, 60000);
                     break;
                 default:
-                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, drag <list id> <from> <to>, scan <text>, network on|off, back, wait, quit");
+                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, drag <list id> <from> <to>, scan <text>, network on|off, push <key>=<value> ..., notification <id>, timezone <zone>, back, wait, quit");
             }
             Settle();
             return Screen();
@@ -247,6 +263,14 @@ namespace Device
             if (DeviceHost.Menu != null)
             {
                 text.AppendLine("-- menu: " + string.Join(", ", DeviceHost.Menu.Items.Select(i => i.TitleFormatted)));
+            }
+            foreach (var notification in DeviceHost.Notifications)
+            {
+                text.AppendLine("-- notification " + notification.Key + ": " + notification.Value.Title + " | " + notification.Value.Text);
+            }
+            foreach (var alarm in DeviceHost.Alarms)
+            {
+                text.AppendLine("-- alarm " + DateTimeOffset.FromUnixTimeMilliseconds(alarm.TriggerAtMillis).ToLocalTime().ToString("yyyy-MM-dd HH:mm zzz") + ": " + alarm.Intent.Component?.ClassName);
             }
             if (DeviceHost.LastToast != null && !ReferenceEquals(DeviceHost.LastToast, toastShown))
             {

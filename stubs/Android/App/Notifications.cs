@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android's pending intents, alarms and notifications (Android.App) and AndroidX.Core's
 // NotificationCompat (not served by NuGet here): an alarm sends its pending intent on the main loop when its time
-// comes; a posted notification is kept for the device's screen (Android.Runtime.DeviceHost.Notifications), and
-// opening it sends its content intent.
+// comes; the alarms set and the notifications posted are kept for the device's screen (Android.Runtime.DeviceHost's
+// Alarms and Notifications), and opening a notification sends its content intent.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,14 +71,16 @@ namespace Android.App
 
     public class AlarmManager : Java.Lang.Object
     {
-        static readonly List<(PendingIntent Operation, object Token)> alarms = new List<(PendingIntent, object)>();
+        static readonly List<(PendingIntent Operation, object Token, long TriggerAtMillis)> alarms = new List<(PendingIntent, object, long)>();
+
+        internal static IReadOnlyList<(PendingIntent Operation, object Token, long TriggerAtMillis)> Alarms => alarms;
 
         // An alarm at a wall-clock time (milliseconds since 1970), run on the main loop.
         public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation)
         {
             Cancel(operation);
             var token = new object();
-            alarms.Add((operation, token));
+            alarms.Add((operation, token, triggerAtMillis));
             long delay = triggerAtMillis - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
             Android.OS.Looper.MainLooper.Post(() =>
             {

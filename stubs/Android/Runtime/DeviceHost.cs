@@ -69,6 +69,14 @@ namespace Android.Runtime
 
         static bool networkConnected = true;
 
+        // The phone's time zone (an IANA id such as America/New_York) is changed; Android broadcasts the change.
+        public static void SetTimeZone(string id)
+        {
+            System.Environment.SetEnvironmentVariable("TZ", id);
+            TimeZoneInfo.ClearCachedData();
+            SendBroadcast(new Intent(Intent.ActionTimezoneChanged));
+        }
+
         internal static Java.IO.File DataFolderFile(string path)
         {
             var full = System.IO.Path.Combine(DataFolder, path);
@@ -162,6 +170,9 @@ namespace Android.Runtime
                 notifications.Remove(id);
             notification.ContentIntent?.Send();
         }
+
+        // The alarms set and not yet gone off: when (milliseconds since 1970) and the intent each sends.
+        public static IEnumerable<(long TriggerAtMillis, Intent Intent)> Alarms => AlarmManager.Alarms.Select(a => (a.TriggerAtMillis, a.Operation.Intent));
 
         internal static void PostNotification(int id, Notification notification) => notifications[id] = notification;
 
