@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace EventApp.Tests
@@ -48,6 +49,17 @@ namespace EventApp.Tests
         {
             using var phone = DeviceProcess.AtEventMenu();
             phone.Do("tap Program", "ProgramActivity");
+        }
+
+        [Fact]
+        public void TheSignedInDeviceIsRegisteredForPushesAndAPushsNotificationOpensTheEventsMenu()
+        {
+            using var phone = DeviceProcess.AtEventMenu();
+            Assert.Contains(TestServer.Server.Store.Items("Accounts").First(a => (string)a["Username"] == "anna@example.com")["Devices"], d => (string)d["Uri"] != "");
+            phone.Do("tap Program", "ProgramActivity");
+            var pushed = phone.Do("push instanceid=10 instancename=Nordic Tech Summit 2030 message=Doors open at 8:30", "ProgramActivity");
+            Assert.Contains("-- notification 10: Nordic Tech Summit 2030 | Doors open at 8:30", pushed);
+            phone.Do("notification 10", "BrandActivity");
         }
     }
 }
