@@ -288,7 +288,7 @@ namespace EventApp
 						txtAddToMyProgram.Text = Resources.GetString(Resource.String.removefrommyprogramtext);
 						txtFavIcon.SetTextColor(Util.GetColorEx(this, Resource.Color.topNavBackgroundColor));
 						SQLClient.getInstance().IsMyProgram(ProgramListItem.programItemId, swapMyProgram, GlobleEventId);
-						Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackRemoveFromMyProgram(ProgramId, AuthToken);
+						Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackAddToMyProgram(ProgramId, AuthToken);
 						Util.AnnounceTheEvent(this, Resources.GetString(Resource.String.toastaddtomyprogram));
 					}
 					else
