@@ -35,6 +35,7 @@ namespace EventApp
         int Event_id;
         string privateEventCode, virtualMeetingType;
         bool fromOnCreate;
+        static readonly string PlayerHost = System.Environment.GetEnvironmentVariable("EVENTAPP_SERVER") ?? "https://manage.cyvafen.com";
 
         protected override async void OnCreate(Bundle savedInstanceState)
         {
@@ -102,8 +103,8 @@ namespace EventApp
                 {
                     lang = "en";
                 }
-                var url = "<html><meta name='viewport' content='width=device-width, initial-scale=1.0'><iframe src='https://manage.cyvafen.com/vonageplayer.html?auth=" + authTokenStr + "&programId=" + programItemId + "&lang=" + lang + "\'width='100%' height='100%' frameborder='0' id='vonageframe' style='position: absolute; top: 0; left: 0; width: 100 %; height: 100 %;'></iframe></html>";
-                mWebview.LoadDataWithBaseURL("https://manage.cyvafen.com", url, "text/html", "UTF-8", null);
+                var url = "<html><meta name='viewport' content='width=device-width, initial-scale=1.0'><iframe src='" + PlayerHost + "/vonageplayer.html?auth=" + authTokenStr + "&programId=" + programItemId + "&lang=" + lang + "\'width='100%' height='100%' frameborder='0' id='vonageframe' style='position: absolute; top: 0; left: 0; width: 100 %; height: 100 %;'></iframe></html>";
+                mWebview.LoadDataWithBaseURL(PlayerHost, url, "text/html", "UTF-8", null);
                 fromOnCreate = true;
             }
             else if (virtualMeetingType == "mux")
@@ -117,8 +118,8 @@ namespace EventApp
                 {
                     lang = "en";
                 }
-                var url = "<html><meta name='viewport' content='width=device-width, initial-scale=1.0'><iframe src='https://manage.cyvafen.com/vodplayer.html?auth=" + authTokenStr + "&programId=" + programItemId + "&userhash=" + userHash + "&lang=" + lang + "&playername=android&ts=" + ticks + "\'width='100%' height='100%' frameborder='0' id='vonageframe' style='position: absolute; top: 0; left: 0; width: 100 %; height: 100 %;'></iframe></html>";
-                mWebview.LoadDataWithBaseURL("https://manage.cyvafen.com", url, "text/html", "UTF-8", null);
+                var url = "<html><meta name='viewport' content='width=device-width, initial-scale=1.0'><iframe src='" + PlayerHost + "/vodplayer.html?auth=" + authTokenStr + "&programId=" + programItemId + "&userhash=" + userHash + "&lang=" + lang + "&playername=android&ts=" + ticks + "\'width='100%' height='100%' frameborder='0' id='vonageframe' style='position: absolute; top: 0; left: 0; width: 100 %; height: 100 %;'></iframe></html>";
+                mWebview.LoadDataWithBaseURL(PlayerHost, url, "text/html", "UTF-8", null);
             }
             else if (virtualMeetingType == "rtmp")
             {
@@ -131,8 +132,8 @@ namespace EventApp
                 {
                     lang = "en";
                 }
-                var url = "<html><meta name='viewport' content='width=device-width, initial-scale=1.0'><iframe src='https://manage.cyvafen.com/vodplayer.html?auth=" + authTokenStr + "&programId=" + programItemId + "&userhash=" + userHash + "&lang=" + lang + "&playername=android&ts=" + ticks + "\'width='100%' height='100%' frameborder='0' id='vonageframe' style='position: absolute; top: 0; left: 0; width: 100 %; height: 100 %;'></iframe></html>";
-                mWebview.LoadDataWithBaseURL("https://manage.cyvafen.com", url, "text/html", "UTF-8", null);
+                var url = "<html><meta name='viewport' content='width=device-width, initial-scale=1.0'><iframe src='" + PlayerHost + "/vodplayer.html?auth=" + authTokenStr + "&programId=" + programItemId + "&userhash=" + userHash + "&lang=" + lang + "&playername=android&ts=" + ticks + "\'width='100%' height='100%' frameborder='0' id='vonageframe' style='position: absolute; top: 0; left: 0; width: 100 %; height: 100 %;'></iframe></html>";
+                mWebview.LoadDataWithBaseURL(PlayerHost, url, "text/html", "UTF-8", null);
             }
             reciever = new HelperClasses.PIPKillReciever();
         }
