@@ -24,6 +24,7 @@ namespace Device
         static readonly RequestCounter counter = new RequestCounter();
         int crashesShown;
         string toastShown;
+        Android.Content.Intent intentShown;
 
         // The app reads the server setting from its environment, as Xamarin.Android apps read their environment file.
         public Phone(string server, string dataFolder)
@@ -113,6 +114,12 @@ namespace Device
                     var scanner = (ZXing.Net.Mobile.Forms.ZXingScannerView)Find("ZXingScannerView");
                     scanner.RaiseScanResult(new ZXing.Result(rest, ZXing.BarcodeFormat.QR_CODE));
                     break;
+                case "swipe":
+                    var swipe = rest.Split(' ');
+                    if (!(Find(swipe[0]) is ViewPager pager))
+                        throw new ArgumentException(swipe[0] + " is no pager");
+                    pager.CurrentItem = int.Parse(swipe[1]);
+                    break;
                 case "network":
                     // the phone goes off line (or back on): Android and Plugin.Connectivity report it
                     DeviceHost.NetworkConnected = rest != "off";
@@ -125,7 +132,7 @@ namespace Device
                     Settle(3000, 60000);
                     break;
                 default:
-                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, drag <list id> <from> <to>, scan <text>, network on|off, back, wait, quit");
+                    throw new ArgumentException("commands: screen, tap <id|text>, type <id> <text>, item <list id> <n>, drag <list id> <from> <to>, swipe <pager id> <n>, scan <text>, network on|off, back, wait, quit");
             }
             Settle();
             return Screen();
@@ -253,6 +260,11 @@ namespace Device
                 toastShown = DeviceHost.LastToast;
                 text.AppendLine("-- toast: " + toastShown);
             }
+            if (DeviceHost.LastExternalIntent != null && !ReferenceEquals(DeviceHost.LastExternalIntent, intentShown))
+            {
+                intentShown = DeviceHost.LastExternalIntent;
+                text.AppendLine("-- intent: " + intentShown.Action + " " + intentShown.DataString);
+            }
             for (; crashesShown < DeviceHost.Crashes.Count; crashesShown++)
             {
                 var crash = DeviceHost.Crashes[crashesShown];
@@ -308,7 +320,12 @@ namespace Device
         {
             if (view is Android.Webkit.WebView page)
             {
-                return page.Url == null ? null : "<" + page.Url + ">";
+                var frame = System.Text.RegularExpressions.Regex.Match(page.Data ?? string.Empty, "<iframe src=['\"]([^'\"]*)");
+                return page.Url == null ? null : "<" + page.Url + ">" + (frame.Success ? " frame <" + frame.Groups[1].Value + ">" : string.Empty);
+            }
+            if (view is VideoView video)
+            {
+                return video.VideoUri == null ? null : "<" + video.VideoUri + ">";
             }
             if (view is RatingBar stars)
             {
