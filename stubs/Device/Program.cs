@@ -2,7 +2,7 @@
 // from standard input, printing the screen after each command (each screen ends with an empty line). What the app
 // writes on its console goes to standard error, as an Android app's goes to the device's log, not its screen.
 //   dotnet run --project stubs/Device -- [--server http://127.0.0.1:5080] [--data <folder>]
-// Commands: screen | tap <id or text> | type <id> <text> | item <list id> <n> | drag <list id> <from> <to> | scan <text> | network on|off | back | wait | quit
+// Commands: screen | tap <id or text> | type <id> <text> | item <list id> <n> | drag <list id> <from> <to> | swipe <pager id> <n> | scan <text> | network on|off | back | wait | quit
 using System;
 
 namespace Device
