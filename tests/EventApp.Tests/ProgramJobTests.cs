@@ -49,6 +49,7 @@ namespace EventApp.Tests
             Assert.Contains("Linked programs", page);
             Assert.Contains("| Program added |", phone.Do("tap Add to My Program", "ProgramDetailsSlideActivity"));
             Assert.Contains(1000, AnnasMyPrograms());
+            Assert.Contains("[0] Secure by design | Tue 11 Jun, 09:30 - 10:30 (1 hr)", phone.Do("swipe viewPagerProgramDetailSlider 1", "ProgramDetailsSlideActivity"));
             Assert.Contains("#MyProgramBtn \"My Program (1)\"", phone.Do("back", "ProgramActivity"));
             var mine = phone.Do("tap MyProgramBtn", "ProgramActivity");
             Assert.Contains("#MyProgram (2 items)", mine);
