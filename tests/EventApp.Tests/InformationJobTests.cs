@@ -22,7 +22,7 @@ namespace EventApp.Tests
         {
             using var phone = DeviceProcess.AtEventMenu();
             phone.Do("tap Notes", "NotesActivity");
-            phone.Do("tap txtRightIcon3", "AddNotesActivity");
+            Assert.DoesNotContain("#txtAddNotes", phone.Do("tap txtRightIcon3", "AddNotesActivity"));
             phone.Do("type txtAnswer Ask about the workshop rooms", "AddNotesActivity");
             Assert.Contains("TextView #txtDelete", phone.Do("tap txtAddNotes", "AddNotesActivity"));
             Assert.Contains("[0] Ask about the workshop rooms |", phone.Do("back", "NotesActivity"));
