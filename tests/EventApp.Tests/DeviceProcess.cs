@@ -28,7 +28,7 @@ namespace EventApp.Tests
             info.ArgumentList.Add("--server");
             info.ArgumentList.Add(TestServer.Server.Url);
             info.ArgumentList.Add("--data");
-            info.ArgumentList.Add(dataFolder ?? NewFolder());
+            info.ArgumentList.Add(DataFolder = dataFolder ?? NewFolder());
             process = Process.Start(info);
             process.ErrorDataReceived += (s, e) => { };
             process.BeginErrorReadLine();
@@ -36,6 +36,8 @@ namespace EventApp.Tests
         }
 
         public string Screen { get; private set; }
+
+        public string DataFolder { get; }
 
         static string NewFolder() => Path.Combine(Path.GetTempPath(), "eventapp-device-" + Guid.NewGuid().ToString("N"));
 

@@ -62,6 +62,10 @@ namespace EventApp.Tests
             var result = phone.Do("scan 1||10", "FormsEntryActivity / CheckInScannerPage");
             Assert.Contains("Label #resultLabel \"You are checked in. Welcome!\"", result);
             Assert.True((bool)TestServer.Server.Store.Find("Participants", 100)["CheckedIn"]);
+            phone.Dispose();
+            using var restarted = new DeviceProcess(phone.DataFolder);
+            Assert.Contains("#mTxtLabelCheckedIn \"Checked in\"", restarted.Screen);
+            Assert.DoesNotContain("\"Check in\"", restarted.Screen);
         }
 
         [Fact]

@@ -923,6 +923,7 @@ namespace EventApp.HelperClasses
                     string eventCheckIn = AndroidSecureStorage.GetInstance()
                                                      .GetString(AndroidSecureStorage
                                                      .GetFormattedEventString(AppId, EventId, StaticVariables.IsCheckIn)).Result;
+                    eventCheckIn = string.IsNullOrEmpty(eventCheckIn) ? UserSettingsManager.getInstance().GetString("IsCheckedIn_" + EventId) : eventCheckIn;
 
                     if (eventCheckIn != null && eventCheckIn.ToLower() == "true".ToLower())
                     {

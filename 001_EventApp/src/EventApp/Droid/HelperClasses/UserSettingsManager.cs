@@ -109,12 +109,14 @@ namespace EventApp.HelperClasses
 
         public string GetString(string name, string defaultValue = "")
         {
-            return string.Empty;
+            return Application.Context.GetSharedPreferences("RenleDexForms_" + LauncherPreferences.getInstance().GetCurrentAppId(), FileCreationMode.Private).GetString(name, defaultValue);
         }
 
         public void SetString(string name, string value)
         {
-            
+            var editor = Application.Context.GetSharedPreferences("RenleDexForms_" + LauncherPreferences.getInstance().GetCurrentAppId(), FileCreationMode.Private).Edit();
+            editor.PutString(name, value);
+            editor.Commit();
         }
     }
 
