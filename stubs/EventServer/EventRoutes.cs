@@ -50,9 +50,7 @@ namespace EventServer
                 var token = store.NewSession(account, (int)ev["Id"]);
                 var me = store.Participant(store.SessionOf(token));
                 // the event's welcome points (rule 9) are given as its participant first enters it: the app books them as given
-                var welcome = store.Items("GamificationRules").FirstOrDefault(x => (int)x["EventId"] == (int)ev["Id"] && (int)x["RuleId"] == 9);
-                if (welcome != null && !store.Items("Points").Any(p => (int)p["ParticipantId"] == (int)me["Id"] && (int)p["RuleId"] == 9))
-                    store.Add("Points", new JObject { ["EventId"] = ev["Id"], ["ParticipantId"] = me["Id"], ["RuleId"] = 9, ["ItemId"] = "", ["Points"] = welcome["Points"] });
+                Grant(store, (int)ev["Id"], (int)me["Id"], 9, "");
                 return Store.J(new { Valid = true, SessionIdentifier = token });
             });
 
@@ -207,6 +205,7 @@ namespace EventServer
                 if (participantId == 0 || notification == null || !optionIds.All(id => Options(notification).Any(o => (int)o["Id"] == id)))
                     return Store.J(new { ErrorOccured = true });
                 Answer(store, "Notification", participantId, req.Int("notificationId"), new JObject { ["OptionIds"] = new JArray(optionIds) });
+                Grant(store, req.Session.EventId, participantId, 4, req["notificationId"]);
                 return Store.J(new { ErrorOccured = false });
             });
 
@@ -227,6 +226,7 @@ namespace EventServer
                 if (participantId == 0 || Notification(store, req.Int("notificationId")) == null || string.IsNullOrWhiteSpace(req["text"]))
                     return Store.J(new { ErrorOccured = true });
                 Answer(store, "Notification", participantId, req.Int("notificationId"), new JObject { ["Text"] = req["text"] });
+                Grant(store, req.Session.EventId, participantId, 4, req["notificationId"]);
                 return Store.J(new { ErrorOccured = false });
             });
 
@@ -306,17 +306,7 @@ namespace EventServer
             r.Post("/Gamification/SubmitRule", req =>
             {
                 var participantId = store.ParticipantId(req.Session);
-                var ruleId = Number(req.Json, "RuleId");
-                var itemId = Text(req.Json, "ItemId");
-                var rule = store.Items("GamificationRules").FirstOrDefault(x => (int)x["EventId"] == req.Session?.EventId && (int)x["RuleId"] == ruleId);
-                if (participantId == 0 || rule == null)
-                    return Store.J(new { Success = false });
-                var earned = store.Items("Points").Where(p => (int)p["ParticipantId"] == participantId && (int)p["RuleId"] == ruleId);
-                var frequency = ((string)rule["Frequency"] ?? string.Empty).Trim();
-                if ((frequency == "1" && earned.Any()) || (frequency == "N" && earned.Any(p => (string)p["ItemId"] == itemId)))
-                    return Store.J(new { Success = false });
-                store.Add("Points", new JObject { ["EventId"] = req.Session.EventId, ["ParticipantId"] = participantId, ["RuleId"] = ruleId, ["ItemId"] = itemId, ["Points"] = (int)rule["Points"] });
-                return Store.J(new { Success = true });
+                return Store.J(new { Success = participantId != 0 && Grant(store, req.Session.EventId, participantId, Number(req.Json, "RuleId"), Text(req.Json, "ItemId")) });
             });
 
             r.Get("/Gamification/GetTopParticipantRanksinEvent", req =>
@@ -411,6 +401,7 @@ namespace EventServer
             if (participantId == 0 || notification == null || values.Count == 0 || !values.All(v => Options(notification).Any(o => (int)o["Id"] == Number(v, "NotificationItemId"))))
                 return Store.J(new { ErrorOccured = true });
             Answer(store, "Notification", participantId, (int)notification["Id"], new JObject { ["Values"] = Values(new JArray(values), valueName) });
+            Grant(store, req.Session.EventId, participantId, 4, (string)notification["Id"]);
             return Store.J(new { ErrorOccured = false });
         }
 
@@ -441,6 +432,19 @@ namespace EventServer
             foreach (var text in responses.Select(x => (string)x["Text"]).Where(t => !string.IsNullOrEmpty(t)))
                 html.Append("<p>\"" + WebUtility.HtmlEncode(text) + "\"</p>");
             return Reply.Html(html.Append("</body></html>").ToString());
+        }
+
+        // A rule's points to a participant as the platform sees the action, unless its frequency ("1": once, "N": once
+        // per item) has given them already.
+        public static bool Grant(Store store, int eventId, int participantId, int ruleId, string itemId)
+        {
+            var rule = store.Items("GamificationRules").FirstOrDefault(x => (int)x["EventId"] == eventId && (int)x["RuleId"] == ruleId);
+            var earned = store.Items("Points").Where(p => (int)p["ParticipantId"] == participantId && (int)p["RuleId"] == ruleId);
+            var frequency = ((string)rule?["Frequency"] ?? string.Empty).Trim();
+            if (rule == null || (frequency == "1" && earned.Any()) || (frequency == "N" && earned.Any(p => (string)p["ItemId"] == itemId)))
+                return false;
+            store.Add("Points", new JObject { ["EventId"] = eventId, ["ParticipantId"] = participantId, ["RuleId"] = ruleId, ["ItemId"] = itemId, ["Points"] = (int)rule["Points"] });
+            return true;
         }
 
         static JObject Ranked(Req req, JObject participant, int points, int rank)

@@ -46,6 +46,11 @@ namespace EventServer
                         store.Media[name] = req.Photo;
                         post["ImageUrl"] = post["SmallImageUrl"] = "~/media/" + name;
                     }
+                    // a new post earns the text rule (6) for its comment and the image rule (7) for its image
+                    if (req.Int("id") == 0 && typeId != 2)
+                        EventRoutes.Grant(store, req.Session.EventId, (int)me["Id"], 6, (string)post["Id"]);
+                    if (req.Int("id") == 0 && typeId != 1)
+                        EventRoutes.Grant(store, req.Session.EventId, (int)me["Id"], 7, (string)post["Id"]);
                     return PostReply(post, null);
                 });
             }

@@ -54,6 +54,7 @@ namespace EventServer
                     me["PhotoUrl"] = me["IconUrl"] = "~/media/" + name;
                 }
                 me["Modified"] = Store.Now();
+                EventRoutes.Grant(store, req.Session.EventId, (int)me["Id"], 1, "");
                 return Store.J(new { Success = true });
             });
 

@@ -17,6 +17,13 @@ namespace EventApp.Tests
         public void AParticipantFavouritedFromTheListIsInTheFavouritesTabAndTheUserStateAndTheLeaderboardRanksThePoints()
         {
             using var phone = DeviceProcess.AtEventMenu();
+            phone.Do("tap Dialogues", "DialogActivity");
+            phone.Do("item pollsListview 1", "DialoguesDetailActivity");
+            phone.Do("tap Tuesday", "DialoguesDetailActivity");
+            phone.Do("tap Submit response", "DialoguesDetailActivity");
+            phone.Do("tap Success", "DialoguesDetailActivity");
+            phone.Do("back", "DialogActivity");
+            phone.Do("tap txtSliderIcon", "DialogActivity");
             var list = phone.Do("tap Participants", "ParticipantActivity");
             Assert.Contains("(3 items)\n    [0] Anna Berg | Engineer | Fjord Labs | AB\n    [1] Ben Okafor | Product manager | Northwind | BO\n", list);
             Assert.Contains("Ben Okafor | Product manager | Northwind", phone.Do("item lstContent 1", "ParticipantDetailsSlideActivity"));
@@ -29,6 +36,10 @@ namespace EventApp.Tests
             Assert.Contains("Ben Okafor | Northwind | Product manager | 50 points", board);
             Assert.Contains("Anna Berg | Fjord Labs | Engineer | ", board);
             Assert.DoesNotContain("#txtParticipantScore \"-\"", board);
+            var points = OnServer(s => s.Items("Points").Where(p => (int)p["ParticipantId"] == 100).ToList());
+            Assert.Contains(points, p => (int)p["RuleId"] == 4 && (string)p["ItemId"] == "500");
+            var myPoints = phone.Do("tap mainView", "MyPointViewActivity");
+            Assert.Contains("#txtparticipantearnedpoints \"" + points.Sum(p => (int)p["Points"]) + " / \"", myPoints);
         }
 
         [Fact]
