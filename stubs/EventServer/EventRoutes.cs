@@ -315,8 +315,9 @@ namespace EventServer
                 if (me == null)
                     return new Reply { Status = 401 };
                 var points = store.Items("Points").Where(p => (int)p["EventId"] == req.Session.EventId).ToList();
-                var ranked = points.GroupBy(p => (int)p["ParticipantId"]).Select(g => new { Id = g.Key, Points = g.Sum(p => (int)p["Points"]) })
-                    .OrderByDescending(x => x.Points).Select((x, i) => Ranked(req, store.Find("Participants", x.Id), x.Points, i + 1)).ToList();
+                // in rank order, equal points sharing a rank; the rows carry no id of their own (the app numbers them as it stores them)
+                var totals = points.GroupBy(p => (int)p["ParticipantId"]).Select(g => new { Id = g.Key, Points = g.Sum(p => (int)p["Points"]) }).OrderByDescending(x => x.Points).ToList();
+                var ranked = totals.Select(x => Ranked(req, store.Find("Participants", x.Id), x.Points, totals.Count(y => y.Points > x.Points) + 1)).ToList();
                 var myRank = new JObject
                 {
                     ["EventId"] = req.Session.EventId,
@@ -451,7 +452,6 @@ namespace EventServer
         {
             return new JObject
             {
-                ["Id"] = participant["Id"],
                 ["EventId"] = participant["EventId"],
                 ["ParticipantId"] = participant["Id"],
                 ["FirstName"] = participant["FirstName"],
