@@ -278,9 +278,42 @@ namespace Android.Content.Res
             return element;
         }
 
-        internal static string Value(int id, string type) => Resolve(Element(id, type).Value);
+        internal static string Value(int id, string type) => Resolve(Unquote(Element(id, type).Value));
 
-        internal static string[] Array(int id) => Element(id, "array").Elements("item").Select(e => Resolve(e.Value)).ToArray();
+        internal static string[] Array(int id) => Element(id, "array").Elements("item").Select(e => Resolve(Unquote(e.Value))).ToArray();
+
+        // A value's text as Android compiles it: what double quotes hold is kept as it is (the quotes dropped), a
+        // backslash escape (\n, \t, \uXXXX, \", \' ...) gives its character, and outside quotes a run of white space is
+        // one space, none at the ends.
+        static string Unquote(string text)
+        {
+            var result = new global::System.Text.StringBuilder();
+            bool quoted = false, space = false;
+            for (int i = 0; i < text.Length; i++)
+            {
+                char c = text[i];
+                if (!quoted && char.IsWhiteSpace(c))
+                {
+                    space = true;
+                    continue;
+                }
+                if (space && result.Length > 0)
+                    result.Append(' ');
+                space = false;
+                if (c == '"')
+                    quoted = !quoted;
+                else if (c == '\\' && i + 5 < text.Length && text[i + 1] == 'u')
+                {
+                    result.Append((char)Convert.ToInt32(text.Substring(i + 2, 4), 16));
+                    i += 5;
+                }
+                else if (c == '\\' && i + 1 < text.Length)
+                    result.Append(text[++i] == 'n' ? '\n' : text[i] == 't' ? '\t' : text[i]);
+                else
+                    result.Append(c);
+            }
+            return result.ToString();
+        }
 
         internal static int Color(int id)
         {
@@ -319,7 +352,7 @@ namespace Android.Content.Res
             if (match.Groups[1].Success)
                 return type == "color" ? FrameworkColor(name) : text;
             EnsureLoaded();
-            return values.TryGetValue((type, name), out var element) ? Resolve(element.Value) : text;
+            return values.TryGetValue((type, name), out var element) ? Resolve(Unquote(element.Value)) : text;
         }
 
         static string FrameworkColor(string name)
