@@ -187,6 +187,13 @@ namespace Android.Widget
         public string Error { get; set; }
         public bool ShowSoftInputOnFocus { get; set; } = true;
 
+        // Like Android, a change of the text hides the field's error (the text's listeners may set it again).
+        internal override void ChangeText(ICharSequence value)
+        {
+            Error = null;
+            base.ChangeText(value);
+        }
+
         public void SetSelection(int index) { }
     }
 
