@@ -21,7 +21,7 @@ namespace EventServer
                 r.Post(route, req =>
                 {
                     var me = store.Participant(req.Session);
-                    var typeId = Array.IndexOf(new[] { "Comment", "Image", "ImageWithComment" }, req["postType"]) + 1;
+                    var typeId = Array.IndexOf(new[] { "Image", "ImageWithComment", "Comment" }, req["postType"]) + 1;
                     if (me == null || (bool?)store.Event(req.Session)["EnableActivityFeeds"] == false || typeId == 0)
                         return Store.J(new { ErrorOccured = true, ErrorMessage = "The post could not be made." });
                     var post = req.Int("id") == 0 ? null : store.Find("FeedPosts", req.Int("id"));
