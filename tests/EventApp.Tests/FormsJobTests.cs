@@ -34,6 +34,8 @@ namespace EventApp.Tests
             phone.Do("tap lblLikeText", "FormsEntryActivity / SinglePostPage");
             Assert.Contains(TestServer.Server.Store.Items("FeedPosts").Single(p => (int)p["Id"] == 1)["ActivityFeedCommentsDtos"],
                 c => (string)c["CommentType"] == "Like" && (int)c["ParticipantId"] == 100);
+            Assert.Contains("TextView #lblMainHeaderTitle \"Image\"", phone.Do("tap postImg", "FeedImageDetailActivity"));
+            phone.Do("back", "FormsEntryActivity / SinglePostPage");
             phone.Do("back", "FormsEntryActivity / ActivityFeedPage");
             Assert.Contains("[0] BO | Ben Okafor likes your post |", phone.Do("tap Recent activity", "FormsEntryActivity / RecentActivityPage"));
         }

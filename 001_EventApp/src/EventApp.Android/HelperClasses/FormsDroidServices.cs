@@ -182,8 +182,10 @@ namespace EventApp.HelperClasses
         public void OpenImage(string imageUrl, Page page, string title, string rotation)
         {
             var activity = CrossCurrentActivity.Current.Activity;
-            var intent = new Intent(activity, typeof(ZoomImgActivity));
-            intent.PutExtra("ImageUrl", imageUrl);
+            var intent = new Intent(activity, typeof(FeedImageDetailActivity));
+            intent.PutExtra("OriginalUrl", imageUrl);
+            intent.PutExtra("ImageTitle", title);
+            intent.PutExtra("ImageOrientation", rotation);
             activity.StartActivity(intent);
         }
     }
