@@ -74,13 +74,14 @@ namespace Device
                 {
                     break;
                 }
-                Thread.Sleep(10);
+                DeviceHost.WaitForPost(10);
             }
         }
 
         // Between commands the app goes on: what is due on its main loop runs.
         public void Idle()
         {
+            DeviceHost.WaitForPost(10);
             DeviceHost.RunDue();
         }
 

@@ -38,7 +38,7 @@ namespace Device
             }) { IsBackground = true }.Start();
             while (!lines.IsCompleted)
             {
-                if (!lines.TryTake(out var line, 10))
+                if (!lines.TryTake(out var line))
                 {
                     phone.Idle();
                     continue;

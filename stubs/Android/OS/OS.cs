@@ -157,6 +157,17 @@ namespace Android.OS
             lock (queue)
             {
                 queue.Add(new Item { Due = SystemClock.UptimeMillis() + Math.Max(0, delayMillis), Seq = seq++, Action = action, Token = token });
+                Monitor.PulseAll(queue);
+            }
+        }
+
+        // Sleeps until an action is posted or the time has passed, unless one is due now (as Android's looper waits).
+        internal void WaitForPost(int millis)
+        {
+            lock (queue)
+            {
+                if (!queue.Exists(i => i.Due <= SystemClock.UptimeMillis()))
+                    Monitor.Wait(queue, millis);
             }
         }
 

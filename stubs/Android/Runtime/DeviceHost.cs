@@ -122,6 +122,9 @@ namespace Android.Runtime
         // Runs what is due on the main loop (call it from the thread that called Start); returns how many ran.
         public static int RunDue() => Looper.MainLooper.RunDue();
 
+        // Waits up to the given milliseconds for something to be posted to the main loop.
+        public static void WaitForPost(int millis) => Looper.MainLooper.WaitForPost(millis);
+
         // Milliseconds until the next queued item is due (0: now), or null when nothing is queued.
         public static long? NextDueIn => Looper.MainLooper.NextDueIn();
 
