@@ -161,7 +161,7 @@ namespace EventServer
                 if (me == null || to == null || (int)to["EventId"] != req.Session.EventId || string.IsNullOrEmpty(body))
                     return Store.J(new { Success = false, Reason = "The message could not be sent." });
                 if (Blocked(store, (int)me["Id"], (int)to["Id"]) || Blocked(store, (int)to["Id"], (int)me["Id"]))
-                    return Store.J(new { Success = false, Reason = "Messages between you and this participant are blocked." });
+                    return Store.J(new { Success = false, Reason = "NotAllowed" });
                 store.List("Messages").Add(new JObject
                 {
                     ["Key"] = NewKey(),
