@@ -156,13 +156,16 @@ namespace EventServer
                 return Store.J(new { Success = true });
             });
 
-            // Web access: the participant's phone scans the code a web page shows, granting that page its session.
+            // Web access: the participant's phone scans the code a web page shows (one of WebAccess), granting that page its session.
             r.Post("/WebAccess/PushWebAccessAuthTokenWithGUIDFromMobile", req =>
             {
                 var guid = req.Value("GUID") ?? req["guid"];
-                if (store.Account(req.Session) == null || string.IsNullOrWhiteSpace(guid))
+                var page = store.Items("WebAccess").FirstOrDefault(w => (string)w["GUID"] == guid);
+                if (store.Account(req.Session) == null || page == null)
                     return new JValue("false");
-                store.List("WebAccess").Add(new JObject { ["GUID"] = guid, ["Auth"] = req.Session.Token, ["Module"] = req.Value("WebAccessModule"), ["EntityId"] = req.Value("EntityId") });
+                page["Auth"] = req.Session.Token;
+                page["Module"] = req.Value("WebAccessModule");
+                page["EntityId"] = req.Value("EntityId");
                 return new JValue("true");
             });
 

@@ -71,7 +71,9 @@ namespace EventApp.Tests
         {
             using var phone = DeviceProcess.AtEventMenu();
             phone.Do("tap Web access", "FormsEntryActivity / WebAccessScannerPage");
-            var code = Guid.NewGuid().ToString();
+            Assert.Contains("-- dialog\n  TextView \"Could not connect. Please try again.\"", phone.Do("scan " + Guid.NewGuid(), "FormsEntryActivity / WebAccessScannerPage"));
+            phone.Do("tap OK", "FormsEntryActivity / WebAccessScannerPage");
+            var code = "3f6c2a9e-8d41-4b7a-9c15-2e0b7d64a1f3";
             var menu = phone.Do("scan " + code, "BrandActivity");
             Assert.Contains("-- dialog\n  TextView \"The code was scanned: the web page is signed in.\"", menu);
             Assert.Contains(TestServer.Server.Store.Items("WebAccess"), w => (string)w["GUID"] == code && (string)w["Module"] == "PrivateEvent");
