@@ -23,7 +23,6 @@ namespace Device
         static int requestsInFlight;
         static readonly RequestCounter counter = new RequestCounter();
         int crashesShown;
-        string toastShown;
 
         // The app reads the server setting from its environment, as Xamarin.Android apps read their environment file.
         public Phone(string server, string dataFolder)
@@ -249,10 +248,10 @@ namespace Device
             {
                 text.AppendLine("-- menu: " + string.Join(", ", DeviceHost.Menu.Items.Select(i => i.TitleFormatted)));
             }
-            if (DeviceHost.LastToast != null && !ReferenceEquals(DeviceHost.LastToast, toastShown))
+            if (DeviceHost.LastToast != null)
             {
-                toastShown = DeviceHost.LastToast;
-                text.AppendLine("-- toast: " + toastShown);
+                text.AppendLine("-- toast: " + DeviceHost.LastToast);
+                DeviceHost.LastToast = null;
             }
             for (; crashesShown < DeviceHost.Crashes.Count; crashesShown++)
             {

@@ -147,7 +147,8 @@ namespace Android.Runtime
 
         public static ContextMenu Menu { get; private set; }
 
-        public static string LastToast { get; private set; }
+        // The last toast shown; the device clears it once it has printed it, so that each toast prints.
+        public static string LastToast { get; set; }
 
         // The last intent that no activity of the app handles (a browser, dialer, mail or share target).
         public static Intent LastExternalIntent { get; private set; }
