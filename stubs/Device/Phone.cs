@@ -24,7 +24,6 @@ namespace Device
         static int requestsInFlight;
         static readonly RequestCounter counter = new RequestCounter();
         int crashesShown;
-        string toastShown;
         Android.Content.Intent intentShown;
 
         // The app reads the server setting from its environment, as Xamarin.Android apps read their environment file.
@@ -76,13 +75,14 @@ namespace Device
                 {
                     break;
                 }
-                Thread.Sleep(10);
+                DeviceHost.WaitForPost(10);
             }
         }
 
         // Between commands the app goes on: what is due on its main loop runs.
         public void Idle()
         {
+            DeviceHost.WaitForPost(10);
             DeviceHost.RunDue();
         }
 
@@ -279,10 +279,10 @@ namespace Device
             {
                 text.AppendLine("-- alarm " + DateTimeOffset.FromUnixTimeMilliseconds(alarm.TriggerAtMillis).ToLocalTime().ToString("yyyy-MM-dd HH:mm zzz") + ": " + alarm.Intent.Component?.ClassName);
             }
-            if (DeviceHost.LastToast != null && !ReferenceEquals(DeviceHost.LastToast, toastShown))
+            if (DeviceHost.LastToast != null)
             {
-                toastShown = DeviceHost.LastToast;
-                text.AppendLine("-- toast: " + toastShown);
+                text.AppendLine("-- toast: " + DeviceHost.LastToast);
+                DeviceHost.LastToast = null;
             }
             if (DeviceHost.LastExternalIntent != null && !ReferenceEquals(DeviceHost.LastExternalIntent, intentShown))
             {

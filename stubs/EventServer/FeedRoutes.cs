@@ -21,7 +21,7 @@ namespace EventServer
                 r.Post(route, req =>
                 {
                     var me = store.Participant(req.Session);
-                    var typeId = Array.IndexOf(new[] { "Comment", "Image", "ImageWithComment" }, req["postType"]) + 1;
+                    var typeId = Array.IndexOf(new[] { "Image", "ImageWithComment", "Comment" }, req["postType"]) + 1;
                     if (me == null || (bool?)store.Event(req.Session)["EnableActivityFeeds"] == false || typeId == 0)
                         return Store.J(new { ErrorOccured = true, ErrorMessage = "The post could not be made." });
                     var post = req.Int("id") == 0 ? null : store.Find("FeedPosts", req.Int("id"));
@@ -166,7 +166,7 @@ namespace EventServer
                 if (me == null || to == null || (int)to["EventId"] != req.Session.EventId || string.IsNullOrEmpty(body))
                     return Store.J(new { Success = false, Reason = "The message could not be sent." });
                 if (Blocked(store, (int)me["Id"], (int)to["Id"]) || Blocked(store, (int)to["Id"], (int)me["Id"]))
-                    return Store.J(new { Success = false, Reason = "Messages between you and this participant are blocked." });
+                    return Store.J(new { Success = false, Reason = "NotAllowed" });
                 store.List("Messages").Add(new JObject
                 {
                     ["Key"] = NewKey(),

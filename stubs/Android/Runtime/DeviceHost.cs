@@ -130,6 +130,9 @@ namespace Android.Runtime
         // Runs what is due on the main loop (call it from the thread that called Start); returns how many ran.
         public static int RunDue() => Looper.MainLooper.RunDue();
 
+        // Waits up to the given milliseconds for something to be posted to the main loop.
+        public static void WaitForPost(int millis) => Looper.MainLooper.WaitForPost(millis);
+
         // Milliseconds until the next queued item is due (0: now), or null when nothing is queued.
         public static long? NextDueIn => Looper.MainLooper.NextDueIn();
 
@@ -152,7 +155,8 @@ namespace Android.Runtime
 
         public static ContextMenu Menu { get; private set; }
 
-        public static string LastToast { get; private set; }
+        // The last toast shown; the device clears it once it has printed it, so that each toast prints.
+        public static string LastToast { get; set; }
 
         // The last intent that no activity of the app handles (a browser, dialer, mail or share target).
         public static Intent LastExternalIntent { get; private set; }
