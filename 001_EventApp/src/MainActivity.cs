@@ -448,10 +448,12 @@ namespace EventApp
 					if (checkbox.Checked == true)
 					{
 						isCheck = true;
+						AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appId, "PolicyId"), Convert.ToString(policyId));
 					}
 					else
 					{
 						isCheck = false;
+						AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appId, "PolicyId"), string.Empty);
 					}
 				};
 				BtnNext.Click += (object sender, EventArgs e) =>

@@ -49,6 +49,7 @@ namespace EventApp.Tests
                     var folder = NewFolder();
                     using (var device = new DeviceProcess(folder))
                     {
+                        device.Do("tap checkbox", "MainActivity");
                         device.Do("tap txt_signup_footer", "LoginActivity");
                         device.Do("type txtUsername anna@example.com", "LoginActivity");
                         device.Do("type txtPassword summit2030", "LoginActivity");
@@ -57,14 +58,6 @@ namespace EventApp.Tests
                         device.Do("tap imageSearchIcon", "EventDetailsActivity");
                         device.Do("tap Continue", "InterestActivity");
                         device.Do("tap btnSkip", "BrandActivity");
-                    }
-                    using (var device = new DeviceProcess(folder))
-                    {
-                        if (device.Screen.StartsWith("== GDPRHelperActivity"))
-                        {
-                            device.Command("tap OK");
-                            device.Do("tap Accept", "BrandActivity");
-                        }
                     }
                     menuTemplate = folder;
                 }

@@ -43,6 +43,7 @@ namespace EventApp.Tests
             Assert.Contains("-- dialog\n  TextView #etComment \"Incorrect code.\"", screen);
         }
 
+        // AtEventMenu signs in with the policy ticked: its next start shows the menu, no policy screen.
         [Fact]
         public void TheNextStartGoesStraightToTheEventsMenu()
         {
