@@ -2,6 +2,7 @@
 // the sign-in service's /mobileauth), the launcher's app look-ups, privacy policies and push registrations.
 using System;
 using System.Linq;
+using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace EventServer
@@ -71,6 +72,7 @@ namespace EventServer
                 var email = req.Value("Email");
                 var issued = store.Items("SignInTokens").FirstOrDefault(t => (string)t["Token"] == req.Value("authtoken")
                     && string.Equals((string)t["Service"], req.Value("authenticationservice"), StringComparison.OrdinalIgnoreCase));
+                issued?.Remove();
                 var account = store.AccountByName(appId, "Email", email);
                 if (issued != null && account == null && store.Find("Apps", appId) != null && !string.IsNullOrWhiteSpace(email))
                     account = NewAccount(store, appId, email, email, NewPassword(), "", "");
@@ -107,6 +109,26 @@ namespace EventServer
                 var token = Guid.NewGuid().ToString("N");
                 store.List("SignInTokens").Add(new JObject { ["Service"] = req.RouteValues["service"], ["Token"] = token });
                 return new Reply { Status = 302, Location = "eventapp://#access_token=" + token };
+            });
+
+            // Microsoft's sign-in (MSAL, code flow): the sign-in page sends a code to the app's redirect URI, and the
+            // token route trades the code, once, for a token that the platform accepts.
+            r.Get("/mobileauth/Microsoft/oauth2/v2.0/authorize", req =>
+            {
+                var code = Guid.NewGuid().ToString("N");
+                store.List("SignInCodes").Add(code);
+                return new Reply { Status = 302, Location = req["redirect_uri"] + "?code=" + code + "&state=" + Uri.EscapeDataString(req["state"] ?? "") };
+            });
+            r.Post("/mobileauth/Microsoft/oauth2/v2.0/token", req =>
+            {
+                var code = store.List("SignInCodes").FirstOrDefault(c => (string)c == req["code"]);
+                if (code == null)
+                    return new Reply { Status = 400, Body = "{\"error\":\"invalid_grant\"}" };
+                code.Remove();
+                var token = Guid.NewGuid().ToString("N");
+                store.List("SignInTokens").Add(new JObject { ["Service"] = "Microsoft", ["Token"] = token });
+                var clientInfo = Convert.ToBase64String(Encoding.UTF8.GetBytes(Store.J(new { uid = token, utid = "common" }).ToString()));
+                return Store.J(new { token_type = "Bearer", scope = req["scope"], expires_in = 60, access_token = token, client_info = clientInfo });
             });
 
             // The launcher finds apps by their code or encoded name, and reads an app's information.
