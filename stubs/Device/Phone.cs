@@ -41,10 +41,10 @@ namespace Device
             counter.Listen();
         }
 
-        // Android's part: MyApp, then the MainLauncher activity.
-        public void Start()
+        // Android's part: MyApp, then the MainLauncher activity (with the link the app is opened with, if any).
+        public void Start(string link)
         {
-            DeviceHost.Start(Assembly.Load("EventApp"));
+            DeviceHost.Start(Assembly.Load("EventApp"), true, link);
             Settle();
         }
 

@@ -41,12 +41,12 @@ namespace EventServer
                 var account = store.Account(req.Session);
                 var ev = store.Find("Events", req.Int("applicationInstanceId"));
                 if (account == null)
-                    return Store.J(new { Valid = false, ErrorMessage = "Your session has expired; please sign in again." });
+                    return Store.J(new { Valid = false, ErrorMessage = "Auth_InvalidCredentials" });
                 if (ev == null || (int)ev["AppId"] != req.Session.AppId || (bool?)ev["IsDeleted"] == true)
-                    return Store.J(new { Valid = false, ErrorMessage = "This event does not exist." });
+                    return Store.J(new { Valid = false, ErrorMessage = "Auth_InvalidInstance" });
                 var joined = store.Items("Participants").Any(p => (int)p["EventId"] == (int)ev["Id"] && (string)p["OwningUserId"] == (string)account["UserId"]);
                 if ((bool?)ev["RequiresApplicationCode"] == true && !joined && !string.Equals((string)ev["EventCode"], req["code"]?.Trim(), StringComparison.OrdinalIgnoreCase))
-                    return Store.J(new { Valid = false, ErrorMessage = "The event code is not correct." });
+                    return Store.J(new { Valid = false, ErrorMessage = "Auth_InvalidAppCode" });
                 var token = store.NewSession(account, (int)ev["Id"]);
                 var me = store.Participant(store.SessionOf(token));
                 // the event's welcome points (rule 9) are given as its participant first enters it: the app books them as given

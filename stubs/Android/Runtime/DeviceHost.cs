@@ -78,8 +78,9 @@ namespace Android.Runtime
 
         // Starts the app of the given assembly as Android does: the thread that calls this becomes the main thread;
         // the [Application] class is made through its (IntPtr, JniHandleOwnership) constructor and gets OnCreate,
-        // then the MainLauncher activity is launched (it runs when the loop is pumped).
-        public static Application Start(Assembly appAssembly, bool launch = true)
+        // then the MainLauncher activity is launched (it runs when the loop is pumped); a link the app is opened with
+        // is the launch intent's data.
+        public static Application Start(Assembly appAssembly, bool launch = true, string link = null)
         {
             Reset();
             AppAssembly = appAssembly;
@@ -94,6 +95,8 @@ namespace Android.Runtime
                 intent.AddCategory(Intent.CategoryLauncher);
                 intent.AddFlags(ActivityFlags.NewTask);
                 intent.SetClass(Application, launcher);
+                if (link != null)
+                    intent.SetAction(Intent.ActionView).SetData(Android.Net.Uri.Parse(link));
                 StartActivity(Application, intent, -1, null);
             }
             return Application;
