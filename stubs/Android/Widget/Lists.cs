@@ -501,7 +501,8 @@ namespace Android.Widget
         {
         }
 
-        // The spinner shows its selected item; like Android, the first item is selected once there is one.
+        // The spinner shows its selected item; like Android, the first item is selected once there is one, unless the
+        // app has selected another meanwhile.
         public override ISpinnerAdapter Adapter
         {
             get => base.Adapter;
@@ -509,7 +510,11 @@ namespace Android.Widget
             {
                 base.Adapter = value;
                 if (value != null && value.Count > 0)
-                    Android.OS.Looper.MainLooper.Post(() => SetSelection(0));
+                    Android.OS.Looper.MainLooper.Post(() =>
+                    {
+                        if (SelectedItem == null)
+                            SetSelection(0);
+                    });
             }
         }
 
