@@ -16,8 +16,12 @@ namespace EventApp
     public static class Utils
     {
         // This build is the branded event app of one application (BrandApplicationId); the launcher build
-        // ("RenleDex Go", which holds the apps a user subscribes to) answers true here.
+        // ("RenleDex Go", which holds the apps a user subscribes to, built with -p:LauncherBuild=true) answers true here.
+#if LAUNCHER_BUILD
+        private const bool LauncherBuild = true;
+#else
         private const bool LauncherBuild = false;
+#endif
         private const string BrandApplicationId = "1";
 
         #region Session
