@@ -18,7 +18,7 @@ namespace RenleDex.LauncherLib.API
         {
             try
             {
-                var response = await Post("/Container/GetContainerAppByCode", new Dictionary<string, string> { { "code", code } });
+                var response = await Post("/Container/GetContainerAppByCode", new Dictionary<string, string> { { "code", code } }).ConfigureAwait(false);
                 var containerAppResponse = JsonConvert.DeserializeObject<ContainerAppResponse>(response);
                 return containerAppResponse != null && containerAppResponse.Success ? containerAppResponse.ApplicationId : string.Empty;
             }
@@ -33,7 +33,7 @@ namespace RenleDex.LauncherLib.API
         {
             try
             {
-                var response = await Post("/Container/GetAppByEncodedName", new Dictionary<string, string> { { "encodedName", encodedName } });
+                var response = await Post("/Container/GetAppByEncodedName", new Dictionary<string, string> { { "encodedName", encodedName } }).ConfigureAwait(false);
                 return JsonConvert.DeserializeObject<ContainerAppResponse>(response);
             }
             catch (Exception ex)
@@ -48,7 +48,7 @@ namespace RenleDex.LauncherLib.API
         {
             try
             {
-                var response = await Post("/Container/GetContainerAppInfo", new Dictionary<string, string> { { "encryptedAppId", encryptedAppId } });
+                var response = await Post("/Container/GetContainerAppInfo", new Dictionary<string, string> { { "encryptedAppId", encryptedAppId } }).ConfigureAwait(false);
                 if (string.IsNullOrEmpty(response))
                     return null;
 
