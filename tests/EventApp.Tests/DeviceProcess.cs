@@ -15,7 +15,8 @@ namespace EventApp.Tests
         static string menuTemplate;
         readonly Process process;
 
-        public DeviceProcess(string dataFolder = null)
+        // launcher: the launcher build of the app ("RenleDex Go"), which the test project builds into launcher/
+        public DeviceProcess(string dataFolder = null, bool launcher = false)
         {
             var info = new ProcessStartInfo("dotnet")
             {
@@ -24,7 +25,7 @@ namespace EventApp.Tests
                 RedirectStandardError = true,
                 UseShellExecute = false,
             };
-            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
+            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, launcher ? "launcher" : "", "Device.dll"));
             info.ArgumentList.Add("--server");
             info.ArgumentList.Add(TestServer.Server.Url);
             info.ArgumentList.Add("--data");
@@ -37,7 +38,7 @@ namespace EventApp.Tests
 
         public string Screen { get; private set; }
 
-        static string NewFolder() => Path.Combine(Path.GetTempPath(), "eventapp-device-" + Guid.NewGuid().ToString("N"));
+        public static string NewFolder() => Path.Combine(Path.GetTempPath(), "eventapp-device-" + Guid.NewGuid().ToString("N"));
 
         // The phone of a user who has signed in as Anna and entered the event: the app starts at the event's menu.
         public static DeviceProcess AtEventMenu()

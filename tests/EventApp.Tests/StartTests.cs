@@ -44,6 +44,23 @@ namespace EventApp.Tests
         }
 
         [Fact]
+        public void TheLauncherBuildStartsWithTheAppsTheUserAdded()
+        {
+            var folder = DeviceProcess.NewFolder();
+            using (var phone = new DeviceProcess(folder, launcher: true))
+            {
+                Assert.StartsWith("== RenledexGoActivity\n", phone.Screen);
+                phone.Do("type txtUserInput EVENTAPP", "RenledexGoActivity");
+                phone.Do("tap btnSearch", "MainActivity");
+            }
+            using var next = new DeviceProcess(folder, launcher: true);
+            next.Do("type mTxtAppCode DESIGNWEEK", "WelcomeActivity");
+            var screen = next.Do("tap imageSearchIcon", "WelcomeActivity");
+            Assert.Contains("[0] EventApp |", screen);
+            Assert.Contains("[1] Design Week |", screen);
+        }
+
+        [Fact]
         public void TheNextStartGoesStraightToTheEventsMenu()
         {
             using var phone = DeviceProcess.AtEventMenu();
