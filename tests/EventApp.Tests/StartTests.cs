@@ -46,6 +46,23 @@ namespace EventApp.Tests
 
         // AtEventMenu signs in with the policy ticked: its next start shows the menu, no policy screen.
         [Fact]
+        public void TheLauncherBuildStartsWithTheAppsTheUserAdded()
+        {
+            var folder = DeviceProcess.NewFolder();
+            using (var phone = new DeviceProcess(folder, launcher: true))
+            {
+                Assert.StartsWith("== RenledexGoActivity\n", phone.Screen);
+                phone.Do("type txtUserInput EVENTAPP", "RenledexGoActivity");
+                phone.Do("tap btnSearch", "MainActivity");
+            }
+            using var next = new DeviceProcess(folder, launcher: true);
+            next.Do("type mTxtAppCode DESIGNWEEK", "WelcomeActivity");
+            var screen = next.Do("tap imageSearchIcon", "WelcomeActivity");
+            Assert.Contains("[0] EventApp |", screen);
+            Assert.Contains("[1] Design Week |", screen);
+        }
+
+        [Fact]
         public void TheNextStartGoesStraightToTheEventsMenu()
         {
             using var phone = DeviceProcess.AtEventMenu();
