@@ -225,8 +225,11 @@ namespace AndroidX.AppCompat.Widget
 
         public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
 
+        // As Android's, it tells a listener only of a query that differs from the last one.
         public void SetQuery(string text, bool submit)
         {
+            if (query == (text ?? ""))
+                return;
             query = text ?? "";
             QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false, query));
         }
