@@ -47,9 +47,9 @@ namespace EventServer
                         post["ImageUrl"] = post["SmallImageUrl"] = "~/media/" + name;
                     }
                     // a new post earns the text rule (6) for its comment and the image rule (7) for its image
-                    if (req.Int("id") == 0 && typeId != 2)
+                    if (req.Int("id") == 0 && req["postType"] != "Image")
                         EventRoutes.Grant(store, req.Session.EventId, (int)me["Id"], 6, (string)post["Id"]);
-                    if (req.Int("id") == 0 && typeId != 1)
+                    if (req.Int("id") == 0 && req["postType"] != "Comment")
                         EventRoutes.Grant(store, req.Session.EventId, (int)me["Id"], 7, (string)post["Id"]);
                     return PostReply(post, null);
                 });

@@ -28,7 +28,9 @@ namespace EventApp.Tests
             phone.Do("tap btnSubmit", "FormsEntryActivity / ActivityFeedPage");
             feed = phone.Do("wait", "FormsEntryActivity / ActivityFeedPage");
             Assert.Matches(@"AB \| Anna Berg \| [^\n]*\| " + Regex.Escape(text) + @" \| 0 likes \| 0 comments \|", feed);
-            Assert.Contains(TestServer.Server.Store.Items("FeedPosts"), p => (string)p["Comment"] == text && (int)p["ParticipantId"] == 100);
+            var post = TestServer.Server.Store.Items("FeedPosts").Single(p => (string)p["Comment"] == text && (int)p["ParticipantId"] == 100);
+            // a text post earns the feed post rule (6), not the photo rule (7)
+            Assert.Equal(new[] { 6 }, TestServer.Server.Store.Items("Points").Where(p => (string)p["ItemId"] == (string)post["Id"] && (int)p["RuleId"] >= 6).Select(p => (int)p["RuleId"]));
 
             phone.Do("item activityListView " + ItemOf(feed, "Looking forward to the keynote!"), "FormsEntryActivity / SinglePostPage");
             phone.Do("tap lblLikeText", "FormsEntryActivity / SinglePostPage");
