@@ -266,9 +266,9 @@ namespace EventServer
             r.Post("/Brand/ListBrand", req =>
             {
                 var ev = store.Event(req.Session);
-                if (ev == null)
+                if (store.Account(req.Session) == null)
                     return new Reply { Status = 401 };
-                return new JObject { ["Brands"] = Out(req, store.ModifiedSince("Brands", (int)ev["Id"], req["modifiedSince"])), ["DeletedBrands"] = new JArray(), ["RequestTime"] = Store.Now() };
+                return new JObject { ["Brands"] = ev == null ? new JArray() : Out(req, store.ModifiedSince("Brands", (int)ev["Id"], req["modifiedSince"])), ["DeletedBrands"] = new JArray(), ["RequestTime"] = Store.Now() };
             });
 
             r.Post("/Brand/PostOptionFeedback", req =>
