@@ -52,15 +52,8 @@ namespace EventApp.Tests
                     var folder = NewFolder();
                     using (var device = new DeviceProcess(folder))
                     {
-                        device.Do("tap checkbox", "MainActivity");
-                        device.Do("tap txt_signup_footer", "LoginActivity");
-                        device.Do("type txtUsername anna@example.com", "LoginActivity");
-                        device.Do("type txtPassword summit2030", "LoginActivity");
-                        device.Do("tap BtnLogin", "AddEventActivity");
-                        device.Do("type edit_AddEvent_Search SUMMIT30", "AddEventActivity");
-                        device.Do("tap imageSearchIcon", "EventDetailsActivity");
-                        device.Do("tap Continue", "InterestActivity");
-                        device.Do("tap btnSkip", "BrandActivity");
+                        device.SignInAsAnna();
+                        device.EnterTheEvent();
                     }
                     menuTemplate = folder;
                 }
@@ -70,6 +63,25 @@ namespace EventApp.Tests
                 Assert.True(phone.Screen.StartsWith("== BrandActivity\n"), phone.Screen);
                 return phone;
             }
+        }
+
+        // From the first screen, with the policy ticked: Anna signs in and the app asks for an event's code.
+        public void SignInAsAnna()
+        {
+            Do("tap checkbox", "MainActivity");
+            Do("tap txt_signup_footer", "LoginActivity");
+            Do("type txtUsername anna@example.com", "LoginActivity");
+            Do("type txtPassword summit2030", "LoginActivity");
+            Do("tap BtnLogin", "AddEventActivity");
+        }
+
+        // From the event code screen: SUMMIT30 is entered, the interests skipped; returns the event's menu.
+        public string EnterTheEvent()
+        {
+            Do("type edit_AddEvent_Search SUMMIT30", "AddEventActivity");
+            Do("tap imageSearchIcon", "EventDetailsActivity");
+            Do("tap Continue", "InterestActivity");
+            return Do("tap btnSkip", "BrandActivity");
         }
 
         static void Copy(string from, string to)

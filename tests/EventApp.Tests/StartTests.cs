@@ -34,21 +34,14 @@ namespace EventApp.Tests
             var folder = DeviceProcess.NewFolder();
             using (var first = new DeviceProcess(folder))
             {
-                first.Do("tap checkbox", "MainActivity");
-                first.Do("tap txt_signup_footer", "LoginActivity");
-                first.Do("type txtUsername anna@example.com", "LoginActivity");
-                first.Do("type txtPassword summit2030", "LoginActivity");
-                first.Do("tap BtnLogin", "AddEventActivity");
+                first.SignInAsAnna();
             }
             using var phone = new DeviceProcess(folder);
             Assert.StartsWith("== BrandActivity\n", phone.Screen);
             Assert.Contains("#txtSelectEvent \"Select an event\"", phone.Screen);
             Assert.DoesNotContain("-- dialog", phone.Command("wait"));
             phone.Do("tap rltSelectEvent", "AddEventActivity");
-            phone.Do("type edit_AddEvent_Search SUMMIT30", "AddEventActivity");
-            phone.Do("tap imageSearchIcon", "EventDetailsActivity");
-            phone.Do("tap Continue", "InterestActivity");
-            Assert.Contains("#txtEventName \"Nordic Tech Summit 2030\"", phone.Do("tap btnSkip", "BrandActivity"));
+            Assert.Contains("#txtEventName \"Nordic Tech Summit 2030\"", phone.EnterTheEvent());
         }
 
         [Fact]
