@@ -60,7 +60,6 @@ namespace EventApp.Tests
             Assert.Contains("-- dialog\n  TextView #etComment \"Incorrect code.\"", screen);
         }
 
-        // AtEventMenu signs in with the policy ticked: its next start shows the menu, no policy screen.
         [Fact]
         public void TheLauncherBuildStartsWithTheAppsTheUserAdded()
         {
@@ -78,6 +77,7 @@ namespace EventApp.Tests
             Assert.Contains("[1] Design Week |", screen);
         }
 
+        // AtEventMenu signs in with the policy ticked: its next start shows the menu, no policy screen.
         [Fact]
         public void TheNextStartGoesStraightToTheEventsMenu()
         {
