@@ -112,7 +112,7 @@ namespace EventApp
                     {
                         string where = string.Empty;
                         InterestBaseClass ItemIntrest = tableItems[(int)e.Position];
-                        if (selectedRows.Exists((x) => x.Contains(ItemIntrest.InterestsTitle)))
+                        if (selectedRows.Exists((x) => x == ItemIntrest.InterestsTitle))
                         {
                             selectedRows.Remove(ItemIntrest.InterestsTitle);
                             ItemIntrest.Selected = "false";
@@ -344,7 +344,7 @@ namespace EventApp
             {
                 for (int i = 0; i < listItems.Count; i++)
                 {
-                    string selected = selectedRows.Exists((x) => x.Contains(listItems[i].Name)) ? "true" : "false";
+                    string selected = selectedRows.Exists((x) => x == listItems[i].Name) ? "true" : "false";
                     tableItems.Add(new InterestBaseClass { InterestsTitle = listItems[i].Name, listId = listItems[i].Id, Selected = selected });
                 }
 
