@@ -50,8 +50,9 @@ namespace EventApp
 
                 string link = Intent.GetStringExtra("link");
 
-                DateTime pubDate = Convert.ToDateTime(DateHelper.CorrectEstonianDateInJava(Intent.GetStringExtra("itemPubDate")));
-                txtDate.Text = pubDate.ToString("MMM dd, yyyy");
+                DateTime pubDate;
+                if (!string.IsNullOrEmpty(txtDate.Text) && DateTime.TryParse(DateHelper.CorrectEstonianDateInJava(txtDate.Text), out pubDate))
+                    txtDate.Text = pubDate.ToString("MMM dd, yyyy");
 
                 if (FeedType == "RSS")
                 {
