@@ -309,7 +309,8 @@ namespace EventApp
 
                                 });
 
-                                alertDialogBuilder.Create().Show();
+                                if (!((Android.App.Activity)context).IsFinishing)
+                                    alertDialogBuilder.Create().Show();
                                 return;
                             }
 
@@ -319,7 +320,7 @@ namespace EventApp
                             PIPActivityIntent.PutExtra("ProgramItemId", ProgramItemId.ToString());
                             PIPActivityIntent.PutExtra("virtualmeetinglink", virtualMeetingLink);
                             PIPActivityIntent.PutExtra("hidechromecast", true);
-                            StartActivity(PIPActivityIntent);
+                            context.StartActivity(PIPActivityIntent);
                         }
                     }
                     else
@@ -373,7 +374,8 @@ namespace EventApp
 
                             });
 
-                            alertDialogBuilder.Create().Show();
+                            if (!((Android.App.Activity)context).IsFinishing)
+                                alertDialogBuilder.Create().Show();
                             return;
                         }
 
@@ -383,7 +385,7 @@ namespace EventApp
                         PIPActivityIntent.PutExtra("ProgramItemId", ProgramItemId.ToString());
                         PIPActivityIntent.PutExtra("virtualmeetinglink", virtualMeetingLink);
                         PIPActivityIntent.PutExtra("hidechromecast", true);
-                        StartActivity(PIPActivityIntent);
+                        context.StartActivity(PIPActivityIntent);
                     }
                 }
                 else
@@ -418,7 +420,8 @@ namespace EventApp
 
                             });
 
-                            alertDialogBuilder.Create().Show();
+                            if (!((Android.App.Activity)context).IsFinishing)
+                                alertDialogBuilder.Create().Show();
                             return;
                         }
 
@@ -428,7 +431,7 @@ namespace EventApp
                         PIPActivityIntent.PutExtra("ProgramItemId", ProgramItemId.ToString());
                         PIPActivityIntent.PutExtra("virtualmeetinglink", virtualMeetingLink);
                         PIPActivityIntent.PutExtra("hidechromecast", true);
-                        StartActivity(PIPActivityIntent);
+                        context.StartActivity(PIPActivityIntent);
                     }
                 }
                 else
@@ -465,18 +468,18 @@ namespace EventApp
                     if (currentTimelocal.Day == startTimeLocal.Day)
                     {
                         string TodayDate = Core.HelperClasses.TimeZoneHelper.GetFormattedStreamDateTime(startTimeLocal, currentTimelocal);
-                        return this.Resources.GetString(Resource.String.virtual_gray_please) + " " + TodayDate;
+                        return context.Resources.GetString(Resource.String.virtual_gray_please) + " " + TodayDate;
                     }
                     else
                     {
                         string TodayDate = Core.HelperClasses.TimeZoneHelper.GetFormattedStreamDateTime(startTimeLocal, currentTimelocal);
-                        return this.Resources.GetString(Resource.String.virtual_gray_please) + " " + TodayDate;
+                        return context.Resources.GetString(Resource.String.virtual_gray_please) + " " + TodayDate;
                     }
                 }
             }
             else if (vmItemStatus == Models.VirtualMeetingItemStatus.Ended)
             {
-                return this.Resources.GetString(Resource.String.virtual_gray_has_ended);
+                return context.Resources.GetString(Resource.String.virtual_gray_has_ended);
             }
 
             return string.Empty;
@@ -500,18 +503,18 @@ namespace EventApp
                     if (currentTimelocal.Day == startTimeLocal.Day)
                     {
                         string TodayDate = Core.HelperClasses.TimeZoneHelper.GetFormattedStreamDateTime(startTimeLocal, currentTimelocal);
-                        return this.Resources.GetString(Resource.String.vod_gray_when) + " " + TodayDate;
+                        return context.Resources.GetString(Resource.String.vod_gray_when) + " " + TodayDate;
                     }
                     else
                     {
                         string TodayDate = Core.HelperClasses.TimeZoneHelper.GetFormattedStreamDateTime(startTimeLocal, currentTimelocal);
-                        return this.Resources.GetString(Resource.String.vod_gray_when) + " " + TodayDate;
+                        return context.Resources.GetString(Resource.String.vod_gray_when) + " " + TodayDate;
                     }
                 }
             }
             else if (vmItemStatus == Models.VirtualMeetingItemStatus.Ended)
             {
-                return this.Resources.GetString(Resource.String.vod_gray_has_ended);
+                return context.Resources.GetString(Resource.String.vod_gray_has_ended);
             }
             return string.Empty;
         }
