@@ -35,6 +35,7 @@ namespace EventApp
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            _ctx = _ctx ?? Activity;
             SetStyle((int)DialogFragmentStyle.NoFrame, Resource.Style.CustomDialogTheme);
         }
 
@@ -111,7 +112,7 @@ namespace EventApp
         private void MBtnDismiss_Click(object sender, EventArgs e)
         {
             Dialog.Dismiss();
-            _action1.Invoke(true);
+            _action1?.Invoke(true);
         }
 
         public void OnClick(View v)
@@ -127,7 +128,7 @@ namespace EventApp
                     return;
                 }
                 
-                _action.Invoke(code);
+                _action?.Invoke(code);
                 Dismiss();
                 AddEventActivity.isAccessCodeOpen = false;
             }
@@ -137,7 +138,7 @@ namespace EventApp
         {
             if(AddEventActivity.isAccessCodeOpen)
             {
-                _action1.Invoke(true);
+                _action1?.Invoke(true);
             }
         }
 
