@@ -63,6 +63,7 @@ namespace EventApp
             mTxtTitle = view.FindViewById<TextView>(Resource.Id.mTxtTitle);
             mTxtSteps = view.FindViewById<TextView>(Resource.Id.mTxtSteps);
 
+            ctx = inflater.Context;
             mBtnGotIt.SetTypeface(FontFactory.GetFontMedium(ctx), TypefaceStyle.Normal);
             mBtnGotIt.SetOnClickListener(this);
 
