@@ -95,6 +95,12 @@ namespace Square.Picasso
         {
         }
 
+        // The load still waiting for this view does not land in it.
+        public void CancelRequest(ImageView view)
+        {
+            RequestCreator.Pending.Remove(view);
+        }
+
         public class Builder : Java.Lang.Object
         {
             readonly Context context;
@@ -123,6 +129,7 @@ namespace Square.Picasso
         readonly Java.IO.File file;
         readonly int resourceId;
         int placeholderId;
+        internal static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ImageView, RequestCreator> Pending = new System.Runtime.CompilerServices.ConditionalWeakTable<ImageView, RequestCreator>();
 
         internal RequestCreator(Context context, string url, Java.IO.File file, int resourceId)
         {
@@ -158,8 +165,14 @@ namespace Square.Picasso
             {
                 return;
             }
+            Pending.AddOrUpdate(target, this);
             new Handler(Looper.MainLooper).Post(() =>
             {
+                if (!Pending.TryGetValue(target, out var pending) || pending != this)
+                {
+                    return;
+                }
+                Pending.Remove(target);
                 if (file != null && !file.Exists())
                 {
                     onError?.Invoke();

@@ -366,6 +366,12 @@ namespace Android.Widget
             Drawable = bitmap == null ? null : new BitmapDrawable(Resources, bitmap);
         }
 
+        public virtual void SetImageDrawable(Drawable drawable)
+        {
+            ImageUri = null;
+            Drawable = drawable;
+        }
+
         public virtual void SetImageURI(Android.Net.Uri uri)
         {
             ImageUri = uri;

@@ -241,6 +241,11 @@ namespace EventApp
 
             if (!string.IsNullOrEmpty(item.MainMediaUrl))
                 MyApp.picassoWithCache.Load(item.MainMediaUrl).Placeholder(Resource.Drawable.circlebackgroundred).Into(holder.Listimageview);
+            else
+            {
+                MyApp.picassoWithCache.CancelRequest(holder.Listimageview);
+                holder.Listimageview.SetImageDrawable(null);
+            }
 
             return view;
         }
