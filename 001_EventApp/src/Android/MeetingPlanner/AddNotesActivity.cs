@@ -214,9 +214,10 @@ namespace EventApp
                     Resource.Animation.slide_left_exit);
                 };
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Toast.MakeText(this, ex.Message, ToastLength.Short).Show();
+                Finish();
             }
         }
 
