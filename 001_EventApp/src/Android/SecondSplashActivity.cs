@@ -112,7 +112,7 @@ namespace EventApp
                     AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appId2, "AuthToken"), string.Empty);
                     
                     AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appId2, "PolicyId"), "0");
-                    var policy = APIClient.getInstance().GetCurrentPolicy(int.Parse(Utils.SetAppId())).Result;
+                    var policy = await APIClient.getInstance().GetCurrentPolicy(int.Parse(Utils.SetAppId()));
                     if (policy != null && policy.Id > 0)
                     {
                         Intent mainIntent = new Intent(this, typeof(MainActivity));
@@ -150,6 +150,8 @@ namespace EventApp
                     }
                     else
                     {
+                        StartActivity(typeof(MainActivity));
+                        OverridePendingTransition(Resource.Animation.anim_fade_in, Resource.Animation.anim_fade_out);
                         return;
                     }
                 }
@@ -172,7 +174,8 @@ namespace EventApp
             }
             catch (Exception)
             {
-
+                StartActivity(Util.NavigateStartPage(this, "", ""));
+                OverridePendingTransition(Resource.Animation.anim_fade_in, Resource.Animation.anim_fade_out);
             }
         }
 
