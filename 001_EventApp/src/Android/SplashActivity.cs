@@ -55,10 +55,16 @@ namespace EventApp
             await PreferencesUpgradation.UpdateLatestPreferences();
             Util.isSegmentUpdated = false;
 
-            await FirebaseDynamicLinks.Instance.GetDynamicLink(Intent)
-                   .AddOnSuccessListener(this, this);
-            await FirebaseDynamicLinks.Instance.GetDynamicLink(Intent)
-                   .AddOnFailureListener(this, this);
+            try
+            {
+                await FirebaseDynamicLinks.Instance.GetDynamicLink(Intent)
+                       .AddOnSuccessListener(this, this);
+                await FirebaseDynamicLinks.Instance.GetDynamicLink(Intent)
+                       .AddOnFailureListener(this, this);
+            }
+            catch (Exception)
+            {
+            }
 
             try
             {
@@ -251,7 +257,9 @@ namespace EventApp
             }
             catch (Exception ex)
             {
-
+                Toast.MakeText(this, ex.Message, ToastLength.Short).Show();
+                StartActivity(Util.NavigateStartPage(this, "", ""));
+                OverridePendingTransition(Resource.Animation.xamarin_fade_in, Resource.Animation.xamarin_fade_out);
             }
         }
 
