@@ -191,7 +191,7 @@ namespace EventApp
                 txtAddToFavoritesIcon.SetBackgroundDrawable(shape);
                 txtMyNoteIcon.SetBackgroundDrawable(shape);
                 addParticipantToChat.SetBackgroundDrawable(shape);
-                if (listItems.IsFavorite)
+                if (listItems?.IsFavorite == true)
                 {
                     txtAddToFavoritesIcon.SetTextColor(Util.GetColorEx(Activity, Resource.Color.FavoriteColor));
                 }
@@ -199,7 +199,7 @@ namespace EventApp
                 {
                     txtAddToFavoritesIcon.SetTextColor(Color.White);
                 }
-                if (!string.IsNullOrWhiteSpace(listItems.Note))
+                if (!string.IsNullOrWhiteSpace(listItems?.Note))
                 {
                     txtMyNoteIcon.SetTextColor(Util.GetColorEx(Activity, Resource.Color.FavoriteColor));
                 }
@@ -278,7 +278,7 @@ namespace EventApp
                 var participantInfo = SQLClient.getInstance().GetParticipantInformation();
                 var menuEvent = SQLClient.getInstance().GetAllMenuEvents();
 
-                if (!string.IsNullOrWhiteSpace(listItems.OwningUserId) && participantInfo != null && listItems.ParticipantId != participantInfo.participantId && !string.IsNullOrWhiteSpace(participantInfo.FirstName) && !string.IsNullOrWhiteSpace(participantInfo.LastName) && applicationInfo.EnableMessaging && menuEvent.EnableMessaging)
+                if (!string.IsNullOrWhiteSpace(listItems?.OwningUserId) && participantInfo != null && listItems.ParticipantId != participantInfo.participantId && !string.IsNullOrWhiteSpace(participantInfo.FirstName) && !string.IsNullOrWhiteSpace(participantInfo.LastName) && applicationInfo.EnableMessaging && menuEvent.EnableMessaging)
                 {
                     ChatContainer.Visibility = ViewStates.Visible;
                     if (Util.IsTablet(Activity))
@@ -331,7 +331,7 @@ namespace EventApp
                         {
                             dialogAction.Dismiss();
                             Intent intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("sms:" + Phone));
-                            intent.PutExtra("sms_body", "Test text...");
+                            intent.PutExtra("sms_body", string.Empty);
                             StartActivity(intent);
                             ((Activity)this.Activity).OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
                         };
@@ -468,7 +468,7 @@ namespace EventApp
 
                 try
                 {
-                    if (string.IsNullOrEmpty(listItems.PhotoUrl))
+                    if (string.IsNullOrEmpty(listItems?.PhotoUrl))
                     {
                         initialsView.Visibility = ViewStates.Visible;
                         initialsView.Text = Utils.getUserFirstandLastChar(FirstName, LastName);
