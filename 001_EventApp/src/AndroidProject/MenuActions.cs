@@ -230,6 +230,10 @@ namespace EventApp
 
         public override bool OnKeyUp(Android.Views.Keycode keyCode, KeyEvent e)
         {
+            if (keyCode != Android.Views.Keycode.Back)
+            {
+                return base.OnKeyUp(keyCode, e);
+            }
             Finish();
             OverridePendingTransition(Resource.Animation.abc_slide_in_bottom, Resource.Animation.abc_slide_out_bottom);
             return true;
@@ -277,6 +281,7 @@ namespace EventApp
         ImageView myTicketImage;
         TextView myTicketCode;
         RelativeLayout RelativeTopNav;
+        TaskCompletionSource<bool> initialized = new TaskCompletionSource<bool>();
 
         protected override async void OnCreate(Bundle savedInstanceState)
         {
@@ -308,12 +313,14 @@ namespace EventApp
                Resource.Color.accent_material_dark);
 
             refresher.Refresh += HandleRefresh;
+            initialized.TrySetResult(true);
         }
 
 
         protected override async void OnResume()
         {
             base.OnResume();
+            await initialized.Task;
             try
             {
                 ConnectivityManager connectivityManager = (ConnectivityManager)GetSystemService(Android.Content.Context.ConnectivityService);
@@ -441,6 +448,7 @@ namespace EventApp
         List<MyInformation> myInformation;
         DateTime SqlLastTime;
         string AuthToken;
+        TaskCompletionSource<bool> initialized = new TaskCompletionSource<bool>();
 
         protected override async void OnCreate(Bundle savedInstanceState)
         {
@@ -474,6 +482,7 @@ namespace EventApp
                     Toggle();
                 };
                 CustomAndHudDialog.Shared.Show(this, Resources.GetString(Resource.String.IndicatorLoading));
+                initialized.TrySetResult(true);
             }
             catch (Exception)
             {
@@ -489,6 +498,7 @@ namespace EventApp
 
         async void RefereshIfGreaterThan15()
         {
+            await initialized.Task;
             var list = SQLClient.getInstance().GetUtility(Convert.ToInt32(GlobleEventId));
             if (list.Count > 0)
             {
