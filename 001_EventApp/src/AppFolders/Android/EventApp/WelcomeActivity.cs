@@ -122,7 +122,7 @@ namespace EventApp
                     await DBFactory.Database();
                     Utils.ShowProgramsInLocalTimeZone = false;
 
-                    var result = APIClient.getInstance().GetApplicationInfo(tableItems.ElementAt(e.Position).EncryptedAppId).Result;
+                    var result = await APIClient.getInstance().GetApplicationInfo(tableItems.ElementAt(e.Position).EncryptedAppId);
 
                     Intent i = new Intent(this, typeof(AppSplachActivity));
                     i.SetFlags(ActivityFlags.ClearTask);
