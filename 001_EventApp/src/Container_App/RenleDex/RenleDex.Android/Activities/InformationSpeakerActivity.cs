@@ -193,6 +193,8 @@ namespace EventApp
 
         public override bool OnKeyUp([GeneratedEnum] Keycode keyCode, KeyEvent e)
         {
+            if (keyCode != Keycode.Back)
+                return base.OnKeyUp(keyCode, e);
             if (fromLeftMenu)
             {
                 Toggle();
