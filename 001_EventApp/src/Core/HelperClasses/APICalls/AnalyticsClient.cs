@@ -55,7 +55,8 @@ namespace EventApp.Core.HelperClasses.APICalls
                     {
                         var content = new StringContent(JsonConvert.SerializeObject(usageData.UsageData));
                         content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                        var response = await client.PostAsync(getAllUsageDataUrl, content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                        var httpResponse = await client.PostAsync(getAllUsageDataUrl, content).ConfigureAwait(false);
+                        var response = await httpResponse.EnsureSuccessStatusCode().Content.ReadAsStringAsync().ConfigureAwait(false);
 
                         SQLClient.getInstance().RemoveUsageData(usageData.Ids);
                         usageData = SQLClient.getInstance().Fetch50UsageData();
