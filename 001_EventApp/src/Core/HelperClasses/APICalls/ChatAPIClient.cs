@@ -40,7 +40,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             var client = new HttpClient();
             var content = new StringContent("auth=" + authToken);
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-            var response = await client.PostAsync(_baseUrl + "/Messaging/GetUserToken", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var response = await (await client.PostAsync(_baseUrl + "/Messaging/GetUserToken", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             FirebaseTokenResponseModel jsonObject = JsonConvert.DeserializeObject<FirebaseTokenResponseModel>(response);
 
             return jsonObject;
@@ -52,7 +52,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             var content = new StringContent(JsonConvert.SerializeObject(new { chatMessageDTO }));
             var client = new HttpClient();
             content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-            var response = await client.PostAsync(clientUrl, content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var response = await (await client.PostAsync(clientUrl, content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             JObject jsonObject = JObject.Parse(response);
 
             BaseResponseModel ret = new BaseResponseModel()
@@ -68,7 +68,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             var client = new HttpClient();
             var content = new StringContent("auth=" + authToken + "&participantId=" + participantId);
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-            var response = await client.PostAsync(_baseUrl + "/Messaging/BlockParticipant", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var response = await (await client.PostAsync(_baseUrl + "/Messaging/BlockParticipant", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             JObject jsonObject = JObject.Parse(response);
 
             BaseResponseModel ret = new BaseResponseModel()
@@ -83,7 +83,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             var client = new HttpClient();
             var content = new StringContent("auth=" + authToken + "&participantId=" + participantId);
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-            var response = await client.PostAsync(_baseUrl + "/Messaging/UnblockParticipant", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var response = await (await client.PostAsync(_baseUrl + "/Messaging/UnblockParticipant", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             JObject jsonObject = JObject.Parse(response);
 
             BaseResponseModel ret = new BaseResponseModel()
@@ -98,7 +98,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             var client = new HttpClient();
             var content = new StringContent("auth=" + authToken);
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-            var response = await client.PostAsync(_baseUrl + "/Messaging/ListBlockedParticipants", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var response = await (await client.PostAsync(_baseUrl + "/Messaging/ListBlockedParticipants", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             var jsonObject = JsonConvert.DeserializeObject<ChatBlockedParticipantsResponse>(response);
 
             return jsonObject;
