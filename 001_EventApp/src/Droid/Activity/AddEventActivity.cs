@@ -783,8 +783,8 @@ namespace EventApp
                         {
                             if (!string.IsNullOrEmpty(Utils.NewAuthToken))
                             {
-                                AndroidSecureStorage.GetInstance().SetString(Constants.Preferences.AuthToken, Utils.NewAuthToken);
                                 var AppId = AndroidSecureStorage.GetInstance().GetCurrentAppId().Result;
+                                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(AppId), Constants.Preferences.AuthToken), Utils.NewAuthToken);
                                 if (Utils.IsLauncherApp())
                                 {
                                     LauncherApp.getInstance().UpdateMyAppAuthTokenInDB(Convert.ToString(AppId), Utils.NewAuthToken);
@@ -868,7 +868,11 @@ namespace EventApp
                             });
                             CustomAndHudDialog.Shared.Dismiss();
                         }
-                        else if (ci.Result == EventAPIStatus.Auth_InvalidAppCode.ToString())
+                        else
+                        {
+                            RunOnUiThread(() =>
+                            {
+                        if (ci.Result == EventAPIStatus.Auth_InvalidAppCode.ToString())
                         {
                             CustomAndHudDialog.Shared.Dismiss();
                             DialogHelper.ShowSuccessMsg(this, ConstantsMessage.OK, Resources.GetString(Resource.String.lbl_event_code), InvalidAppCode, false);
@@ -892,6 +896,8 @@ namespace EventApp
                         {
                             CustomAndHudDialog.Shared.Dismiss();
                             DialogHelper.ShowSuccessMsg(this, ConstantsMessage.OK, Resources.GetString(Resource.String.lbl_NetworkConnectionError), InvalidInstance, false);
+                        }
+                            });
                         }
                     });
                 });
@@ -955,7 +961,11 @@ namespace EventApp
                             {
                                 NavigateToEvent(NewInstanceId, string.Empty);
                             }
-                            else if (ci.Result == EventAPIStatus.Auth_InvalidAppCode.ToString())
+                            else
+                            {
+                                RunOnUiThread(() =>
+                                {
+                            if (ci.Result == EventAPIStatus.Auth_InvalidAppCode.ToString())
                             {
                                 if (!string.IsNullOrEmpty(Utils.FireBaseDeepLinkEventAccessCode))
                                 {
@@ -1024,6 +1034,8 @@ namespace EventApp
                                 DialogHelper.ShowSuccessMsg(this, ConstantsMessage.OK, Resources.GetString(Resource.String.lbl_NetworkConnectionError), InvalidInstance, false);
                                 imgbgwhite.Visibility = ViewStates.Invisible;
                             }
+                                });
+                            }
                         });
                     });
                 }
@@ -1089,6 +1101,15 @@ namespace EventApp
                                 {
                                     NavigateToEvent(NewInstanceId, eventCode);
                                 }
+                                else
+                                {
+                                    RunOnUiThread(() =>
+                                    {
+                                        CustomAndHudDialog.Shared.Dismiss();
+                                        DialogHelper.ShowSuccessMsg(this, ConstantsMessage.OK, Resources.GetString(Resource.String.lbl_incorrectaccess_message), InvalidInstance, false);
+                                        imgbgwhite.Visibility = ViewStates.Invisible;
+                                    });
+                                }
                             });
                         }
                     });
@@ -1153,6 +1174,13 @@ namespace EventApp
                 GetEventByEventCodeAndLogin(eCode, Utils.eventId);
                 AccessCodeValue -= AddEventActivity_AccessCodeValue;
             }
+        }
+
+        protected override void OnDestroy()
+        {
+            AccessCodeDismiss -= AddEventActivity_AccessCodeDismiss;
+            AccessCodeValue -= AddEventActivity_AccessCodeValue;
+            base.OnDestroy();
         }
 
         private void AddEventActivity_AccessCodeDismiss(bool obj)
