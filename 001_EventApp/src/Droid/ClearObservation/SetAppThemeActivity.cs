@@ -465,6 +465,17 @@ namespace EventApp
                                                     OverridePendingTransition(Resource.Animation.slideInFromLeftAnim, Resource.Animation.slideOutToRightAnim);
                                                 }
                                             }
+                                            else
+                                            {
+                                                CustomAndHudDialog.Shared.Dismiss();
+                                                this.StartActivity(new Intent(this, typeof(MainActivity)));
+                                                OverridePendingTransition(Resource.Animation.slideInFromLeftAnim, Resource.Animation.slideOutToRightAnim);
+                                            }
+                                        }
+                                        else
+                                        {
+                                            CustomAndHudDialog.Shared.Dismiss();
+                                            DialogHelper.RetryOrCancel(this, "Retry", "Cancel", "Something went wrong.", new Action<bool>(HandleService));
                                         }
                                     }
                                     else
