@@ -36,6 +36,9 @@ namespace EventApp
             SetContentView(Resource.Layout.ImageGalleryActivity);
             SlidingMenu.Mode = SlidingMenuSharp.MenuMode.Left;
             SlidingMenu.TouchModeAbove = SlidingMenuSharp.TouchMode.Fullscreen;
+			refresher = FindViewById<AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout>(Resource.Id.refresher);
+			refresher.SetColorSchemeResources(Resource.Color.agenda_detail, Resource.Color.red, Resource.Color.orange, Resource.Color.green);
+			refresher.Refresh += HandleRefresh;
             int appId = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
             AuthToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken"));
             GlobleEventId = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventId"));
@@ -59,9 +62,6 @@ namespace EventApp
                 Toggle();
             };
 
-			refresher = FindViewById<AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout>(Resource.Id.refresher);
-			refresher.SetColorSchemeResources(Resource.Color.agenda_detail, Resource.Color.red, Resource.Color.orange, Resource.Color.green);
-			refresher.Refresh += HandleRefresh;
 			gridview.ItemClick += (object sender, Android.Widget.AdapterView.ItemClickEventArgs args) =>
             {
                 ImageGalleryBase targetItem = tableItems[args.Position];
@@ -111,7 +111,7 @@ namespace EventApp
                 var activeConnection = ((ConnectivityManager)GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
                 if ((activeConnection != null) && activeConnection.IsConnected)
                 {
-					var tasks = Task.Run(async () =>
+					await Task.Run(async () =>
 					{
 						await APIClient.getInstance().GetGalleryJson(AuthToken).ContinueWith(t1 =>
 						{
