@@ -80,12 +80,14 @@ namespace EventApp
             ImageView image_statusbar = FindViewById<ImageView>(Resource.Id.statusBar);
             Point navBarSize = Util.GetNavigationBarSize(Application.Context);
             image_statusbar.LayoutParameters.Height = navBarSize.Y;
+            SetValuesFromDatabase();
 		}
 
 		protected override void OnResume()
         {
             base.OnResume();
-            SetValuesFromDatabase();
+            if (NoteListView != null)
+                SetValuesFromDatabase();
         }
 
         public void SetValuesFromDatabase()
