@@ -248,6 +248,7 @@ namespace Android.Content
         public ClipData ClipData { get; set; }
 
         public Intent PutExtras(Bundle bundle) { extras.PutAll(bundle); return this; }
+        public void RemoveExtra(string name) { extras.Remove(name); }
         public Intent PutExtras(Intent src) { extras.PutAll(src.extras); return this; }
         public Intent PutExtra(string name, string value) { extras.Put(name, value); return this; }
         public Intent PutExtra(string name, bool value) { extras.Put(name, value); return this; }

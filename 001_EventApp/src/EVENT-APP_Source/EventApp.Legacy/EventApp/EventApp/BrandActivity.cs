@@ -415,7 +415,7 @@ namespace EventApp
 
                 if (Isfrom == "Push" && pushPosition > -1)
                 {
-                    Isfrom = null;
+                    Intent.RemoveExtra("ComeFrom");
                     listView.PerformItemClick(listView.Adapter.GetView(pushPosition, null, null), pushPosition, pushPosition);
                 }
 
@@ -545,6 +545,14 @@ namespace EventApp
                 {
                     listView.Visibility = ViewStates.Visible;
                     emptyList.Visibility = ViewStates.Gone;
+                }
+
+                if (pushPosition > -1)
+                {
+                    int position = pushPosition;
+                    pushPosition = -1;
+                    Intent.RemoveExtra("ComeFrom");
+                    listView.PerformItemClick(listView.Adapter.GetView(position, null, null), position, position);
                 }
 
             }
