@@ -397,6 +397,10 @@ namespace EventApp
 
         public override bool OnKeyUp(Keycode keyCode, KeyEvent e)
         {
+            if (keyCode != Keycode.Back)
+            {
+                return base.OnKeyUp(keyCode, e);
+            }
             if (fromLeftMenu)
             {
                 Toggle();
