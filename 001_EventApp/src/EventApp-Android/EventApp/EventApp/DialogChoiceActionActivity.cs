@@ -223,7 +223,7 @@ namespace EventApp
                 }
 
                 mTxtAnonymous.SetTextColor(Color.ParseColor(Utils.topNavForegroundColor));
-                description = DialoguelistItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
+                description = (DialoguelistItems.Description ?? string.Empty).Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
                 description = description.Replace("<br><br><br><br>", "<br><br>");
 
                 if (!string.IsNullOrEmpty(DialoguelistItems.Description))
@@ -533,6 +533,8 @@ namespace EventApp
             }
 
 
+            ApplyDescriptionFlow();
+
             // so that we know in the parent activity that we can display the fragment
             DialogActivity.isBackFromDialogue = true;
 
@@ -558,6 +560,12 @@ namespace EventApp
         protected override void OnStart()
         {
             base.OnStart();
+            if (DialoguelistItems != null && description != null)
+                ApplyDescriptionFlow();
+        }
+
+        private void ApplyDescriptionFlow()
+        {
             try
             {
                 if (!string.IsNullOrEmpty(DialoguelistItems.ThumbnailUrl) && !string.IsNullOrEmpty(DialoguelistItems.Description))
@@ -753,6 +761,7 @@ namespace EventApp
                     {
                         selectedNotificationOptions.Add(Convert.ToInt32(selRow));
                     }
+                    DialogActivity.surveyResponseList.questionnaireResponse.RemoveAll(x => x.NotificationId == NotificationId);
                     DialogActivity.surveyResponseList.questionnaireResponse.Add(new SurveyDialogueModel(NotificationId, selectedNotificationOptions, string.Empty));
                 }
                 else if (!EventApp.Core.HelperClasses.SurveyUtility.AllowNextWithoutResponse)
