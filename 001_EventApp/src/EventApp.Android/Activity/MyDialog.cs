@@ -29,11 +29,13 @@ namespace EventApp
                 this.RunOnUiThread(() =>
                 {
                     var alerBuilder = new AlertDialog.Builder(this);
+                    bool initAccepted = false;
                     alerBuilder.SetMessage(notificationMessage);
                     alerBuilder.SetPositiveButton(positiveButton, (sender, args) =>
                     {
                         if (isInit)
                         {
+                            initAccepted = true;
                             MessagingCenter.Send(new ChatStartMessage(), "ChatStartMessage");
                         }
                         else
@@ -102,7 +104,7 @@ namespace EventApp
 
                     alerBuilder.SetOnDismissListener(new OnDismissListener(() =>
                     {
-                        if (isInit)
+                        if (isInit && !initAccepted)
                         {
                             ChatHelperDroid.isInitApproved = false;
                             MessagingCenter.Send(new ChatStartMessage(), "ChatStopMessage");
