@@ -23,13 +23,14 @@ namespace EventApp
         private TextView mTxtSearch;
         private EditText mTxtAppCode;
         private TextView mtxtWelcometext;
+        private ApplicationInfo mLaunchAppInfo;
 
         private void LaunchTheApp(string EncryptedAppId,string Name , string IconUrl) {
            
             InputMethodManager mgr = (InputMethodManager)GetSystemService(InputMethodService);
             mgr.HideSoftInputFromWindow(this.Window.DecorView.RootView.WindowToken, 0);
             CustomAndHudDialog.Shared.Show(this, Resources.GetString(Resource.String.loading_hud_msg), -1, CustomAndHudDialog.MaskType.Black, null, null, true, null, null, null);
-            var appInfo = RenleDex.LauncherLib.API.LauncherAPIClient.GetContainerAppInfo(EncryptedAppId).Result;
+            var appInfo = mLaunchAppInfo;
             LauncherPreferences.getInstance().CurrentApp = new RenleDex.LauncherLib.Models.MySubscribedApp(appInfo.AppId.ToString(), Name, IconUrl);
             var activityAppSplach = new Intent(this, typeof(AppSplachActivity));
             activityAppSplach.SetFlags(ActivityFlags.ClearTask);
@@ -103,6 +104,7 @@ namespace EventApp
 
                                     if (appInfo != null)
                                     {
+                                    mLaunchAppInfo = appInfo;
                                     RenleDex.LauncherLib.Models.MySubscribedApp mySubscribedApp = new RenleDex.LauncherLib.Models.MySubscribedApp();
                                     mySubscribedApp.EncryptedAppId = appInfo.AppId.ToString();
                                     mySubscribedApp.IconUrl = appInfo.IconUrl;
