@@ -126,7 +126,7 @@ namespace EventApp
                 txtHeading.SetTextColor(Color.ParseColor(Utils.topNavForegroundColor));
                 txtTitle.SetTextColor(Color.ParseColor(Utils.topNavForegroundColor));
 
-                mTxtAnonymous.Visibility = BrandlistItems.EnableResponseAnonymously ? ViewStates.Visible : ViewStates.Gone;
+                mTxtAnonymous.Visibility = BrandlistItems?.EnableResponseAnonymously == true ? ViewStates.Visible : ViewStates.Gone;
 
                 LinearLayout.LayoutParams param = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent);
                 param.Weight = 1;
@@ -135,7 +135,7 @@ namespace EventApp
                 {
                     ViewResponce.Visibility = ViewStates.Visible;
                 }
-                else if (BrandlistItems.EnableToSelectMultipleOptions)
+                else if (BrandlistItems?.EnableToSelectMultipleOptions == true)
                 {
                     ViewResponce.Text =Resources.GetString(Resource.String.View_Their_Answer);
                     ViewResponce.Visibility = ViewStates.Visible;
@@ -189,7 +189,7 @@ namespace EventApp
                     (int)ComplexUnitType.Dip);
                 }
 
-                if (string.IsNullOrEmpty(BrandlistItems.Description))
+                if (string.IsNullOrEmpty(BrandlistItems?.Description))
                 {
                     LinearLayout.LayoutParams answerParams = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent);
                     txtAnswer.LayoutParameters = answerParams;
@@ -285,7 +285,7 @@ namespace EventApp
                 };
                 ((TextView)txtDescription.GetChildAt(0)).AutoLinkMask = MatchOptions.WebUrls | MatchOptions.PhoneNumbers | MatchOptions.EmailAddresses | MatchOptions.MapAddresses;
 
-                if (!string.IsNullOrEmpty(BrandlistItems.Description))
+                if (!string.IsNullOrEmpty(BrandlistItems?.Description))
                 {
                     string Content = BrandlistItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
                     Content = Content.Replace("<br><br><br><br>", "<br><br>");
