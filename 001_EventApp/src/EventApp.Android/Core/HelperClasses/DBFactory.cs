@@ -156,7 +156,7 @@ namespace EventApp.Core.HelperClasses
                     string newAppShmFilePath = dbPath + "-shm";
                     if (File.Exists(oldAppShmFilePath))
                     {
-                        File.Copy(oldAppShmFilePath, newAppShmFilePath);
+                        File.Copy(oldAppShmFilePath, newAppShmFilePath, true);
                         File.Delete(oldAppShmFilePath);
                     }
 
@@ -164,17 +164,21 @@ namespace EventApp.Core.HelperClasses
                     string newAppWalFilePath = dbPath + "-wal";
                     if (File.Exists(oldAppWalFilePath))
                     {
-                        File.Copy(oldAppWalFilePath, newAppWalFilePath);
+                        File.Copy(oldAppWalFilePath, newAppWalFilePath, true);
                         File.Delete(oldAppWalFilePath);
                     }
 
-                    File.Copy(currentVersion.FileAndPath, dbPath);
+                    File.Copy(currentVersion.FileAndPath, dbPath, true);
                     File.Delete(currentVersion.FileAndPath);
 
                     //set the flag to sync the data
                     DBFactory.IsDBVersionChanged = true;
                 }
-                catch (Exception e) { }
+                catch (Exception e)
+                {
+                    Logger.PrintConsoleMessage(e.ToString());
+                    DBFactory.IsDBVersionChanged = true;
+                }
 
                 //refresh menu cache
                 DateTimeFormatInfo fmt = new CultureInfo("en-US").DateTimeFormat;
