@@ -108,7 +108,7 @@ namespace EventApp.CustomAndHud
             Activity activity;
             lock (lockObj)
             {
-                activity = dialogActivity ?? context as Activity;
+                activity = dialogActivity ?? context as Activity ?? Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity;
             }
             if (activity == null)
                 return;
