@@ -98,7 +98,7 @@ namespace EventApp
 				txtDialogIcon.Text = DialogTextIcon;
 				txtDialogTitle.Text = listItems.Title;
 
-				description = listItems.Description.Replace("\r\n", "<br>").Replace("\n", "<br>");
+				description = (listItems.Description ?? "").Replace("\r\n", "<br>").Replace("\n", "<br>");
 				if ((string.IsNullOrEmpty(listItems.ThumbnailUrl)))
 				{
 					imgThumbUrl.Visibility = ViewStates.Gone;
@@ -179,6 +179,7 @@ namespace EventApp
 						}
 					}
 				}
+				FlowDescription();
 			}
 			catch (Exception e)
 			{
@@ -206,7 +207,14 @@ namespace EventApp
 		protected override void OnStart()
 		{
 			base.OnStart();
+			if (listItems != null)
+			{
+				FlowDescription();
+			}
+		}
 
+		private void FlowDescription()
+		{
 			try
 			{
 				if (!string.IsNullOrEmpty(listItems.ThumbnailUrl) && !string.IsNullOrEmpty(listItems.Description))
