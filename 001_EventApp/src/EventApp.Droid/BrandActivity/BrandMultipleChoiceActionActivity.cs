@@ -123,11 +123,11 @@ namespace EventApp
                     txtIcon.ContentDescription = BrandlistItems.Title;
                     txtDescription.Text = BrandlistItems.Description;
                     EnableClientShowResults = BrandlistItems.EnableResultToShowInApp;
-                    string text = BrandlistItems.Description.Replace("\r\n", "<br>");
+                    string text = BrandlistItems.Description?.Replace("\r\n", "<br>");
                     txtDescription.Text = text;
                 }
-                txtDescription.Visibility = (String.IsNullOrEmpty(BrandlistItems.Description) ? ViewStates.Gone : ViewStates.Visible);
-                mTxtAnonymous.Visibility = (BrandlistItems.EnableResponseAnonymously ? ViewStates.Visible : ViewStates.Gone);
+                txtDescription.Visibility = (String.IsNullOrEmpty(BrandlistItems?.Description) ? ViewStates.Gone : ViewStates.Visible);
+                mTxtAnonymous.Visibility = (BrandlistItems?.EnableResponseAnonymously == true ? ViewStates.Visible : ViewStates.Gone);
 
                 txtHeading.SetTypeface(FontFactory.GetFontBold(this), TypefaceStyle.Normal);
                 txtBackIcon.SetTypeface(FontFactory.GetFontAwesome(this), TypefaceStyle.Normal);
@@ -277,7 +277,7 @@ namespace EventApp
 
                 ((TextView)txtDescription.GetChildAt(0)).AutoLinkMask = MatchOptions.All;
 
-                if (!string.IsNullOrEmpty(BrandlistItems.Description))
+                if (!string.IsNullOrEmpty(BrandlistItems?.Description))
                 {
                     var newText = BrandlistItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
                     newText = newText.Replace("<br><br><br><br>", "<br><br>");
