@@ -16,7 +16,7 @@ namespace EventApp.HelperClasses
 		public bool OnTouch(View v, MotionEvent e)
 		{
 			v.Parent?.RequestDisallowInterceptTouchEvent(true);
-			if ((e.Action & MotionEventActions.Up) != 0 && (e.ActionMasked & MotionEventActions.Up) != 0)
+			if (e.ActionMasked == MotionEventActions.Up || e.ActionMasked == MotionEventActions.Cancel)
 			{
 				v.Parent?.RequestDisallowInterceptTouchEvent(false);
 			}
