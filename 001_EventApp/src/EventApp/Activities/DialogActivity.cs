@@ -56,6 +56,7 @@ namespace EventApp
 		private List<Dialogue> DialogueItems = new List<Dialogue>();
 		private string DialogueId = "";
 		private int pushPosition = -1;
+		private readonly TaskCompletionSource<bool> initCompleted = new TaskCompletionSource<bool>();
 
 		protected override async void OnCreate(Bundle savedInstanceState)
 		{
@@ -163,11 +164,13 @@ namespace EventApp
 				Toast.MakeText(this, ex.Message, ToastLength.Short).Show();
 			}
 			isBackFromDialogue = false;
+			initCompleted.TrySetResult(true);
 		}
 
 		protected override async void OnResume()
 		{
 			base.OnResume();
+			await initCompleted.Task;
 			await setValues(1);
 			if (!isBackFromDialogue)
 			{
