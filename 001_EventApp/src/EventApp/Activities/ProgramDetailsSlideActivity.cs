@@ -352,7 +352,7 @@ namespace EventApp
                     HelperClasses.SettingHelper.GotoSetting(this, Resources.GetString(Resource.String.Camera_permission_message1));
                 }
             }
-            else if ((Permission)grantResults[0] == Permission.Granted && requestCode == MEETING_REQUEST)
+            else if (requestCode == MEETING_REQUEST && grantResults.Length > 0 && (Permission)grantResults[0] == Permission.Granted)
             {
 
                 HelperClasses.AddtoCalendar.AddEventoCalendar(this, ProgramListItem);
