@@ -53,7 +53,7 @@ namespace EventApp
             string[] acceptTypes = fileChooserParams.GetAcceptTypes();
             foreach (string acceptType in acceptTypes)
             {
-                string[] arraySplitted = acceptType.Split(", ?+");
+                string[] arraySplitted = acceptType.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string fileType in arraySplitted)
                 {
                     switch (fileType)
@@ -108,8 +108,6 @@ namespace EventApp
                     }
 
                 }
-                ((Activity)ctx).StartActivityForResult(takePictureIntent, file_req_code);
-                return;
             }
             else if (acceptsVideo)
             {
@@ -128,7 +126,7 @@ namespace EventApp
                     if (videoFile != null)
                     {
                         cam_file_data = "file:" + videoFile.AbsolutePath;
-                        picUri = Android.Net.Uri.FromFile(videoFile);
+                        picUri = AndroidX.Core.Content.FileProvider.GetUriForFile(ctx, Android.App.Application.Context.PackageName + ".fileprovider", videoFile);
                         takeVideoIntent.PutExtra(MediaStore.ExtraOutput, picUri);
                     }
                     else
@@ -188,6 +186,7 @@ namespace EventApp
             }
             catch (Exception)
             {
+                filePathCallback?.OnReceiveValue(null);
                 return true;
             }
 
@@ -212,7 +211,7 @@ namespace EventApp
 
             System.Collections.Generic.List<string> req = new System.Collections.Generic.List<string>();
 
-            if ((ctx.CheckCallingOrSelfPermission(Manifest.Permission.ReadExternalStorage) != Permission.Granted) && 
+            if ((ctx.CheckCallingOrSelfPermission(Manifest.Permission.ReadExternalStorage) != Permission.Granted) || 
                 (ctx.CheckCallingOrSelfPermission(Manifest.Permission.WriteExternalStorage) != Permission.Granted))
             {
                 var list = new System.Collections.Generic.List<string>()
