@@ -167,6 +167,8 @@ namespace EventApp
         {
             private readonly ParticipantListSearchAdapter _adapter;
 
+            private ParticipantBaseClass[] _pendingItems;
+
             public SuggestionsFilter(ParticipantListSearchAdapter adapter)
             {
                 _adapter = adapter;
@@ -185,7 +187,7 @@ namespace EventApp
                     || i.Title.IndexOf(searchFor, StringComparison.OrdinalIgnoreCase) >= 0))
                         matchList.Add(item);
 
-                    _adapter.MatchItems = matchList.ToArray();
+                    _pendingItems = matchList.ToArray();
 
                     var towns = new Java.Lang.Object[matchList.Count];
                     for (int i = 0; i < matchList.Count; i++)
@@ -196,7 +198,7 @@ namespace EventApp
                 }
                 else
                 {
-                    _adapter.ResetSearch();
+                    _pendingItems = null;
                 }
 
                 return returnObj;
@@ -204,6 +206,10 @@ namespace EventApp
 
             protected override void PublishResults(Java.Lang.ICharSequence constraint, FilterResults results)
             {
+                if (_pendingItems != null)
+                    _adapter.MatchItems = _pendingItems;
+                else
+                    _adapter.ResetSearch();
                 _adapter.NotifyDataSetChanged();
             }
         }
@@ -211,6 +217,8 @@ namespace EventApp
         private class InterestFilter : Filter
         {
             private readonly ParticipantListSearchAdapter _adapter;
+
+            private ParticipantBaseClass[] _pendingItems;
 
             public InterestFilter(ParticipantListSearchAdapter adapter)
             {
@@ -232,7 +240,7 @@ namespace EventApp
                     foreach (var item in SQLClient.getInstance().GetParticipantsByInterests(globaleventId,searchFor))
                         matchList.Add(item);
 
-                    _adapter.MatchItems = matchList.ToArray();
+                    _pendingItems = matchList.ToArray();
 
                     var towns = new Java.Lang.Object[matchList.Count];
                     for (int i = 0; i < matchList.Count; i++)
@@ -243,7 +251,7 @@ namespace EventApp
                 }
                 else
                 {
-                    _adapter.ResetSearch();
+                    _pendingItems = null;
                 }
 
                 if(_adapter._context is ParticipantActivity activity1)
@@ -256,6 +264,10 @@ namespace EventApp
 
             protected override void PublishResults(Java.Lang.ICharSequence constraint, FilterResults results)
             {
+                if (_pendingItems != null)
+                    _adapter.MatchItems = _pendingItems;
+                else
+                    _adapter.ResetSearch();
                 _adapter.NotifyDataSetChanged();
             }
         }
