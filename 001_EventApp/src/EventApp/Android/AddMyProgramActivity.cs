@@ -267,8 +267,9 @@ namespace EventApp
         string splashUrl;
         Android.Content.Context ctx;
         public static bool isSwitchApp;
+        System.Threading.Tasks.TaskCompletionSource<bool> appLoaded = new System.Threading.Tasks.TaskCompletionSource<bool>();
 
-        protected override void OnCreate(Bundle savedInstanceState)
+        protected override async void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
             RequestWindowFeature(Android.Views.WindowFeatures.NoTitle);
@@ -292,14 +293,14 @@ namespace EventApp
             {
                 //Load app
                 var appId = Intent.GetStringExtra("activeAppId");
-                var appInfo = APIClient.getInstance().GetApplicationInfo(appId).Result;
+                var appInfo = await APIClient.getInstance().GetApplicationInfo(appId);
                 RenleDex.LauncherLib.LauncherApp.getInstance().UpdateMyAppStatusInDB(LauncherPreferences.getInstance().GetCurrentAppId().ToString(), false);
                 AndroidSecureStorage.GetInstance().SetCurrentAppId(appId);
                 AppId = appId;
             }
             else
             {
-                var appInfo = RenleDex.LauncherLib.API.LauncherAPIClient.GetContainerAppInfo(EncryptId).Result;
+                var appInfo = await RenleDex.LauncherLib.API.LauncherAPIClient.GetContainerAppInfo(EncryptId);
                 RenleDex.LauncherLib.LauncherApp.getInstance().UpdateMyAppStatusInDB(LauncherPreferences.getInstance().GetCurrentAppId().ToString(), false);
                 AndroidSecureStorage.GetInstance().SetCurrentAppId(appInfo.AppId.ToString());
                 AppId = appInfo.AppId.ToString();
@@ -313,6 +314,7 @@ namespace EventApp
             }
             MyApp.picassoWithCache.Load(System.Net.WebUtility.UrlDecode(splashUrl)).Placeholder(Resource.Drawable.splashscreenplaceholder).Into(new SplashTarget(this.Resources, imgSplash));
             isSwitchApp = true;
+            appLoaded.TrySetResult(true);
         }
 
         protected override void OnResume()
@@ -320,6 +322,7 @@ namespace EventApp
             base.OnResume();
             System.Threading.Tasks.Task.Run(async () =>
             {
+                await appLoaded.Task;
                 await System.Threading.Tasks.Task.Delay(500);
                 RunOnUiThread(() =>
                 {
