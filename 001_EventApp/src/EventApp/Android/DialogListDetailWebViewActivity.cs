@@ -74,11 +74,6 @@ namespace EventApp
                         InformationWebView.GoForward();
                     }
                 };
-
-                imgRefresh.Click += (sender, e) =>
-                {
-                    InformationWebView.Reload();
-                };
             }
             catch (Exception ex)
             {
@@ -97,6 +92,7 @@ namespace EventApp
             Android.Widget.ImageView _imgViewBack;
             Android.Widget.ImageView _imgViewForward;
             Android.Widget.ImageView _imgRefresh;
+            EventHandler _refreshClick;
 
             public MonkeyWebViewClient2(ImageView imgViewBack, ImageView imgViewForward, ImageView imgRefresh) : base() {
                 _imgViewBack = imgViewBack;
@@ -130,10 +126,15 @@ namespace EventApp
                         _imgViewForward.SetImageResource(Resource.Drawable.forwardDisableArrow);
                     }
 
-                    _imgRefresh.Click += (sender, e) =>
+                    if (_refreshClick != null)
+                    {
+                        _imgRefresh.Click -= _refreshClick;
+                    }
+                    _refreshClick = (sender, e) =>
                     {
                         view.StopLoading();
                     };
+                    _imgRefresh.Click += _refreshClick;
                 }
                 catch (Exception)
                 {
@@ -167,10 +168,15 @@ namespace EventApp
                         _imgViewForward.SetImageResource(Resource.Drawable.forwardDisableArrow);
                     }
 
-                    _imgRefresh.Click += (sender, e) =>
+                    if (_refreshClick != null)
+                    {
+                        _imgRefresh.Click -= _refreshClick;
+                    }
+                    _refreshClick = (sender, e) =>
                     {
                         view.Reload();
                     };
+                    _imgRefresh.Click += _refreshClick;
 
                     var javascript = "javascript:document.getElementsByName('viewport')[0].setAttribute('content', 'initial-scale=1.0,maximum-scale=10.0');";
 
