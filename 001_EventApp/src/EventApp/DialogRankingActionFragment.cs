@@ -61,6 +61,7 @@ namespace EventApp
 		bool enableAnswers;
 		public MyItemTouchHelper mItemTouchHelper;
 		private int AppId;
+		private static readonly Dictionary<int, Core.Model.SurveyDialogueModel> addedSurveyResponses = new Dictionary<int, Core.Model.SurveyDialogueModel>();
 
 		public DialogRankingActionFragment(int NotificationId, string DialogTextIcon)
 		{
@@ -186,7 +187,7 @@ namespace EventApp
 					TextViewCompat.SetAutoSizeTextTypeUniformWithConfiguration(txtDialogTitle, 20, 35, 3, (int)Android.Util.ComplexUnitType.Dip);
 				}
 				mTxtAnonymous.SetTextColor(Color.ParseColor(Utils.topNavForegroundColor));
-				description = DialoguelistItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
+				description = (DialoguelistItems.Description ?? string.Empty).Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
 				description = description.Replace("<br><br><br><br>", "<br><br>");
 				txtHeading.SetTypeface(FontFactory.GetFontBold(ctx), TypefaceStyle.Normal);
 				txtBackIcon.SetTypeface(FontFactory.GetFontAwesome(ctx), TypefaceStyle.Normal);
@@ -629,7 +630,13 @@ namespace EventApp
 					rankingDialougeResponses.Add(response);
 				}
 				SQLClient.getInstance().SaveRankDialogueResponse(listItems);
-				DialogActivity.surveyResponseList.questionnaireResponse.Add(new Core.Model.SurveyDialogueModel(NotificationId, rankingDialougeResponses));
+				var surveyDialogueResponse = new Core.Model.SurveyDialogueModel(NotificationId, rankingDialougeResponses);
+				if (addedSurveyResponses.TryGetValue(NotificationId, out var previousResponse))
+				{
+					DialogActivity.surveyResponseList.questionnaireResponse.Remove(previousResponse);
+				}
+				DialogActivity.surveyResponseList.questionnaireResponse.Add(surveyDialogueResponse);
+				addedSurveyResponses[NotificationId] = surveyDialogueResponse;
 				if (isLastItem)
 				{
 					if (DialoguelistItems.IsRespondOnlyOnce)
