@@ -30,7 +30,7 @@ namespace EventApp.HelperClasses
         {
             int appid = AndroidSecureStorage.GetInstance().GetCurrentAppId().Result;
             string EventId = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appid, "GlobalEventId")).Result;
-            return AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedEventString(appid, EventId, "AuthToken")).Result;
+            return AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedEventString(appid, EventId, "IsCheckIn")).Result;
         }
 
         
