@@ -69,7 +69,7 @@ namespace EventApp.Core.HelperClasses.APICalls
                         JObject json = JObject.Parse(response);
                         baseResponse = new BaseResponseModel()
                         {
-                            Success = json["ErrorOccured"] != null ? (bool)json["ErrorOccured"] : false,
+                            Success = json["ErrorOccured"] != null ? !(bool)json["ErrorOccured"] : false,
                             ErrorMessage = json["ErrorMessage"] != null ? json["ErrorMessage"].ToString() : null
                         };
                     }
@@ -234,6 +234,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             catch (Exception ex)
             {
                 Logger.PrintErrorMessage("GetListApplication Error : " + ex.Message);
+                activityFeed = null;
             }
             return activityFeed;
         }
