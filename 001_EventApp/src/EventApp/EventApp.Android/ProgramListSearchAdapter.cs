@@ -184,6 +184,7 @@ namespace EventApp
                     }
 
                     lblFavIcon.Tag = item.Id;
+                    lblFavIcon.SetTag(Resource.Id.lblFavIcon, position);
 
                     lblClickstatus.Text = item.myProgramStatus;
 
@@ -216,20 +217,21 @@ namespace EventApp
                         lblFavIcon.Click += delegate (object sender, EventArgs e)
                         {
                             var tagidineventtapped = ((TextView)sender).Tag.ToString();
+                            var tappedItem = GetItem((int)((TextView)sender).GetTag(Resource.Id.lblFavIcon));
                             if (lblClickstatus.Tag.ToString() == "0") // set as my program
                             {
                                 lblClickstatus.Tag = 1;
-                                SQLClient.getInstance().IsMyProgram(Convert.ToInt32(item.programItemId), 1, Convert.ToInt32(item.eventId));
+                                SQLClient.getInstance().IsMyProgram(Convert.ToInt32(tappedItem.programItemId), 1, Convert.ToInt32(tappedItem.eventId));
                                 lblFavIcon.SetTextColor(Util.GetColorEx(_context, Resource.Color.heartselectedcolor));
-                                item.myProgramStatus = "1";
+                                tappedItem.myProgramStatus = "1";
                                 RefreshProgramCount?.Invoke("cnt");
                             }
                             else
                             {
                                 lblClickstatus.Tag = 0;
-                                SQLClient.getInstance().IsMyProgram(Convert.ToInt32(item.programItemId), 0, Convert.ToInt32(item.eventId));
+                                SQLClient.getInstance().IsMyProgram(Convert.ToInt32(tappedItem.programItemId), 0, Convert.ToInt32(tappedItem.eventId));
                                 lblFavIcon.SetTextColor(Util.GetColorEx(_context, Resource.Color.heartunselectedcolor));
-                                item.myProgramStatus = "0";
+                                tappedItem.myProgramStatus = "0";
                                 RefreshProgramCount?.Invoke("cnt");
                             }
 
