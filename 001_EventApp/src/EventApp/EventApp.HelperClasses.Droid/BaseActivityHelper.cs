@@ -130,8 +130,8 @@ namespace EventApp.HelperClasses
                     if (!string.IsNullOrEmpty(lastTimedepth))
                     {
 
-                        LastRefreshMenuTime = Convert.ToDateTime(lastTimedepth);
-                        CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt));
+                        LastRefreshMenuTime = Convert.ToDateTime(lastTimedepth, fmt);
+                        CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt), fmt);
                     }
                     else
                     {
@@ -519,7 +519,9 @@ namespace EventApp.HelperClasses
        
         private async void Menu_Open(object sender, EventArgs e)
         {
-            await Task.Run(new Action(async () =>
+            try
+            {
+            await Task.Run(new Func<Task>(async () =>
             {
                 _activity.RunOnUiThread(() => 
                 {
@@ -558,6 +560,15 @@ namespace EventApp.HelperClasses
                     }
                 }
             }));
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("error" + ex.Message);
+            }
+            finally
+            {
+                dialogCountInProgress = false;
+            }
         }
          
 
@@ -613,7 +624,7 @@ namespace EventApp.HelperClasses
                                         //get events
                                         Task.Run(async () =>
                                         {
-                                            await APIClient.getInstance().GetAllEvents(AuthToken).ContinueWith((TaskGetAllEvent) =>
+                                            await APIClient.getInstance().GetAllEvents(AuthToken).ContinueWith((TaskGetAllEvent) => _activity.RunOnUiThread(() =>
                                             {
                                                 //status for events
                                                 if (TaskGetAllEvent.Result == "success")
@@ -673,7 +684,7 @@ namespace EventApp.HelperClasses
                                                     //add menu layout
                                                     AddMenuLayout("normal");
                                                 }
-                                            });
+                                            }));
                                         });
                                         _ = Task.Run(async () =>
                                         {
@@ -772,6 +783,7 @@ namespace EventApp.HelperClasses
         {
             try
             {
+                linearlistlayout.RemoveAllViews();
                 listItems = SQLClient.getInstance().GetAllMenuEvents();
                 if (listItems != null)
                 {
@@ -1972,7 +1984,7 @@ namespace EventApp.HelperClasses
                     isLicenceSlicked = true;
                     List<string> lstPermissionsNeeded = new List<string>();
                     if (_activity.CheckCallingOrSelfPermission(Manifest.Permission.ReadExternalStorage) != Permission.Granted
-                    && _activity.CheckCallingOrSelfPermission(Manifest.Permission.WriteExternalStorage) != Permission.Granted)
+                    || _activity.CheckCallingOrSelfPermission(Manifest.Permission.WriteExternalStorage) != Permission.Granted)
                     {
                         lstPermissionsNeeded.AddRange(new List<string>() { Manifest.Permission.WriteExternalStorage, Manifest.Permission.ReadExternalStorage });
                     }
