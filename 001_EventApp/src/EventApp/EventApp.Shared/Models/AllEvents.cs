@@ -176,12 +176,13 @@ namespace EventApp.Models
                 IsArchived = resObj["IsArchived"] != null ? Convert.ToBoolean(resObj["IsArchived"].ToString()) : false,
                 EnableGamification = resObj["EnableGamification"] != null ? Convert.ToBoolean(resObj["EnableGamification"].ToString()) : true,
                 GamificationLastModifiedDate = GamificationLastModifiedDate,
-                LiveStreamingDto = Newtonsoft.Json.JsonConvert.DeserializeObject<LiveStreaming>(resObj["LiveStreamingDto"].ToString()),
+                LiveStreamingDto = resObj["LiveStreamingDto"] != null ? Newtonsoft.Json.JsonConvert.DeserializeObject<LiveStreaming>(resObj["LiveStreamingDto"].ToString()) : null,
                 TimeZoneIanaName = resObj["IanaTimeZone"] != null ? resObj["IanaTimeZone"].ToString() : string.Empty,
                 TimeZoneDotNetId = resObj["WindowsTimeZone"] != null ? resObj["WindowsTimeZone"].ToString() : string.Empty,
                 IsTicketScannable = resObj["IsTicketScannable"] != null ? Convert.ToBoolean(resObj["IsTicketScannable"].ToString()) : false
             };
-            menuEvents.LiveStreamingDto.EventId = menuEvents.Id;
+            if (menuEvents.LiveStreamingDto != null)
+                menuEvents.LiveStreamingDto.EventId = menuEvents.Id;
             return menuEvents;
         }
     }
