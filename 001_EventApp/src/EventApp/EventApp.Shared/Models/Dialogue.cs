@@ -52,7 +52,7 @@ namespace EventApp.Models
                 ThumbnailUrl = jObj["ThumbnailUrl"] != null ? jObj["ThumbnailUrl"].ToString() : string.Empty,
                 Created = jObj.Value<DateTime?>("Created") ?? DateTime.MinValue,
                 SortOrder = jObj["SortOrder"] != null ? Convert.ToInt32(jObj["SortOrder"].ToString()) : 0,
-                ParentQuestionnaireId = jObj["ParentQuestionnaireId"] != null ? Convert.ToInt32(jObj["ParentQuestionnaireId"].ToString()) : 0,
+                ParentQuestionnaireId = jObj["ParentQuestionnaireId"] != null && jObj["ParentQuestionnaireId"].Type != JTokenType.Null ? Convert.ToInt32(jObj["ParentQuestionnaireId"].ToString()) : 0,
                 IsRespondOnlyOnce = jObj["IsRespondOnlyOnce"] != null && Convert.ToBoolean(jObj["IsRespondOnlyOnce"].ToString()),
                 IsAllowNoResponse = jObj["IsAllowNoResponse"] != null && Convert.ToBoolean(jObj["IsAllowNoResponse"].ToString()),
                 EnableClientShowResults = jObj["EnableClientShowResults"] != null && Convert.ToBoolean(jObj["EnableClientShowResults"].ToString()),
