@@ -140,11 +140,11 @@ namespace EventApp
                     txtDescription.Text = BrandlistItems.Description;
                     EnableClientShowResults = BrandlistItems.EnableResultToShowInApp;
 
-                    string txtDes = BrandlistItems.Description.Replace("\r\n", "<br>");
+                    string txtDes = BrandlistItems.Description?.Replace("\r\n", "<br>");
                     txtDescription.Text = txtDes;
                 }
-                txtDescription.Visibility = string.IsNullOrEmpty(BrandlistItems.Description) ? ViewStates.Gone : ViewStates.Visible;
-                mTxtAnonymous.Visibility = BrandlistItems.EnableResponseAnonymously ? ViewStates.Visible : ViewStates.Gone;
+                txtDescription.Visibility = string.IsNullOrEmpty(BrandlistItems?.Description) ? ViewStates.Gone : ViewStates.Visible;
+                mTxtAnonymous.Visibility = BrandlistItems?.EnableResponseAnonymously == true ? ViewStates.Visible : ViewStates.Gone;
                 txtHeading.SetTypeface(FontFactory.GetFontBold(this), TypefaceStyle.Normal);
                 txtBackIcon.SetTypeface(FontFactory.GetFontAwesome(this), TypefaceStyle.Normal);
                 txtIcon.SetTypeface(FontFactory.GetFontAwesome(this), TypefaceStyle.Normal);
@@ -276,7 +276,7 @@ namespace EventApp
                 ((TextView)txtDescription.GetChildAt(0)).AutoLinkMask = MatchOptions.All;
                 // to set auto link
 
-                if (!string.IsNullOrEmpty(BrandlistItems.Description))
+                if (!string.IsNullOrEmpty(BrandlistItems?.Description))
                 {
                     string br = BrandlistItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
                     ////remove extra spaces.
