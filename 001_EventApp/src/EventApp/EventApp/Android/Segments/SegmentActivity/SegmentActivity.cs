@@ -143,7 +143,7 @@ namespace EventApp
                                 questionAnswer.Background = AndroidX.Core.Content.Resources.ResourcesCompat.GetDrawable(Resources, Resource.Drawable.profileEditText, null);
                                 questionAnswer.SetTextSize(Android.Util.ComplexUnitType.Sp, 18f);
                                 questionAnswer.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, (int)Util.DipToPixels(this, 50));
-                                questionAnswer.InputType = InputTypes.TextFlagCapSentences;
+                                questionAnswer.InputType = InputTypes.ClassText | InputTypes.TextFlagCapSentences;
                                 questionAnswer.TextChanged += segmentQuestionAnswer_TextChanged;
                                 SegmentQuestionsLayout.AddView(questionAnswer);
                             }
