@@ -36,6 +36,7 @@ namespace EventApp
         private DateTime CurrentTime;
         private DateTimeFormatInfo fmt;
         private List<PinnedFolder> pinnedFolders;
+        private bool hasResumed;
         public static bool isBackFromDetails;
 
         List<CustomCategories> listItems = new List<CustomCategories>();
@@ -52,7 +53,7 @@ namespace EventApp
                 GlobleEventId = Convert.ToInt32(id);
                 fmt = new CultureInfo("en-US", true).DateTimeFormat;
                 DateTime current = DateTime.Now;
-                CurrentTime = Convert.ToDateTime(current.ToString("f", fmt));
+                CurrentTime = Convert.ToDateTime(current.ToString("f", fmt), fmt);
                 txtSliderIcon = FindViewById<TextView>(Resource.Id.txtSliderIcon);
                 txtHeading = FindViewById<TextView>(Resource.Id.txtHeading);
                 emptyList = FindViewById<TextView>(Resource.Id.id_empty);
@@ -81,6 +82,8 @@ namespace EventApp
                 refresher.Refresh += HandleRefresh;
                 pinnedFolders = SQLClient.getInstance().GetAllPinnedFolders();
                 isBackFromDetails = false;
+                if (hasResumed)
+                    await RefreshIfGreaterThan15();
 
                 Task.Run(() =>
                 {
@@ -96,7 +99,8 @@ namespace EventApp
         protected override async void OnResume()
         {
             base.OnResume();
-            if (!isBackFromDetails)
+            hasResumed = true;
+            if (!isBackFromDetails && pinnedFolders != null)
             {
                 await RefreshIfGreaterThan15();
             }
