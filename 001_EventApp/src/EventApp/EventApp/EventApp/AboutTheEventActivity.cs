@@ -331,6 +331,7 @@ namespace EventApp
 
 
                 InitMapFragment();
+                SetupMapIfNeeded();
 
 
                 txtBackArrow.Click += delegate
