@@ -64,6 +64,7 @@ namespace EventApp
             if (String.IsNullOrEmpty(this.thumbIds[position]))
             {
 
+                MyApp.picassoWithCache.CancelRequest(imageView);
                 imageView.SetImageResource(Resource.Drawable.default_list_image);
             }
             else
