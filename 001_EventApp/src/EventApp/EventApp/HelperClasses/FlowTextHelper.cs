@@ -49,7 +49,7 @@ namespace EventApp.HelperClasses
             ((EllipsizeTextView)messageView.GetChildAt(0)).AutoLinkMask = Android.Text.Util.MatchOptions.All;
 
             messageView.Text = text;
-            ((EllipsizeTextView)messageView.GetChildAt(0)).SetText(text, null);
+            ((EllipsizeTextView)messageView.GetChildAt(0)).SetText(Html.FromHtml(text), null);
 
             messageView.Post(() => {
                 var layout = ((EllipsizeTextView)messageView.GetChildAt(0)).Layout;
@@ -135,7 +135,7 @@ namespace EventApp.HelperClasses
             ((EllipsizeTextView)messageView.GetChildAt(0)).AutoLinkMask = Android.Text.Util.MatchOptions.All;
 
             messageView.Text = text;
-            ((EllipsizeTextView)messageView.GetChildAt(0)).SetText(text, null);
+            ((EllipsizeTextView)messageView.GetChildAt(0)).SetText(Html.FromHtml(text), null);
 
             messageView.Post(() => {
                 var layout = ((EllipsizeTextView)messageView.GetChildAt(0)).Layout;
@@ -377,7 +377,7 @@ namespace EventApp.HelperClasses
                 var thumbHeightInLines = Java.Lang.Math.Round(TARGET_LINES / textLineHeight);
 
                 SpannableString span = new SpannableString(text);
-                span.SetSpan(new MyLeadingMarginSpan2(thumbHeightInLines, width), 0, thumbHeightInLines, 0);
+                span.SetSpan(new MyLeadingMarginSpan2(thumbHeightInLines, width), 0, span.Length(), 0);
                 messageView.SetText(span, null);
                 
                 ((RelativeLayout.LayoutParams)messageView.LayoutParameters).RemoveRule(LayoutRules.RightOf);
