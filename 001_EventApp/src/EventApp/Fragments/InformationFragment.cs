@@ -69,6 +69,7 @@ namespace EventApp
         private List<LinkedPrograms> LinkedProgramsItems = new List<LinkedPrograms>();
         private List<Programs> intesectedPrograms = new List<Programs>();
         private string AuthToken = string.Empty;
+        private bool refreshHandledByClient;
 
         public InformationFragment()
         { }
@@ -177,7 +178,8 @@ namespace EventApp
 
                     imgRefresh.Click += (sender, e) =>
                     {
-                        InformationWebView.Reload();
+                        if (!refreshHandledByClient)
+                            InformationWebView.Reload();
                     };
                 }
                 else if (isExternalUrl && externalUrl.ToLower().Contains(".pdf"))
@@ -619,6 +621,8 @@ namespace EventApp
                 {
                     Task.Run(async () =>
                        {
+                           try
+                           {
                            var parts = externalUrl.Split("url=", StringSplitOptions.None);
                            if (parts != null && parts.Count() > 0)
                            {
@@ -675,6 +679,15 @@ namespace EventApp
                                    }
                                }
                                pdfFileName.Delete();
+                           }
+                           }
+                           catch (Exception)
+                           {
+                               Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                               {
+                                   pdfPlaceholderLoaderLayout.Visibility = ViewStates.Gone;
+                                   Toast.MakeText(context, "pdf url not parsed correctly.", ToastLength.Long).Show();
+                               });
                            }
                        });
                 }
@@ -780,6 +793,7 @@ namespace EventApp
             private Context context;
             private InformationFragment frag;
             private bool loadingfinished;
+            private EventHandler refreshHandler;
 
             public MonkeyWebViewClient(Context context, ImageView imgViewBack, ImageView imgViewForward, ImageView imgRefresh, InformationFragment frag)
             {
@@ -788,6 +802,15 @@ namespace EventApp
                 _imgRefresh = imgRefresh;
                 this.context = context;
                 this.frag = frag;
+            }
+
+            private void SetRefreshAction(Action action)
+            {
+                if (refreshHandler != null)
+                    _imgRefresh.Click -= refreshHandler;
+                refreshHandler = (sender, e) => action();
+                _imgRefresh.Click += refreshHandler;
+                frag.refreshHandledByClient = true;
             }
 
             public override void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon)
@@ -811,10 +834,7 @@ namespace EventApp
                     else
                         _imgViewForward.SetImageResource(Resource.Drawable.MapForwardOff);
 
-                    _imgRefresh.Click += (sender, e) =>
-                    {
-                        view.StopLoading();
-                    };
+                    SetRefreshAction(() => view.StopLoading());
                 }
                 catch (Exception)
                 {
@@ -841,10 +861,7 @@ namespace EventApp
                     else
                         _imgViewForward.SetImageResource(Resource.Drawable.MapForwardOff);
 
-                    _imgRefresh.Click += (sender, e) =>
-                    {
-                        view.Reload();
-                    };
+                    SetRefreshAction(() => view.Reload());
 
                     string js = "javascript:document.getElementsByName('viewport')[0].setAttribute('content', 'initial-scale=1.0,maximum-scale=10.0');";
 
