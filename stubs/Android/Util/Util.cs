@@ -75,6 +75,12 @@ namespace Android.Util
             Console.Error.WriteLine("D/" + tag + ": " + message);
             return 0;
         }
+
+        public static int Warn(string tag, string message)
+        {
+            Console.Error.WriteLine("W/" + tag + ": " + message);
+            return 0;
+        }
     }
 
     public interface IAttributeSet : Java.Lang.IJavaObject

@@ -45,9 +45,16 @@ namespace EventApp
 
         protected override async void OnRegistered(Context context, string registrationId)
         {
-            int appId = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
-            string authToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, Constants.Preferences.AuthToken));
-            await APIClient.getInstance().RegisterAndroidFCM(authToken, registrationId);
+            try
+            {
+                int appId = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
+                string authToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, Constants.Preferences.AuthToken));
+                await APIClient.getInstance().RegisterAndroidFCM(authToken, registrationId);
+            }
+            catch (Exception ex)
+            {
+                Android.Util.Log.Warn(PushHandlerBroadcastReceiver.TAG, ex.ToString());
+            }
         }
         public static void enqueueWork(Context context, Intent work)
         {
