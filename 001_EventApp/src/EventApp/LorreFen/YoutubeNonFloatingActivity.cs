@@ -86,11 +86,11 @@ namespace EventApp
                     this.Finish();
                     if (string.IsNullOrEmpty(privateEventCode))
                     {
-                        Util.NavigateAndroid<WebAccessScannerPage>(this, new WebAccessPageModel() { EntityId = 0, EventId = Event_id, EventCode = "", WebAccessModule = "PublicEvent", Title = Resources.GetString(Resource.String.scanstreaming), OverrideBackButton = true, OverrideRightButton = -1 });
+                        Util.NavigateAndroid<WebAccessScannerPage>(this, new WebAccessPageModel() { EntityId = 0, EventId = Event_id, EventCode = "", WebAccessModule = "EventWatchLive", Title = Resources.GetString(Resource.String.scanstreaming), OverrideBackButton = true, OverrideRightButton = -1 });
                     }
                     else
                     {
-                        Util.NavigateAndroid<WebAccessScannerPage>(this, new WebAccessPageModel() { EntityId = 0, EventId = Event_id, EventCode = privateEventCode, WebAccessModule = "PrivateEvent", Title = Resources.GetString(Resource.String.scanstreaming), OverrideBackButton = true, OverrideRightButton = -1 });
+                        Util.NavigateAndroid<WebAccessScannerPage>(this, new WebAccessPageModel() { EntityId = 0, EventId = Event_id, EventCode = privateEventCode, WebAccessModule = "EventWatchLive", Title = Resources.GetString(Resource.String.scanstreaming), OverrideBackButton = true, OverrideRightButton = -1 });
                     }
                 }
                 else
@@ -134,7 +134,7 @@ namespace EventApp
             else
             {
                 mTxtChromeCast.Visibility = ViewStates.Visible;
-                youtube_videoID = liveDtoObj != null ? liveDtoObj.LiveStreamData.Trim() : string.Empty;
+                youtube_videoID = liveDtoObj != null && liveDtoObj.LiveStreamData != null ? liveDtoObj.LiveStreamData.Trim() : string.Empty;
             }
 
             if (!string.IsNullOrEmpty(youtube_videoID))
