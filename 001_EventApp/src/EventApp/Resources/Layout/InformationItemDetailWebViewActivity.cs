@@ -175,7 +175,8 @@ namespace EventApp
                     var pluginState = InformationWebView.Settings.GetPluginState();
                     InformationWebView.LoadUrl(ExternalUrl_);
 
-                    InformationWebView.SetWebViewClient(new MonkeyWebViewClient(this, imgViewBack, imgViewForward, imgRefresh));
+                    var webViewClient = new MonkeyWebViewClient(this, imgViewBack, imgViewForward, imgRefresh);
+                    InformationWebView.SetWebViewClient(webViewClient);
 
                     mWebChromeClient = new ActivityWebChromeClient(this);
                     InformationWebView.SetWebChromeClient(mWebChromeClient);
@@ -197,7 +198,14 @@ namespace EventApp
                     };
                     imgRefresh.Click += delegate
                     {
-                        InformationWebView.Reload();
+                        if (webViewClient.IsLoading)
+                        {
+                            InformationWebView.StopLoading();
+                        }
+                        else
+                        {
+                            InformationWebView.Reload();
+                        }
                     };
 
                     txtGlobeIcon.Click += delegate
@@ -385,6 +393,8 @@ namespace EventApp
                 {
                     Task.Run(async () =>
                     {
+                        try
+                        {
                         var links = externalUrl.Split("url=");
                         // Descargar fichero y guardar en cache
                         if (links != null && links.Count() > 0)
@@ -449,6 +459,15 @@ namespace EventApp
                             }
                             pdfFileName.Delete();
                         }
+                        }
+                        catch (Exception)
+                        {
+                            RunOnUiThread(() =>
+                            {
+                                pdfPlaceholderLoaderLayout.Visibility = ViewStates.Gone;
+                                Toast.MakeText(this, "pdf url not parsed correctly.", ToastLength.Long).Show();
+                            });
+                        }
                     });
                 }
                 catch (Exception ee) { Toast.MakeText(this, "pdf url not parsed correctly.", ToastLength.Long).Show(); }
@@ -459,6 +478,7 @@ namespace EventApp
         {
             private ImageView _imgViewBack, _imgViewForward, _imgRefresh;
             Android.Content.Context context;
+            public bool IsLoading;
 
             public MonkeyWebViewClient(Android.Content.Context context, ImageView imgViewBack, ImageView imgViewForward, ImageView imgRefresh)
             {
@@ -491,10 +511,7 @@ namespace EventApp
                     {
                         _imgViewForward.SetImageResource(Resource.Drawable.ic_arrow_right_disabled);
                     }
-                    _imgRefresh.Click += (object sender, EventArgs e) =>
-                    {
-                        view.StopLoading();
-                    };
+                    IsLoading = true;
                     Console.WriteLine("OnPageStarted");
                 }
                 catch (Exception) { }
@@ -521,10 +538,7 @@ namespace EventApp
                     {
                         _imgViewForward.SetImageResource(Resource.Drawable.ic_arrow_right_disabled);
                     }
-                    _imgRefresh.Click += (object sender, EventArgs e) =>
-                    {
-                        view.Reload();
-                    };
+                    IsLoading = false;
                     string javascriptt = "javascript:document.getElementsByName('viewport')[0].setAttribute('content', 'initial-scale=1.0,maximum-scale=10.0');";
                     view.LoadUrl(javascriptt);
                     Console.WriteLine("OnPageFinished");
