@@ -277,7 +277,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                return conn.Table<Programs>().Where(c => c.eventId == eventId && c.MyProgram == 1).OrderBy(c => c.dateTime).OrderBy(c => c.Title).OrderBy(c => c.Track, StringComparer.OrdinalIgnoreCase).ToList().Select(program => program.programItemId.ToString()).ToList();
+                return conn.Table<Programs>().Where(c => c.eventId == eventId && c.MyProgram == 1).ToList().OrderBy(c => c.dateTime).ThenBy(c => c.Track, StringComparer.OrdinalIgnoreCase).ThenBy(c => c.Title, StringComparer.OrdinalIgnoreCase).Select(program => program.programItemId.ToString()).ToList();
             }
         }
 
