@@ -134,7 +134,7 @@ namespace EventApp
 
                 fmt = new System.Globalization.CultureInfo("en-US").DateTimeFormat;
                 DateTime nowTime = DateTime.Now;
-                CurrentTime = Convert.ToDateTime(nowTime.ToString("f", fmt));
+                CurrentTime = Convert.ToDateTime(nowTime.ToString("f", fmt), fmt);
 
                 txtSliderIcon = FindViewById<TextView>(Resource.Id.txtSliderIcon);
                 txtHeading = FindViewById<TextView>(Resource.Id.txtHeading);
