@@ -1655,41 +1655,53 @@ namespace EventApp
             {
                 _ = Task.Run(async () =>
                 {
-                    var chatParticipants = ChatSQLClient.getInstance().ListChatParticipants();
-                    if (chatParticipants != null && chatParticipants.Any())
+                    try
                     {
-                        // Reset the blocked state of every locally stored chat participant
-                        foreach (var chatParticipant in chatParticipants)
+                        var blockedParticipants = await ChatAPIClient.Instance.ListBlockedParticipants(AuthToken, participantId);
+                        if (blockedParticipants == null)
                         {
-                            chatParticipant.Blocked = false;
-                            ChatSQLClient.getInstance().UpdateChatParticipant(chatParticipant);
+                            return;
                         }
-                    }
 
-                    var blockedParticipants = await ChatAPIClient.Instance.ListBlockedParticipants(AuthToken, participantId);
-                    if (blockedParticipants != null && blockedParticipants.ListOfChatBlocks?.Any() == true)
-                    {
-                        // Now for each blocked participant, update them in local DB
-                        foreach (var blockedParticipant in blockedParticipants.ListOfChatBlocks)
+                        var chatParticipants = ChatSQLClient.getInstance().ListChatParticipants();
+                        if (chatParticipants != null && chatParticipants.Any())
                         {
-                            var chatParticipant = ChatSQLClient.getInstance().GetChatParticipantById(blockedParticipant.BlockedParticipantId);
-                            if (chatParticipant != null)
+                            // Reset the blocked state of every locally stored chat participant
+                            foreach (var chatParticipant in chatParticipants)
                             {
-                                // Chat participant already exists in local DB, just update Blocked value
-                                chatParticipant.Blocked = true;
+                                chatParticipant.Blocked = false;
                                 ChatSQLClient.getInstance().UpdateChatParticipant(chatParticipant);
                             }
-                            else
+                        }
+
+                        if (blockedParticipants.ListOfChatBlocks?.Any() == true)
+                        {
+                            // Now for each blocked participant, update them in local DB
+                            foreach (var blockedParticipant in blockedParticipants.ListOfChatBlocks)
                             {
-                                // Chat participant does not exist in local DB, create it with Blocked = true and save in local DB
-                                var blockedChatParticipant = new ChatParticipant
+                                var chatParticipant = ChatSQLClient.getInstance().GetChatParticipantById(blockedParticipant.BlockedParticipantId);
+                                if (chatParticipant != null)
                                 {
-                                    Id = blockedParticipant.BlockedParticipantId,
-                                    Blocked = true
-                                };
-                                ChatSQLClient.getInstance().SaveChatParticipant(blockedChatParticipant);
+                                    // Chat participant already exists in local DB, just update Blocked value
+                                    chatParticipant.Blocked = true;
+                                    ChatSQLClient.getInstance().UpdateChatParticipant(chatParticipant);
+                                }
+                                else
+                                {
+                                    // Chat participant does not exist in local DB, create it with Blocked = true and save in local DB
+                                    var blockedChatParticipant = new ChatParticipant
+                                    {
+                                        Id = blockedParticipant.BlockedParticipantId,
+                                        Blocked = true
+                                    };
+                                    ChatSQLClient.getInstance().SaveChatParticipant(blockedChatParticipant);
+                                }
                             }
                         }
+                    }
+                    catch (Exception exp)
+                    {
+                        Console.WriteLine("Error: " + exp.Message);
                     }
                 });
             }
