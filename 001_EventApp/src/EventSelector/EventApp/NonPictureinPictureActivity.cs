@@ -44,12 +44,12 @@ namespace EventApp
         {
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.PipVideoPlayer);
+            InitializeViews();
             int appId = await HelperClasses.AndroidSecureStorage.GetInstance().GetCurrentAppId();
             var eventId = await HelperClasses.AndroidSecureStorage.GetInstance().GetString(HelperClasses.AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventId"));
             Event_id = Convert.ToInt32(eventId);
             var eventCode = await HelperClasses.AndroidSecureStorage.GetInstance().GetString(HelperClasses.AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventCode"));
             privateEventCode = eventCode;
-            InitializeViews();
             HandleClickOnViews();
             SetTypeFaceforViews();
             SetTextColorforViews();
@@ -221,8 +221,8 @@ namespace EventApp
                         }
                         else
                         {
-                            vv.Resume();
-                            progressBar.Visibility = ViewStates.Visible;
+                            vv.Start();
+                            progressBar.Visibility = ViewStates.Gone;
                             play_pauseControl.Text = "\uf04c";
                         }
                         break;
@@ -321,7 +321,7 @@ namespace EventApp
                             EntityId = 0,
                             EventId = Event_id,
                             EventCode = "",
-                            WebAccessModule = "PublicEvent",
+                            WebAccessModule = "EventWatchLive",
                             Title = Resources.GetString(Resource.String.scanForAccess),
                             OverrideBackButton = true,
                             OverrideRightButton = -1
@@ -334,7 +334,7 @@ namespace EventApp
                             EntityId = 0,
                             EventId = Event_id,
                             EventCode = privateEventCode,
-                            WebAccessModule = "PrivateEvent",
+                            WebAccessModule = "EventWatchLive",
                             Title = Resources.GetString(Resource.String.scanForAccess),
                             OverrideBackButton = true,
                             OverrideRightButton = -1
