@@ -44,6 +44,7 @@ namespace EventApp
         protected override async void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            reciever = new PIPKillReciever();
             SetContentView(Resource.Layout.PipVideoPlayer);
             InitializeViews();
             HandleClickOnViews();
@@ -70,7 +71,6 @@ namespace EventApp
             {
                 pip.Visibility = ViewStates.Visible;
             }
-            reciever = new PIPKillReciever();
             if (Intent.HasExtra("virtualmeetinglink"))
             {
                 SetVirtualMeetingView(Intent);
@@ -155,7 +155,7 @@ namespace EventApp
         }
         void setVideoView(Intent i)
         {
-            var url = mLiveDto != null ? mLiveDto.LiveStreamData.Trim() : string.Empty;
+            var url = mLiveDto != null && mLiveDto.LiveStreamData != null ? mLiveDto.LiveStreamData.Trim() : string.Empty;
             if (!string.IsNullOrEmpty(url))
             {
                 videoUri = Uri.Parse(url);
@@ -259,8 +259,8 @@ namespace EventApp
                         }
                         else
                         {
-                            vv.Resume();
-                            progressBar.Visibility = ViewStates.Visible;
+                            vv.Start();
+                            progressBar.Visibility = ViewStates.Gone;
                             play_pauseControl.Text = "\uf04c";
                         }
                         break;
@@ -352,7 +352,7 @@ namespace EventApp
                             EntityId = 0,
                             EventId = Event_id,
                             EventCode = "",
-                            WebAccessModule = "PublicEvent",
+                            WebAccessModule = "EventWatchLive",
                             Title = Resources.GetString(Resource.String.scanForAccess),
                             OverrideBackButton = true,
                             OverrideRightButton = -1
@@ -365,7 +365,7 @@ namespace EventApp
                             EntityId = 0,
                             EventId = Event_id,
                             EventCode = privateEventCode,
-                            WebAccessModule = "PrivateEvent",
+                            WebAccessModule = "EventWatchLive",
                             Title = Resources.GetString(Resource.String.scanForAccess),
                             OverrideBackButton = true,
                             OverrideRightButton = -1
