@@ -206,7 +206,7 @@ namespace EventApp
             {
                 this.Window.DecorView.SystemUiVisibility = StatusBarVisibility.Visible;
                 var statusBarHeight = typeof(FormsAppCompatActivity).GetField("_statusBarHeight", BindingFlags.NonPublic | BindingFlags.Instance);
-                if (statusBarHeight != null)
+                if (statusBarHeight != null && statusBarHeight.DeclaringType.IsInstanceOfType(this))
                 {
                     statusBarHeight.SetValue(this, 0);
                 }
@@ -542,7 +542,7 @@ namespace EventApp
 
             if ((int)Build.VERSION.SdkInt > 22)
             {
-                if (CheckSelfPermission(Android.Manifest.Permission.AccessFineLocation) == Permission.Granted)
+                if (CheckSelfPermission(Android.Manifest.Permission.AccessFineLocation) == Permission.Granted || requestCode == PickImageId)
                 {
                     if (requestCode == PickImageId)
                     {
