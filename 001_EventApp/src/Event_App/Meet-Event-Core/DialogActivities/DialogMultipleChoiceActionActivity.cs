@@ -185,7 +185,7 @@ namespace EventApp
                     
 
                 //added for the description extra space
-                description = DialoguelistItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
+                description = (DialoguelistItems.Description ?? string.Empty).Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
                 description = description.Replace("<br><br><br><br>", "<br><br>"); //remove extra spaces
 
 
@@ -368,6 +368,7 @@ namespace EventApp
                         else
                         {
                             selectedRows.Add(item.Id.ToString());
+                            deletedRows.Remove(item.Id.ToString());
                             item.Selected = "true";
                             msg = Resources.GetString(Resource.String.statusSelected);
                         }
@@ -510,6 +511,7 @@ namespace EventApp
                 Toast.MakeText(this, ex.Message, ToastLength.Short).Show();
             }
 
+            ApplyDescriptionFlow();
             DialogActivity.isBackFromDialogue = true;
             txtDescription.SetOnExpandStateChangeListener(this);
         }
@@ -538,6 +540,12 @@ namespace EventApp
         protected override void OnStart()
         {
             base.OnStart();
+            if (DialoguelistItems != null && description != null)
+                ApplyDescriptionFlow();
+        }
+
+        private void ApplyDescriptionFlow()
+        {
             try
             {
                 if (!string.IsNullOrEmpty(DialoguelistItems.ThumbnailUrl) && !string.IsNullOrEmpty(DialoguelistItems.Description))
@@ -761,6 +769,7 @@ namespace EventApp
                     {
                         selectedIdList.Add(Convert.ToInt32(itemId));
                     }
+                    DialogActivity.surveyResponseList.questionnaireResponse.RemoveAll(x => x.NotificationId == NotificationId);
                     DialogActivity.surveyResponseList.questionnaireResponse.Add(new SurveyDialogueModel(NotificationId, selectedIdList, string.Empty));
                 }
                 else if (!SurveyUtility.AllowNextWithoutResponse)
