@@ -61,7 +61,7 @@ namespace EventApp
             var BoolAcceptTypes = fileChooserParams.GetAcceptTypes();
             foreach (string item in BoolAcceptTypes)
             {
-                var BoolAccept_types = item.Split(", ?+");
+                var BoolAccept_types = item.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var AcceptTypeValue in BoolAccept_types)
                 {
                     switch (AcceptTypeValue)
@@ -97,8 +97,9 @@ namespace EventApp
                         picUri = getOutputMediaFileUri(MEDIA_TYPE_IMAGE, "");
                         TheIntent.PutExtra("PhotoPath", cam_file_data);
                     }
-                    catch (Java.IO.IOException ex)
+                    catch (Java.Lang.Exception ex)
                     {
+                        picUri = null;
                         Android.Util.Log.Error("TAG", "Image file creation failed", ex);
                     }
                     if (picUri != null)
@@ -112,9 +113,6 @@ namespace EventApp
                         TheIntent = null;
                     }
                 }
-
-                (ctx as Activity).StartActivityForResult(TheIntent, file_req_code);
-                return;
             }
             else if (BoolAcceptTypeVideo)
             {
@@ -133,7 +131,7 @@ namespace EventApp
                     if (videoFile != null)
                     {
                         cam_file_data = "file:" + videoFile.AbsolutePath;
-                        picUri = Android.Net.Uri.FromFile(videoFile);
+                        picUri = FileProvider.GetUriForFile(ctx, Android.App.Application.Context.PackageName + ".fileprovider", videoFile);
                         TheintVidinoTent.PutExtra(MediaStore.ExtraOutput, picUri);
                     }
                     else
@@ -190,6 +188,7 @@ namespace EventApp
             }
             catch (Exception ex)
             {
+                filePathCallback?.OnReceiveValue(null);
                 return true;
             }
         }
@@ -206,7 +205,7 @@ namespace EventApp
                 return false;
             }
             List<string> listPermissionsNeeded = new List<string>();
-            if (ctx.CheckCallingOrSelfPermission(Android.Manifest.Permission.ReadExternalStorage) != Android.Content.PM.Permission.Granted && ctx.CheckCallingOrSelfPermission(Android.Manifest.Permission.WriteExternalStorage) != Android.Content.PM.Permission.Granted)
+            if (ctx.CheckCallingOrSelfPermission(Android.Manifest.Permission.ReadExternalStorage) != Android.Content.PM.Permission.Granted || ctx.CheckCallingOrSelfPermission(Android.Manifest.Permission.WriteExternalStorage) != Android.Content.PM.Permission.Granted)
             {
                 listPermissionsNeeded.AddRange(new List<string>() { Android.Manifest.Permission.WriteExternalStorage, Android.Manifest.Permission.ReadExternalStorage });
             }
