@@ -147,6 +147,8 @@ namespace EventApp.Adapter
                 if (item != null)
                 {
                     SeekBarTextView.Text = item.Value.ToString() + (!string.IsNullOrEmpty(item.Label) ? " " + item.Label : string.Empty);
+                    if (fromUser)
+                        listScalenotification[i].GivenScaleValue = item.Value;
                 }
             }
 
