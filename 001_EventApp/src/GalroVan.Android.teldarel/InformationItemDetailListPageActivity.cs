@@ -260,8 +260,8 @@ namespace EventApp
                         var networkInfo = ((ConnectivityManager)GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
                         if (networkInfo != null && networkInfo.IsConnected)
                         {
-                            var authTokken = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken")).Result;
-                            var apiresponse = APIClient.getInstance().GetPrograms(authTokken, GlobleEventId, string.Empty).Result;
+                            var authTokken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken"));
+                            var apiresponse = await APIClient.getInstance().GetPrograms(authTokken, GlobleEventId, string.Empty);
                             if (apiresponse == "success")
                             {
                                 programs = SQLClient.getInstance().GetProgramList(GlobleEventId);
@@ -408,7 +408,7 @@ namespace EventApp
                 var currentItem = intesectedPrograms[e.Position];
 
                 var program = SQLClient.getInstance().GetItemFromProgramList(currentItem.programItemId);
-                if (listItemsImages.Count > 0)
+                if (program == null)
                 {
                     var networkInfo = ((ConnectivityManager)GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
                     if (networkInfo != null && networkInfo.IsConnected)
