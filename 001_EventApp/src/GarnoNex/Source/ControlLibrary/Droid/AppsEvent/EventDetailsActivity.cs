@@ -362,6 +362,7 @@ namespace EventApp
                     InitMapFragment();
 
                     VimyRidge = new LatLng(Convert.ToDouble(EventListItems.Latitude), Convert.ToDouble(EventListItems.Longitude));
+                    SetupMapIfNeeded();
                 }
                 else
                 {
