@@ -141,7 +141,7 @@ namespace EventApp
 
                 if (fromRegistrationCodePage == true)
 				{
-					EventApp.Core.Model.CurrentPolicy currentPolicy = APIClient.getInstance().GetCurrentPolicy(int.Parse(Utils.SetAppId())).Result;
+					EventApp.Core.Model.CurrentPolicy currentPolicy = await APIClient.getInstance().GetCurrentPolicy(int.Parse(Utils.SetAppId()));
 
 					if (currentPolicy != null && currentPolicy.Id > 0)
 					{
@@ -488,7 +488,7 @@ namespace EventApp
 										  {
 											  RunOnUiThread(() =>
 											  {
-												  if (t1.Result == "Success")
+												  if (!t1.IsFaulted && t1.Result == "Success")
 												  {
 													  if (Utils.IsLauncherApp())
 													  {
@@ -617,7 +617,7 @@ namespace EventApp
   {
 	  RunOnUiThread(() =>
 	  {
-		  if (t1.Result == "Success")
+		  if (!t1.IsFaulted && t1.Result == "Success")
 		  {
 			  if (Utils.IsLauncherApp())
 			  {
@@ -678,7 +678,7 @@ namespace EventApp
 			  });
 
 		  }
-		  else if (t1.Result == "CreateAccount_UserNameTaken")
+		  else if (!t1.IsFaulted && t1.Result == "CreateAccount_UserNameTaken")
 		  {
 			  Toast.MakeText(this, Resources.GetString(Resource.String.field_validation_email_unique), ToastLength.Short).Show();
 		  }
@@ -703,7 +703,7 @@ namespace EventApp
   {
 	  RunOnUiThread(() =>
 	  {
-		  if (t1.Result == "Success")
+		  if (!t1.IsFaulted && t1.Result == "Success")
 		  {
 			  if (Utils.IsLauncherApp())
 			  {
