@@ -113,6 +113,8 @@ namespace EventApp
                     if (AndroidX.Core.App.ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.WriteExternalStorage))
                     {
                         Toast.MakeText(this, this.Resources.GetString(Resource.String.strRequiredFileWritePermission), ToastLength.Long).Show();
+                        AndroidX.Core.App.ActivityCompat.RequestPermissions(this, new String[] { Android.Manifest.Permission.WriteExternalStorage },
+                                                                        STORAGE_REQUEST);
                     }
                     else
                     {
