@@ -353,7 +353,7 @@ namespace EventApp
                     {
                         System.Console.WriteLine("{0} = {1}", item.Key, item.Value);
 
-                        for (int i = 0; i < AnswerGridDictionary.Count; i++)
+                        for (int i = 0; i < 1; i++)
                         {
 
                             var mEvaluationQuestionAnswer = new Models.EvaluationQuestionAnswer
@@ -429,13 +429,18 @@ namespace EventApp
 
                         // If threshold is acheived - Show Reward on app
 
-                        if (GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
-                        {
-                            CustomToastMessageRewards.DisplayRewardsToast(this);
-                        }
+                        bool thresholdAchieved = GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId);
 
-                        CustomAndHudDialog.Shared.Dismiss();
-                        CallFinalMessage("Success");
+                        RunOnUiThread(() =>
+                        {
+                            if (thresholdAchieved)
+                            {
+                                CustomToastMessageRewards.DisplayRewardsToast(this);
+                            }
+
+                            CustomAndHudDialog.Shared.Dismiss();
+                            CallFinalMessage("Success");
+                        });
 
                         IUserStateManagement objUserStateManagement = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_API_KEY"));
                         objUserStateManagement.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
