@@ -189,7 +189,7 @@ namespace EventApp
 
                     //get the string from dialog description
                   
-                    description = listItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
+                    description = (listItems.Description ?? string.Empty).Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
                     description = description.Replace("<br><br><br><br>", "<br><br>");
 
                     if (listItems.IsRespondOnlyOnce && !string.IsNullOrEmpty(listItems.TextAnswer))
@@ -440,6 +440,11 @@ namespace EventApp
 
             DialogActivity.isBackFromDialogue = true;
             imm = (InputMethodManager)GetSystemService(Context.InputMethodService);
+            if (listItems == null)
+            {
+                Finish();
+                return;
+            }
             if (isMultipleResponse && listItems.ParentQuestionnaireId == 0)
             {
                 txtAnswer.Text = string.Empty;
@@ -797,7 +802,11 @@ namespace EventApp
                 SQLClient.getInstance().IsTextAnswerNotification(NotificationId, txtAnswer.Text.ToString());
 
 
-                DialogActivity.surveyResponseList.questionnaireResponse.Add(new SurveyDialogueModel(NotificationId, new List<int>(), txtAnswer.Text.ToString()));
+                var existing = DialogActivity.surveyResponseList.questionnaireResponse.FirstOrDefault(y => y.NotificationId == NotificationId);
+                if (existing != null)
+                    existing.TextFeedback = txtAnswer.Text.ToString();
+                else
+                    DialogActivity.surveyResponseList.questionnaireResponse.Add(new SurveyDialogueModel(NotificationId, new List<int>(), txtAnswer.Text.ToString()));
             }
             else
             {
