@@ -8,6 +8,7 @@ using RenleDex.Forms.Interfaces;
 using Plugin.Connectivity;
 using System.Diagnostics;
 using System;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using RenleDex.Forms.Models;
 using RenleDex.Forms.Helpers;
@@ -351,6 +352,8 @@ namespace EventApp
                     ChatSQLClient.DisposeSQLClient(false);
                     prevdb = DBFactory.db_file;
                     DBFactory.db_file = oldDb;
+                    try
+                    {
                     if (ChatSQLClient.getInstance().MessageExistsInChat(m.Key))
                     {
                         ChatSQLClient.DisposeSQLClient(false);
@@ -379,8 +382,12 @@ namespace EventApp
                     {
                         ChatSQLClient.getInstance().ChangeLastMessageReceived(chatMessage.FromPId, chatMessage.Timestamp.ToLocalTime());
                     }
+                    }
+                    finally
+                    {
                     ChatSQLClient.DisposeSQLClient(false);
                     DBFactory.db_file = prevdb;
+                    }
                 }
             }
             catch (Exception)
@@ -484,10 +491,16 @@ namespace EventApp
         {
             if (!IsChatInitializing)
                 IsChatInitialized = false;
-            System.Threading.Tasks.Task.Factory.StartNew(() =>
+            try
             {
-                return InitializeChat();
-            }).Wait();
+                System.Threading.Tasks.Task.Factory.StartNew(() =>
+                {
+                    return InitializeChat();
+                }).Unwrap().Wait();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         public static void enqueueWork(Context context, Intent work)
