@@ -202,7 +202,7 @@ namespace EventApp
                 adapter = new FullTextSearchListAdapter(this, listprogramname);
                 searchlistview.Adapter = adapter;
             }
-            adapter.NotifyDataSetChanged();
+            adapter?.NotifyDataSetChanged();
         }
 
         private void SetColors()
