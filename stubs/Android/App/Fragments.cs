@@ -38,6 +38,7 @@ namespace Android.App
         public int Id => ContainerId;
         public bool IsVisible => Manager != null && View != null && View.Parent != null && View.Visibility == ViewStates.Visible;
         public bool RetainInstance { get; set; }
+        public Bundle Arguments { get; set; }
         public virtual bool UserVisibleHint { get; set; } = true;
         public Android.Content.Res.Resources Resources => Activity.Resources;
         public LayoutInflater LayoutInflater => Activity.LayoutInflater;

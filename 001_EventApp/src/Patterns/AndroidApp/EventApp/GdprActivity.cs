@@ -41,6 +41,13 @@ namespace EventApp
             this.textContent = _textConent;
             this.isFreshInstall = _isFreshInstall;
             this.isupdated = isupdated;
+            var args = new Bundle();
+            args.PutBoolean("isAccept", _isAccept);
+            args.PutInt("policyId", _policyId);
+            args.PutString("textContent", _textConent);
+            args.PutBoolean("isFreshInstall", _isFreshInstall);
+            args.PutBoolean("isupdated", isupdated);
+            this.Arguments = args;
         }
 
         public GdprActivity()
@@ -128,6 +135,18 @@ namespace EventApp
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            if (ctx == null)
+            {
+                ctx = Activity;
+                if (Arguments != null)
+                {
+                    isAccept = Arguments.GetBoolean("isAccept");
+                    policyId = Arguments.GetInt("policyId");
+                    textContent = Arguments.GetString("textContent");
+                    isFreshInstall = Arguments.GetBoolean("isFreshInstall");
+                    isupdated = Arguments.GetBoolean("isupdated");
+                }
+            }
             this.SetStyle(DialogFragmentStyle.NoTitle, Android.Resource.Style.ThemeNoTitleBarFullScreen);
         }
         public override void OnStart()
