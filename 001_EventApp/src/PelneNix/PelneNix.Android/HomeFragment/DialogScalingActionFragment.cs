@@ -217,7 +217,7 @@ namespace EventApp
                 }
 
                 mTxtAnonymous.SetTextColor(Android.Graphics.Color.ParseColor(Utils.topNavForegroundColor));
-                description = DialoguelistItems.Description.Replace("\r\n", "<br><br>");
+                description = (DialoguelistItems.Description ?? string.Empty).Replace("\r\n", "<br><br>");
                 description = description.Replace("\n", "<br><br>");
                 description = description.Replace("<br><br><br><br>", "<br><br>");
                 if (!string.IsNullOrEmpty(DialoguelistItems.Description))
@@ -835,6 +835,7 @@ namespace EventApp
                 SQLClient.getInstance().SaveScalingDialougeResponse(listItems);
 
                 EventApp.Core.Model.SurveyDialogueModel Model = new EventApp.Core.Model.SurveyDialogueModel(NotificationId, responses);
+                DialogActivity.surveyResponseList.questionnaireResponse.RemoveAll(x => x.NotificationId == NotificationId);
                 DialogActivity.surveyResponseList.questionnaireResponse.Add(Model);
                 if (isLastItem)
                 {
