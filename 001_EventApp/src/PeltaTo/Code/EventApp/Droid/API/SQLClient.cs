@@ -61,7 +61,10 @@ namespace EventApp
         public List<ProgramVT> SearchFTS(string keyword)
         {
             keyword = keyword.Trim();
-            var matchExpression = $"NEAR({keyword}*)";
+            if (keyword.Length == 0)
+                return new List<ProgramVT>();
+            var quotedTerms = keyword.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(term => "\"" + term.Replace("\"", "\"\"") + "\"");
+            var matchExpression = $"NEAR({String.Join(" ", quotedTerms)}*)";
 
             var matchedInterests = conn.Query<ApplicationInstanceTagsVT>("SELECT * FROM ApplicationInstanceTagsvt WHERE ApplicationInstanceTagsvt MATCH ?", matchExpression);
 
