@@ -45,6 +45,7 @@ namespace EventApp
         private static string txtTitle;
         string brandId;
         string activityName;
+        bool isPageLoading;
 
         LinearLayout pdfPlaceholderLoaderLayout;
 
@@ -260,7 +261,10 @@ namespace EventApp
 
                     imgRefresh.Click += delegate
                     {
-                        InformationWebView.Reload();
+                        if (isPageLoading)
+                            InformationWebView.StopLoading();
+                        else
+                            InformationWebView.Reload();
                     };
                 }
 
@@ -346,6 +350,8 @@ namespace EventApp
                 {
                     System.Threading.Tasks.Task.Run(async () =>
                     {
+                        try
+                        {
                         var parseURI = externalUrl.Split("url=", StringSplitOptions.None);
                         if (parseURI != null && parseURI.Count() > 0)
                         {
@@ -413,6 +419,15 @@ namespace EventApp
                             }
 
                             pdfFileName.Delete();
+                        }
+                        }
+                        catch (Exception)
+                        {
+                            RunOnUiThread(() =>
+                            {
+                                pdfPlaceholderLoaderLayout.Visibility = ViewStates.Gone;
+                                Toast.MakeText(this, "pdf url not parsed correctly.", ToastLength.Long).Show();
+                            });
                         }
                     });
                 }
@@ -683,10 +698,7 @@ namespace EventApp
                 {
                     _imgViewForward.SetImageResource(Resource.Drawable.ic_right_arrow_no_history);
                 }
-                _imgRefresh.Click += delegate
-                {
-                    view.StopLoading();
-                };
+                (context as WebviewActivity).isPageLoading = true;
             }
 
             public override void OnPageFinished(WebView view, string url)
@@ -713,10 +725,7 @@ namespace EventApp
                 {
                     _imgViewForward.SetImageResource(Resource.Drawable.ic_right_arrow_no_history);
                 }
-                _imgRefresh.Click += delegate
-                {
-                    view.Reload();
-                };
+                (context as WebviewActivity).isPageLoading = false;
 
                 if (string.IsNullOrEmpty(txtTitle) && !string.IsNullOrEmpty(view.Title))
                 {
