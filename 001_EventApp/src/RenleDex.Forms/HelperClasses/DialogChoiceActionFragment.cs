@@ -215,7 +215,7 @@ namespace EventApp
                 }
              
                 mTxtAnonymous.SetTextColor(Android.Graphics.Color.ParseColor(Utils.topNavForegroundColor));
-                description = DialoguelistItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
+                description = (DialoguelistItems.Description ?? "").Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
                 description = description.Replace("<br><br><br><br>", "<br><br>");
                 if (!string.IsNullOrEmpty(DialoguelistItems.Description ))
                 {
