@@ -295,6 +295,10 @@ namespace EventApp {
                             {
                                 await VerifyEmailAndLogin("microsoft", authenticationResult.AccessToken);
                             }
+                            else
+                            {
+                                CustomAndHudDialog.Shared.Dismiss();
+                            }
                         }
                         else
                         {
@@ -326,6 +330,10 @@ namespace EventApp {
                             if (result != null && result.AccessToken != null)
                             {
                                 await VerifyEmailAndLogin("google", result.AccessToken);
+                            }
+                            else
+                            {
+                                CustomAndHudDialog.Shared.Dismiss();
                             }
                         }
                         else
