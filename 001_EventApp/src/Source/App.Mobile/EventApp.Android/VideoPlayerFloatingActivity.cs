@@ -40,6 +40,7 @@ namespace EventApp
         protected override async void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            reciever = new HelperClasses.PIPKillReciever();
 
             SetContentView(Resource.Layout.popup_video_player);
 
@@ -74,7 +75,7 @@ namespace EventApp
             }
             else
             {
-                code = liveDtoObj != null ? liveDtoObj.LiveStreamData.Trim() : string.Empty;
+                code = liveDtoObj != null && liveDtoObj.LiveStreamData != null ? liveDtoObj.LiveStreamData.Trim() : string.Empty;
             }
             HandleChromecastVisiblity();
 
@@ -135,7 +136,6 @@ namespace EventApp
                 var url = "<html><meta name='viewport' content='width=device-width, initial-scale=1.0'><iframe src='" + PlayerHost + "/vodplayer.html?auth=" + authTokenStr + "&programId=" + programItemId + "&userhash=" + userHash + "&lang=" + lang + "&playername=android&ts=" + ticks + "\'width='100%' height='100%' frameborder='0' id='vonageframe' style='position: absolute; top: 0; left: 0; width: 100 %; height: 100 %;'></iframe></html>";
                 mWebview.LoadDataWithBaseURL(PlayerHost, url, "text/html", "UTF-8", null);
             }
-            reciever = new HelperClasses.PIPKillReciever();
         }
 
         protected override void OnDestroy()
@@ -433,7 +433,7 @@ namespace EventApp
                             EntityId = 0,
                             EventId = Event_id,
                             EventCode = "",
-                            WebAccessModule = "PublicEvent",
+                            WebAccessModule = "EventWatchLive",
                             Title = Resources.GetString(Resource.String.activity_physical_lable),
                             OverrideBackButton = true,
                             OverrideRightButton = -1
@@ -447,7 +447,7 @@ namespace EventApp
                             EntityId = 0,
                             EventId = Event_id,
                             EventCode = privateEventCode,
-                            WebAccessModule = "PrivateEvent",
+                            WebAccessModule = "EventWatchLive",
                             Title = Resources.GetString(Resource.String.activity_physical_lable),
                             OverrideBackButton = true,
                             OverrideRightButton = -1
