@@ -211,7 +211,7 @@ namespace EventApp
                     TextViewCompat.SetAutoSizeTextTypeUniformWithConfiguration(txtDialogTitle, 20, 35, 3, (int)ComplexUnitType.Dip);
 
 
-                description = DialoguelistItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
+                description = (DialoguelistItems.Description ?? string.Empty).Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
                 description = description.Replace("<br><br><br><br>", "<br><br>");
 
                 if (!string.IsNullOrEmpty(DialoguelistItems.Description))
@@ -369,6 +369,7 @@ namespace EventApp
                         else
                         {
                             selectedRows.Add(tableItem.Id.ToString());
+                            deletedRows.Remove(tableItem.Id.ToString());
                             tableItem.Selected = "true";
                             msgSelected = Resources.GetString(Resource.String.lbl_Selected);
                         }
@@ -632,7 +633,7 @@ namespace EventApp
                     {
                         ctx.RunOnUiThread(() =>
                         {
-                            if (string.IsNullOrEmpty(t1.Result))
+                            if (t1.Status != TaskStatus.RanToCompletion || string.IsNullOrEmpty(t1.Result))
                             {
                                 CustomAndHudDialog.Shared.Dismiss();
                                 Toast.MakeText(ctx, Resources.GetString(Resource.String.toast_LoadPage_Error), ToastLength.Short).Show();
@@ -674,7 +675,7 @@ namespace EventApp
                     {
                         ctx.RunOnUiThread(() =>
                         {
-                            if (t1.Result == "success")
+                            if (t1.Status == TaskStatus.RanToCompletion && t1.Result == "success")
                             {
                                 foreach (var item in selectedRows)
                                     SQLClient.getInstance().IsSelectedMultipleNotificationOption(NotificationId, int.Parse(item), 1);
@@ -720,7 +721,7 @@ namespace EventApp
                                 DialogHelper.ShowSuccessMsg(ctx, Resources.GetString(Resource.String.lbl_thankyou), Resources.GetString(Resource.String.lbl_yourResponceSucesfully), HandleClicked);
 
                             }
-                            else if (t1.Result == "failed" || t1.Result == "retry")
+                            else if (t1.Status != TaskStatus.RanToCompletion || t1.Result == "failed" || t1.Result == "retry")
                             {
                                 CustomAndHudDialog.Shared.Dismiss();
                                 DialogHelper.ShowSuccessMsg(ctx, Resources.GetString(Resource.String.lbl_thankyou), Resources.GetString(Resource.String.toast_LoadPage_Error), HandleClicked);
