@@ -152,7 +152,7 @@ namespace EventApp
                 txtDialogTitle.Text = listItems.Title;
                 txtDialogIcon.ContentDescription = listItems.Title;
 
-                description = listItems.Description.Replace("\r\n", "<br>").Replace("\n", "<br>");
+                description = (listItems.Description ?? string.Empty).Replace("\r\n", "<br>").Replace("\n", "<br>");
 
 
                 if (String.IsNullOrEmpty(listItems.ThumbnailUrl))
@@ -356,6 +356,10 @@ namespace EventApp
         public override void OnStart()
         {
             base.OnStart();
+            if (description == null)
+            {
+                return;
+            }
             try
             {
                 if (!string.IsNullOrEmpty(listItems.ThumbnailUrl) && !string.IsNullOrEmpty(listItems.Description))
