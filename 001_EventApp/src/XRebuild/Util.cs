@@ -241,7 +241,7 @@ namespace EventApp
                 {
                     int start = strBuilderswithoutModifyingHTML.GetSpanStart(span);
                     int end = strBuilderswithoutModifyingHTML.GetSpanEnd(span);
-                    char[] temp = new char[end - start + 1];
+                    char[] temp = new char[end - start];
                     strBuilder.GetChars(start, end, temp, 0);
                     HelperClasses.UrlsLinkSpan linkclickable = new HelperClasses.UrlsLinkSpan(context, new string(temp));
                     span_info.Add(new Span() { Start = start, End = end, LinkSpan = linkclickable });
