@@ -477,7 +477,7 @@ namespace EventApp
                         {
                             string AuthToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken"));
 
-                            var response = (APIClient.getInstance().GetCustomCategories(AuthToken, GlobleEventId).Result);
+                            var response = (await APIClient.getInstance().GetCustomCategories(AuthToken, GlobleEventId));
                             if (response == "success")
                             {
                                 categories = SQLClient.getInstance().GetCustomCategoryList(GlobleEventId);
