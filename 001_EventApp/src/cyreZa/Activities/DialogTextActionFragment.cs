@@ -231,7 +231,7 @@ namespace EventApp
                     }
 
 
-                    description = listItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
+                    description = (listItems.Description ?? string.Empty).Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
                     description = description.Replace("<br><br><br><br>", "<br><br>");
                     if (listItems.IsRespondOnlyOnce && !string.IsNullOrEmpty(listItems.TextAnswer))
                     {
@@ -456,11 +456,11 @@ namespace EventApp
             DialogActivity.isBackFromDialogue = true;
             imm = (InputMethodManager)ctx.GetSystemService(Context.InputMethodService);
 
-            if (isMultipleResponse && listItems.ParentQuestionnaireId == 0)
+            if (listItems != null && isMultipleResponse && listItems.ParentQuestionnaireId == 0)
             {
                 txtAnswer.Text = string.Empty;
             }
-            else
+            else if (listItems != null)
             {
                 txtAnswer.Text = listItems.TextAnswer;
             }
