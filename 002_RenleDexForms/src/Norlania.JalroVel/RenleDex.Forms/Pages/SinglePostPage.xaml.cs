@@ -62,7 +62,7 @@ namespace RenleDex.Forms.Pages
 			var model = (SinglePostPageModel) BindingContext;
 			activityFeedModel = model.Post;
 
-			imgLayout.SetValue(AutomationProperties.NameProperty, activityFeedModel.ParticipantName);
+			imgLayout.SetValue(AutomationProperties.NameProperty, activityFeedModel?.ParticipantName);
 
 			myInfo = DependencyService.Get<RenleDex.Forms.Interfaces.IDBManager>().GetMyInfo();
 
@@ -773,11 +773,15 @@ namespace RenleDex.Forms.Pages
 				{
 					DependencyService.Get<IShowProgressDialog>().showDialog(DependencyService.Get<ITranslationManager>().GetText("DeletingTxt"));
 				});
+				var deleted = false;
+				try
+				{
 				await Task.Run(async () =>
 				{
 					var deleteResult = await DependencyService.Get<IFeedClient>().DeleteComments(context.CommentId.ToString());
 					if (!deleteResult.ErrorOccured)
 					{
+						deleted = true;
 						Device.BeginInvokeOnMainThread(() =>
 						{
 							activityFeedModel.CommentList.Remove(context);
@@ -788,6 +792,13 @@ namespace RenleDex.Forms.Pages
 						});
 					}
 				});
+				}
+				catch (Exception) { }
+				if (!deleted)
+				{
+					DependencyService.Get<IShowProgressDialog>().dissmissDialog();
+					await PopUpHelper.DisplayCustomAlert(this, "", DependencyService.Get<ITranslationManager>().GetText("ServerError"), DependencyService.Get<ITranslationManager>().GetText("OkMessage"));
+				}
 			}
 		}
 
@@ -830,11 +841,15 @@ namespace RenleDex.Forms.Pages
 				{
 					DependencyService.Get<IShowProgressDialog>().showDialog(DependencyService.Get<ITranslationManager>().GetText("DeletingTxt"));
 				});
+				var deleted = false;
+				try
+				{
 				await Task.Run(async () =>
 				{
 					var deleteResult = await DependencyService.Get<IFeedClient>().DeleteFeedPost(fbIdModel.FirebaseId);
 					if (!deleteResult.ErrorOccured)
 					{
+						deleted = true;
 						var activityFeedPage = new ActivityFeedPage();
 						Device.BeginInvokeOnMainThread(() =>
 						{
@@ -851,6 +866,13 @@ namespace RenleDex.Forms.Pages
 						});
 					}
 				});
+				}
+				catch (Exception) { }
+				if (!deleted)
+				{
+					DependencyService.Get<IShowProgressDialog>().dissmissDialog();
+					await PopUpHelper.DisplayCustomAlert(this, "", DependencyService.Get<ITranslationManager>().GetText("ServerError"), DependencyService.Get<ITranslationManager>().GetText("OkMessage"));
+				}
 			}
 		}
 
