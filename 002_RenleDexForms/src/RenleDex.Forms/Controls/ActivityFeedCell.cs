@@ -495,7 +495,7 @@ namespace RenleDex.Forms.Controls
                     {
                         DependencyService.Get<IShowProgressDialog>().showDialog(DependencyService.Get<ITranslationManager>().GetText("DeletingTxt"));
                     });
-                    await Task.Run(new Action(async () =>
+                    await Task.Run(async () =>
                     {
                         // delete the firebase post
                         var result = await DependencyService.Get<IFeedClient>().DeleteFeedPost(context.FirebaseId);
@@ -503,8 +503,8 @@ namespace RenleDex.Forms.Controls
                         if (!result.ErrorOccured)
                         {
                             var listView = (((sender as View).Parent.Parent.Parent.Parent.Parent.Parent) as ListView) ?? (((sender as View).Parent.Parent.Parent.Parent.Parent) as ListView);
-                            (listView.ItemsSource as ObservableCollection<ActivityFeedViewModel>).Remove(context);
                             Device.BeginInvokeOnMainThread(() => {
+                                (listView.ItemsSource as ObservableCollection<ActivityFeedViewModel>).Remove(context);
                                 var parent = (ActivityFeedPage)this.Parent.Parent.Parent;
                                 if (parent != null) {
                                     parent.ActivityListRefresh();
@@ -514,11 +514,16 @@ namespace RenleDex.Forms.Controls
                             });
                             DependencyService.Get<IAccessibilityAnnouncement>().Announce(DependencyService.Get<ITranslationManager>().GetText("feeddeleted_event"));
                         }
-                    }));
+                        else
+                        {
+                            Device.BeginInvokeOnMainThread(() => DependencyService.Get<IShowProgressDialog>().dissmissDialog());
+                        }
+                    });
                 }
             }
             catch (Exception ex)
             {
+                DependencyService.Get<IShowProgressDialog>().dissmissDialog();
             }
         }
 
