@@ -151,7 +151,7 @@ namespace RenleDex.Forms.Pages
             {
                 isPosting = false;
                 DependencyService.Get<IDeviceInfo>().ActivityFeedPostingStatus = false;
-                if (response != null && !response.Success)
+                if (response != null && response.Success)
                 {
                     ActivityListRefresh();
                     if (activityList != null && activityList.Count > 0 && activityListView != null)
@@ -567,7 +567,7 @@ namespace RenleDex.Forms.Pages
                     if (response == null)
                     {
                         isLoading = false;
-                        activityListView.Footer = null;
+                        Device.BeginInvokeOnMainThread(() => activityListView.Footer = null);
                         return;
                     }
 
@@ -761,7 +761,7 @@ namespace RenleDex.Forms.Pages
                 }
                 switch (action)
                 {
-                    case "Edit post":
+                    case var editAction when editAction == DependencyService.Get<ITranslationManager>().GetText("EditPost"):
                         var postPage = new PostPage();
                         postPage.BindingContext = new PostPageModel()
                         {
@@ -775,7 +775,7 @@ namespace RenleDex.Forms.Pages
                         await Navigation.PushAsync(postPage);
                         break;
 
-                    case "Delete post":
+                    case var deleteAction when deleteAction == DependencyService.Get<ITranslationManager>().GetText("DeletePost"):
                         break;
                 }
             }
@@ -873,6 +873,8 @@ namespace RenleDex.Forms.Pages
 
                                     DependencyService.Get<IChatSQLClient>().RestoreConnection();
 
+                                    Device.BeginInvokeOnMainThread(() =>
+                                    {
                                     isLoading = true;
                                     activityList?.Clear();
 
@@ -927,6 +929,7 @@ namespace RenleDex.Forms.Pages
                                         }
                                     }
                                     isLoading = false;
+                                    });
                                     Device.BeginInvokeOnMainThread(() =>
                                     {
                                         try
