@@ -390,21 +390,23 @@ namespace RenleDex.Forms.Pages
 							{
 								DependencyService.Get<IShowProgressDialog>().dissmissDialog();
 							});
-							await RenleDex.Forms.Helpers.PopUpHelper.DisplayCustomAlert(this, "", DependencyService.Get<ITranslationManager>().GetText("CommentValidationMsg"), DependencyService.Get<ITranslationManager>().GetText("OkMessage"));
+							await RenleDex.Forms.Helpers.PopUpHelper.DisplayCustomAlert(this, "", DependencyService.Get<ITranslationManager>().GetText("ServerError"), DependencyService.Get<ITranslationManager>().GetText("OkMessage"));
 						}
 					}
 					else
 					{
-						Device.BeginInvokeOnMainThread(() =>
-						{
-							ShowToast(DependencyService.Get<ITranslationManager>().GetText("NoInternet"));
-						});
+						await RenleDex.Forms.Helpers.PopUpHelper.DisplayCustomAlert(this, "", DependencyService.Get<ITranslationManager>().GetText("CommentValidationMsg"), DependencyService.Get<ITranslationManager>().GetText("OkMessage"));
 					}
 					return;
 				}
 			}
 			catch (Exception exc)
 			{
+				Device.BeginInvokeOnMainThread(() =>
+				{
+					DependencyService.Get<IShowProgressDialog>().dissmissDialog();
+				});
+				return;
 			}
 
 			#region Editing Post logic
@@ -479,6 +481,7 @@ namespace RenleDex.Forms.Pages
 				{
 					DependencyService.Get<IShowProgressDialog>().dissmissDialog();
 				});
+				return;
 			}
 			#endregion //endregion for handling edit post logic
 
@@ -498,7 +501,7 @@ namespace RenleDex.Forms.Pages
 						else
 						{
 							DependencyService.Get<IShowProgressDialog>().showDialog(DependencyService.Get<ITranslationManager>().GetText("postingTxt"));
-							await Task.Factory.StartNew(async () =>
+							await Task.Run(async () =>
 							{
 								FeedPost fp = new FeedPost()
 								{
@@ -541,7 +544,10 @@ namespace RenleDex.Forms.Pages
 										DependencyService.Get<IHandleNavigationiOS>().PassContext(prevPg);
 									}
 								});
-								var resp = await DependencyService.Get<IFeedClient>().CreateActivityFeedPost(fp);
+								BaseResponseModel resp = null;
+								try
+								{
+								resp = await DependencyService.Get<IFeedClient>().CreateActivityFeedPost(fp);
 
 								var eventid = DependencyService.Get<IUserSettingsManager>().GetEventId();
 								if (DependencyService.Get<IGamification>().GetIfGamificationEnabled(eventid))
@@ -567,7 +573,11 @@ namespace RenleDex.Forms.Pages
 										});
 									}
 								}
-								MessagingCenter.Send<PostPage, BaseResponseModel>(this, "SubmitPostCompleted", resp);
+								}
+								finally
+								{
+									MessagingCenter.Send<PostPage, BaseResponseModel>(this, "SubmitPostCompleted", resp);
+								}
 							});
 						}
 					}
