@@ -12,6 +12,7 @@ using RenleDex.Forms.PageModels;
 using System.Threading.Tasks;
 using RenleDex.Forms.Controls;
 using Plugin.Connectivity;
+using Plugin.Connectivity.Abstractions;
 
 
 namespace RenleDex.Forms.Pages
@@ -160,6 +161,8 @@ namespace RenleDex.Forms.Pages
 
                     Task.Factory.StartNew(async () =>
                     {
+                    try
+                    {
                         var token = DependencyService.Get<IUserSettingsManager>().GetMyAuthToken();
                         var response = await DependencyService.Get<IChatAPIClient>().PostChatMessage(token, cmDTO);
 
@@ -175,7 +178,7 @@ namespace RenleDex.Forms.Pages
                             } while (DependencyService.Get<IChatSQLClient>().MessageExistsInChat(key));
                             DependencyService.Get<IChatSQLClient>().SaveMessage(chatMessage);
                         }
-                        else if (response.ErrorMessage.Equals("NotAllowed"))
+                        else if ("NotAllowed".Equals(response.ErrorMessage))
                         {                        
                             Device.BeginInvokeOnMainThread(() =>
                             {
@@ -183,6 +186,15 @@ namespace RenleDex.Forms.Pages
                             });     
                         }
                         
+                        else
+                        {
+                            ShowSendFailed();
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        ShowSendFailed();
+                    }
                     });
                     _list.Add(new ChatMessageViewModel
                     {
@@ -260,6 +272,30 @@ namespace RenleDex.Forms.Pages
         {
             var lo = _list.OrderBy(mylist => mylist.Timestamp).GroupBy(mylist => mylist.Timestamp.Date.ToString("dddd, dd MMMM")).Select(listviewgroup => new Grouping<string, ChatMessageViewModel>(listviewgroup.Key, listviewgroup));
             groupedlist = new ObservableCollection<Grouping<string, ChatMessageViewModel>>(lo);
+        }
+
+        private void ShowSendFailed()
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                statusLine.Text = "Message not sent.";
+                statusLine.IsVisible = true;
+            });
+        }
+
+        private void OnConnectivityChanged(object sender, ConnectivityChangedEventArgs args)
+        {
+            this.statusLine.IsVisible = !args.IsConnected;
+            this.send.IsEnabled = args.IsConnected;
+            if (args.IsConnected)
+            {
+                MessagingCenter.Send<ChatStartMessage>(new ChatStartMessage(), "ChatStartMessage");
+            }
+            else
+            {
+                this.statusLine.Text = "No internet.";
+                this.statusLine.IsVisible = !args.IsConnected;
+            }
         }
 
         void inputBox_Unfocused(object sender, FocusEventArgs e)
@@ -447,6 +483,7 @@ namespace RenleDex.Forms.Pages
 
 			_chatParticipantId = pm.ChatParticipantId;
 			_chatParticipantName = pm.Title;
+			_list.Clear();
 			var chatList = DependencyService.Get<IChatSQLClient>().GetMessagesByParticipantId(_chatParticipantId);
 
 			foreach (var chatMessage in chatList)
@@ -507,20 +544,8 @@ namespace RenleDex.Forms.Pages
             });
 
             var startMessage = new ChatStartMessage();
-            CrossConnectivity.Current.ConnectivityChanged += (sender, args) =>
-            {
-                this.statusLine.IsVisible = !args.IsConnected;
-                this.send.IsEnabled = args.IsConnected;
-                if (args.IsConnected)
-                {
-                    MessagingCenter.Send<ChatStartMessage>(startMessage, "ChatStartMessage");
-                }
-                else
-                {
-                    this.statusLine.Text = "No internet.";
-                    this.statusLine.IsVisible = !args.IsConnected;
-                }
-            };
+            CrossConnectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
+            CrossConnectivity.Current.ConnectivityChanged += OnConnectivityChanged;
 
             MessagingCenter.Send<ChatStartMessage>(startMessage, "ChatStartMessage");
             #endregion
@@ -612,6 +637,7 @@ namespace RenleDex.Forms.Pages
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            CrossConnectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
             if (Device.RuntimePlatform == Device.iOS)
             {
                 DependencyService.Get<IDeviceInfo>().ChatPageOpenStatus = false;
