@@ -164,7 +164,15 @@ namespace RenleDex.Forms.Pages
                             WebAccessModule = webAccess.WebAccessModule,
                         };
 
-                        var resp = await DependencyService.Get<IApiClient>().ParticipantScan(DependencyService.Get<IUserSettingsManager>().GetMyAuthToken(), webAccessModel);
+                        string resp = null;
+                        try
+                        {
+                            resp = await DependencyService.Get<IApiClient>().ParticipantScan(DependencyService.Get<IUserSettingsManager>().GetMyAuthToken(), webAccessModel);
+                        }
+                        catch (Exception)
+                        {
+                            resp = null;
+                        }
 
                         if (resp == "true")
                         {
