@@ -126,6 +126,7 @@ namespace EventApp
 				else if (ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.WriteExternalStorage))
 				{
 					Toast.MakeText(this, this.Resources.GetString(Resource.String.storage_permission_error_message), ToastLength.Long).Show();
+					ActivityCompat.RequestPermissions(this, new string[] { Android.Manifest.Permission.WriteExternalStorage }, STORAGE_REQUEST);
 				}
 				else
 				{
