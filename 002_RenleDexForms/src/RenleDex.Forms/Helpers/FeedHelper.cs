@@ -74,21 +74,26 @@ namespace RenleDex.Forms.Helpers
             {
                 if (p == null && feedModel == null && myinfo != null)
                 {
-                    return myinfo.FirstName.ToUpper().Substring(0, 1) + myinfo.LastName.ToUpper().Substring(0, 1);
+                    return GetNameInitials(myinfo.FirstName, myinfo.LastName);
                 }
                 if (feedModel.ParticipantId == myinfo.participantId)
                 {
-                    return myinfo.FirstName.ToUpper().Substring(0, 1) + myinfo.LastName.ToUpper().Substring(0, 1);
+                    return GetNameInitials(myinfo.FirstName, myinfo.LastName);
                 }
                 else
                 {
-                    return p.FirstName.ToUpper().Substring(0, 1) + p.LastName.ToUpper().Substring(0, 1);
+                    return GetNameInitials(p.FirstName, p.LastName);
                 }
             }
             catch (Exception ex)
             {
                 throw;
             }
+        }
+
+        public static string GetNameInitials(string firstName, string lastName)
+        {
+            return (string.IsNullOrEmpty(firstName) ? string.Empty : firstName.ToUpper().Substring(0, 1)) + (string.IsNullOrEmpty(lastName) ? string.Empty : lastName.ToUpper().Substring(0, 1));
         }
 
         public static string GetLikesCountFormatted(int likesCount)
@@ -327,7 +332,7 @@ namespace RenleDex.Forms.Helpers
 
                         if (comment.CommentType.Equals("Comment") && p != null)
                         {
-                            resultList.Add(new LikeCommentViewModel { CommentId = comment.Id, Subtext = comment.Comment, ParticipantName = comment.participantId == myInfo.participantId ? myInfo.FirstName + " " + myInfo.LastName : p.FirstName + " " + p.LastName, ParticipantImage = comment.participantId == myInfo.participantId ? string.IsNullOrWhiteSpace(myInfo.IconUrl) ? "No_Profile.png" : myInfo.IconUrl : string.IsNullOrWhiteSpace(p.IconUrl) ? "No_Profile.png" : p.IconUrl, Timestamp = GetTimeSinceLastPost(comment.CreatedOn.ToLocalTime()), CreatedOn = comment.CreatedOn, IsMyComment = comment.participantId == myInfo.participantId, firebaseId = comment.FireBaseId, ParticipantInitials = comment.participantId == myInfo.participantId ? myInfo.FirstName.ToUpper().Substring(0, 1) + myInfo.LastName.ToUpper().Substring(0, 1) : p.FirstName.ToUpper().Substring(0, 1) + p.LastName.ToUpper().Substring(0, 1), HasNoParticipantImage = comment.participantId == myInfo.participantId ? string.IsNullOrWhiteSpace(myInfo.IconUrl) : string.IsNullOrWhiteSpace(p.IconUrl) });
+                            resultList.Add(new LikeCommentViewModel { CommentId = comment.Id, Subtext = comment.Comment, ParticipantName = comment.participantId == myInfo.participantId ? myInfo.FirstName + " " + myInfo.LastName : p.FirstName + " " + p.LastName, ParticipantImage = comment.participantId == myInfo.participantId ? string.IsNullOrWhiteSpace(myInfo.IconUrl) ? "No_Profile.png" : myInfo.IconUrl : string.IsNullOrWhiteSpace(p.IconUrl) ? "No_Profile.png" : p.IconUrl, Timestamp = GetTimeSinceLastPost(comment.CreatedOn.ToLocalTime()), CreatedOn = comment.CreatedOn, IsMyComment = comment.participantId == myInfo.participantId, firebaseId = comment.FireBaseId, ParticipantInitials = comment.participantId == myInfo.participantId ? GetNameInitials(myInfo.FirstName, myInfo.LastName) : GetNameInitials(p.FirstName, p.LastName), HasNoParticipantImage = comment.participantId == myInfo.participantId ? string.IsNullOrWhiteSpace(myInfo.IconUrl) : string.IsNullOrWhiteSpace(p.IconUrl) });
                         }
                     }
                 }
@@ -351,7 +356,7 @@ namespace RenleDex.Forms.Helpers
 
                     if (comment.CommentType.Equals("Like") && p != null)
                     {
-                        resultList.Add(new LikeCommentViewModel { CommentId = comment.Id, Subtext = GetTitleAndCompany(p), ParticipantId = p.ParticipantId, ParticipantName = comment.participantId == myInfo.participantId ? myInfo.FirstName + " " + myInfo.LastName : p.FirstName + " " + p.LastName, ParticipantImage = comment.participantId == myInfo.participantId ? string.IsNullOrWhiteSpace(myInfo.IconUrl) ? "No_Profile.png" : myInfo.IconUrl : string.IsNullOrWhiteSpace(p.IconUrl) ? "No_Profile.png" : p.IconUrl, Timestamp = GetTimeSinceLastPost(comment.CreatedOn.ToLocalTime()), CreatedOn = comment.CreatedOn, ParticipantInitials = comment.participantId == myInfo.participantId ? myInfo.FirstName.ToUpper().Substring(0, 1) + myInfo.LastName.ToUpper().Substring(0, 1) : p.FirstName.ToUpper().Substring(0, 1) + p.LastName.ToUpper().Substring(0, 1), HasNoParticipantImage = comment.participantId == myInfo.participantId ? string.IsNullOrWhiteSpace(myInfo.IconUrl) : string.IsNullOrWhiteSpace(p.IconUrl) });
+                        resultList.Add(new LikeCommentViewModel { CommentId = comment.Id, Subtext = GetTitleAndCompany(p), ParticipantId = p.ParticipantId, ParticipantName = comment.participantId == myInfo.participantId ? myInfo.FirstName + " " + myInfo.LastName : p.FirstName + " " + p.LastName, ParticipantImage = comment.participantId == myInfo.participantId ? string.IsNullOrWhiteSpace(myInfo.IconUrl) ? "No_Profile.png" : myInfo.IconUrl : string.IsNullOrWhiteSpace(p.IconUrl) ? "No_Profile.png" : p.IconUrl, Timestamp = GetTimeSinceLastPost(comment.CreatedOn.ToLocalTime()), CreatedOn = comment.CreatedOn, ParticipantInitials = comment.participantId == myInfo.participantId ? GetNameInitials(myInfo.FirstName, myInfo.LastName) : GetNameInitials(p.FirstName, p.LastName), HasNoParticipantImage = comment.participantId == myInfo.participantId ? string.IsNullOrWhiteSpace(myInfo.IconUrl) : string.IsNullOrWhiteSpace(p.IconUrl) });
                     }
                 }
             }
