@@ -134,7 +134,7 @@ namespace RenleDex.Forms.Pages
                     {
                         var resp = await DependencyService.Get<IApiClient>().ParticipantSelfCheckIn(DependencyService.Get<IUserSettingsManager>().GetMyAuthToken());
 
-                        if (resp.Success)
+                        if (resp != null && resp.Success)
                         {
                             // save to preference
                             if(Device.RuntimePlatform == "iOS")
