@@ -68,6 +68,7 @@ namespace EventApp.Tests
             using var phone = DeviceProcess.AtEventMenu();
             Assert.Contains("#searchlistview (0 items)", phone.Do("tap searchEditText", "FullTextSearchActivity"));
             Assert.Contains("#searchlistview (1 items)\n    [0] Opening keynote\n", phone.Do("type search_src_text keynote", "FullTextSearchActivity"));
+            Assert.Contains("#searchlistview (1 items)\n    [0] Wi-Fi\n", phone.Do("type search_src_text Wi-Fi", "FullTextSearchActivity"));
         }
     }
 }

@@ -94,6 +94,9 @@ namespace EventApp.Tests
             var pushed = phone.Do("push instanceid=10 instancename=Nordic Tech Summit 2030 message=Doors open at 8:30", "ProgramActivity");
             Assert.Contains("-- notification 10: Nordic Tech Summit 2030 | Doors open at 8:30", pushed);
             phone.Do("notification 10", "BrandActivity");
+            phone.Do("push instanceid=10 instancename=Nordic Tech Summit 2030 message=Visit Fjord Labs itemId=700", "BrandActivity");
+            phone.Do("notification 10", "BrandChoiceActionActivity");
+            phone.Do("back", "BrandActivity");
         }
     }
 }
