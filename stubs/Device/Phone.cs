@@ -520,10 +520,10 @@ namespace Device
                 roots.Add(activity.Window.DecorView);
             }
             var candidates = roots.SelectMany(Visible).ToList();
-            var names = activity is FormsApplicationActivity page && page.CurrentPage != null ? NamesOf(page.CurrentPage) : new Dictionary<Element, string>();
+            var names = activity is FormsApplicationActivity formsActivity && formsActivity.CurrentPage != null ? NamesOf(formsActivity.CurrentPage) : new Dictionary<Element, string>();
             // a view with no id and no text is named by its type and its place among those on the screen: EditText:2
             var typed = target.Split(':');
-            int nth = typed.Length == 2 && int.TryParse(typed[1], out var n2) ? n2 : 1;
+            int nth = typed.Length == 2 && int.TryParse(typed[1], out var place) ? place : 1;
             return candidates.FirstOrDefault(c => c is View v ? DeviceHost.IdName(v.Id) == target : c is Element e && names.TryGetValue(e, out var n) && n == target)
                 ?? candidates.FirstOrDefault(c => string.Equals(TextOf(c), target, StringComparison.OrdinalIgnoreCase))
                 ?? candidates.FirstOrDefault(c => TextOf(c)?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0)

@@ -165,7 +165,7 @@ namespace Android.Widget
         {
         }
 
-        public ArrayAdapter(Context context, int resource, IList<T> objects) : base(context, resource, 0, (System.Collections.IList)objects.ToList())
+        public ArrayAdapter(Context context, int resource, IList<T> objects) : base(context, resource, 0, objects.ToList())
         {
         }
 
@@ -179,7 +179,7 @@ namespace Android.Widget
 
         public void Add(T item) => Add(Java.Lang.Object.FromValue(item));
 
-        public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects) : base(context, resource, textViewResourceId, (System.Collections.IList)objects.ToList())
+        public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects) : base(context, resource, textViewResourceId, objects.ToList())
         {
         }
 
