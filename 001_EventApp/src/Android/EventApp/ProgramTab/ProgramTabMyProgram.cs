@@ -350,7 +350,7 @@ namespace EventApp
 
 
                     var Programitemid = string.Empty;
-                    var ExhibitorId = string.Empty;
+                    var eventId = string.Empty;
                     var ClickStatus = string.Empty;
                     var id = string.Empty;
                     var title = string.Empty;
@@ -369,7 +369,7 @@ namespace EventApp
                     var HideEndTimeDuration = false;
                     id = cnt.ToString();
                     Programitemid = listItems[i].programItemId.ToString();
-                    ExhibitorId = listItems[i].eventId.ToString();
+                    eventId = listItems[i].eventId.ToString();
                     title = listItems[i].Title;
                     desc = listItems[i].Description;
                     time = Android.Text.Format.DateFormat.Is24HourFormat(_context) ? listItems[i].StartDate.ToString("HH:mm") : listItems[i].StartDate.ToString("hh:mm tt") ;
@@ -399,7 +399,7 @@ namespace EventApp
                         Add(sectionItem);
 
 
-                        ProgramItem item = new ProgramItem(ProgramItem.ITEM, id, Programitemid, ExhibitorId, title,
+                        ProgramItem item = new ProgramItem(ProgramItem.ITEM, id, Programitemid, eventId, title,
                                                      desc, time, timestamp, endTime, modified, mainMediaUrl, address, city, latitude, longitude, location, endTimeDuration, ClickStatus, HideEndTimeDuration);
 
                         item.sectionPosition = sectionCount;
@@ -439,7 +439,7 @@ namespace EventApp
                         DateTime d1 = Convert.ToDateTime(listItems[i].StartDate);
                         time = Android.Text.Format.DateFormat.Is24HourFormat(_context) ? d1.ToString("HH:mm") : d1.ToString("hh:mm tt");
                         mainMediaUrl = listItems[i].MainMediaUrl;
-                        ProgramItem item = new ProgramItem(ProgramItem.ITEM, id, Programitemid, ExhibitorId, title,
+                        ProgramItem item = new ProgramItem(ProgramItem.ITEM, id, Programitemid, eventId, title,
                                                     desc, time, timestamp, endTime, modified, mainMediaUrl, address, city, latitude, longitude, location, endTimeDuration, ClickStatus, HideEndTimeDuration);
 
                         item.sectionPosition = sectionCount;
