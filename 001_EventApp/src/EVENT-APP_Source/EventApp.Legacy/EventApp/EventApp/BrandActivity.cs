@@ -187,8 +187,8 @@ namespace EventApp
                     }
 
                     ViewGroup.LayoutParams relativeParams = LytHeader.LayoutParameters;
-                    int height = this.Resources.DisplayMetrics.WidthPixels;
-                    relativeParams.Height = Convert.ToInt32((height * (Utils.BrandScreenImageAspectRatio)));
+                    int screenWidth = this.Resources.DisplayMetrics.WidthPixels;
+                    relativeParams.Height = Convert.ToInt32((screenWidth * (Utils.BrandScreenImageAspectRatio)));
 
                     if (Util.IsTablet(this))
                     {
