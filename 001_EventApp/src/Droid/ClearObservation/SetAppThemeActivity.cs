@@ -374,10 +374,10 @@ namespace EventApp
         {
             if (!string.IsNullOrEmpty(AuthToken) && !string.IsNullOrEmpty(AppId))
             {
-                NetworkInfo mWifi = ((ConnectivityManager)GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
+                NetworkInfo activeNetwork = ((ConnectivityManager)GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
                 FirstAppId = string.Empty;
                 txtFirstAppMsg.Text = this.Resources.GetString(Resource.String.signinMessage);
-                if (mWifi != null && mWifi.IsConnected)
+                if (activeNetwork != null && activeNetwork.IsConnected)
                 {
                     if (Utils.IsLauncherApp())
                     {
@@ -413,9 +413,9 @@ namespace EventApp
             {
                 try
                 {
-                    NetworkInfo mWifi = ((ConnectivityManager)GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
+                    NetworkInfo activeNetwork = ((ConnectivityManager)GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
                     CustomAndHudDialog.Shared.Show(this, this.Resources.GetString(Resource.String.signinMessage));
-                    if (mWifi != null && mWifi.IsConnected)
+                    if (activeNetwork != null && activeNetwork.IsConnected)
                     {
                         if (!string.IsNullOrEmpty(FirstAppId))
                         {
@@ -539,10 +539,10 @@ namespace EventApp
             MyNewPushClient.CheckManifest(this);
 
             int appId = AndroidSecureStorage.GetInstance().GetCurrentAppId().Result;
-            string version = AndroidSecureStorage.GetInstance().GetFCMToken().Result;
+            string fcmToken = AndroidSecureStorage.GetInstance().GetFCMToken().Result;
 
             AuthToken = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken")).Result;
-            APIClient.getInstance().RegisterAndroidFCM(this.AuthToken, version);
+            APIClient.getInstance().RegisterAndroidFCM(this.AuthToken, fcmToken);
             MyNewPushClient.GetRegistrationId(this);
 
         }
