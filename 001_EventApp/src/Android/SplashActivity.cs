@@ -144,10 +144,10 @@ namespace EventApp
                 LauncherPreferences.getInstance().CurrentApp = new RenleDex.LauncherLib.Models.MySubscribedApp(AppId, Name, IconUrl);
                 RunOnUiThread(() =>
                 {
-                    Intent secondSplashActivity = new Intent(this, typeof(AppSplachActivity));
-                    secondSplashActivity.SetFlags(ActivityFlags.ClearTask);
-                    secondSplashActivity.PutExtra("encryptid", EncryptedAppId);
-                    StartActivity(secondSplashActivity);
+                    Intent appSplashIntent = new Intent(this, typeof(AppSplachActivity));
+                    appSplashIntent.SetFlags(ActivityFlags.ClearTask);
+                    appSplashIntent.PutExtra("encryptid", EncryptedAppId);
+                    StartActivity(appSplashIntent);
                     Finish();
 
                 });
@@ -399,8 +399,8 @@ namespace EventApp
                     }
                     else
                     {
-                        Intent secondSplashActivity = new Intent(this, typeof(AppSplachActivity));
-                        secondSplashActivity.SetFlags(ActivityFlags.ClearTask);
+                        Intent appSplashIntent = new Intent(this, typeof(AppSplachActivity));
+                        appSplashIntent.SetFlags(ActivityFlags.ClearTask);
 
 
                         string encryptAppId = RenleDex.LauncherLib.LauncherApp.getInstance().GetActiveAppIdFromDB();
@@ -409,8 +409,8 @@ namespace EventApp
                         int AppId = AndroidSecureStorage.GetInstance().GetCurrentAppId().Result;
 
 
-                        secondSplashActivity.PutExtra("activeAppId", encryptAppId != null ? encryptAppId : Convert.ToString(AppId));
-                        StartActivity(secondSplashActivity);
+                        appSplashIntent.PutExtra("activeAppId", encryptAppId != null ? encryptAppId : Convert.ToString(AppId));
+                        StartActivity(appSplashIntent);
 
                         OverridePendingTransition(Resource.Animation.xamarin_fade_in, Resource.Animation.xamarin_fade_out);
 
