@@ -188,13 +188,13 @@ namespace EventApp
             isSegmentCompleted = await APIClient.getInstance().IsSegmentCompleted(authToken).ConfigureAwait(false);
             Device.BeginInvokeOnMainThread(() =>
             {
-                GDPRAndSegmentApiCallback method = test;
+                GDPRAndSegmentApiCallback method = NoOpCallback;
                 OnGDPRAndSegmentApiCallback(method);
             });
             return;
         }
 
-        private void test()
+        private void NoOpCallback()
         { }
 
         public async void OnGDPRAndSegmentApiCallback(GDPRAndSegmentApiCallback gDPRAndSegmentApiCallback)

@@ -293,13 +293,13 @@ namespace EventApp
             isSegmentCompleted = await APIClient.getInstance().IsSegmentCompleted(authToken).ConfigureAwait(false);
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
-                GDPRAndSegmentApiCallback gDPRAndSegment = new GDPRAndSegmentApiCallback(test);
+                GDPRAndSegmentApiCallback gDPRAndSegment = new GDPRAndSegmentApiCallback(NoOpCallback);
 
                 OnGDPRAndSegmentApiCallback(gDPRAndSegment);
             });
         }
 
-        void test()
+        void NoOpCallback()
         {
 
         }
