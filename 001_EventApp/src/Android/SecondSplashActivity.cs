@@ -188,8 +188,7 @@ namespace EventApp
             isSegmentCompleted = await APIClient.getInstance().IsSegmentCompleted(authToken).ConfigureAwait(false);
             Device.BeginInvokeOnMainThread(() =>
             {
-                GDPRAndSegmentApiCallback method = NoOpCallback;
-                OnGDPRAndSegmentApiCallback(method);
+                OnGDPRAndSegmentApiCallback(NoOpCallback);
             });
             return;
         }

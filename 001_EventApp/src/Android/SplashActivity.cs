@@ -266,10 +266,8 @@ namespace EventApp
         private async void RedirectionMethod()
         {
             
-                string temp = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(AppId, "PolicyId"));
-            int policyId = Convert.ToInt32(temp);
-            string temp1 = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(AppId, "AuthToken"));
-            string AuthToken = temp1;
+            int policyId = Convert.ToInt32(await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(AppId, "PolicyId")));
+            string AuthToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(AppId, "AuthToken"));
             if (policyId > 0)
                 {
                     Task.Run(async () =>
@@ -293,9 +291,7 @@ namespace EventApp
             isSegmentCompleted = await APIClient.getInstance().IsSegmentCompleted(authToken).ConfigureAwait(false);
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
-                GDPRAndSegmentApiCallback gDPRAndSegment = new GDPRAndSegmentApiCallback(NoOpCallback);
-
-                OnGDPRAndSegmentApiCallback(gDPRAndSegment);
+                OnGDPRAndSegmentApiCallback(NoOpCallback);
             });
         }
 
