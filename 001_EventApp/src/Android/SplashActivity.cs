@@ -198,7 +198,7 @@ namespace EventApp
                                 var bundle = new Bundle();
                                 bundle.PutBoolean("_isAccept", true);
                                 bundle.PutInt("_policyId", GettingPolicy.Id);
-                                bundle.PutString("_textConent", System.Convert.ToString(GettingPolicy.PolicyText));
+                                bundle.PutString("_textConent", GettingPolicy.PolicyText);
                                 bundle.PutBoolean("_isFreshInstall", true);
                                 intent.PutExtras(bundle);
                                 StartActivity(intent);
@@ -226,7 +226,7 @@ namespace EventApp
                             var bundle = new Bundle();
                             bundle.PutBoolean("_isAccept", true);
                             bundle.PutInt("_policyId", GettingPolicy.Id);
-                            bundle.PutString("_textConent", System.Convert.ToString(GettingPolicy.PolicyText));
+                            bundle.PutString("_textConent", GettingPolicy.PolicyText);
                             bundle.PutBoolean("_isFreshInstall", true);
                             intent.PutExtras(bundle);
                             StartActivity(intent);
