@@ -121,7 +121,7 @@ namespace EventApp
 
             menuevents = SQLClient.getInstance().GetItemFromMenuEventList(GlobleEventId);
 
-            AddTimeZoneLayout();
+            AddVirtualMeetingLayout();
 
             return view;
         }
@@ -142,14 +142,14 @@ namespace EventApp
             }
         }
 
-        private void AddTimeZoneLayout()
+        private void AddVirtualMeetingLayout()
         {
-            SetTextforTimeZoneLayout();
-            SetTypefaceforTimeZoneLayout();
-            HandleClicksForTimeZoneLayout();
+            SetTextforVirtualMeetingLayout();
+            SetTypefaceforVirtualMeetingLayout();
+            HandleClicksForVirtualMeetingLayout();
         }
 
-        private void HandleClicksForTimeZoneLayout()
+        private void HandleClicksForVirtualMeetingLayout()
         {
             phonetxt.Click += Btn_phonetxt_Click;
             computertxt.Click += Btn_computertxt_Click;
@@ -161,14 +161,14 @@ namespace EventApp
             this.Dialog.Dismiss();
         }
 
-        private void SetTypefaceforTimeZoneLayout()
+        private void SetTypefaceforVirtualMeetingLayout()
         {
             vmclosebtn.SetTypeface(FontFactory.GetFontAwesome(context), Android.Graphics.TypefaceStyle.Normal);
             phonetxt.SetTypeface(FontFactory.GetFontRegular(context), Android.Graphics.TypefaceStyle.Normal);
             computertxt.SetTypeface(FontFactory.GetFontRegular(context), Android.Graphics.TypefaceStyle.Normal);
         }
 
-        private void SetTextforTimeZoneLayout()
+        private void SetTextforVirtualMeetingLayout()
         {
             vmclosebtn.Text = "\uF00D";
 
