@@ -174,18 +174,18 @@ namespace EventApp
             #region Set Padding in Footer For Bottom NavBar
 
             pageLayout = FindViewById<LinearLayout>(Resource.Id.pageLayout);
-            Point tmp = Util.GetNavigationBarSize(Application.Context);
+            Point navBarSize = Util.GetNavigationBarSize(Application.Context);
 
             switch (WindowManager.DefaultDisplay.Rotation)
             {
                 case Android.Views.SurfaceOrientation.Rotation0:
-                    pageLayout.SetPadding(0, 0, 0, tmp.Y);
+                    pageLayout.SetPadding(0, 0, 0, navBarSize.Y);
                     break;
                 case Android.Views.SurfaceOrientation.Rotation90:
-                    pageLayout.SetPadding(0, 0, tmp.X, 0);
+                    pageLayout.SetPadding(0, 0, navBarSize.X, 0);
                     break;
                 case Android.Views.SurfaceOrientation.Rotation270:
-                    pageLayout.SetPadding(0, 0, tmp.X, 0);
+                    pageLayout.SetPadding(0, 0, navBarSize.X, 0);
                     break;
                 default:
                     break;
@@ -378,17 +378,17 @@ namespace EventApp
         {
             base.OnConfigurationChanged(newConfig);
 
-            Point tmp = Util.GetNavigationBarSize(Application.Context);
+            Point navBarSize = Util.GetNavigationBarSize(Application.Context);
             switch (WindowManager.DefaultDisplay.Rotation)
             {
                 case Android.Views.SurfaceOrientation.Rotation0:
-                    pageLayout.SetPadding(0, 0, 0, tmp.Y);
+                    pageLayout.SetPadding(0, 0, 0, navBarSize.Y);
                     break;
                 case Android.Views.SurfaceOrientation.Rotation90:
-                    pageLayout.SetPadding(0, 0, tmp.X, 0);
+                    pageLayout.SetPadding(0, 0, navBarSize.X, 0);
                     break;
                 case Android.Views.SurfaceOrientation.Rotation270:
-                    pageLayout.SetPadding(0, 0, tmp.X, 0);
+                    pageLayout.SetPadding(0, 0, navBarSize.X, 0);
                     break;
                 default:
                     break;
