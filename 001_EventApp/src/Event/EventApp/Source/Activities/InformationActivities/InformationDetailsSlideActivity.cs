@@ -287,8 +287,7 @@ namespace EventApp
                 });
                 alert.SetNegativeButton("No", (s, args) => { });
 
-                var ok = alert.Create();
-                ok.Show();
+                alert.Create().Show();
             }
             #endregion
             ProgramImgTitle.Text = itemDetail[e.Position].ContentType == "ExternalUrl" ? itemDetail[e.Position].Name : Resources.GetString(Resource.String.information);
