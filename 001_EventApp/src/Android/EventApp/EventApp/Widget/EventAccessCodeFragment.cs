@@ -18,17 +18,17 @@ namespace EventApp
         EditText mAccessCode;
         Button mBtnGotIt, mBtnDismiss;
         Action<string> _action;
-        Action<bool> _action1;
+        Action<bool> _dismissAction;
         LinearLayout linearRequireCode;
 
         public EventAccessCodeFragment()
         {
         }
 
-        public EventAccessCodeFragment(Action<string> action, Action<bool> action1, Context ctx)
+        public EventAccessCodeFragment(Action<string> action, Action<bool> dismissAction, Context ctx)
         {
             _action = action;
-            _action1 = action1;
+            _dismissAction = dismissAction;
             _ctx = ctx;
         }
 
@@ -112,7 +112,7 @@ namespace EventApp
         private void MBtnDismiss_Click(object sender, EventArgs e)
         {
             Dialog.Dismiss();
-            _action1?.Invoke(true);
+            _dismissAction?.Invoke(true);
         }
 
         public void OnClick(View v)
@@ -138,7 +138,7 @@ namespace EventApp
         {
             if(AddEventActivity.isAccessCodeOpen)
             {
-                _action1?.Invoke(true);
+                _dismissAction?.Invoke(true);
             }
         }
 
