@@ -380,9 +380,9 @@ namespace EventApp
                         }
 
                         DialogOptionBaseClass item = tableItems[e.Position];
-                        for (int db = 0; db < listItems.Count; db++)
+                        for (int i = 0; i < listItems.Count; i++)
                         {
-                            tableItems[db].Selected = "false";
+                            tableItems[i].Selected = "false";
                         }
 
                         adapter.NotifyDataSetChanged();
