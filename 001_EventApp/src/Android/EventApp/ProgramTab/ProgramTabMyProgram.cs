@@ -85,11 +85,11 @@ namespace EventApp
                 GradientDrawable gradientDrawable = new GradientDrawable();
                 gradientDrawable.SetShape(ShapeType.Oval);
                 gradientDrawable.SetCornerRadius(100f);
-                gradientDrawable.SetColor((int)Color.ParseColor(Utils.topNavBackgroundColor));
+                gradientDrawable.SetColor(Color.ParseColor(Utils.topNavBackgroundColor));
                 gradientDrawable.SetStroke(1, Color.ParseColor(Utils.topNavBackgroundColor));
                 if (!Util.IsColorDark(Color.ParseColor(Utils.topNavBackgroundColor)))
                 {
-                    gradientDrawable.SetColor((int)Color.ParseColor(Utils.topNavForegroundColor));
+                    gradientDrawable.SetColor(Color.ParseColor(Utils.topNavForegroundColor));
                     gradientDrawable.SetStroke(1, Color.ParseColor(Utils.topNavForegroundColor));
                     holder.lblProgramIcon.SetTextColor(Color.ParseColor(Utils.topNavBackgroundColor));
                 }
@@ -257,7 +257,7 @@ namespace EventApp
                         if (isOnline)
                         {
                             StateManager stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_DEVICE_KEY"));
-                            stateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                            stateManager.PostStateEntityToServer(AuthToken, GlobleEventId);
                         }
                     };
                     if (Utils.SelfAddProgram && listItems != null && listItems.Count > 0 && listItems.FirstOrDefault(x => x.programItemId == Convert.ToInt32(item.programItemId)).IsManuallyAdded)
@@ -561,7 +561,7 @@ namespace EventApp
                         #region UserState GET
                         CustomAndHudDialog.Shared.Dismiss();
                         StateManager stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_DEVICE_KEY"));
-                        await stateManager.GetStateEntityFromServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                        await stateManager.GetStateEntityFromServer(AuthToken, GlobleEventId);
 
                         #endregion
                         SetValuesFromDatabase();
