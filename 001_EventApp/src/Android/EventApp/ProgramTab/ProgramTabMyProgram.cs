@@ -565,8 +565,7 @@ namespace EventApp
 
                         #endregion
                         SetValuesFromDatabase();
-                        var myp= (ProgramActivity)_context;
-                        myp.AddReminderToMyProgram();
+                        ((ProgramActivity)_context).AddReminderToMyProgram();
                     }
                     else if (t.Result == "failed" || t.Result == "retry")
                     {
