@@ -111,7 +111,7 @@ namespace EventApp
                     try
                     {
                         string where = string.Empty;
-                        InterestBaseClass ItemIntrest = tableItems[(int)e.Position];
+                        InterestBaseClass ItemIntrest = tableItems[e.Position];
                         if (selectedRows.Exists((x) => x == ItemIntrest.InterestsTitle))
                         {
                             selectedRows.Remove(ItemIntrest.InterestsTitle);
