@@ -324,7 +324,7 @@ namespace EventApp
                             Intent intent = new Intent(Intent.ActionDial);
                             intent.SetData(Android.Net.Uri.Parse("tel:" + Phone));
                             StartActivity(intent);
-                            ((Activity)this.Activity).OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
+                            this.Activity.OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
                         };
 
                         text.Click += delegate
@@ -333,7 +333,7 @@ namespace EventApp
                             Intent intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("sms:" + Phone));
                             intent.PutExtra("sms_body", string.Empty);
                             StartActivity(intent);
-                            ((Activity)this.Activity).OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
+                            this.Activity.OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
                         };
                         Cancel.Click += delegate
                         {
@@ -383,7 +383,7 @@ namespace EventApp
                     intent.PutExtra("textUrl", mUrl);
                     intent.PutExtra("textType", "Site");
                     StartActivity(intent);
-                    ((Activity)this.Activity).OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
+                    this.Activity.OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
 
                 };
                 lblValueFacebook.Click += delegate
@@ -401,7 +401,7 @@ namespace EventApp
                     intent.PutExtra("textUrl", mUrl);
                     intent.PutExtra("textType", "Facebook");
                     StartActivity(intent);
-                    ((Activity)this.Activity).OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
+                    this.Activity.OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
 
                 };
                 lblValueLinkdin.Click += delegate
@@ -421,7 +421,7 @@ namespace EventApp
                     intent.PutExtra("textUrl", mUrl);
                     intent.PutExtra("textType", "Linkdin");
                     StartActivity(intent);
-                    ((Activity)this.Activity).OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
+                    this.Activity.OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
 
                 };
                 lblValueTwitter.Click += delegate
@@ -440,7 +440,7 @@ namespace EventApp
                     intent.PutExtra("textUrl", mUrl);
                     intent.PutExtra("textType", "Twitter");
                     StartActivity(intent);
-                    ((Activity)this.Activity).OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
+                    this.Activity.OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
 
                 };
 
@@ -461,7 +461,7 @@ namespace EventApp
                     intent.PutExtra("textUrl", mUrl);
                     intent.PutExtra("textType", "Instagram");
                     StartActivity(intent);
-                    ((Activity)this.Activity).OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
+                    this.Activity.OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
 
                 };
 
@@ -563,7 +563,7 @@ namespace EventApp
                             {
 
                             }
-                            ((Activity)this.Activity).OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
+                            this.Activity.OverridePendingTransition(Resource.Animation.slide_up_in, Resource.Animation.slide_up_out);
                         });
 
 
@@ -725,7 +725,7 @@ namespace EventApp
                     if ((activeConnection != null) && activeConnection.IsConnected)
                     {
                         System.Threading.Tasks.Task.Run(() => new StateManager(new StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(),
-                            APIClient.UserStateBaseUrl, "YOUR_USER_STATE_KEY")).PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId)));
+                            APIClient.UserStateBaseUrl, "YOUR_USER_STATE_KEY")).PostStateEntityToServer(AuthToken, GlobleEventId));
                     }
                 });
                 alert.SetNegativeButton(Resources.GetString(Resource.String.lblcancel), (sndr, evnt) =>
@@ -761,7 +761,7 @@ namespace EventApp
                 if ((activeConnection != null) && activeConnection.IsConnected)
                 {
                     System.Threading.Tasks.Task.Run(() => new StateManager(new StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(),
-                                    APIClient.UserStateBaseUrl, "YOUR_USER_STATE_KEY")).PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId)));
+                                    APIClient.UserStateBaseUrl, "YOUR_USER_STATE_KEY")).PostStateEntityToServer(AuthToken, GlobleEventId));
                 }
             }
             catch (Exception) { }
