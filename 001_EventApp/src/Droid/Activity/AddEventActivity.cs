@@ -420,7 +420,7 @@ namespace EventApp
                     }
                     else
                     {
-                        Intent intent = new Intent((Activity)this, typeof(EventDetailsActivity));
+                        Intent intent = new Intent(this, typeof(EventDetailsActivity));
                         intent.PutExtra("id", adapter.MatchItems[e.Position].ListId.ToString());
                         StartActivity(intent);
                         OverridePendingTransition(Resource.Animation.right_slide_to_center_without_alpha, Resource.Animation.center_to_left_slide_without_alpha);
@@ -784,22 +784,22 @@ namespace EventApp
                             if (!string.IsNullOrEmpty(Utils.NewAuthToken))
                             {
                                 var AppId = AndroidSecureStorage.GetInstance().GetCurrentAppId().Result;
-                                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(AppId), Constants.Preferences.AuthToken), Utils.NewAuthToken);
+                                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(AppId, Constants.Preferences.AuthToken), Utils.NewAuthToken);
                                 if (Utils.IsLauncherApp())
                                 {
                                     LauncherApp.getInstance().UpdateMyAppAuthTokenInDB(Convert.ToString(AppId), Utils.NewAuthToken);
                                 }
-                                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(AppId), Constants.Preferences.GlobalEventId), NewInstanceId.ToString());
-                                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(AppId), Constants.Preferences.GlobalEventCode), string.Empty);
+                                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(AppId, Constants.Preferences.GlobalEventId), NewInstanceId.ToString());
+                                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(AppId, Constants.Preferences.GlobalEventCode), string.Empty);
                                 DateTimeFormatInfo formatter = new CultureInfo("en-US").DateTimeFormat;
-                                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(AppId), Constants.Preferences.LastRefreshMenuTime), DateTime.Now.ToString("f", formatter));
+                                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(AppId, Constants.Preferences.LastRefreshMenuTime), DateTime.Now.ToString("f", formatter));
                                 
                                 try
                                 {
                                     APIClient.getInstance().GetCheckInStatus(Utils.NewAuthToken).ContinueWith((t1) =>
                                     {
                                         var CheckingStatus = t1.Result;
-                                        AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(AppId), Constants.Preferences.CheckInStatus), CheckingStatus.ToString());
+                                        AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(AppId, Constants.Preferences.CheckInStatus), CheckingStatus.ToString());
                                     });
                                 }
                                 catch (Exception e)
@@ -1123,13 +1123,13 @@ namespace EventApp
             if (!string.IsNullOrEmpty(Utils.NewAuthToken))
             {
                 var AppId = AndroidSecureStorage.GetInstance().GetCurrentAppId().Result;
-                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(AppId), Constants.Preferences.AuthToken), Utils.NewAuthToken);
+                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(AppId, Constants.Preferences.AuthToken), Utils.NewAuthToken);
                 if (Utils.IsLauncherApp())
                 {
                     LauncherApp.getInstance().UpdateMyAppAuthTokenInDB(Convert.ToString(AppId), Utils.NewAuthToken);
                 }
-                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(AppId), Constants.Preferences.GlobalEventId), NewInstanceId.ToString());
-                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(AppId), Constants.Preferences.GlobalEventCode), eventCode);
+                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(AppId, Constants.Preferences.GlobalEventId), NewInstanceId.ToString());
+                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(AppId, Constants.Preferences.GlobalEventCode), eventCode);
                 DateTimeFormatInfo formatter = new CultureInfo("en-US").DateTimeFormat;
                 AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), Constants.Preferences.LastRefreshMenuTime), DateTime.Now.ToString("f", formatter));
 
