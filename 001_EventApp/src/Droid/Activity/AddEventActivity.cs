@@ -798,8 +798,7 @@ namespace EventApp
                                 {
                                     APIClient.getInstance().GetCheckInStatus(Utils.NewAuthToken).ContinueWith((t1) =>
                                     {
-                                        var CheckingStatus = t1.Result;
-                                        AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(AppId, Constants.Preferences.CheckInStatus), CheckingStatus.ToString());
+                                        AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(AppId, Constants.Preferences.CheckInStatus), t1.Result.ToString());
                                     });
                                 }
                                 catch (Exception e)
@@ -1137,8 +1136,7 @@ namespace EventApp
                 {
                     APIClient.getInstance().GetCheckInStatus(Utils.NewAuthToken).ContinueWith((t1) =>
                     {
-                        var CheckingStatus = t1.Result;
-                        AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), Constants.Preferences.CheckInStatus), CheckingStatus.ToString());
+                        AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), Constants.Preferences.CheckInStatus), t1.Result.ToString());
                     });
                 }
                 catch (Exception e)
@@ -1166,12 +1164,11 @@ namespace EventApp
 
         private void AddEventActivity_AccessCodeValue(string obj)
         {
-            string eCode = obj;
             if (obj != null && !string.IsNullOrEmpty(obj))
             {
                 CustomAndHudDialog.Shared.Show(this, Resources.GetString(Resource.String.lbl_Please_Wait), -1, MaskType.Black, null, null, true, null, null, null);
                 txtJoinEventMsg.Visibility = ViewStates.Visible;
-                GetEventByEventCodeAndLogin(eCode, Utils.eventId);
+                GetEventByEventCodeAndLogin(obj, Utils.eventId);
                 AccessCodeValue -= AddEventActivity_AccessCodeValue;
             }
         }
