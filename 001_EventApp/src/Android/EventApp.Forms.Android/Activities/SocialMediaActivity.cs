@@ -176,7 +176,7 @@ namespace EventApp
                 if ((activeConnection != null) && activeConnection.IsConnected)
                 {
                     Task.Run(async () => {
-                        await APIClient.getInstance().GetNewsFeed(AuthToken, Convert.ToInt32(GlobleEventId)).ContinueWith(t =>
+                        await APIClient.getInstance().GetNewsFeed(AuthToken, GlobleEventId).ContinueWith(t =>
                         {
                             RunOnUiThread(() =>
                             {
@@ -232,7 +232,7 @@ namespace EventApp
         }
         public void SetValuesFromDatabase()
         {
-            NewsFeeds = SQLClient.getInstance().GetNewFeeds(Convert.ToInt32(GlobleEventId));
+            NewsFeeds = SQLClient.getInstance().GetNewFeeds(GlobleEventId);
             #region For tableItems S
             tableItems.Clear();
             for (int i = 0; i < NewsFeeds.Count; ++i)
@@ -259,7 +259,7 @@ namespace EventApp
         {
             try
             {
-                NewsFeeds = SQLClient.getInstance().GetNewFeeds(Convert.ToInt32(GlobleEventId));
+                NewsFeeds = SQLClient.getInstance().GetNewFeeds(GlobleEventId);
 
                 if (state == 1)
                 {
