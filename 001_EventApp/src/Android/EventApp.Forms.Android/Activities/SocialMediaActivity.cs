@@ -58,8 +58,7 @@ namespace EventApp
                 var EventId = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventId"));
                 this.GlobleEventId = Convert.ToInt32(EventId);
 
-                System.Globalization.DateTimeFormatInfo df = new System.Globalization.CultureInfo("en-US").DateTimeFormat;
-                fmt = df;
+                fmt = new System.Globalization.CultureInfo("en-US").DateTimeFormat;
                 #region Find Control S
                 txtSliderIcon = FindViewById<TextView>(Resource.Id.txtSliderIcon);
                 txtHeading = FindViewById<TextView>(Resource.Id.txtHeading);
