@@ -466,7 +466,7 @@ namespace EventApp
                                APIClient.UserStateBaseUrl,
                                "YOUR_STATE_API_KEY"));
 
-                           await stateManager.GetStateEntityFromServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                           await stateManager.GetStateEntityFromServer(AuthToken, GlobleEventId);
                        }
                    });
                 }
@@ -731,7 +731,7 @@ namespace EventApp
 
             adDialog.SetButton(this.Resources.GetString(Resource.String.OK), (s, args) =>
             {
-                (this as Activity).RunOnUiThread(() =>
+                RunOnUiThread(() =>
                 {
                     adDialog.Hide();
                     adDialog.Cancel();
