@@ -808,7 +808,7 @@ namespace EventApp
                                             }
                                         }
                                         IUserStateManagement userStateManagement = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_SUBSCRIPTION_KEY"));
-                                        userStateManagement.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                                        userStateManagement.PostStateEntityToServer(AuthToken, GlobleEventId);
                                     }
                                     else if (resp == null || resp.ErrorOccured == true)
                                     {
