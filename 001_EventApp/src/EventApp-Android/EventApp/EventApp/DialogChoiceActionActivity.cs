@@ -98,8 +98,7 @@ namespace EventApp
             // Create your application here
             Util.StatusBarColor(this);
 
-            int appId = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
-            AppId = appId;
+            AppId = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
 
             try
             {
