@@ -335,7 +335,7 @@ namespace EventApp.Core.HelperClasses.UserStateAPI
                             if (programItem != null)
                             {
                                 programItem.MyProgram = 1;
-                                SQLClient.getInstance().IsMyProgram(programItem.Id, 1, Convert.ToInt32(programItem.eventId));
+                                SQLClient.getInstance().IsMyProgram(programItem.Id, 1, programItem.eventId);
                             }
                         }
                     }
