@@ -14,7 +14,7 @@ namespace EventApp.Core.HelperClasses.UserStateAPI
         {
             var userStateStore = await SQLClient.getInstance().getUserStateStore(eventId);
 
-            var userState = new EventUserStateActivityExtension
+            return new EventUserStateActivityExtension
             {
                 Id = userStateStore != null && !string.IsNullOrWhiteSpace(userStateStore.StateGuid) ? userStateStore.StateGuid : string.Empty,
                 MyPrograms = await GetMyProgramsFromStorage(eventId),
@@ -25,8 +25,6 @@ namespace EventApp.Core.HelperClasses.UserStateAPI
                 FavouriteParticipants = await GetMyFavouriteParticipantFromStorage(eventId),
                 ParticipantNotes = await GetParticipantNotesFromStorage(eventId)
             };
-
-            return userState;
         }
 
         private static async Task<List<MyProgram>> GetMyProgramsFromStorage(int eventId)
