@@ -41,9 +41,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             var content = new StringContent("auth=" + authToken);
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
             var response = await (await client.PostAsync(_baseUrl + "/Messaging/GetUserToken", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
-            FirebaseTokenResponseModel jsonObject = JsonConvert.DeserializeObject<FirebaseTokenResponseModel>(response);
-
-            return jsonObject;
+            return JsonConvert.DeserializeObject<FirebaseTokenResponseModel>(response);
         }
 
         public async Task<BaseResponseModel> PostChatMessage(string authToken, ChatMessageDTO chatMessageDTO)
@@ -55,12 +53,11 @@ namespace EventApp.Core.HelperClasses.APICalls
             var response = await (await client.PostAsync(clientUrl, content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             JObject jsonObject = JObject.Parse(response);
 
-            BaseResponseModel ret = new BaseResponseModel()
+            return new BaseResponseModel()
             {
                 Success = (jsonObject["Success"] != null) ? (bool)jsonObject["Success"] : false,
                 ErrorMessage = (jsonObject["Reason"] != null) ? jsonObject["Reason"].ToString() : null
             };
-            return ret;
         }
 
         public async Task<BaseResponseModel> BlockParticipant(string authToken, int participantId)
@@ -71,11 +68,10 @@ namespace EventApp.Core.HelperClasses.APICalls
             var response = await (await client.PostAsync(_baseUrl + "/Messaging/BlockParticipant", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             JObject jsonObject = JObject.Parse(response);
 
-            BaseResponseModel ret = new BaseResponseModel()
+            return new BaseResponseModel()
             {
                 Success = (jsonObject["Success"] != null) ? (bool)jsonObject["Success"] : false
             };
-            return ret;
         }
 
         public async Task<BaseResponseModel> UnblockParticipant(string authToken, int participantId)
@@ -86,11 +82,10 @@ namespace EventApp.Core.HelperClasses.APICalls
             var response = await (await client.PostAsync(_baseUrl + "/Messaging/UnblockParticipant", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             JObject jsonObject = JObject.Parse(response);
 
-            BaseResponseModel ret = new BaseResponseModel()
+            return new BaseResponseModel()
             {
                 Success = (jsonObject["Success"] != null) ? (bool)jsonObject["Success"] : false
             };
-            return ret;
         }
 
         public async Task<ChatBlockedParticipantsResponse> ListBlockedParticipants(string authToken, int participantId)
@@ -99,9 +94,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             var content = new StringContent("auth=" + authToken);
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
             var response = await (await client.PostAsync(_baseUrl + "/Messaging/ListBlockedParticipants", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
-            var jsonObject = JsonConvert.DeserializeObject<ChatBlockedParticipantsResponse>(response);
-
-            return jsonObject;
+            return JsonConvert.DeserializeObject<ChatBlockedParticipantsResponse>(response);
         }
     }
 }
