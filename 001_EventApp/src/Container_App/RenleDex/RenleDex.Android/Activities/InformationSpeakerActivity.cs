@@ -173,8 +173,7 @@ namespace EventApp
                     intent.PutExtra("InfoTitle", textitem.InformationTitle);
                     intent.PutExtra("ActivityType", "FolderNormal");
 
-                    int id = textitem.Id;
-                    AnalyticsClient.Instance.TrackInfoView(id, AuthToken);
+                    AnalyticsClient.Instance.TrackInfoView(textitem.Id, AuthToken);
                     StartActivity(intent);
                 }
                 OverridePendingTransition(Resource.Animation.anim_scale_up, Resource.Animation.anim_scale_down);
