@@ -83,8 +83,7 @@ namespace EventApp
         public override Java.Lang.ICharSequence GetPageTitleFormatted(int position)
         {
 
-            Java.Lang.String s = new Java.Lang.String(itemDetail[position]);
-            return s;
+            return new Java.Lang.String(itemDetail[position]);
         }
 
 
