@@ -431,7 +431,7 @@ namespace EventApp
                                         CurrentPolicy policy = null;
                                         if (Utils.IsLauncherApp())
                                         {
-                                            policy = APIClient.getInstance().GetCurrentPolicy(Convert.ToInt32(LauncherPreferences.getInstance().GetCurrentAppId().ToString())).Result;
+                                            policy = APIClient.getInstance().GetCurrentPolicy(LauncherPreferences.getInstance().GetCurrentAppId()).Result;
 
                                         }
                                         else {
