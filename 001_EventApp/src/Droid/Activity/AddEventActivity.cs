@@ -304,11 +304,11 @@ namespace EventApp
                 var gd = new GradientDrawable();
                 gd.SetShape(ShapeType.Rectangle);
                 gd.SetCornerRadius(15);
-                gd.SetColor((int)Color.ParseColor(Utils.topNavBackgroundColor));
+                gd.SetColor(Color.ParseColor(Utils.topNavBackgroundColor));
                 gd.SetStroke(1, Color.ParseColor(Utils.topNavBackgroundColor));
                 if (!Util.IsColorDark(Color.ParseColor(Utils.topNavBackgroundColor)))
                 {
-                    gd.SetColor((int)Color.ParseColor(Utils.topNavForegroundColor));
+                    gd.SetColor(Color.ParseColor(Utils.topNavForegroundColor));
                     gd.SetStroke(1, Color.ParseColor(Utils.topNavForegroundColor));
                     BtnContinue.SetTextColor(Color.ParseColor(Utils.topNavBackgroundColor));
                     txtArrow.SetTextColor(Color.ParseColor(Utils.topNavBackgroundColor));
