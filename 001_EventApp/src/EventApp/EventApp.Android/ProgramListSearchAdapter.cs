@@ -409,11 +409,11 @@ namespace EventApp
                     {
                         var sectionDatePrev = listItems[i - 1].StartDate.ToString("dd MMM");
 
-                        var yesterday = DateTime.Now.ToString("dd MMM");
+                        var today = DateTime.Now.ToString("dd MMM");
 
                         if (sectionDate != sectionDatePrev)
                         {
-                            if (sectionDate == yesterday)
+                            if (sectionDate == today)
                             {
                                 //This is to get the positon of ToDays Date as an index value for my Programs on load
                                 Utils.MyprogramPos = position;
