@@ -189,11 +189,11 @@ namespace EventApp
 
                     _pendingItems = matchList.ToArray();
 
-                    var towns = new Java.Lang.Object[matchList.Count];
+                    var firstNames = new Java.Lang.Object[matchList.Count];
                     for (int i = 0; i < matchList.Count; i++)
-                        towns[i] = new Java.Lang.String(matchList[i].FirstName);
+                        firstNames[i] = new Java.Lang.String(matchList[i].FirstName);
 
-                    returnObj.Values = towns;
+                    returnObj.Values = firstNames;
                     returnObj.Count = matchList.Count;
                 }
                 else
@@ -242,11 +242,11 @@ namespace EventApp
 
                     _pendingItems = matchList.ToArray();
 
-                    var towns = new Java.Lang.Object[matchList.Count];
+                    var firstNames = new Java.Lang.Object[matchList.Count];
                     for (int i = 0; i < matchList.Count; i++)
-                        towns[i] = new Java.Lang.String(matchList[i].FirstName);
+                        firstNames[i] = new Java.Lang.String(matchList[i].FirstName);
 
-                    returnObj.Values = towns;
+                    returnObj.Values = firstNames;
                     returnObj.Count = matchList.Count;
                 }
                 else
