@@ -351,9 +351,9 @@ namespace EventApp
         {
             try
             {
-                Dialogue nextDlgObj = SurveyUtility.GetPreviousIdentityDIalog(listItems.IndentityId);
+                Dialogue previousDlgObj = SurveyUtility.GetPreviousIdentityDIalog(listItems.IndentityId);
                 DialogueFactory mFact = new DialogueFactory(this);
-                Intent mIntent = mFact.GetDialogActivityIntent(nextDlgObj.NotificationType, nextDlgObj.NotificationId.ToString());
+                Intent mIntent = mFact.GetDialogActivityIntent(previousDlgObj.NotificationType, previousDlgObj.NotificationId.ToString());
                 StartActivity(mIntent);
                 OverridePendingTransition(Resource.Animation.animation_leave, Resource.Animation.animation_leave_prev);
                 Finish();
