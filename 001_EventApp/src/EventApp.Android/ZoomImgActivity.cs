@@ -51,7 +51,7 @@ namespace EventApp
                             img.VerticalScrollBarEnabled = true;
                             img.HorizontalScrollBarEnabled = true;
                             SetContentView(img);
-                            GetDrawable(ImageUrl);
+                            ReadImageSize(ImageUrl);
                             if (ImgWidth > ImgHeight)
                             {
                                 RequestedOrientation = ScreenOrientation.Landscape;

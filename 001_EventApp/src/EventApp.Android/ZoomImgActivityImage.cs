@@ -8,7 +8,7 @@ namespace EventApp
     public partial class ZoomImgActivity
     {
         // Reads the size of the picture (kept in the cache) to turn the screen to the picture's orientation.
-        private void GetDrawable(string url)
+        private void ReadImageSize(string url)
         {
             try
             {
