@@ -331,11 +331,11 @@ namespace EventApp
             string allresp = "", myresp = "";
             try
             {
-                var NotificationId = BrandlistItems.brandId;
+                var brandId = BrandlistItems.brandId;
                 var isMultipleResponse = BrandlistItems.EnableToSelectMultipleOptions;
                 if (!string.IsNullOrEmpty(txtAnswer.Text) || !string.IsNullOrWhiteSpace(txtAnswer.Text))
                 {
-                    SQLClient.getInstance().IsTextAnswerBrand(NotificationId, txtAnswer.Text);
+                    SQLClient.getInstance().IsTextAnswerBrand(brandId, txtAnswer.Text);
                 }
                 //When both Enable To Select Multiple Options and Show results in app is ON.
                 if (isMultipleResponse && BrandlistItems.EnableResultToShowInApp)
@@ -343,7 +343,7 @@ namespace EventApp
                     Task.Run(async () =>
                     {
 
-                        await APIClient.getInstance().BrandViewResponses(AuthToken, NotificationId, "").ContinueWith((t1) =>
+                        await APIClient.getInstance().BrandViewResponses(AuthToken, brandId, "").ContinueWith((t1) =>
                         {
                             RunOnUiThread(() =>
                             {
@@ -359,7 +359,7 @@ namespace EventApp
                                 }
                             });
                         });
-                        await APIClient.getInstance().ViewBrandsMyResponses(AuthToken, NotificationId, "").ContinueWith((t1) =>
+                        await APIClient.getInstance().ViewBrandsMyResponses(AuthToken, brandId, "").ContinueWith((t1) =>
                         {
                             RunOnUiThread(() =>
                             {
@@ -404,7 +404,7 @@ namespace EventApp
                 {
                     Task.Run(async () =>
                     {
-                        await APIClient.getInstance().ViewBrandsMyResponses(AuthToken, NotificationId, "").ContinueWith((t1) =>
+                        await APIClient.getInstance().ViewBrandsMyResponses(AuthToken, brandId, "").ContinueWith((t1) =>
                         {
                             RunOnUiThread(() =>
                             {
@@ -440,7 +440,7 @@ namespace EventApp
                 {
                     Task.Run(async () =>
                     {
-                        await APIClient.getInstance().BrandViewResponses(AuthToken, NotificationId, Resources.GetString(Resource.String.brand_all_responses_type)).ContinueWith((t1) =>
+                        await APIClient.getInstance().BrandViewResponses(AuthToken, brandId, Resources.GetString(Resource.String.brand_all_responses_type)).ContinueWith((t1) =>
                         {
                             RunOnUiThread(() =>
                             {
@@ -475,7 +475,7 @@ namespace EventApp
                 {
                     Task.Run(async () =>
                     {
-                        await APIClient.getInstance().ViewBrandsMyResponses(AuthToken, NotificationId, Resources.GetString(Resource.String.brand_my_responses_type)).ContinueWith((t1) =>
+                        await APIClient.getInstance().ViewBrandsMyResponses(AuthToken, brandId, Resources.GetString(Resource.String.brand_my_responses_type)).ContinueWith((t1) =>
                         {
                             RunOnUiThread(() =>
                             {
