@@ -537,10 +537,10 @@ namespace EventApp.HelperClasses
                     string AuthToken = await AndroidSecureStorage.GetInstance()
                                                     .GetString(AndroidSecureStorage.
                                                     GetFormattedAppString(AppId, StaticVariables.AuthToken));
-                    List<Utility> dialogList = SQLClient.getInstance().GetUtility(eventId);
-                    if (dialogList.Count > 0)
+                    List<Utility> utilities = SQLClient.getInstance().GetUtility(eventId);
+                    if (utilities.Count > 0)
                     {
-                        SqlLastTime = Convert.ToDateTime(dialogList[0].NotificationDatetime);
+                        SqlLastTime = Convert.ToDateTime(utilities[0].NotificationDatetime);
                     }
 
                     Console.Error.WriteLine($"DateTime.Now : " + DateTime.Now.ToUniversalTime());
@@ -1888,10 +1888,10 @@ namespace EventApp.HelperClasses
                                     DateTime CheckCustomCategoryDatetime;
 
                                     int GlobleEventId = Convert.ToInt32(EventId);
-                                    List<Utility> appList = SQLClient.getInstance().GetUtility(GlobleEventId);
-                                    if (appList.Count > 0)
+                                    List<Utility> utilities = SQLClient.getInstance().GetUtility(GlobleEventId);
+                                    if (utilities.Count > 0)
                                     {
-                                        CheckCustomCategoryDatetime = Convert.ToDateTime(appList[0].customCategoryDatetime);
+                                        CheckCustomCategoryDatetime = Convert.ToDateTime(utilities[0].customCategoryDatetime);
                                     }
                                     else
                                     {
