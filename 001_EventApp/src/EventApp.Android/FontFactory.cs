@@ -4,59 +4,59 @@ namespace EventApp
 {
     public static class FontFactory
     {
-        private static Typeface t1, t2, t3, t4, t5, t6, t7, t8;
+        private static Typeface fontMedium, fontBold, fontRegular, fontLight, fontAwesome, fontAwesomeFive;
 
         public static Typeface GetFontMedium(Context c)
         {
-            if (t1 == null)
+            if (fontMedium == null)
             {
-                t1 = Typeface.CreateFromAsset(c.Assets, "OpenSans-Medium.ttf");
+                fontMedium = Typeface.CreateFromAsset(c.Assets, "OpenSans-Medium.ttf");
             }
-            return t1;
+            return fontMedium;
         }
 
         public static Typeface GetFontBold(Context c)
         {
-            if (t3 == null)
+            if (fontBold == null)
             {
-                t3 = Typeface.CreateFromAsset(c.Assets, "OpenSans-Bold.ttf");
+                fontBold = Typeface.CreateFromAsset(c.Assets, "OpenSans-Bold.ttf");
             }
-            return t3;
+            return fontBold;
         }
 
         public static Typeface GetFontRegular(Context c)
         {
-            if (t4 == null)
+            if (fontRegular == null)
             {
-                t4 = Typeface.CreateFromAsset(c.Assets, "OpenSans-Regular.ttf");
+                fontRegular = Typeface.CreateFromAsset(c.Assets, "OpenSans-Regular.ttf");
             }
-            return t4;
+            return fontRegular;
         }
 
         public static Typeface GetFontLight(Context c)
         {
-            if (t5 == null)
+            if (fontLight == null)
             {
-                t5 = Typeface.CreateFromAsset(c.Assets, "OpenSans-Light.ttf");
+                fontLight = Typeface.CreateFromAsset(c.Assets, "OpenSans-Light.ttf");
             }
-            return t5;
+            return fontLight;
         }
 
         public static Typeface GetFontAwesome(Context c)
         {
-            if (t7 == null)
+            if (fontAwesome == null)
             {
-                t7 = Typeface.CreateFromAsset(c.Assets, "FontAwesome.otf");
+                fontAwesome = Typeface.CreateFromAsset(c.Assets, "FontAwesome.otf");
             }
-            return t7;
+            return fontAwesome;
         }
         public static Typeface GetFontAwesomeFive(Context c)
         {
-            if (t8 == null)
+            if (fontAwesomeFive == null)
             {
-                t8 = Typeface.CreateFromAsset(c.Assets, "FontAwesome5.otf");
+                fontAwesomeFive = Typeface.CreateFromAsset(c.Assets, "FontAwesome5.otf");
             }
-            return t8;
+            return fontAwesomeFive;
         }
     }
 }
