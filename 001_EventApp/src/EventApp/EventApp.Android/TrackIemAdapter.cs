@@ -226,14 +226,14 @@ namespace EventApp
 					{
 						holder.ClickStatus.Tag = 1;
 
-						SQLClient.getInstance().IsMyProgram(Convert.ToInt32(item.programItemId), 1, Convert.ToInt32(item.eventId));
+						SQLClient.getInstance().IsMyProgram(item.programItemId, 1, item.eventId);
 						holder.txtFavIcon.SetTextColor(Util.GetColorEx(context, Resource.Color.lightGreen));
 
             myProgramItemList = SQLClient.getInstance().GetMyProgramList(GlobleEventId);
             RemindersHelperClass.AddReminder(context,
                 myProgramItemList.FindIndex(x => x.programItemId == item.programItemId),
 
-                myProgramItemList.FirstOrDefault(x => x.programItemId == Convert.ToInt32(item.programItemId)).StartDate,
+                myProgramItemList.FirstOrDefault(x => x.programItemId == item.programItemId).StartDate,
                             item.Title, item.programItemId, "MyProgramReminder");
             item.myProgramStatus = 1;
 
@@ -243,7 +243,7 @@ namespace EventApp
 					{
 						holder.ClickStatus.Tag = 0;
 
-						SQLClient.getInstance().IsMyProgram(Convert.ToInt32(item.programItemId), 0, Convert.ToInt32(item.eventId));
+						SQLClient.getInstance().IsMyProgram(item.programItemId, 0, item.eventId);
             holder.txtFavIcon.SetTextColor(Util.GetColorEx(context, Resource.Color.offWhite));
 
             RemindersHelperClass.CancelReminder(context, item.programItemId);
@@ -263,7 +263,7 @@ namespace EventApp
             var userState = new StateManager(new StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(),
              APIClient.UserStateBaseUrl, "YOUR_USER_STATE_KEY"));
 
-            var MyProgramStatus = userState.PostStateEntityToServer(AuthToken,Convert.ToInt32( GlobleEventId));
+            var MyProgramStatus = userState.PostStateEntityToServer(AuthToken, GlobleEventId);
 
           }
         };
@@ -279,8 +279,8 @@ namespace EventApp
         }
 
 
-        System.DateTime startDate = System.Convert.ToDateTime(item.StartDate);
-        System.DateTime endDate = System.Convert.ToDateTime(item.EndDate);
+        System.DateTime startDate = item.StartDate;
+        System.DateTime endDate = item.EndDate;
 
         string strDisplayTime = ProgramDurationHelper.DurationHelper(startDate, endDate);
 
