@@ -243,7 +243,7 @@ namespace EventApp
                                 new StateManager(new StateManagerParams(new UserStateLocalDB(),
                                 APIClient.UserStateBaseUrl,
                                 "YOUR_STATE_APP_ID"));
-                                userState.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                                userState.PostStateEntityToServer(AuthToken, GlobleEventId);
                             }
                         };
 
@@ -328,7 +328,7 @@ namespace EventApp
                         listItems[i].EndDate = TimeZoneHelper.GetLocalDateTime(listItems[i].EndDate, menuEventItem.TimeZoneIanaName);
                     }
 
-                    var date = Convert.ToDateTime(listItems[i].StartDate);
+                    var date = listItems[i].StartDate;
 
                     var sectionDate = date.ToString("dd MMM");
 
@@ -434,9 +434,8 @@ namespace EventApp
                         }
 
                         Title = listItems[i].Title;
-                        dt = Convert.ToDateTime(listItems[i].StartDate);
-                        string time12 = DateFormat.Is24HourFormat(_context) ? dt.ToString("HH:mm") : dt.ToString("hh:mm tt");
-                        Time = time12;
+                        dt = listItems[i].StartDate;
+                        Time = DateFormat.Is24HourFormat(_context) ? dt.ToString("HH:mm") : dt.ToString("hh:mm tt");
                         Thumbnail = listItems[i].MainMediaUrl;
 
                         //Creates new custom class and it contains all the attributes of the row
