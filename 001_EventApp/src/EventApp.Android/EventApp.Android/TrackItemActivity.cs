@@ -149,7 +149,7 @@ namespace EventApp
         string dateString = "ddd dd MMM";
         if (listItems.Count > 0)
         {
-          lblDate.Text = Convert.ToDateTime(listItems[0].StartDate).ToString(dateString);
+          lblDate.Text = listItems[0].StartDate.ToString(dateString);
           TrackListItems.Clear();
           var itemIdCounter = 1;
           for (int i = 0; i < listItems.Count; i++)
