@@ -192,7 +192,7 @@ namespace EventApp
 				var utilities = SQLClient.getInstance().GetUtility(GlobleEventId);
 				if (utilities.Count > 0)
 				{
-					SqlLastTime = Convert.ToDateTime(utilities[0].NotificationDatetime);
+					SqlLastTime = utilities[0].NotificationDatetime;
 				}
 				Console.Error.WriteLine("DateTime.Now : " + DateTime.Now.ToUniversalTime().ToString());
 				Console.Error.WriteLine("SqlLastTime : " + SqlLastTime.ToString());
@@ -309,7 +309,7 @@ namespace EventApp
 									if (t2.Result == "success")
 									{
 										IUserStateManagement stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_API_KEY"));
-										await stateManager.GetStateEntityFromServer(AuthToken, Convert.ToInt32(GlobleEventId));
+										await stateManager.GetStateEntityFromServer(AuthToken, GlobleEventId);
 										SetValuesFromDatabase();
 										refreshInProgress = false;
 										CustomAndHudDialog.Shared.Dismiss(null);
