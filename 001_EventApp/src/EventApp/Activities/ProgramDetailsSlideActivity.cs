@@ -58,8 +58,7 @@ namespace EventApp
 
             try
             {
-                int tempAppId = HelperClasses.AndroidSecureStorage.GetInstance().GetCurrentAppId().Result;
-                AppId = Convert.ToInt32(tempAppId);
+                AppId = HelperClasses.AndroidSecureStorage.GetInstance().GetCurrentAppId().Result;
                 privateEventCode = HelperClasses.AndroidSecureStorage.GetInstance().GetString(HelperClasses.AndroidSecureStorage.GetFormattedAppString(AppId, "GlobalEventCode")).Result;
                 AuthToken = HelperClasses.AndroidSecureStorage.GetInstance().GetString(HelperClasses.AndroidSecureStorage.GetFormattedAppString(AppId, "AuthToken")).Result;
 
@@ -157,12 +156,12 @@ namespace EventApp
                 txt_program_addcalendaricon.Click += delegate
                 {
 
-                    var ProgramList = SQLClient.getInstance().GetProgramList(Convert.ToInt32(GlobleEventId)).Where(x => x.Track == "").ToList();
+                    var ProgramList = SQLClient.getInstance().GetProgramList(GlobleEventId).Where(x => x.Track == "").ToList();
 
                     if (ActivityType == "ProgramTrack")
                     {
                         DateTime startDate = Convert.ToDateTime(StartDate).Date;
-                        ProgramList = SQLClient.getInstance().GetProgramList(Convert.ToInt32(GlobleEventId)).Where(x => x.Track == Title).Where(x => x.StartDate.Date == startDate).ToList();
+                        ProgramList = SQLClient.getInstance().GetProgramList(GlobleEventId).Where(x => x.Track == Title).Where(x => x.StartDate.Date == startDate).ToList();
 
                     }
                     ProgramListItem = SQLClient.getInstance().GetItemFromProgramList(ProgramList[_viewPager.CurrentItem].programItemId);
@@ -352,7 +351,7 @@ namespace EventApp
                     HelperClasses.SettingHelper.GotoSetting(this, Resources.GetString(Resource.String.Camera_permission_message1));
                 }
             }
-            else if (requestCode == MEETING_REQUEST && grantResults.Length > 0 && (Permission)grantResults[0] == Permission.Granted)
+            else if (requestCode == MEETING_REQUEST && grantResults.Length > 0 && grantResults[0] == Permission.Granted)
             {
 
                 HelperClasses.AddtoCalendar.AddEventoCalendar(this, ProgramListItem);
