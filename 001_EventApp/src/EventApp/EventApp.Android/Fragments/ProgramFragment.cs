@@ -228,7 +228,7 @@ namespace EventApp
                         if (activeConnection != null && activeConnection.IsConnected)
                         {
                             new UserStateManagement.Standard.Helpers.StateManager(new UserStateManagement.Standard.Model.StateManagerParams(
-                                new EventApp.Core.HelperClasses.UserStateAPI.UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_API_KEY")).PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                                new EventApp.Core.HelperClasses.UserStateAPI.UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_API_KEY")).PostStateEntityToServer(AuthToken, GlobleEventId);
                         }
 
                     };
