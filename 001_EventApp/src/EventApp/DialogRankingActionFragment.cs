@@ -394,8 +394,7 @@ namespace EventApp
 				{
 					return;
 				}
-				var Inflater = LayoutInflater;
-				codeView = Inflater.Inflate(Resource.Layout.CodeLayout, null, false);
+				codeView = LayoutInflater.Inflate(Resource.Layout.CodeLayout, null, false);
 				var Code_SendBtn = (Button)codeView.FindViewById(Resource.Id.Code_SendBtn);
 				mEdtCode = (EditText)codeView.FindViewById(Resource.Id.Edt_EnterCode);
 				var Code_TopNavBg = (RelativeLayout)codeView.FindViewById(Resource.Id.rel_topnav_dialogdetails);
@@ -472,9 +471,9 @@ namespace EventApp
 			{
 				Task.Run(async () =>
 				{
-					await APIClient.getInstance().ViewResponses(AuthToken, NotificationId, "").ContinueWith((Action<Task<string>>)(t1 =>
+					await APIClient.getInstance().ViewResponses(AuthToken, NotificationId, "").ContinueWith(t1 =>
 					{
-						ctx.RunOnUiThread((Action)(() =>
+						ctx.RunOnUiThread(() =>
 						{
 							if (string.IsNullOrEmpty(t1.Result))
 							{
@@ -492,9 +491,9 @@ namespace EventApp
 								StartActivity(intent);
 								ctx.OverridePendingTransition(Resource.Animation.enter, Resource.Animation.exit);
 							}
-						}));
+						});
 						return;
-					}));
+					});
 					return;
 				});
 			}
@@ -523,9 +522,9 @@ namespace EventApp
 				}
 				Task.Run(async () =>
 				{
-					await APIClient.getInstance().PostRankingDialougeFeedback(AuthToken, rankingDialougeResponses, NotificationId).ContinueWith((Action<Task<string>>)(t1 =>
+					await APIClient.getInstance().PostRankingDialougeFeedback(AuthToken, rankingDialougeResponses, NotificationId).ContinueWith(t1 =>
 					{
-						ctx.RunOnUiThread((Action)(() =>
+						ctx.RunOnUiThread(() =>
 						{
 							if (t1.Result == "success")
 							{
@@ -571,7 +570,7 @@ namespace EventApp
 								}
 
 								IUserStateManagement stateManager = new StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_USER_STATE_API_KEY"));
-								stateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
+								stateManager.PostStateEntityToServer(AuthToken, GlobleEventId);
 
 								DialogHelper.ShowSuccessMsg(ctx, Resources.GetString(Resource.String.ThankYou), Resources.GetString(Resource.String.SuccessMessage), new Action<bool>(HandleClicked));
 							}
@@ -587,9 +586,9 @@ namespace EventApp
 								DialogHelper.ShowSuccessMsg(ctx, Resources.GetString(Resource.String.ThankYou), Resources.GetString(Resource.String.Server_not_responded), new Action<bool>(HandleClicked));
 
 							}
-						}));
+						});
 						return;
-					}));
+					});
 					return;
 				});
 			}
@@ -675,7 +674,7 @@ namespace EventApp
 									}
 
 									IUserStateManagement stateManager = new StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new Core.HelperClasses.UserStateAPI.UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_USER_STATE_API_KEY"));
-									stateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
+									stateManager.PostStateEntityToServer(AuthToken, GlobleEventId);
 								}
 								else if (response != null || response.ErrorOccured)
 								{
