@@ -540,7 +540,7 @@ namespace EventApp.HelperClasses
                     List<Utility> utilities = SQLClient.getInstance().GetUtility(eventId);
                     if (utilities.Count > 0)
                     {
-                        SqlLastTime = Convert.ToDateTime(utilities[0].NotificationDatetime);
+                        SqlLastTime = utilities[0].NotificationDatetime;
                     }
 
                     Console.Error.WriteLine($"DateTime.Now : " + DateTime.Now.ToUniversalTime());
@@ -584,7 +584,7 @@ namespace EventApp.HelperClasses
                 if ((CurrentTime - LastRefreshMenuTime).TotalMinutes > Utils.menuRefreshTime)
                 {                   
                     //check for internet connectivity
-                    NetworkInfo networkInfo = ((ConnectivityManager)((Context)_activity)
+                    NetworkInfo networkInfo = ((ConnectivityManager)_activity
                                                 .GetSystemService(Context.ConnectivityService))
                                                 .ActiveNetworkInfo;
                     if (networkInfo != null && networkInfo.IsConnected)
@@ -697,9 +697,8 @@ namespace EventApp.HelperClasses
                                     {
                                         if (CurrentInstance.Result == "removed")
                                         {
-                                            string EventId1 = Convert.ToString(GlobleEventId);
                                             AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.
-                                                GetFormattedEventString(AppId, EventId1, StaticVariables.MyProgramReminders), 0.ToString());
+                                                GetFormattedEventString(AppId, Convert.ToString(GlobleEventId), StaticVariables.MyProgramReminders), 0.ToString());
                                             DialogHelper.ShowSuccessMsg(_activity, _activity.Resources
                                             .GetString(Resource.String.app_shared_continue_text),
                                                                         _activity.Resources.GetString
@@ -1130,7 +1129,7 @@ namespace EventApp.HelperClasses
                                 {
                                     try
                                     {
-                                        NetworkInfo networkInfo = ((ConnectivityManager)((Context)_activity)
+                                        NetworkInfo networkInfo = ((ConnectivityManager)_activity
                                                                    .GetSystemService(Context.ConnectivityService))
                                                                    .ActiveNetworkInfo;
                                         if (networkInfo != null && networkInfo.IsConnected)
@@ -1363,7 +1362,7 @@ namespace EventApp.HelperClasses
                 };
                 relativeVideoLayout.Click += async (sender, e) =>
                 {
-                    NetworkInfo networkInfo = ((ConnectivityManager)((Context)_activity).GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
+                    NetworkInfo networkInfo = ((ConnectivityManager)_activity.GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
                     if (networkInfo != null && networkInfo.IsConnected)
                     {
                         if (listItems.LiveStreamingDto != null && listItems.LiveStreamingDto.EnableLiveStreaming
@@ -1891,7 +1890,7 @@ namespace EventApp.HelperClasses
                                     List<Utility> utilities = SQLClient.getInstance().GetUtility(GlobleEventId);
                                     if (utilities.Count > 0)
                                     {
-                                        CheckCustomCategoryDatetime = Convert.ToDateTime(utilities[0].customCategoryDatetime);
+                                        CheckCustomCategoryDatetime = utilities[0].customCategoryDatetime;
                                     }
                                     else
                                     {
@@ -1900,7 +1899,7 @@ namespace EventApp.HelperClasses
                                     if ((DateTime.Now.ToUniversalTime() - CheckCustomCategoryDatetime).TotalMinutes > Utils.refreshTime)
                                     {
                                         //check for internet connectivity
-                                        NetworkInfo networkInfo = ((ConnectivityManager)((Context)_activity)
+                                        NetworkInfo networkInfo = ((ConnectivityManager)_activity
                                                                     .GetSystemService(Context.ConnectivityService))
                                                                     .ActiveNetworkInfo;
                                         if (networkInfo != null && networkInfo.IsConnected)
