@@ -289,7 +289,7 @@ namespace EventApp
                 {
                     string Content = BrandlistItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
                     Content = Content.Replace("<br><br><br><br>", "<br><br>");
-                    var display = ((Activity)this).WindowManager.DefaultDisplay; // deprecated
+                    var display = WindowManager.DefaultDisplay; // deprecated
                     new FlowTextHelper(this).tryFlowTextWithoutImage(Content,  null, txtDescription,display, 20);
 
                     //To open HyperLink/WebLink to open in a new page.
@@ -573,8 +573,7 @@ namespace EventApp
         /*readmore and less*/
         public void OnExpandStateChanged(TextView mTxtDec, bool isExpanded)
         {
-            Boolean isTextExpanded = isExpanded;
-            if (!isTextExpanded)
+            if (!isExpanded)
             {
                 mImgExpColp.ContentDescription = this.Resources.GetString(Resource.String.expand_collapse_accessibility_ReadMore);
 
