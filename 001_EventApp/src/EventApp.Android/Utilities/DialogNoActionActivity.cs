@@ -291,8 +291,7 @@ namespace EventApp
 
 						CustomAndHudDialog.Shared.Show(this,Resources.GetString(Resource.String.SAVING_RESULTS),-1,CustomAndHudDialog.MaskType.Black  );
 						System.Threading.Tasks.Task.Run(async () => {
-							DialogueResponse otd = await APIClient.getInstance().PostSurveyResponse(AuthToken, DialogActivity.surveyResponseList);
-							DialogueResponse resp = otd;
+							DialogueResponse resp = await APIClient.getInstance().PostSurveyResponse(AuthToken, DialogActivity.surveyResponseList);
 							RunOnUiThread(() =>
 							{
 								if (!resp.ErrorOccured)
