@@ -30,8 +30,7 @@ namespace EventApp
             InputMethodManager mgr = (InputMethodManager)GetSystemService(InputMethodService);
             mgr.HideSoftInputFromWindow(this.Window.DecorView.RootView.WindowToken, 0);
             CustomAndHudDialog.Shared.Show(this, Resources.GetString(Resource.String.loading_hud_msg), -1, CustomAndHudDialog.MaskType.Black, null, null, true, null, null, null);
-            var appInfo = mLaunchAppInfo;
-            LauncherPreferences.getInstance().CurrentApp = new RenleDex.LauncherLib.Models.MySubscribedApp(appInfo.AppId.ToString(), Name, IconUrl);
+            LauncherPreferences.getInstance().CurrentApp = new RenleDex.LauncherLib.Models.MySubscribedApp(mLaunchAppInfo.AppId.ToString(), Name, IconUrl);
             var activityAppSplach = new Intent(this, typeof(AppSplachActivity));
             activityAppSplach.SetFlags(ActivityFlags.ClearTask);
             activityAppSplach.PutExtra("encryptid", EncryptedAppId);

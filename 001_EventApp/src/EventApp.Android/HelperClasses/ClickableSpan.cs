@@ -42,8 +42,7 @@ namespace EventApp.HelperClasses
 		{
 			base.UpdateDrawState(ds);
 
-			var txtColor = _textColor;
-			ds.Color = txtColor;
+			ds.Color = _textColor;
 		}
 	}
 }

@@ -123,8 +123,7 @@ namespace EventApp
                     txtIcon.ContentDescription = BrandlistItems.Title;
                     txtDescription.Text = BrandlistItems.Description;
                     EnableClientShowResults = BrandlistItems.EnableResultToShowInApp;
-                    string text = BrandlistItems.Description?.Replace("\r\n", "<br>");
-                    txtDescription.Text = text;
+                    txtDescription.Text = BrandlistItems.Description?.Replace("\r\n", "<br>");
                 }
                 txtDescription.Visibility = (String.IsNullOrEmpty(BrandlistItems?.Description) ? ViewStates.Gone : ViewStates.Visible);
                 mTxtAnonymous.Visibility = (BrandlistItems?.EnableResponseAnonymously == true ? ViewStates.Visible : ViewStates.Gone);

@@ -10,8 +10,7 @@ namespace EventApp.HelperClasses
         {
             var resourceFileName = $"{Application.Context.PackageName}:string/{key}";
             var resourceId = Application.Context.Resources.GetIdentifier(resourceFileName, null, null);
-            var result = Application.Context.Resources.GetString(resourceId);
-            return result;
+            return Application.Context.Resources.GetString(resourceId);
         }
     }
 }
