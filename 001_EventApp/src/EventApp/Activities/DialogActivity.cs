@@ -84,7 +84,7 @@ namespace EventApp
 				}
 			}
 			base.OnCreate(savedInstanceState);
-			SetContentView(2131492936);
+			SetContentView(Resource.Layout.ActivityDialog);
 			SlidingMenu.Mode = MenuMode.Left;
 			SlidingMenu.TouchModeAbove = TouchMode.Fullscreen;
 			try
@@ -110,17 +110,17 @@ namespace EventApp
 				fmt = new CultureInfo("en-US").DateTimeFormat;
 				DateTime now = DateTime.Now;
 				CurrentTime = Convert.ToDateTime(now.ToString("f", fmt), fmt);
-				txtSliderIcon = FindViewById<TextView>(2131297315);
-				txtHeading = FindViewById<TextView>(2131297256);
-				txtDialogueCount = FindViewById<TextView>(2131297233);
-				emptyList = FindViewById<TextView>(2131296558);
+				txtSliderIcon = FindViewById<TextView>(Resource.Id.txtSliderIcon);
+				txtHeading = FindViewById<TextView>(Resource.Id.txtHeading);
+				txtDialogueCount = FindViewById<TextView>(Resource.Id.txtDialogueCount);
+				emptyList = FindViewById<TextView>(Resource.Id.emptyList);
 				emptyList.SetTypeface(FontFactory.GetFontMedium(this), TypefaceStyle.Normal);
-				pollsListview = FindViewById<ListView>(2131296951);
-				RelativeTopNav = FindViewById<RelativeLayout>(2131296336);
-				imgAdvertise = FindViewById<ImageView>(2131296625);
-				linearLayoutbottom = FindViewById<LinearLayout>(2131296754);
-				mTxtRefreshIcon = FindViewById<TextView>(2131297306);
-				ImageView navigationBarSpacer = FindViewById<ImageView>(2131297193);
+				pollsListview = FindViewById<ListView>(Resource.Id.pollsListview);
+				RelativeTopNav = FindViewById<RelativeLayout>(Resource.Id.RelativeTopNav);
+				imgAdvertise = FindViewById<ImageView>(Resource.Id.imgAdvertise);
+				linearLayoutbottom = FindViewById<LinearLayout>(Resource.Id.linearLayoutbottom);
+				mTxtRefreshIcon = FindViewById<TextView>(Resource.Id.txtRefreshIcon);
+				ImageView navigationBarSpacer = FindViewById<ImageView>(Resource.Id.navigationBarSpacer);
 				Point navigationBarSize = Util.GetNavigationBarSize(Application.Context);
 				navigationBarSpacer.LayoutParameters.Height = navigationBarSize.Y;
 				txtSliderIcon.Text = "\uF0C9";
@@ -151,8 +151,8 @@ namespace EventApp
 						Utils.DialogueComeBackPosition = args.FirstVisibleItem;
 					}
 				};
-				refresher = FindViewById<SwipeRefreshLayout>(2131297002);
-				refresher.SetColorSchemeResources(2131099907, 2131099911, 2131099908, 2131099909);
+				refresher = FindViewById<SwipeRefreshLayout>(Resource.Id.refresher);
+				refresher.SetColorSchemeResources(Resource.Color.button1color, Resource.Color.button2color, Resource.Color.button3color, Resource.Color.button4color);
 				refresher.Refresh += HandleRefresh;
 				await Task.Run(async () =>
 				{
@@ -289,7 +289,7 @@ namespace EventApp
 		{
 			if (!refreshInProgress)
 			{
-				CustomAndHudDialog.Shared.Show(this, Resources.GetString(2131558577), -1, CustomAndHudDialog.MaskType.Black, null, null, true, null, null, null);
+				CustomAndHudDialog.Shared.Show(this, Resources.GetString(Resource.String.loader), -1, CustomAndHudDialog.MaskType.Black, null, null, true, null, null, null);
 				refreshInProgress = true;
 			}
 			try
@@ -338,7 +338,7 @@ namespace EventApp
 					});
 					return;
 				}
-				Toast.MakeText(this, Resources.GetString(2131558560), ToastLength.Short).Show();
+				Toast.MakeText(this, Resources.GetString(Resource.String.EventAppNoInternetConnection), ToastLength.Short).Show();
 				refreshInProgress = false;
 				SetValuesFromDatabase();
 				CustomAndHudDialog.Shared.Dismiss(null);
@@ -433,7 +433,7 @@ namespace EventApp
 					detailIntent.PutExtra("DialogTextIcon", "\uF086");
 					StartActivity(detailIntent);
 				}
-				OverridePendingTransition(2130772009, 2130772010);
+				OverridePendingTransition(Resource.Animation.slide_in_right, Resource.Animation.slide_out_left);
 			}
 			catch (Exception ex)
 			{
@@ -469,16 +469,16 @@ namespace EventApp
 								detailIntent.PutExtra("NotificationId", NotificationId.ToString());
 								StartActivity(detailIntent);
 							}
-							OverridePendingTransition(2130772009, 2130772010);
+							OverridePendingTransition(Resource.Animation.slide_in_right, Resource.Animation.slide_out_left);
 						}
 						else
 						{
-							Toast.MakeText(this, Resources.GetString(2131558809), ToastLength.Short).Show();
+							Toast.MakeText(this, Resources.GetString(Resource.String.EventAppInvalidCode), ToastLength.Short).Show();
 						}
 					}
 					else
 					{
-						Toast.MakeText(this, Resources.GetString(2131558809), ToastLength.Short).Show();
+						Toast.MakeText(this, Resources.GetString(Resource.String.EventAppInvalidCode), ToastLength.Short).Show();
 					}
 				}
 			}
