@@ -561,7 +561,7 @@ namespace EventApp
 
 								if (Core.Gamification.GamificationClass.Instance.GetIfGamificationEnabled(GlobleEventId))
 								{
-									Core.Gamification.GamificationClass.Instance.SavePointsToDB(4, GlobleEventId, Convert.ToString(NotificationId), true, 1);
+									Core.Gamification.GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerDialogue, GlobleEventId, Convert.ToString(NotificationId), true, 1);
 
 									if (Core.Gamification.GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
 									{
@@ -664,8 +664,8 @@ namespace EventApp
 									SQLClient.getInstance().IsTextAnswerNotification(DialoguelistItems.ParentQuestionnaireId, "Answered");
 									if (Core.Gamification.GamificationClass.Instance.GetIfGamificationEnabled(GlobleEventId))
 									{
-										Core.Gamification.GamificationClass.Instance.SavePointsToDB(5, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, 1);
-										Core.Gamification.GamificationClass.Instance.SavePointsToDB(12, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, response.CorrectQuestionCount);
+										Core.Gamification.GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerSurvey, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, 1);
+										Core.Gamification.GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.QuizCompetition, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, response.CorrectQuestionCount);
 
 										if (Core.Gamification.GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
 										{
