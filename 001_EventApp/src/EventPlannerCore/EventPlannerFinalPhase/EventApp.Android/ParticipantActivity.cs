@@ -113,8 +113,8 @@ namespace EventApp
                 AppId = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
                 AuthToken = await AndroidSecureStorage.GetInstance().GetString(
                    AndroidSecureStorage.GetFormattedAppString(AppId, "AuthToken"));
-                var str2 = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(AppId, "GlobalEventId"));
-                GlobleEventId = Convert.ToInt32(str2);
+                var eventIdText = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(AppId, "GlobalEventId"));
+                GlobleEventId = Convert.ToInt32(eventIdText);
                 RltTabMenu = FindViewById<LinearLayout>(Resource.Id.RltTabMenu);
                 txtSliderIcon = FindViewById<TextView>(Resource.Id.txtSliderIcon);
                 txtFilterIcon = FindViewById<TextView>(Resource.Id.txtFilterIcon);
@@ -915,19 +915,19 @@ namespace EventApp
         {
             try
             {
-                List<Utility> chchk = SQLClient.getInstance().GetUtility(GlobleEventId);
-                DateTime SankheKhwalat;
-                if (chchk.Count > 0)
+                List<Utility> utilityItems = SQLClient.getInstance().GetUtility(GlobleEventId);
+                DateTime lastRefreshTime;
+                if (utilityItems.Count > 0)
                 {
-                    SankheKhwalat = Convert.ToDateTime(chchk[0].ParticipantDatetime);
+                    lastRefreshTime = Convert.ToDateTime(utilityItems[0].ParticipantDatetime);
                 }
                 else
                 {
-                    SankheKhwalat = DateTime.Now.AddYears(-5);
+                    lastRefreshTime = DateTime.Now.AddYears(-5);
                 }
 
                 Console.Error.WriteLine("DateTime.Now : " + DateTime.Now.ToUniversalTime().ToString());
-                Console.Error.WriteLine("SqlLastTime : " + SankheKhwalat.ToString());
+                Console.Error.WriteLine("SqlLastTime : " + lastRefreshTime.ToString());
                 await setValues(2);
             }
             catch (Exception)
@@ -1151,11 +1151,11 @@ namespace EventApp
                 var value = (Java.Lang.Object)MainListadapter.GetItem(e.Position);
                 Type type = value.GetType();
                 var propInfo = type.GetProperty("Instance");
-                var id = propInfo == null ? null : propInfo.GetValue(value, null) as Participants;
+                var participant = propInfo == null ? null : propInfo.GetValue(value, null) as Participants;
 
                 Intent intent = new Intent(this, typeof(ParticipantDetailsSlideActivity));
                 intent.PutExtra("IndexId", e.Position.ToString());
-                intent.PutExtra("ParticipantId", id.ParticipantId.ToString());
+                intent.PutExtra("ParticipantId", participant.ParticipantId.ToString());
                 intent.PutExtra("SlideType", "WithOutSearch");
                 StartActivity(intent);
                 this.OverridePendingTransition(Resource.Animation.push_left_in, Resource.Animation.push_left_out);
