@@ -40,7 +40,7 @@ namespace EventApp
         double Long;
         GoogleMap _map;
         MapFragment _mapFragment;
-        LatLng Passchendaele, VimyRidge;
+        LatLng eventLocation;
         string Address = string.Empty;
         FrameLayout map;
         string Title_ = string.Empty;
@@ -326,8 +326,7 @@ namespace EventApp
                     lblLocation.Visibility = ViewStates.Gone;
                 }
 
-                Passchendaele = new LatLng(Convert.ToDouble(Lat), Convert.ToDouble(Long));
-                VimyRidge = new LatLng(Convert.ToDouble(Lat), Convert.ToDouble(Long));
+                eventLocation = new LatLng(Lat, Long);
 
 
                 InitMapFragment();
@@ -408,10 +407,10 @@ namespace EventApp
                 {
 
                     var markerOptions = new MarkerOptions();
-                    markerOptions.SetPosition(VimyRidge);
+                    markerOptions.SetPosition(eventLocation);
                     markerOptions.SetTitle(Address);
                     _map.AddMarker(markerOptions);
-                    CameraUpdate cameraUpdate = CameraUpdateFactory.NewLatLngZoom(VimyRidge, 17);
+                    CameraUpdate cameraUpdate = CameraUpdateFactory.NewLatLngZoom(eventLocation, 17);
                     _map.MoveCamera(cameraUpdate);
                 }
             }
