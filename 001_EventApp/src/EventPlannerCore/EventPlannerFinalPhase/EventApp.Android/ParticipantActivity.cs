@@ -919,7 +919,7 @@ namespace EventApp
                 DateTime lastRefreshTime;
                 if (utilityItems.Count > 0)
                 {
-                    lastRefreshTime = Convert.ToDateTime(utilityItems[0].ParticipantDatetime);
+                    lastRefreshTime = utilityItems[0].ParticipantDatetime;
                 }
                 else
                 {
@@ -1026,7 +1026,7 @@ namespace EventApp
                                 if (t2.Result == "success")
                                 {
                                     CustomAndHudDialog.Shared.Dismiss(null);
-                                    await UserStateManager.GetInstance().GetStateEntityFromServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                                    await UserStateManager.GetInstance().GetStateEntityFromServer(AuthToken, GlobleEventId);
 
                                     SetValuesFromDatabase(AuthToken, GlobleEventId);
 
@@ -1148,7 +1148,7 @@ namespace EventApp
             try
             {
 
-                var value = (Java.Lang.Object)MainListadapter.GetItem(e.Position);
+                var value = MainListadapter.GetItem(e.Position);
                 Type type = value.GetType();
                 var propInfo = type.GetProperty("Instance");
                 var participant = propInfo == null ? null : propInfo.GetValue(value, null) as Participants;
