@@ -1601,7 +1601,7 @@ namespace EventApp
         {
             try
             {
-                if (requestCode == PROFILE_UPDATE_REQUESTCODE && (int)resultCode == -1)
+                if (requestCode == PROFILE_UPDATE_REQUESTCODE && resultCode == Result.Ok)
                 {
                     mFrameMain.RemoveView(LeaderBoardView);
                     isLeaderBoardShown = false;
