@@ -698,16 +698,16 @@ namespace EventApp
                     ProgramButtonFormat(5, "MyProgram");
 
                     int mProgramItemId = Convert.ToInt32(Intent.GetStringExtra("ProgramId"));
-                    List<Programs> MyProgram = SQLClient.getInstance().GetMyProgramList(GlobleEventId);
+                    List<Programs> myPrograms = SQLClient.getInstance().GetMyProgramList(GlobleEventId);
 
-                    MyProgram = MyProgram.OrderBy(x => x.dateTime).ThenBy(x => x.Title).ToList();
+                    myPrograms = myPrograms.OrderBy(x => x.dateTime).ThenBy(x => x.Title).ToList();
 
                     Intent intent = new Intent(this, typeof(ProgramDetailsSlideActivity));
-                    intent.PutExtra("IndexId", (MyProgram.FindIndex(x => x.programItemId == mProgramItemId) + 1).ToString());
+                    intent.PutExtra("IndexId", (myPrograms.FindIndex(x => x.programItemId == mProgramItemId) + 1).ToString());
                     intent.PutExtra("ProgramId", mProgramItemId.ToString());
                     intent.PutExtra("ActivityType", "MyProgram");
-                    intent.PutExtra("Title", MyProgram.FirstOrDefault(x => x.programItemId == mProgramItemId).Title);
-                    intent.PutExtra("StartDate", MyProgram.FirstOrDefault(x => x.programItemId == mProgramItemId).StartDate.ToString());
+                    intent.PutExtra("Title", myPrograms.FirstOrDefault(x => x.programItemId == mProgramItemId).Title);
+                    intent.PutExtra("StartDate", myPrograms.FirstOrDefault(x => x.programItemId == mProgramItemId).StartDate.ToString());
                     intent.PutExtra("CameFromReminder", "true");
                     StartActivity(intent);
 
@@ -897,9 +897,9 @@ namespace EventApp
                     if (filterOrAll == "F")
                     {
                         rltFilterView.Visibility = ViewStates.Visible;
-                        var filterTags = await GetInstance().GetString(GetFormattedAppString(appId, "SelectedTags"));
+                        var findTags = await GetInstance().GetString(GetFormattedAppString(appId, "SelectedTags"));
 
-                        programListSearchAdapter = new ProgramListSearchAdapter(this, 0, filterTags);
+                        programListSearchAdapter = new ProgramListSearchAdapter(this, 0, findTags);
                         AllProgram.Adapter = programListSearchAdapter;
                     }
                     else
@@ -1269,11 +1269,11 @@ namespace EventApp
                 else
                     txtFilterIcon.Visibility = ViewStates.Visible;
 
-                string aPPCurrentEventid = GetInstance().GetString(GetFormattedAppString(appId, "SelectedTags")).Result;
+                string selectedTags = GetInstance().GetString(GetFormattedAppString(appId, "SelectedTags")).Result;
 
-                if (!string.IsNullOrEmpty(aPPCurrentEventid))
+                if (!string.IsNullOrEmpty(selectedTags))
                 {
-                    string[] participantTagsArr1 = aPPCurrentEventid.Split(',');
+                    string[] participantTagsArr1 = selectedTags.Split(',');
                     for (int i = 0; i < participantTagsArr1.Length; i++)
                     {
                         participantTagsArr1[i] = participantTagsArr1[i].Replace("'", "");
@@ -1290,7 +1290,7 @@ namespace EventApp
 
                     string[] spliting = newAssignTagId.ToArray();
                     filterTags.Clear();
-                    aPPCurrentEventid = string.Empty;
+                    selectedTags = string.Empty;
                     for (int i = 0; i < listTags.Count; i++)
                     {
                         string v = "0";
@@ -1301,7 +1301,7 @@ namespace EventApp
                             {
                                 v = "1";
                                 count++;
-                                aPPCurrentEventid = aPPCurrentEventid + "'" + aString + "',";
+                                selectedTags = selectedTags + "'" + aString + "',";
                             }
                         }
                         filterTags.Add(v);
@@ -1309,13 +1309,13 @@ namespace EventApp
 
                     txtFilterCount.Text = count.ToString();
 
-                    if (aPPCurrentEventid.EndsWith(","))
+                    if (selectedTags.EndsWith(","))
                     {
-                        aPPCurrentEventid = aPPCurrentEventid.Remove(aPPCurrentEventid.Length - 1);
+                        selectedTags = selectedTags.Remove(selectedTags.Length - 1);
                     }
-                    if (!string.IsNullOrWhiteSpace(aPPCurrentEventid))
+                    if (!string.IsNullOrWhiteSpace(selectedTags))
                     {
-                        programListSearchAdapter = new ProgramListSearchAdapter(this, 0, aPPCurrentEventid);
+                        programListSearchAdapter = new ProgramListSearchAdapter(this, 0, selectedTags);
                         AllProgram.Adapter = programListSearchAdapter;
                         AllProgram.Visibility = ViewStates.Visible;
                         MyProgram.Visibility = ViewStates.Gone;
@@ -1323,7 +1323,7 @@ namespace EventApp
 
 
                     StringBuilder filteredTagsName = new StringBuilder("");
-                    var tagsnamechk = aPPCurrentEventid.Replace("'", "");
+                    var tagsnamechk = selectedTags.Replace("'", "");
                     string[] tagIds1 = tagsnamechk.Split(',');
                     for (int i = 0; i < tagIds1.Length; i++)
                     {
@@ -1342,7 +1342,7 @@ namespace EventApp
                     clearAllFilterText.SetMaxLines(2);
                     int currentAppId = GetInstance().GetCurrentAppId().Result;
 
-                    GetInstance().SetString(GetFormattedAppString(currentAppId, "SelectedTags"), aPPCurrentEventid);
+                    GetInstance().SetString(GetFormattedAppString(currentAppId, "SelectedTags"), selectedTags);
 
                     if (count == 0)
                     {
