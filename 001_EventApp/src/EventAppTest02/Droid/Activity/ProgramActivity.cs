@@ -210,11 +210,10 @@ namespace EventApp
                 txtSliderIcon.SetTextColor(Color.ParseColor(Utils.topNavForegroundColor));
                 txtHeading.SetTextColor(Color.ParseColor(Utils.topNavForegroundColor));
 
-                ImageView bm = (ImageView)FindViewById<ImageView>(Resource.Id.left_drawer_button);
+                ImageView bm = FindViewById<ImageView>(Resource.Id.left_drawer_button);
                 Point size = Util.GetNavigationBarSize(Android.App.Application.Context);
-                int calValue = size.Y;
 
-                bm.LayoutParameters.Height = calValue;
+                bm.LayoutParameters.Height = size.Y;
 
                 Util.GenerateAdvertisement(this, null, GlobleEventId, imgAdvertise, linearLayoutbottom, AuthToken);
 
@@ -1038,7 +1037,7 @@ namespace EventApp
                 var findSqlLastTime = SQLClient.getInstance().GetUtility(GlobleEventId);
                 if (findSqlLastTime.Count > 0)
                 {
-                    SqlLastTime = Convert.ToDateTime(findSqlLastTime[0].ProgramDatetime);
+                    SqlLastTime = findSqlLastTime[0].ProgramDatetime;
                 }
 
                 System.Console.Error.WriteLine("DateTime.Now : " + DateTime.Now.ToUniversalTime().ToString());
@@ -1140,8 +1139,7 @@ namespace EventApp
                 }
                 else
                 {
-                    int myProgramPos = Utils.MyprogramPos;
-                    MyProgram.SetSelection(myProgramPos);
+                    MyProgram.SetSelection(Utils.MyprogramPos);
                 }
             }
             catch (Exception)
