@@ -79,9 +79,9 @@ namespace EventApp
                 AppId =  await HelperClasses.AndroidSecureStorage.GetInstance().GetCurrentAppId();
 
                 AuthToken = await HelperClasses.AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(AppId, "AuthToken"));
-                var corsesp = await HelperClasses.AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(AppId, "GlobalEventId"));
+                var eventIdText = await HelperClasses.AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(AppId, "GlobalEventId"));
 
-                GlobleEventId = Convert.ToInt32(corsesp);
+                GlobleEventId = Convert.ToInt32(eventIdText);
                 NotificationId = Convert.ToInt32(Intent.GetStringExtra("NotificationId"));
                 DialogTextIcon = Intent.GetStringExtra("DialogTextIcon");
 
@@ -405,9 +405,9 @@ namespace EventApp
                 {
                     if (((EllipsizeTextView)txtDescription.GetChildAt(0)).LineCount > 6)
                     {
-                        var abc = (EllipsizeTextView)txtDescription.GetChildAt(0);
-                        abc.SetMaxLines(6);
-                        abc.Ellipsize = Android.Text.TextUtils.TruncateAt.End;
+                        var descriptionView = (EllipsizeTextView)txtDescription.GetChildAt(0);
+                        descriptionView.SetMaxLines(6);
+                        descriptionView.Ellipsize = Android.Text.TextUtils.TruncateAt.End;
                     }
                 });
 
