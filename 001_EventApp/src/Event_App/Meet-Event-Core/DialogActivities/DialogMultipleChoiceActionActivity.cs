@@ -826,7 +826,7 @@ namespace EventApp
                                         "YOUR_USER_STATE_CLIENT_ID");
 
                                     UserStateManagement.Standard.Interfaces.IUserStateManagement stateManager = new StateManager(stateManagerParams);
-                                    stateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                                    stateManager.PostStateEntityToServer(AuthToken, GlobleEventId);
                                     #endregion
 
                                 }
