@@ -521,7 +521,7 @@ namespace EventApp
         {
             var currentConfiguration = Resources.Configuration;
             var fontScale = Resources.Configuration.FontScale;
-            if ((int)Android.OS.Build.VERSION.SdkInt < 24)
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.N)
             {
                 if (Util.IsTablet(this) && fontScale > 1.5f)
                 {
@@ -810,9 +810,9 @@ namespace EventApp
                                     //Gamification
                                     if (EventApp.Core.Gamification.GamificationClass.Instance.GetIfGamificationEnabled(GlobleEventId))
                                     {
-                                        EventApp.Core.Gamification.GamificationClass.Instance.SavePointsToDB(5, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, 1);
+                                        EventApp.Core.Gamification.GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerSurvey, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, 1);
 
-                                        EventApp.Core.Gamification.GamificationClass.Instance.SavePointsToDB(12, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, resp.CorrectQuestionCount);
+                                        EventApp.Core.Gamification.GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.QuizCompetition, GlobleEventId, Convert.ToString(DialoguelistItems.ParentQuestionnaireId), true, resp.CorrectQuestionCount);
 
                                         if (EventApp.Core.Gamification.GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
                                         {
