@@ -293,7 +293,6 @@ namespace EventApp
                         isEnableClickReply = true;
                     }
 
-                    //BUG #8915
                     if (DialoguelistItems.ParentQuestionnaireId > 0 && !SurveyUtility.CheckIfSurveyAnswered())
                     {
                         isEnableClickReply = true;
@@ -320,7 +319,6 @@ namespace EventApp
                         adapter = null;
                         adapter = new DialogsUnSelectedAdapter(this, tableItems, isEnableClickReply);
 
-                        //BUG #8915
                         if (DialoguelistItems.ParentQuestionnaireId > 0 && !SurveyUtility.CheckIfSurveyAnswered())
                         {
                             mTxtMyResponse.Visibility = ViewStates.Gone;
