@@ -522,7 +522,7 @@ namespace EventApp
             }
         }
 
-        private void amv()
+        private void ResetBackButtonPressedOnce()
         {
             RunOnUiThread(() => { IsBackButtonPressedOnce = false; });
         }
