@@ -124,7 +124,7 @@ namespace EventApp
 
         private int getSoftbuttonsbarHeight(IWindowManager windowManager)
         {
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Rect r = new Rect();
                 View v = ((ViewGroup)FindViewById(Android.Resource.Id.Content)).GetChildAt(0);
@@ -202,7 +202,7 @@ namespace EventApp
 
             #region FFImageLoading
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 this.Window.DecorView.SystemUiVisibility = StatusBarVisibility.Visible;
                 var statusBarHeight = typeof(FormsAppCompatActivity).GetField("_statusBarHeight", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -617,7 +617,7 @@ namespace EventApp
             Android.Content.Res.Configuration configuration = this.Resources.Configuration;
             float fontScale = this.Resources.Configuration.FontScale;
 
-            if ((int)Build.VERSION.SdkInt < 24 && Util.IsTablet(this) && fontScale > 1.5)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.N && Util.IsTablet(this) && fontScale > 1.5)
             {
                 configuration.FontScale = 1.5f;
 
