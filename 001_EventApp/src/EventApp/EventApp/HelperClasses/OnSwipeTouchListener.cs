@@ -15,14 +15,14 @@ namespace EventApp.HelperClasses
         private MediaController mediaController;
         private Activity youTubeFloatingActivity;
         private PictureInPictureParams.Builder pictureInPictureParamsBuilder;
-        private ICustomTouchListener mConstraintRoot;
+        private ICustomTouchListener mTouchListener;
 
-        public OnSwipeTouchListener(Activity youTubeFloatingActivity, PictureInPictureParams.Builder pictureInPictureParamsBuilder, ICustomTouchListener mConstraintRoot)
+        public OnSwipeTouchListener(Activity youTubeFloatingActivity, PictureInPictureParams.Builder pictureInPictureParamsBuilder, ICustomTouchListener mTouchListener)
         {
             this.youTubeFloatingActivity = youTubeFloatingActivity;
             this.pictureInPictureParamsBuilder = pictureInPictureParamsBuilder;
-            this.mConstraintRoot = mConstraintRoot;
-            gestureDetector = new GestureDetector(youTubeFloatingActivity, new GestureListener(youTubeFloatingActivity, pictureInPictureParamsBuilder,mConstraintRoot));
+            this.mTouchListener = mTouchListener;
+            gestureDetector = new GestureDetector(youTubeFloatingActivity, new GestureListener(youTubeFloatingActivity, pictureInPictureParamsBuilder,mTouchListener));
         }
 
         public bool OnTouch(View v, MotionEvent e)
@@ -37,13 +37,13 @@ namespace EventApp.HelperClasses
         private Activity context;
         private MediaController mediaController;
         private Activity youTubeFloatingActivity;
-        private ICustomTouchListener mConstraintRoot;
+        private ICustomTouchListener mTouchListener;
 
-        public GestureListener(Activity youTubeFloatingActivity, PictureInPictureParams.Builder pictureInPictureMode, ICustomTouchListener mConstraintRoot)
+        public GestureListener(Activity youTubeFloatingActivity, PictureInPictureParams.Builder pictureInPictureMode, ICustomTouchListener mTouchListener)
         {
             this.context = youTubeFloatingActivity;
             this.pictureInPictureMode = pictureInPictureMode;
-            this.mConstraintRoot = mConstraintRoot;
+            this.mTouchListener = mTouchListener;
         }
 
         public override bool OnDown(MotionEvent e) { return false; }
@@ -71,9 +71,9 @@ namespace EventApp.HelperClasses
                         if (diffY > 0)
                         {
                              
-                            if (mConstraintRoot!=null)
+                            if (mTouchListener!=null)
                             {
-                                mConstraintRoot.onSwipeDown();
+                                mTouchListener.onSwipeDown();
                             }
                         }
                         result = true;
