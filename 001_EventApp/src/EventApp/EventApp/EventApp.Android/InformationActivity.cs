@@ -114,7 +114,7 @@ namespace EventApp
                 List<Utility> utilityItem = SQLClient.getInstance().GetUtility(GlobleEventId);
                 if (utilityItem.Count > 0)
                 {
-                    dateTime = Convert.ToDateTime(utilityItem[0].customCategoryDatetime);
+                    dateTime = utilityItem[0].customCategoryDatetime;
                 }
                 else
                 {
@@ -372,8 +372,7 @@ namespace EventApp
                         intent.PutExtra("ActivityType", "MainExternalUrl");
                         intent.PutExtra("InfoTitle", selectedItem.InformationTitle);
                         intent.PutExtra("ExternalUrl", selectedItem.ContentUrl);
-                        var infoSetOffset = selectedItem.Id;
-                        Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackInfoView(infoSetOffset, AuthToken);
+                        Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackInfoView(selectedItem.Id, AuthToken);
                         StartActivity(intent);
                     }
 
@@ -385,8 +384,7 @@ namespace EventApp
                     tblview.PutExtra("IndexId", selectedItem.srNo.ToString());
                     tblview.PutExtra("InfoTitle", selectedItem.InformationTitle);
                     tblview.PutExtra("ActivityType", "MainNormal");
-                    var infoSetOffset = selectedItem.Id;
-                    Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackInfoView(infoSetOffset, AuthToken);
+                    Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackInfoView(selectedItem.Id, AuthToken);
                     StartActivity(tblview);
                 }
                 OverridePendingTransition(Resource.Animation.slide_in_right, Resource.Animation.slide_out_left);
