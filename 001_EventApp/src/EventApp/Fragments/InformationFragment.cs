@@ -500,8 +500,8 @@ namespace EventApp
                     var resultText = string.Empty;
 
                     resultText = listItems.Description.Replace("\r\n", "<br>");
-                    var campaignLatitude = listItems.Latitude.ToString();
-                    var campaignLongitude = listItems.Longitude.ToString();
+                    var latitudeText = listItems.Latitude.ToString();
+                    var longitudeText = listItems.Longitude.ToString();
 
                     Util.SetTextViewHTML(txtDescription, Context, Utils.MarkPhoneAndEmails(resultText));
                     txtDescription.MovementMethod = Android.Text.Method.LinkMovementMethod.Instance;
@@ -516,11 +516,11 @@ namespace EventApp
                     {
                         linearInforAddress.Visibility = ViewStates.Visible;
 
-                        if (!string.IsNullOrEmpty(campaignLongitude))
+                        if (!string.IsNullOrEmpty(longitudeText))
                         {
-                            if (!string.IsNullOrEmpty(campaignLatitude))
+                            if (!string.IsNullOrEmpty(latitudeText))
                             {
-                                if (campaignLongitude != "0" && campaignLatitude != "0")
+                                if (longitudeText != "0" && latitudeText != "0")
                                 {
                                     linearInformationMap.Visibility = ViewStates.Visible;
                                     linearInformationMap.Click += (sender, e) =>
