@@ -633,9 +633,8 @@ namespace EventApp
                                    filePath = parts[1];
                                }
                                pdfFileTitle = externalUrl.Split("/", StringSplitOptions.None).Last();
-                               var fileUrl = filePath;
                                var pdfFileName = new Java.IO.File(context.CacheDir, pdfFileTitle);
-                               var conn = new Java.Net.URL(fileUrl).OpenConnection();
+                               var conn = new Java.Net.URL(filePath).OpenConnection();
                                await conn.ConnectAsync();
                                Stream infs = conn.InputStream;
                                Java.IO.OutputStream outfs = new Java.IO.FileOutputStream(pdfFileName);
