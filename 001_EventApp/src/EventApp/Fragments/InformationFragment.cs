@@ -720,7 +720,7 @@ namespace EventApp
             webview.Settings.LoadWithOverviewMode = true;
             webview.Settings.UseWideViewPort = true;
 
-            if ((int)Android.OS.Build.VERSION.SdkInt > 21)
+            if (Android.OS.Build.VERSION.SdkInt > BuildVersionCodes.Lollipop)
             {
                 webview.Settings.MixedContentMode = MixedContentHandling.CompatibilityMode;
             }
