@@ -564,8 +564,8 @@ namespace EventApp
 
                 if (url.ToString().StartsWith("https://play.google.com/store/apps/details?id"))
                 {
-                    string Toattachnew = url.ToString().Split("?id=")[1].Split("&")[0];
-                    var uri = "market://details?id=" + Toattachnew;
+                    string packageId = url.ToString().Split("?id=")[1].Split("&")[0];
+                    var uri = "market://details?id=" + packageId;
                     var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(uri));
                     if (intent.ResolveActivity(context.PackageManager) != null)
                     {
