@@ -167,7 +167,7 @@ namespace EventApp
                     InformationWebView.Settings.BuiltInZoomControls = true;
                     InformationWebView.Settings.LoadWithOverviewMode = true;
                     InformationWebView.Settings.UseWideViewPort = true;
-                    if ((int)Build.VERSION.SdkInt > 21)
+                    if (Build.VERSION.SdkInt > BuildVersionCodes.Lollipop)
                     {
                         InformationWebView.Settings.MixedContentMode = MixedContentHandling.CompatibilityMode;
                     }
@@ -266,7 +266,7 @@ namespace EventApp
         }
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Android.Net.Uri[] results = null;
                 /*-- if file request cancelled; exited camera. we need to send null value to make future attempts workable --*/
@@ -276,7 +276,7 @@ namespace EventApp
                     return;
                 }
                 /*-- continue if response is positive --*/
-                if ((int)resultCode == -1)
+                if (resultCode == Result.Ok)
                 {
                     if (requestCode == ActivityWebChromeClient.file_req_code)
                     {
@@ -324,7 +324,7 @@ namespace EventApp
                 if (requestCode == ActivityWebChromeClient.file_req_code)
                 {
                     if (null == ActivityWebChromeClient.file_data) return;
-                    Android.Net.Uri result = data == null || (int)resultCode != -1 ? null : data.Data;
+                    Android.Net.Uri result = data == null || resultCode != Result.Ok ? null : data.Data;
                     ActivityWebChromeClient.file_data.OnReceiveValue(result);
                     ActivityWebChromeClient.file_data = null;
                 }
