@@ -140,8 +140,7 @@ namespace EventApp
                     txtDescription.Text = BrandlistItems.Description;
                     EnableClientShowResults = BrandlistItems.EnableResultToShowInApp;
 
-                    string txtDes = BrandlistItems.Description?.Replace("\r\n", "<br>");
-                    txtDescription.Text = txtDes;
+                    txtDescription.Text = BrandlistItems.Description?.Replace("\r\n", "<br>");
                 }
                 txtDescription.Visibility = string.IsNullOrEmpty(BrandlistItems?.Description) ? ViewStates.Gone : ViewStates.Visible;
                 mTxtAnonymous.Visibility = BrandlistItems?.EnableResponseAnonymously == true ? ViewStates.Visible : ViewStates.Gone;
@@ -238,7 +237,7 @@ namespace EventApp
                 txtDescription.SetOnExpandStateChangeListener(this);
 
                 ViewResponce.Click += (object sender, EventArgs e) => {
-                NetworkInfo activeConnection = (NetworkInfo)((ConnectivityManager)this.GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
+                NetworkInfo activeConnection = ((ConnectivityManager)this.GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
                 if (activeConnection != null && activeConnection.IsConnected)
                 {
 
@@ -254,7 +253,7 @@ namespace EventApp
                 SendResponce.Click += (object sender, EventArgs e) => {
                     if (selectedRows.Count > 0)
                     {
-                        NetworkInfo activeConnection = (NetworkInfo)((ConnectivityManager)this.GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
+                        NetworkInfo activeConnection = ((ConnectivityManager)this.GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
                         if (activeConnection != null && activeConnection.IsConnected)
                         {
                             SendBrandChoiceResponce();
