@@ -304,7 +304,7 @@ namespace EventApp
         private void spinner_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             int responseId = (int)((Spinner)sender).Tag;
-            var matchingResponse = segmentResponses.Where(x => x.Id == (int)responseId).FirstOrDefault();
+            var matchingResponse = segmentResponses.Where(x => x.Id == responseId).FirstOrDefault();
             if (e.Id == 0)
             {
                 matchingResponse.Value = null;
@@ -313,7 +313,7 @@ namespace EventApp
             if (matchingResponse != null)
             {
                 int selectedItemPosition = (int)((Spinner)sender).SelectedItemId;
-                var matchingSegment = participantSegmentResult.Segments.Where(x => x.Id == (int)responseId).First();
+                var matchingSegment = participantSegmentResult.Segments.Where(x => x.Id == responseId).First();
                 matchingResponse.Value = matchingSegment.Choices[selectedItemPosition - 1].Id; // -1 because the array includes the please select option at the start
 
             }
