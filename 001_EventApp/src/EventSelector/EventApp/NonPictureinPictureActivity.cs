@@ -48,8 +48,7 @@ namespace EventApp
             int appId = await HelperClasses.AndroidSecureStorage.GetInstance().GetCurrentAppId();
             var eventId = await HelperClasses.AndroidSecureStorage.GetInstance().GetString(HelperClasses.AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventId"));
             Event_id = Convert.ToInt32(eventId);
-            var eventCode = await HelperClasses.AndroidSecureStorage.GetInstance().GetString(HelperClasses.AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventCode"));
-            privateEventCode = eventCode;
+            privateEventCode = await HelperClasses.AndroidSecureStorage.GetInstance().GetString(HelperClasses.AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventCode"));
             HandleClickOnViews();
             SetTypeFaceforViews();
             SetTextColorforViews();
@@ -247,7 +246,7 @@ namespace EventApp
                     }
                 case Resource.Id.chromecast:
                     {
-                        if ((int)CheckCallingOrSelfPermission(Android.Manifest.Permission.Camera) == (int)Permission.Granted)
+                        if (CheckCallingOrSelfPermission(Android.Manifest.Permission.Camera) == Permission.Granted)
                         {
                             Finish();
                             if (string.IsNullOrEmpty(privateEventCode))

@@ -59,8 +59,7 @@ namespace EventApp
             int appId = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
             var eventId = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventId"));
             Event_id = Convert.ToInt32(eventId);
-            var eventCode = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventCode"));
-            privateEventCode = eventCode;
+            privateEventCode = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventCode"));
             mLiveDto = SQLClient.getInstance().GetLiveStreamingInfoForEvent(Event_id);
 
             if (Resources.Configuration.Orientation == Android.Content.Res.Orientation.Landscape)
@@ -278,7 +277,7 @@ namespace EventApp
                     }
                 case Resource.Id.chromecast:
                     {
-                        if ((int)CheckCallingOrSelfPermission(Android.Manifest.Permission.Camera) == (int)Permission.Granted)
+                        if (CheckCallingOrSelfPermission(Android.Manifest.Permission.Camera) == Permission.Granted)
                         {
                             Finish();
                             if (string.IsNullOrEmpty(privateEventCode))
