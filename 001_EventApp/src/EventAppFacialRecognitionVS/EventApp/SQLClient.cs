@@ -15,8 +15,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                var enu = conn.Table<EventApp.Models.EventAdvertisements>().Where(c => c.ApplicationId == eventId).ToList();
-                return enu;
+                return conn.Table<EventApp.Models.EventAdvertisements>().Where(c => c.ApplicationId == eventId).ToList();
             }
         }
         public void deleteAdvtByApplicationId(int ApplicationId)
@@ -161,9 +160,7 @@ namespace EventApp
         {
             lock(conn)
             {
-                var myTickets = conn.Table<EventApp.Core.Model.MyTicket>().Where(x => x.EventId == eventId).FirstOrDefault();
-
-                return myTickets;
+                return conn.Table<EventApp.Core.Model.MyTicket>().Where(x => x.EventId == eventId).FirstOrDefault();
             }
         }
 
@@ -213,8 +210,7 @@ namespace EventApp
 
             lock (conn)
             {
-                var enu = conn.Table<EventApp.Models.MyInformation>().Where(c => c.participantId == participantId).ToList();
-                return (enu != null) ? enu : null;
+                return conn.Table<EventApp.Models.MyInformation>().Where(c => c.participantId == participantId).ToList();
             }
         }
 
@@ -342,9 +338,7 @@ namespace EventApp
                 catch (Exception ex) { }
             }
 
-            var result = await SaveMyGamificationRank(myGamificationRank);
-
-            return result;
+            return await SaveMyGamificationRank(myGamificationRank);
 
 
         }
