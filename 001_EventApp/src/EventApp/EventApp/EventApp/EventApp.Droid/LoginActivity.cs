@@ -296,7 +296,7 @@ namespace EventApp
 
             float currentFontScale = Resources.Configuration.FontScale;
 
-            if ((int)Build.VERSION.SdkInt < 24)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.N)
             {
                 if (Util.IsTablet(this) && currentFontScale > 1.5)
                 {
