@@ -40,7 +40,7 @@ namespace EventApp
         FrameLayout map;
         GoogleMap _map;
         CustomView.TouchableMapFragment _mapFragment;
-        LatLng VimyRidge;
+        LatLng eventLocation;
         LinearLayout mLinBtnJoin;
         ScrollView mScrollView;
         public static bool speakJoinEvent = false;
@@ -361,7 +361,7 @@ namespace EventApp
                     map.Visibility = ViewStates.Visible;
                     InitMapFragment();
 
-                    VimyRidge = new LatLng(Convert.ToDouble(EventListItems.Latitude), Convert.ToDouble(EventListItems.Longitude));
+                    eventLocation = new LatLng(Convert.ToDouble(EventListItems.Latitude), Convert.ToDouble(EventListItems.Longitude));
                     SetupMapIfNeeded();
                 }
                 else
@@ -665,11 +665,11 @@ namespace EventApp
 
                     var markerOpt = new MarkerOptions();
 
-                    markerOpt.SetPosition(VimyRidge);
+                    markerOpt.SetPosition(eventLocation);
                     markerOpt.SetTitle(EventListItems.Address);
                     _map.AddMarker(markerOpt);
 
-                    var cameraUpdate = CameraUpdateFactory.NewLatLngZoom(VimyRidge, 17);
+                    var cameraUpdate = CameraUpdateFactory.NewLatLngZoom(eventLocation, 17);
                     _map.MoveCamera(cameraUpdate);
                 }
             }
