@@ -163,23 +163,23 @@ namespace EventApp
                 GradientDrawable RequiredCodeGradientDrawable = new GradientDrawable();
                 RequiredCodeGradientDrawable.SetShape(ShapeType.Rectangle);
                 RequiredCodeGradientDrawable.SetCornerRadius(15f);
-                RequiredCodeGradientDrawable.SetColor((int)Color.ParseColor(Utils.topNavBackgroundColor));
+                RequiredCodeGradientDrawable.SetColor(Color.ParseColor(Utils.topNavBackgroundColor));
                 RequiredCodeGradientDrawable.SetStroke(1, Color.ParseColor(Utils.topNavBackgroundColor));
                 mLinBtnJoin.SetBackgroundDrawable(RequiredCodeGradientDrawable);
 
                 GradientDrawable roundIconGradientDrawable = new GradientDrawable();
                 roundIconGradientDrawable.SetShape(ShapeType.Rectangle);
                 roundIconGradientDrawable.SetCornerRadius(100f);
-                roundIconGradientDrawable.SetColor((int)Color.ParseColor(Utils.topNavForegroundColor));
+                roundIconGradientDrawable.SetColor(Color.ParseColor(Utils.topNavForegroundColor));
                 roundIconGradientDrawable.SetStroke(3, Color.ParseColor(Utils.topNavForegroundColor));
                 linearcalendarIconlayout.SetBackgroundDrawable(roundIconGradientDrawable);
 
                 if (!Util.IsColorDark(Color.ParseColor(Utils.topNavBackgroundColor)))
                 {
                     roundIconGradientDrawable.SetStroke(3, Color.ParseColor(Utils.topNavBackgroundColor));
-                    roundIconGradientDrawable.SetColor((int)Color.ParseColor(Utils.topNavBackgroundColor));
+                    roundIconGradientDrawable.SetColor(Color.ParseColor(Utils.topNavBackgroundColor));
                     RequiredCodeGradientDrawable.SetStroke(3, Color.ParseColor(Utils.topNavForegroundColor));
-                    RequiredCodeGradientDrawable.SetColor((int)Color.ParseColor(Utils.topNavForegroundColor));
+                    RequiredCodeGradientDrawable.SetColor(Color.ParseColor(Utils.topNavForegroundColor));
 
                 }
 
@@ -361,7 +361,7 @@ namespace EventApp
                     map.Visibility = ViewStates.Visible;
                     InitMapFragment();
 
-                    eventLocation = new LatLng(Convert.ToDouble(EventListItems.Latitude), Convert.ToDouble(EventListItems.Longitude));
+                    eventLocation = new LatLng(EventListItems.Latitude, EventListItems.Longitude);
                     SetupMapIfNeeded();
                 }
                 else
