@@ -429,12 +429,12 @@ namespace EventApp
                                             if (GamificationClass.Instance.GetIfGamificationEnabled(Listid))
                                             {
                                                 var GamificationRules = SQLClient.getInstance().GetEventGamificationRules(Listid);
-                                                var welcomeRule = GamificationRules.Where(x => x.RuleId == 9).ToList();
+                                                var welcomeRule = GamificationRules.Where(x => x.RuleId == (int)GamificationRule.WelcomePoints).ToList();
                                                 EventGamificationRule welcomePointRule = null;
                                                 if (welcomeRule != null && welcomeRule.Count > 0)
                                                 {
                                                     welcomePointRule = welcomeRule.FirstOrDefault();
-                                                    if (welcomePointRule != null && welcomePointRule.Frequency.Trim() == "1" && SQLClient.getInstance().GetParticipantEventPoint(9, Listid) != null)
+                                                    if (welcomePointRule != null && welcomePointRule.Frequency.Trim() == "1" && SQLClient.getInstance().GetParticipantEventPoint((int)GamificationRule.WelcomePoints, Listid) != null)
                                                     {
                                                         GamificationClass.ShowWelcomePoints = false;
                                                     }
@@ -446,7 +446,7 @@ namespace EventApp
 
                                                 if (GamificationClass.ShowWelcomePoints)
                                                 {
-                                                    GamificationClass.Instance.SavePointsToDB(9, Listid, Utils.NewAuthToken, true, 1);
+                                                    GamificationClass.Instance.SavePointsToDB((int)GamificationRule.WelcomePoints, Listid, Utils.NewAuthToken, true, 1);
                                                 }
                                             }
                                             APIClient.getInstance().Interests(Utils.NewAuthToken, Listid).ContinueWith(t1 =>
