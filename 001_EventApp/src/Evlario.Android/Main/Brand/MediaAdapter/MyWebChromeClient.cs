@@ -52,29 +52,29 @@ namespace EventApp
         }
         public void PerformWebOpertation(Android.Webkit.WebView webView, Android.Webkit.IValueCallback filePathCallback, Android.Webkit.WebChromeClient.FileChooserParams fileChooserParams)
         {
-            Intent TheIntent = null;
-            Intent TheintVidinoTent = null;
-            bool BoolAcceptTypeVideo = false;
-            bool BoolAcceptTypeImage = false;
+            Intent takePictureIntent = null;
+            Intent takeVideoIntent = null;
+            bool acceptsVideo = false;
+            bool acceptsImages = false;
 
             file_path = filePathCallback;
-            var BoolAcceptTypes = fileChooserParams.GetAcceptTypes();
-            foreach (string item in BoolAcceptTypes)
+            var acceptTypes = fileChooserParams.GetAcceptTypes();
+            foreach (string item in acceptTypes)
             {
-                var BoolAccept_types = item.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                foreach (var AcceptTypeValue in BoolAccept_types)
+                var splitTypes = item.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                foreach (var AcceptTypeValue in splitTypes)
                 {
                     switch (AcceptTypeValue)
                     {
                         case "*/*":
-                            BoolAcceptTypeImage = true;
-                            BoolAcceptTypeVideo = true;
+                            acceptsImages = true;
+                            acceptsVideo = true;
                             break;
                         case "image/*":
-                            BoolAcceptTypeImage = true;
+                            acceptsImages = true;
                             break;
                         case "video/*":
-                            BoolAcceptTypeVideo = true;
+                            acceptsVideo = true;
                             break;
                     }
                 }
@@ -82,20 +82,20 @@ namespace EventApp
 
             if (fileChooserParams.GetAcceptTypes().Length == 0)
             {
-                BoolAcceptTypeImage = true;
-                BoolAcceptTypeVideo = true;
+                acceptsImages = true;
+                acceptsVideo = true;
             }
 
-            if (BoolAcceptTypeImage)
+            if (acceptsImages)
             {
                 file_req_code = CAMERA_REQUEST;
-                TheIntent = new Intent(MediaStore.ActionImageCapture);
-                if (TheIntent.ResolveActivity(ctx.PackageManager) != null)
+                takePictureIntent = new Intent(MediaStore.ActionImageCapture);
+                if (takePictureIntent.ResolveActivity(ctx.PackageManager) != null)
                 {
                     try
                     {
                         picUri = getOutputMediaFileUri(MEDIA_TYPE_IMAGE, "");
-                        TheIntent.PutExtra("PhotoPath", cam_file_data);
+                        takePictureIntent.PutExtra("PhotoPath", cam_file_data);
                     }
                     catch (Java.Lang.Exception ex)
                     {
@@ -105,19 +105,19 @@ namespace EventApp
                     if (picUri != null)
                     {
                         cam_file_data = "file:" + picUri.Path;
-                        TheIntent.PutExtra(MediaStore.ExtraOutput, picUri);
+                        takePictureIntent.PutExtra(MediaStore.ExtraOutput, picUri);
                     }
                     else
                     {
                         cam_file_data = null;
-                        TheIntent = null;
+                        takePictureIntent = null;
                     }
                 }
             }
-            else if (BoolAcceptTypeVideo)
+            else if (acceptsVideo)
             {
-                TheintVidinoTent = new Intent(MediaStore.ActionVideoCapture);
-                if (TheintVidinoTent.ResolveActivity(ctx.PackageManager) != null)
+                takeVideoIntent = new Intent(MediaStore.ActionVideoCapture);
+                if (takeVideoIntent.ResolveActivity(ctx.PackageManager) != null)
                 {
                     Java.IO.File videoFile = null;
                     try
@@ -132,34 +132,34 @@ namespace EventApp
                     {
                         cam_file_data = "file:" + videoFile.AbsolutePath;
                         picUri = FileProvider.GetUriForFile(ctx, Android.App.Application.Context.PackageName + ".fileprovider", videoFile);
-                        TheintVidinoTent.PutExtra(MediaStore.ExtraOutput, picUri);
+                        takeVideoIntent.PutExtra(MediaStore.ExtraOutput, picUri);
                     }
                     else
                     {
                         cam_file_data = null;
-                        TheintVidinoTent = null;
+                        takeVideoIntent = null;
                     }
                 }
             }
-            Intent SnapIntent = new Intent(Intent.ActionGetContent);
-            SnapIntent.AddCategory(Intent.CategoryOpenable);
-            SnapIntent.SetType(file_type);
+            Intent contentSelectionIntent = new Intent(Intent.ActionGetContent);
+            contentSelectionIntent.AddCategory(Intent.CategoryOpenable);
+            contentSelectionIntent.SetType(file_type);
             if (multiple_files)
             {
-                SnapIntent.PutExtra(Intent.ExtraAllowMultiple, true);
+                contentSelectionIntent.PutExtra(Intent.ExtraAllowMultiple, true);
             }
             Intent[] intentArray;
-            if (TheIntent != null && TheintVidinoTent != null)
+            if (takePictureIntent != null && takeVideoIntent != null)
             {
-                intentArray = new Intent[] { TheIntent, TheintVidinoTent };
+                intentArray = new Intent[] { takePictureIntent, takeVideoIntent };
             }
-            else if (TheIntent != null)
+            else if (takePictureIntent != null)
             {
-                intentArray = new Intent[] { TheIntent };
+                intentArray = new Intent[] { takePictureIntent };
             }
-            else if (TheintVidinoTent != null)
+            else if (takeVideoIntent != null)
             {
-                intentArray = new Intent[] { TheintVidinoTent };
+                intentArray = new Intent[] { takeVideoIntent };
             }
             else
             {
@@ -167,7 +167,7 @@ namespace EventApp
             }
            
             Intent chooserIntent = new Intent(Intent.ActionChooser);
-            chooserIntent.PutExtra(Intent.ExtraIntent, SnapIntent);
+            chooserIntent.PutExtra(Intent.ExtraIntent, contentSelectionIntent);
             chooserIntent.PutExtra(Intent.ExtraTitle, "File chooser");
             chooserIntent.PutExtra(Intent.ExtraInitialIntents, intentArray);
 
