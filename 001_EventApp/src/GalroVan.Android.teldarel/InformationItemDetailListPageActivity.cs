@@ -56,8 +56,8 @@ namespace EventApp
                 var subId = Intent.GetStringExtra("subId");
                 var appId = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
                 AuthToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken"));
-                var logoutPrefrence = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventId"));
-                GlobleEventId = Convert.ToInt32(logoutPrefrence);
+                var eventId = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventId"));
+                GlobleEventId = Convert.ToInt32(eventId);
 
                 try
                 {
@@ -136,7 +136,7 @@ namespace EventApp
                     }
                     gridview = FindViewById<NonScrollableListView>(Resource.Id.gridview);
 
-                    gridview.Adapter = new MediaListAdapter(this, list, urlStringValue.ToList(), logoutPrefrence, false);
+                    gridview.Adapter = new MediaListAdapter(this, list, urlStringValue.ToList(), eventId, false);
                     gridview.ItemClick += (sender, args) =>
                     {
                         if (IsImage[args.Position])
@@ -179,7 +179,7 @@ namespace EventApp
 
                     if (gridviewVr != null)
                     {
-                        gridviewVr.Adapter = new MediaListAdapter(this, lstr, originalUrlVr.ToList(), logoutPrefrence, false);
+                        gridviewVr.Adapter = new MediaListAdapter(this, lstr, originalUrlVr.ToList(), eventId, false);
                         gridviewVr.ItemClick += (sender, args) =>
                         {
                             string vrPackageName = "com.ixdetra.renledexpanoviewer";
@@ -278,7 +278,7 @@ namespace EventApp
                             Toast.MakeText(this, Resources.GetString(Resource.String.product_notification_page_title), ToastLength.Short).Show();// server not reachable 
                         }
                     }
-                    LinkedProgramListView.Adapter = new MediaListAdapter(this, intesectedPrograms.Select(x => x.Title).ToList(), intesectedPrograms.Select(x => x.MainMediaUrl).ToList(), intesectedPrograms.Select(x => x.StartDate).ToList(), logoutPrefrence, true);
+                    LinkedProgramListView.Adapter = new MediaListAdapter(this, intesectedPrograms.Select(x => x.Title).ToList(), intesectedPrograms.Select(x => x.MainMediaUrl).ToList(), intesectedPrograms.Select(x => x.StartDate).ToList(), eventId, true);
                     LinkedProgramListView.ItemClick += OnListItemClick;
                 }
                 else
