@@ -120,9 +120,9 @@ namespace EventApp
             }
             if (!string.IsNullOrEmpty(PrefEventCode.GetString("GlobleEventCode", "")))
             {
-                var globaleventId = PrefEventCode.GetString("GlobleEventCode", "");
+                var globalEventCode = PrefEventCode.GetString("GlobleEventCode", "");
 
-                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appIdToSet, "GlobalEventCode"), globaleventId);
+                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appIdToSet, "GlobalEventCode"), globalEventCode);
             }
             if (!string.IsNullOrEmpty(PrefEmailRegistration.GetString("MyUsername", "")))
             {
@@ -189,9 +189,9 @@ namespace EventApp
             }
             if (!string.IsNullOrEmpty(CurrentPushRegistrationId.GetString("CurrentPushRegistrationId", "")))
             {
-                var prgStartDate = CurrentPushRegistrationId.GetString("CurrentPushRegistrationId", "");
+                var pushRegistrationId = CurrentPushRegistrationId.GetString("CurrentPushRegistrationId", "");
 
-                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appIdToSet, "PushRegistrationId"), prgStartDate);
+                AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appIdToSet, "PushRegistrationId"), pushRegistrationId);
             }
             UpdateAuditPreferences(appId, userPrefs);
             SetAppPreferences(appId);
