@@ -64,7 +64,7 @@ namespace EventApp
                         //Set the current app id
                         AndroidSecureStorage.GetInstance().SetCurrentAppId(AppId.ToString());
 
-                        var userPrefs = Initialize(Convert.ToInt32(AppId));
+                        var userPrefs = Initialize(AppId);
                         Upgratepreference(AppId.ToString(), userPrefs);
                     }
                 }
