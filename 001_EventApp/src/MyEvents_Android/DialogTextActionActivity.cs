@@ -313,9 +313,9 @@ namespace EventApp
 
                     if (lines > 11)
                     {
-                        var txtDescriptionParent = ((EllipsizeTextView)((ViewGroup)txtDescription).GetChildAt(0));
-                        txtDescriptionParent.SetMaxLines(11);
-                        txtDescriptionParent.Ellipsize = TextUtils.TruncateAt.End;
+                        var descriptionTextView = ((EllipsizeTextView)((ViewGroup)txtDescription).GetChildAt(0));
+                        descriptionTextView.SetMaxLines(11);
+                        descriptionTextView.Ellipsize = TextUtils.TruncateAt.End;
 
                     }
                 });
