@@ -260,7 +260,7 @@ namespace EventApp
                 txtThumbIcon.SetTypeface(FontFactory.GetFontAwesome(this), TypefaceStyle.Normal);
                 txtDialogTitle.SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
                 mTxtAnonymous.SetTypeface(FontFactory.GetFontBold(this), TypefaceStyle.Bold);
-                ((EllipsizeTextView)(((ViewGroup)txtDescription)).GetChildAt(0)).SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
+                ((EllipsizeTextView)txtDescription.GetChildAt(0)).SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
                 SendResponce.SetTypeface(FontFactory.GetFontMedium(this), TypefaceStyle.Normal);
                 ViewResponce.SetTypeface(FontFactory.GetFontMedium(this), TypefaceStyle.Normal);
 
@@ -297,7 +297,7 @@ namespace EventApp
                 //redesign if lines are 10 or fewer or on a tablet device
                 txtDescription.Post(() =>
                 {
-                    int lines = ((EllipsizeTextView)(((ViewGroup)txtDescription)).GetChildAt(0)).LineCount;
+                    int lines = ((EllipsizeTextView)txtDescription.GetChildAt(0)).LineCount;
                     if (lines <= 10 || Util.IsTablet(this))
                     {
                         LinearLayout.LayoutParams designlayouttext = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent);
@@ -313,7 +313,7 @@ namespace EventApp
 
                     if (lines > 11)
                     {
-                        var descriptionTextView = ((EllipsizeTextView)((ViewGroup)txtDescription).GetChildAt(0));
+                        var descriptionTextView = ((EllipsizeTextView)txtDescription.GetChildAt(0));
                         descriptionTextView.SetMaxLines(11);
                         descriptionTextView.Ellipsize = TextUtils.TruncateAt.End;
 
@@ -380,7 +380,7 @@ namespace EventApp
                 };
 
                 //This for fix bug edittext senresponse when keyboard open and click senresponse not worj properly, Now you can write any big length without scrolling keyboard
-                MainLayout.ViewTreeObserver.AddOnGlobalLayoutListener(new TextActionGlobalLayoutListener(this, listItems.Description, imgThumbUrl, MainLayout, RelativeTopNav, mScrollAction, mLinBottom, txtDescription, ((EllipsizeTextView)(((ViewGroup)txtDescription)).GetChildAt(0)).LineCount));
+                MainLayout.ViewTreeObserver.AddOnGlobalLayoutListener(new TextActionGlobalLayoutListener(this, listItems.Description, imgThumbUrl, MainLayout, RelativeTopNav, mScrollAction, mLinBottom, txtDescription, ((EllipsizeTextView)txtDescription.GetChildAt(0)).LineCount));
 
                 if (listItems.ParentQuestionnaireId > 0)
                 {
@@ -669,10 +669,10 @@ namespace EventApp
             }
 
             txtThumbIcon.BringToFront();
-            ((EllipsizeTextView)(((ViewGroup)txtDescription)).GetChildAt(0)).AutoLinkMask = Android.Text.Util.MatchOptions.All;
+            ((EllipsizeTextView)txtDescription.GetChildAt(0)).AutoLinkMask = Android.Text.Util.MatchOptions.All;
             if (!string.IsNullOrEmpty(listItems.Description))
             {
-                Util.SetTextViewHTML(((EllipsizeTextView)(((ViewGroup)txtDescription)).GetChildAt(0)), this, listItems.Description);
+                Util.SetTextViewHTML(((EllipsizeTextView)txtDescription.GetChildAt(0)), this, listItems.Description);
             }
         }
 
@@ -782,7 +782,7 @@ namespace EventApp
 
             if (isExpanded)
             {
-                txtDescription.LayoutParameters.Height = mTxtDec.LayoutParameters.Height + ((ViewGroup)txtDescription).GetChildAt(1).LayoutParameters.Height;
+                txtDescription.LayoutParameters.Height = mTxtDec.LayoutParameters.Height + txtDescription.GetChildAt(1).LayoutParameters.Height;
             }
         }
 
@@ -883,7 +883,7 @@ namespace EventApp
 
                                 var UserStateManager = new StateManager(new StateManagerParams
                                 (new UserStateLocalDB(), APIClient.UserStateBaseUrl, APIClient.hashKey));
-                                UserStateManager.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId.ToString()));
+                                UserStateManager.PostStateEntityToServer(AuthToken, GlobleEventId);
 
 
                             }
@@ -1027,7 +1027,7 @@ namespace EventApp
                     {
                         if (DialogTextActionActivity.isTextExpanded == true)
                         {
-                            ((ViewGroup)txtDescription).GetChildAt(1).PerformClick();
+                            txtDescription.GetChildAt(1).PerformClick();
                         }
 
                         LinearLayout.LayoutParams designlayoutTop = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, 0, 0.97f);
