@@ -23,8 +23,8 @@ namespace EventApp
             AlertDialog adDialog = null;
             activity.RunOnUiThread(() => {
 
-                var audioBuilder = new AlertDialog.Builder(activity);
-                adDialog = audioBuilder.Create();
+                var builder = new AlertDialog.Builder(activity);
+                adDialog = builder.Create();
 
                 var view = LayoutInflater.From(activity).Inflate(Resource.Layout.AlertEditTextView, null);
                 tdb = view.FindViewById<TextView>(Resource.Id.etComment);
@@ -69,8 +69,8 @@ namespace EventApp
             AlertDialog adDialog = null;
             activity.RunOnUiThread(() => {
 
-                var audioBuilder = new AlertDialog.Builder(activity);
-                adDialog = audioBuilder.Create();
+                var builder = new AlertDialog.Builder(activity);
+                adDialog = builder.Create();
 
                 var view = LayoutInflater.From(activity).Inflate(Resource.Layout.AlertTextView, null);
                 tdb = view.FindViewById<TextView>(Resource.Id.etComment);
@@ -115,8 +115,8 @@ namespace EventApp
             try { 
             activity.RunOnUiThread(() => {
 
-                var audioBuilder = new AlertDialog.Builder(activity);
-                adDialog = audioBuilder.Create();
+                var builder = new AlertDialog.Builder(activity);
+                adDialog = builder.Create();
                 var view = LayoutInflater.From(activity).Inflate(Resource.Layout.AlertTextView, null);
                 tdb1 = view.FindViewById<TextView>(Resource.Id.etComment);
 
