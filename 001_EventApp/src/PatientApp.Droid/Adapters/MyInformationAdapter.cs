@@ -50,7 +50,7 @@ namespace EventApp
             try
             {
 
-                MyInformationBaseClass items = this.items[position];
+                MyInformationBaseClass item = this.items[position];
 
                 // re-use a view if one is being kept around
                 if (view == null)
@@ -62,15 +62,15 @@ namespace EventApp
                 txtTitle.SetTypeface(FontFactory.GetFontBold(context), TypefaceStyle.Normal);
                 txtInformation.SetTypeface(FontFactory.GetFontRegular(context), TypefaceStyle.Normal);
 
-                txtTitle.Text = items.KeyValue;
+                txtTitle.Text = item.KeyValue;
 
 
-                List<Span> urlList = GetPlaceholders(context, items.KeyInformation);
+                List<Span> urlList = GetPlaceholders(context, item.KeyInformation);
 
-                txtInformation.TextFormatted = Android.Text.Html.FromHtml(items.KeyInformation);
+                txtInformation.TextFormatted = Android.Text.Html.FromHtml(item.KeyInformation);
                 txtInformation.MovementMethod = Android.Text.Method.LinkMovementMethod.Instance;
 
-                Util.SetTextViewHTML(txtInformation, context, items.KeyInformation);
+                Util.SetTextViewHTML(txtInformation, context, item.KeyInformation);
             }
             catch (Exception)
             {
@@ -109,10 +109,10 @@ namespace EventApp
                     }
                 }
                 list.Reverse();
-                var text2 = Android.Text.Html.FromHtml(sb.ToString()) as SpannableStringBuilder;
+                var spanned = Android.Text.Html.FromHtml(sb.ToString()) as SpannableStringBuilder;
 
-                var chars = new char[text2.Length()];
-                text2.GetChars(0, text2.Length(), chars, 0);
+                var chars = new char[spanned.Length()];
+                spanned.GetChars(0, spanned.Length(), chars, 0);
                 string tempText = new string(chars);
 
                 foreach (Span s in list)
