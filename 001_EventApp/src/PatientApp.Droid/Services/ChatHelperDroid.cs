@@ -289,8 +289,8 @@ namespace EventApp
                     AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appId, "LastKey"), m.Key);
                     LastKey = m.Key;
 
-                    var currentpage1 = NavStack.GetNavigationStackTop() as ChatPage;
-                    if (currentpage1 != null)
+                    var openChatPage = NavStack.GetNavigationStackTop() as ChatPage;
+                    if (openChatPage != null)
                     {
                         m.Message.Key = m.Key;
                         MessagingCenter.Send(m.Message, "ChatMessage");
