@@ -251,7 +251,7 @@ namespace EventApp
                             
                             if(ChatSQLClient.getInstance().GetParticipant(chatMessage.FromPId) == null)
                             {
-                                var participantName = m.Message.FrPNameDen.Split(Convert.ToChar(' '), 2);
+                                var participantName = m.Message.FrPNameDen.Split(' ', 2);
                                 Models.Participants participant = new Models.Participants
                                 {
                                     FirstName = participantName[0],
