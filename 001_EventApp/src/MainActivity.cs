@@ -115,13 +115,13 @@ namespace EventApp
 
 
 
-				((TextView)txtArrow).SetTypeface(FontFactory.GetFontAwesome(this), TypefaceStyle.Normal);
+				txtArrow.SetTypeface(FontFactory.GetFontAwesome(this), TypefaceStyle.Normal);
 
                 txtBackArrow.SetTypeface(FontFactory.GetFontAwesome(this), TypefaceStyle.Normal);
 
                 txtheader.SetTypeface(FontFactory.GetFontMedium(this), TypefaceStyle.Normal);
 
-                ((TextView)TxtFirstName).SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
+                TxtFirstName.SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
 
                 txtLogin.SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
 
@@ -129,13 +129,13 @@ namespace EventApp
 
                 txtfooter.SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
 
-                ((TextView)txtPassword).SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
+                txtPassword.SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
 
-                ((TextView)txtEmail).SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
+                txtEmail.SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
 
-                ((TextView)TxtLastName).SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
+                TxtLastName.SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
 
-                ((TextView)BtnNext).SetTypeface(FontFactory.GetFontMedium(this), TypefaceStyle.Bold);
+                BtnNext.SetTypeface(FontFactory.GetFontMedium(this), TypefaceStyle.Bold);
 
                 checkboxText.SetTypeface(FontFactory.GetFontRegular(this), TypefaceStyle.Normal);
 
@@ -160,7 +160,7 @@ namespace EventApp
 					isCheck = true;
 
 				}
-				((TextView)txtArrow).Text = "\uf105";
+				txtArrow.Text = "\uf105";
 
 				txtBackArrow.Text = "\uf104";
 
