@@ -500,11 +500,11 @@ namespace EventApp
 
 													  AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appId,"AuthToken"), Utils.AuthToken);
 
-													  string policyId1 = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "PolicyId")).Result;
+													  string storedPolicyId = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "PolicyId")).Result;
 
-													  if (policyId1 != null && !string.IsNullOrEmpty(policyId1))
+													  if (storedPolicyId != null && !string.IsNullOrEmpty(storedPolicyId))
 													  {
-														  var iPolicyId = Convert.ToInt32(policyId1);
+														  var iPolicyId = Convert.ToInt32(storedPolicyId);
 														  APIClient.getInstance().PostAcceptPolicy(Utils.AuthToken, iPolicyId);
 													  }
 													  RegisterDevice();
@@ -628,11 +628,11 @@ namespace EventApp
 
 			  AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken"), Utils.AuthToken);
 
-			  string policyId1 = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "PolicyId")).Result;
+			  string storedPolicyId = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "PolicyId")).Result;
 
-			  if (policyId1 != null && !string.IsNullOrEmpty(policyId1))
+			  if (storedPolicyId != null && !string.IsNullOrEmpty(storedPolicyId))
 			  {
-				  var iPolicyId = Convert.ToInt32(policyId1);
+				  var iPolicyId = Convert.ToInt32(storedPolicyId);
 				  APIClient.getInstance().PostAcceptPolicy(Utils.AuthToken, iPolicyId);
 			  }
 				  RegisterDevice();
@@ -714,11 +714,11 @@ namespace EventApp
 
 			  AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken"), Utils.AuthToken);
 
-			  string policyId1 = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "PolicyId")).Result;
+			  string storedPolicyId = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "PolicyId")).Result;
 
-			  if (policyId1 != null && !string.IsNullOrEmpty(policyId1))
+			  if (storedPolicyId != null && !string.IsNullOrEmpty(storedPolicyId))
 			  {
-				  var iPolicyId = Convert.ToInt32(policyId1);
+				  var iPolicyId = Convert.ToInt32(storedPolicyId);
 				  APIClient.getInstance().PostAcceptPolicy(Utils.AuthToken, iPolicyId);
 			  }
 				  RegisterDevice();
