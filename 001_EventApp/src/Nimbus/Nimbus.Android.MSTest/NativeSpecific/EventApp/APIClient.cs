@@ -409,9 +409,9 @@ namespace EventApp
                 }
 
                 var client = new HttpClient();
-                var reqbody1 = new StringContent(reqbody);
-                reqbody1.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-                var response = await client.PostAsync(BaseUrl + "/Program/ListProgram", reqbody1).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                var content = new StringContent(reqbody);
+                content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
+                var response = await client.PostAsync(BaseUrl + "/Program/ListProgram", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
 
                 Core.HelperClasses.Logger.PrintConsoleMessage("Get Programs : " + response);
 
@@ -532,7 +532,7 @@ namespace EventApp
                     var programItemArr = JArray.Parse(resObj[Constants.JsonKeys.ProgramItems].ToString());
                     var lstProgramsNew = new List<Programs>();
                     var lstProgramsUpdate = new List<Programs>();
-                    var epoch = 300;
+                    var batchSize = 300;
                     for (int i = 0; i < programItemArr.Count; i++)
                     {
                         Programs item = Programs.ParseFromJson((JObject)programItemArr[i], eventId);
@@ -547,7 +547,7 @@ namespace EventApp
                             item.MyProgram = oldItem.MyProgram;
                             item.IsEvaluated = oldItem.IsEvaluated;
                             lstProgramsUpdate.Add(item);
-                            if (lstProgramsUpdate.Count() >= epoch)
+                            if (lstProgramsUpdate.Count() >= batchSize)
                             {
                                 _sqlClient.UpdateBatchPrograms(lstProgramsUpdate);
                                 lstProgramsUpdate = new List<Programs>();
@@ -556,7 +556,7 @@ namespace EventApp
                         else
                         {
                             lstProgramsNew.Add(item);
-                            if (lstProgramsNew.Count() >= epoch)
+                            if (lstProgramsNew.Count() >= batchSize)
                             {
                                 _sqlClient.InsertBatchPrograms(lstProgramsNew);
                                 lstProgramsNew = new List<Programs>();
@@ -601,28 +601,28 @@ namespace EventApp
                         //tag ids
                         if (programItemArr[i][Constants.JsonKeys.TagIds] is not null)
                         {
-                            var programCCArr = JArray.Parse(programItemArr[i][Constants.JsonKeys.TagIds].ToString());
+                            var tagIdArr = JArray.Parse(programItemArr[i][Constants.JsonKeys.TagIds].ToString());
 
                             var pId = (programItemArr[i][Constants.JsonKeys.Id]) is not null ?
                                                                             Convert.ToInt32((programItemArr[i][Constants.JsonKeys.Id])?.ToString()) : 0;
                             SQLClient.getInstance().DeleteProgramTag(pId);
-                            for (int j = 0; j < programCCArr.Count; j++)
+                            for (int j = 0; j < tagIdArr.Count; j++)
                             {
-                                ProgramTags pCC = new ProgramTags()
+                                ProgramTags programTag = new ProgramTags()
                                 {
                                     programId = pId,
-                                    tagId = (programCCArr[j] is not null) ?
-                                                                            Convert.ToInt32((programCCArr[j])?.ToString()) : 0,
+                                    tagId = (tagIdArr[j] is not null) ?
+                                                                            Convert.ToInt32((tagIdArr[j])?.ToString()) : 0,
                                 };
 
-                                var oldPCC = SQLClient.getInstance().GetProgramTag(pCC.programId, pCC.tagId);
-                                if (oldPCC is not null)
+                                var oldProgramTag = SQLClient.getInstance().GetProgramTag(programTag.programId, programTag.tagId);
+                                if (oldProgramTag is not null)
                                 {
-                                    _sqlClient.UpdateProgramTag(pCC);
+                                    _sqlClient.UpdateProgramTag(programTag);
                                 }
                                 else
                                 {
-                                    _sqlClient.SaveProgramTag(pCC);
+                                    _sqlClient.SaveProgramTag(programTag);
                                 }
                             }
                         }
@@ -789,9 +789,9 @@ namespace EventApp
                 }
 
                 var client = new HttpClient();
-                var reqbody1 = new StringContent(strReqBody);
-                reqbody1.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-                var response = await client.PostAsync(BaseUrl + "/CustomCategory/ListCustomCategories", reqbody1).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                var content = new StringContent(strReqBody);
+                content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
+                var response = await client.PostAsync(BaseUrl + "/CustomCategory/ListCustomCategories", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
                 Core.HelperClasses.Logger.PrintConsoleMessage("Response Custom Categories : " + response);
                 if (!string.IsNullOrEmpty(response))
                 {
@@ -836,7 +836,7 @@ namespace EventApp
 
                     var lstCategoryNew = new List<CustomCategories>();
                     var lstCategoryUpdate = new List<CustomCategories>();
-                    var epoch = 300;
+                    var batchSize = 300;
                     for (int i = 0; i < customCaegoryArr.Count; i++)
                     {
                         JObject folderObj = new JObject();
@@ -854,7 +854,7 @@ namespace EventApp
                         {
                             categories.Id = oldItem.Id;
                             lstCategoryUpdate.Add(categories);
-                            if (lstCategoryUpdate.Count() >= epoch)
+                            if (lstCategoryUpdate.Count() >= batchSize)
                             {
                                 _sqlClient.UpdateBatchCustomCategories(lstCategoryUpdate);
                                 lstCategoryUpdate = new List<CustomCategories>();
@@ -863,7 +863,7 @@ namespace EventApp
                         else
                         {
                             lstCategoryNew.Add(categories);
-                            if (lstCategoryNew.Count() >= epoch)
+                            if (lstCategoryNew.Count() >= batchSize)
                             {
                                 _sqlClient.InsertBatchCustomCategories(lstCategoryNew);
                                 lstCategoryNew = new List<CustomCategories>();
@@ -1620,18 +1620,18 @@ namespace EventApp
                                 var selectedOptions = _sqlClient.GetSelectedOptions(notificationID).ToList();
                                 var oldScaleOptionResponse = _sqlClient.GetNotificationOptionsItem(notificationID, eventId).ToList();
                                 _sqlClient.DeleteNotificationOptions(notificationID);
-                                var iMediArr = JArray.Parse(arr[i][Constants.JsonKeys.NotificationOptions].ToString());
-                                for (int j = 0; j < iMediArr.Count; j++)
+                                var optionArr = JArray.Parse(arr[i][Constants.JsonKeys.NotificationOptions].ToString());
+                                for (int j = 0; j < optionArr.Count; j++)
                                 {
                                     NotificationOptions notificationOption = new NotificationOptions()
                                     {
                                         eventId = eventId,
 
                                         NotificationId = notificationID,
-                                        NotificationItemId = (iMediArr[j][Constants.JsonKeys.Id] is not null) ? Convert.ToInt32((iMediArr[j][Constants.JsonKeys.Id])?.ToString()) : 0,
-                                        Text = (iMediArr[j][Constants.JsonKeys.Text] is not null) ? (iMediArr[j][Constants.JsonKeys.Text])?.ToString() : string.Empty,
+                                        NotificationItemId = (optionArr[j][Constants.JsonKeys.Id] is not null) ? Convert.ToInt32((optionArr[j][Constants.JsonKeys.Id])?.ToString()) : 0,
+                                        Text = (optionArr[j][Constants.JsonKeys.Text] is not null) ? (optionArr[j][Constants.JsonKeys.Text])?.ToString() : string.Empty,
                                         IsSelected = 0,
-                                        NotificationItemInitialRank = (iMediArr[j][Constants.JsonKeys.SortOrder] is not null) ? Convert.ToInt32((iMediArr[j][Constants.JsonKeys.SortOrder])?.ToString()) : 0,
+                                        NotificationItemInitialRank = (optionArr[j][Constants.JsonKeys.SortOrder] is not null) ? Convert.ToInt32((optionArr[j][Constants.JsonKeys.SortOrder])?.ToString()) : 0,
                                         GivenScaleValue = -1
                                     };
 
@@ -1718,18 +1718,18 @@ namespace EventApp
                                             var subSelectedOptions = _sqlClient.GetSelectedOptions(subNotificationID).ToList();
                                             var oldSubScaleOptionResponse = _sqlClient.GetNotificationOptionsItem(subNotificationID, eventId).ToList();
                                             _sqlClient.DeleteNotificationOptions(subNotificationID);
-                                            var iMediArr = JArray.Parse(subQsArr[j][Constants.JsonKeys.NotificationOptions].ToString());
-                                            for (int k = 0; k < iMediArr.Count; k++)
+                                            var optionArr = JArray.Parse(subQsArr[j][Constants.JsonKeys.NotificationOptions].ToString());
+                                            for (int k = 0; k < optionArr.Count; k++)
                                             {
                                                 NotificationOptions notificationOption = new NotificationOptions()
                                                 {
                                                     eventId = eventId,
 
                                                     NotificationId = subNotificationID,
-                                                    NotificationItemId = (iMediArr[k][Constants.JsonKeys.Id] is not null) ? Convert.ToInt32((iMediArr[k][Constants.JsonKeys.Id])?.ToString()) : 0,
-                                                    Text = (iMediArr[k][Constants.JsonKeys.Text] is not null) ? (iMediArr[k][Constants.JsonKeys.Text])?.ToString() : string.Empty,
+                                                    NotificationItemId = (optionArr[k][Constants.JsonKeys.Id] is not null) ? Convert.ToInt32((optionArr[k][Constants.JsonKeys.Id])?.ToString()) : 0,
+                                                    Text = (optionArr[k][Constants.JsonKeys.Text] is not null) ? (optionArr[k][Constants.JsonKeys.Text])?.ToString() : string.Empty,
                                                     IsSelected = 0,
-                                                    NotificationItemInitialRank = (iMediArr[k][Constants.JsonKeys.SortOrder] is not null) ? Convert.ToInt32((iMediArr[k][Constants.JsonKeys.SortOrder])?.ToString()) : 0,
+                                                    NotificationItemInitialRank = (optionArr[k][Constants.JsonKeys.SortOrder] is not null) ? Convert.ToInt32((optionArr[k][Constants.JsonKeys.SortOrder])?.ToString()) : 0,
                                                     GivenScaleValue = -1
                                                 };
 
@@ -2089,9 +2089,9 @@ namespace EventApp
                     }
 
                     var client = new HttpClient();
-                    var reqbody1 = new StringContent(strReqBody);
-                    reqbody1.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-                    var response = await client.PostAsync(BaseUrl + "/Participant/Index", reqbody1).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    var content = new StringContent(strReqBody);
+                    content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
+                    var response = await client.PostAsync(BaseUrl + "/Participant/Index", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
 
                     if (!string.IsNullOrEmpty(response))
                     {
@@ -2139,7 +2139,7 @@ namespace EventApp
 
                 var lstParticipantsNew = new List<Participants>();
                 var lstParticipantsUpdate = new List<Participants>();
-                var epoch = 300;
+                var batchSize = 300;
                 for (int i = 0; i < arr.Count; i++)
                 {
                     _sqlClient.deleteParticipantInterest(Convert.ToInt32((arr[i][Constants.JsonKeys.Id]).ToString()));
@@ -2200,7 +2200,7 @@ namespace EventApp
                             item.Note = oldItem.Note;
                             lstParticipantsUpdate.Add(item);
 
-                            if (lstParticipantsUpdate.Count() >= epoch)
+                            if (lstParticipantsUpdate.Count() >= batchSize)
                             {
                                 _sqlClient.UpdateBatchParticipants(lstParticipantsUpdate);
                                 lstParticipantsUpdate = new List<Participants>();
@@ -2210,7 +2210,7 @@ namespace EventApp
                         {
                             lstParticipantsNew.Add(item);
 
-                            if (lstParticipantsNew.Count() >= epoch)
+                            if (lstParticipantsNew.Count() >= batchSize)
                             {
                                 _sqlClient.InsertBatchParticipants(lstParticipantsNew);
                                 lstParticipantsNew = new List<Participants>();
@@ -2362,9 +2362,9 @@ namespace EventApp
                 }
 
                 var client = new HttpClient();
-                var reqbody1 = new StringContent(strReqBody);
-                reqbody1.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-                var response = await client.PostAsync(BaseUrl + "/Brand/ListBrand", reqbody1).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                var content = new StringContent(strReqBody);
+                content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
+                var response = await client.PostAsync(BaseUrl + "/Brand/ListBrand", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
                 Core.HelperClasses.Logger.PrintConsoleMessage("GetBrands : " + response);
 
                 if (!string.IsNullOrEmpty(response))
