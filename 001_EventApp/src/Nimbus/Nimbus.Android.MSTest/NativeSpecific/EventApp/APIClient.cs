@@ -53,7 +53,7 @@ namespace EventApp
                 reqbody.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
                 var response = await client.PostAsync(BaseUrl + "/MobileAuth/Auth", reqbody).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
 
-                JObject res = (JObject)JObject.Parse(response);
+                JObject res = JObject.Parse(response);
 
                 if (Convert.ToBoolean((res["Valid"]).ToString()))
                 {
@@ -63,7 +63,7 @@ namespace EventApp
                 }
                 else
                 {
-                    return (string)res["ErrorMessage"].ToString();
+                    return res["ErrorMessage"].ToString();
                 }
             }
             catch (Exception ex)
@@ -83,7 +83,7 @@ namespace EventApp
                 reqbody.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
                 var response = await client.PostAsync(BaseUrl + "/MobileAuth/ChangeEventWithDeviceType", reqbody).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
 
-                JObject res = (JObject)JObject.Parse(response);
+                JObject res = JObject.Parse(response);
                 Core.HelperClasses.Logger.PrintConsoleMessage("Resp :" + res?.ToString());
                 if (Convert.ToBoolean((res["Valid"]).ToString()))
                 {
@@ -94,7 +94,7 @@ namespace EventApp
                 }
                 else
                 {
-                    return (string)res["ErrorMessage"].ToString();
+                    return res["ErrorMessage"].ToString();
                 }
             }
             catch (Exception ex)
@@ -114,7 +114,7 @@ namespace EventApp
 
                 if (!string.IsNullOrEmpty(response))
                 {
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
 
                     Core.HelperClasses.Logger.PrintConsoleMessage("AppInfo : " + response);
 
@@ -198,7 +198,7 @@ namespace EventApp
 
                 if (!string.IsNullOrEmpty(response))
                 {
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
                     Core.HelperClasses.Logger.PrintConsoleMessage("GetEventByEventCode" + res[Constants.JsonKeys.Id]?.ToString());
                     try
                     {
@@ -288,16 +288,16 @@ namespace EventApp
                 reqbody.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
                 var response = await client.PostAsync(BaseUrl + "/Client/CreateAccountPhoneAutoUsernameAndPassword", reqbody).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
 
-                JObject res = (JObject)JObject.Parse(response);
+                JObject res = JObject.Parse(response);
 
                 if (Convert.ToBoolean((res["Success"]).ToString()))
                 {
-                    await Login(AppId, (string)res["Username"].ToString(), (string)res["Password"].ToString());
+                    await Login(AppId, res["Username"].ToString(), res["Password"].ToString());
                     return "Success";
                 }
                 else
                 {
-                    return (string)res["ErrorCode"].ToString();
+                    return res["ErrorCode"].ToString();
                 }
             }
             catch (Exception ex)
@@ -316,11 +316,11 @@ namespace EventApp
                 var reqbody = new StringContent("appid=" + AppId + "&Username=" + WebUtility.UrlEncode(username) + "&Password=" + WebUtility.UrlEncode(password) + "&FirstName=" + WebUtility.UrlEncode(firstname) + "&LastName=" + WebUtility.UrlEncode(lastname));
                 reqbody.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
                 var response = await client.PostAsync(BaseUrl + "/Client/CreateAccountPhoneNormal", reqbody).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
-                JObject res = (JObject)JObject.Parse(response);
+                JObject res = JObject.Parse(response);
 
                 if (Convert.ToBoolean((res["Success"]).ToString()))
                 {
-                    await Login(AppId, (string)res["Username"].ToString(), (string)res["Password"].ToString()).ContinueWith(t =>
+                    await Login(AppId, res["Username"].ToString(), res["Password"].ToString()).ContinueWith(t =>
                     {
                         return;
                     });
@@ -328,7 +328,7 @@ namespace EventApp
                 }
                 else
                 {
-                    respo = (string)res["ErrorCode"].ToString();
+                    respo = res["ErrorCode"].ToString();
                 }
             }
             catch (Exception ex)
@@ -346,11 +346,11 @@ namespace EventApp
                 var reqbody = new StringContent("appid=" + AppId + "&Username=" + WebUtility.UrlEncode(username) + "&FirstName=" + WebUtility.UrlEncode(firstname) + "&LastName=" + WebUtility.UrlEncode(lastname));
                 reqbody.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
                 var response = await client.PostAsync(BaseUrl + "/Client/CreateAccountPhoneAutoPassword", reqbody).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
-                JObject res = (JObject)JObject.Parse(response);
+                JObject res = JObject.Parse(response);
 
                 if (Convert.ToBoolean((res["Success"]).ToString()))
                 {
-                    await Login(AppId, (string)res["Username"].ToString(), (string)res["Password"].ToString()).ContinueWith(t =>
+                    await Login(AppId, res["Username"].ToString(), res["Password"].ToString()).ContinueWith(t =>
                     {
                         return;
                     });
@@ -358,7 +358,7 @@ namespace EventApp
                 }
                 else
                 {
-                    return (string)res["ErrorCode"].ToString();
+                    return res["ErrorCode"].ToString();
                 }
             }
             catch (Exception ex)
@@ -418,7 +418,7 @@ namespace EventApp
                 if (!string.IsNullOrEmpty(response))
                 {
 
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
 
                     Program(res, eventId, comeFrom);
 
@@ -796,7 +796,7 @@ namespace EventApp
                 if (!string.IsNullOrEmpty(response))
                 {
 
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
                     Customcategory(res, eventId, lastModifiedDateTime);
                     return Constants.ResponseStatusTypes.Success;
                 }
@@ -1142,7 +1142,7 @@ namespace EventApp
                 if (!string.IsNullOrEmpty(response))
                 {
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response GetMyParticipantIn :" + response?.ToString());
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
                     InsertPaticipantInfo(res, EventId);
                     return Constants.ResponseStatusTypes.Success;
                 }
@@ -1170,7 +1170,7 @@ namespace EventApp
                 if (!string.IsNullOrEmpty(response))
                 {
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response CreateMyParticipantIn :" + response?.ToString());
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
                     InsertPaticipantInfo(res, EventId);
                     Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackUserCreation(AuthToken);
                     return Constants.ResponseStatusTypes.Success;
@@ -1380,7 +1380,7 @@ namespace EventApp
                 if (!string.IsNullOrEmpty(response))
                 {
                     Core.HelperClasses.Logger.PrintConsoleMessage("facebook " + response?.ToString());
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
                     InsertFacebookFeed(res, eventId, feedId);
                     return Constants.ResponseStatusTypes.Success;
                 }
@@ -1454,7 +1454,7 @@ namespace EventApp
                 var response = await client.PostAsync(BaseUrl + "/News/Index", reqbody).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
                 if (!string.IsNullOrEmpty(response))
                 {
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
                     InsertNewsFeed(res, eventId);
                     return Constants.ResponseStatusTypes.Success;
                 }
@@ -1559,7 +1559,7 @@ namespace EventApp
                 if (!string.IsNullOrEmpty(response))
                 {
 
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
 
                     Dialogue(res, eventId);
 
@@ -2095,7 +2095,7 @@ namespace EventApp
 
                     if (!string.IsNullOrEmpty(response))
                     {
-                        JObject res = (JObject)JObject.Parse(response);
+                        JObject res = JObject.Parse(response);
                         Patrticipants(res, eventId);
 
                         resp = Constants.ResponseStatusTypes.Success;
@@ -2369,7 +2369,7 @@ namespace EventApp
 
                 if (!string.IsNullOrEmpty(response))
                 {
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
                     Brand(res);
                     return Constants.ResponseStatusTypes.Success;
                 }
@@ -2580,7 +2580,7 @@ namespace EventApp
 
                 if (!string.IsNullOrEmpty(response))
                 {
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
 
                     SelfCheckInResponseModel model = new SelfCheckInResponseModel();
                     model = JsonConvert.DeserializeObject<SelfCheckInResponseModel>(response);
@@ -2722,7 +2722,7 @@ namespace EventApp
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response GetMyInformation :" + response?.ToString());
 
 
-                    var res = (JObject)JObject.Parse(response);
+                    var res = JObject.Parse(response);
 
                     _sqlClient.deleteAllMyInformation();
                     InsertMyExtraInformation(res, Convert.ToInt32(res["ParticipantId"].ToString()), eventId);
@@ -2780,7 +2780,7 @@ namespace EventApp
                 {
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response CreateFeedPost :" + response?.ToString());
 
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
                     return Constants.ResponseStatusTypes.Success;
                 }
                 else
@@ -2815,7 +2815,7 @@ namespace EventApp
                 {
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response LikeUnlikePost :" + response?.ToString());
 
-                    JObject res = (JObject)JObject.Parse(response);
+                    JObject res = JObject.Parse(response);
 
                     respModel = new RenleDex.Forms.Models.ResponseModel();
                     respModel.ErrorOccured = res["ErrorOccured"] is not null ? (bool)res["ErrorOccured"] : false;
@@ -2856,7 +2856,7 @@ namespace EventApp
 
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response LikeUnlikePost :" + response?.ToString());
 
-                    res = (JObject)JObject.Parse(response);
+                    res = JObject.Parse(response);
 
                     respModel = new RenleDex.Forms.Models.ResponseModel();
                     respModel.ErrorOccured = res["ErrorOccured"] is not null ? (bool)res["ErrorOccured"] : false;
@@ -2897,7 +2897,7 @@ namespace EventApp
 
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response LikeUnlikePost :" + response?.ToString());
 
-                    res = (JObject)JObject.Parse(response);
+                    res = JObject.Parse(response);
 
                     respModel = new RenleDex.Forms.Models.ResponseModel();
                     respModel.ErrorOccured = res["ErrorOccured"] is not null ? (bool)res["ErrorOccured"] : false;
@@ -2938,7 +2938,7 @@ namespace EventApp
 
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response LikeUnlikePost :" + response?.ToString());
 
-                    res = (JObject)JObject.Parse(response);
+                    res = JObject.Parse(response);
 
                     respModel = new RenleDex.Forms.Models.ResponseModel();
                     respModel.ErrorOccured = res["ErrorOccured"] is not null ? (bool)res["ErrorOccured"] : false;
@@ -2980,7 +2980,7 @@ namespace EventApp
 
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response LikeUnlikePost :" + response?.ToString());
 
-                    res = (JObject)JObject.Parse(response);
+                    res = JObject.Parse(response);
 
                     respModel = new RenleDex.Forms.Models.ResponseModel();
                     respModel.ErrorOccured = res["ErrorOccured"] is not null ? (bool)res["ErrorOccured"] : false;
@@ -3022,7 +3022,7 @@ namespace EventApp
 
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response LikeUnlikePost :" + response?.ToString());
 
-                    res = (JObject)JObject.Parse(response);
+                    res = JObject.Parse(response);
 
                     respModel = new RenleDex.Forms.Models.ResponseModel();
                     respModel.ErrorOccured = res["ErrorOccured"] is not null ? (bool)res["ErrorOccured"] : false;
