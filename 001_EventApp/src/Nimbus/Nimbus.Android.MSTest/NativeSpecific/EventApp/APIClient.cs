@@ -2582,10 +2582,7 @@ namespace EventApp
                 {
                     JObject res = JObject.Parse(response);
 
-                    SelfCheckInResponseModel model = new SelfCheckInResponseModel();
-                    model = JsonConvert.DeserializeObject<SelfCheckInResponseModel>(response);
-
-                    return model;
+                    return JsonConvert.DeserializeObject<SelfCheckInResponseModel>(response);
                 }
                 else
                 {
@@ -3082,9 +3079,7 @@ namespace EventApp
                 {
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response GetCurrentPolicy :" + response?.ToString());
 
-                    Core.Model.CurrentPolicy model = new Core.Model.CurrentPolicy();
-                    model = JsonConvert.DeserializeObject<Core.Model.CurrentPolicy>(response);
-                    return model;
+                    return JsonConvert.DeserializeObject<Core.Model.CurrentPolicy>(response);
                 }
                 else
                 {
@@ -3110,9 +3105,7 @@ namespace EventApp
                 {
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response GetCurrentPolicy :" + response?.ToString());
 
-                    Core.Model.CurrentPolicy model = new Core.Model.CurrentPolicy();
-                    model = JsonConvert.DeserializeObject<Core.Model.CurrentPolicy>(response);
-                    return model;
+                    return JsonConvert.DeserializeObject<Core.Model.CurrentPolicy>(response);
                 }
                 else
                 {
@@ -3138,9 +3131,7 @@ namespace EventApp
                 {
                     Core.HelperClasses.Logger.PrintConsoleMessage("Response Get Privacy Policy Information Combined :" + response?.ToString());
 
-                    Core.Model.PrivatePolicyInformation model = new Core.Model.PrivatePolicyInformation();
-                    model = JsonConvert.DeserializeObject<Core.Model.PrivatePolicyInformation>(response);
-                    return model;
+                    return JsonConvert.DeserializeObject<Core.Model.PrivatePolicyInformation>(response);
                 }
                 else
                 {
@@ -3164,9 +3155,7 @@ namespace EventApp
             {
                 var client = new HttpClient();
                 var jsonBody = new StringContent(JsonConvert.SerializeObject(pObj), Encoding.UTF8, "application/json");
-                var response = client.PostAsync(BaseUrl + "/PrivacyPolicy/AcceptPolicy?auth=" + auth, jsonBody).Result.StatusCode.ToString();
-
-                return response;
+                return client.PostAsync(BaseUrl + "/PrivacyPolicy/AcceptPolicy?auth=" + auth, jsonBody).Result.StatusCode.ToString();
 
             }
             catch (Exception ex)
@@ -3382,8 +3371,7 @@ namespace EventApp
 
                 if (!string.IsNullOrEmpty(response))
                 {
-                    var res = JsonConvert.DeserializeObject<string>(response);
-                    return res;
+                    return JsonConvert.DeserializeObject<string>(response);
                 }
                 else
                 {
@@ -3493,8 +3481,6 @@ namespace EventApp
                                                                                             string email,
                                                                                             string phoneId, string firstName = "", string lastName = "")
         {
-            CreateAccountConfirmedEmailResponse responseString = new CreateAccountConfirmedEmailResponse();
-
             var client = new HttpClient();
             var jsonBody = new StringContent(JsonConvert.SerializeObject(new
             {
@@ -3509,16 +3495,13 @@ namespace EventApp
 
             JObject obj = JObject.Parse(response);
 
-            responseString = JsonConvert.DeserializeObject<CreateAccountConfirmedEmailResponse>(response);
-            return responseString;
+            return JsonConvert.DeserializeObject<CreateAccountConfirmedEmailResponse>(response);
         }
 
         public async Task<VerifyAccountConfirmedEmailResponse> VerifyAccountConfirmedEmail(string appId,
                                                                             string email,
                                                                             string phoneId, string code)
         {
-            VerifyAccountConfirmedEmailResponse responseString = new VerifyAccountConfirmedEmailResponse();
-
             var client = new HttpClient();
             var jsonBody = new StringContent(JsonConvert.SerializeObject(new
             {
@@ -3530,8 +3513,7 @@ namespace EventApp
             jsonBody.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             var response = await client.PostAsync(BaseUrl + "/Client/VerifyAccountConfirmedEmail", jsonBody).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
             JObject obj = JObject.Parse(response);
-            responseString = JsonConvert.DeserializeObject<VerifyAccountConfirmedEmailResponse>(response);
-            return responseString;
+            return JsonConvert.DeserializeObject<VerifyAccountConfirmedEmailResponse>(response);
         }
 
         public async Task<VerifyAccountConfirmedEmailResponse> VerifyAccountConfirmedEmailByAuthService(string appId,
@@ -3539,8 +3521,6 @@ namespace EventApp
                                                                            string phoneId, string authenticationservice,
                                                                            string authtoken, string authtokentype = "Bearer")
         {
-            VerifyAccountConfirmedEmailResponse responseString = new VerifyAccountConfirmedEmailResponse();
-
             var client = new HttpClient();
             var jsonBody = new StringContent(JsonConvert.SerializeObject(new
             {
@@ -3554,14 +3534,11 @@ namespace EventApp
             jsonBody.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             var response = await client.PostAsync(BaseUrl + "/Client/VerifyAccountConfirmedEmailByAuthService", jsonBody).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
             JObject obj = JObject.Parse(response);
-            responseString = JsonConvert.DeserializeObject<VerifyAccountConfirmedEmailResponse>(response);
-            return responseString;
+            return JsonConvert.DeserializeObject<VerifyAccountConfirmedEmailResponse>(response);
         }
 
         public async Task<VerifyUserHashResponse> VerifyUserHashAndObtainAuth(string appEncodedName, string userHash)
         {
-            VerifyUserHashResponse authString = new VerifyUserHashResponse();
-
             var client = new HttpClient();
             var jsonBody = new StringContent(JsonConvert.SerializeObject(new
             {
@@ -3570,14 +3547,11 @@ namespace EventApp
             }));
             jsonBody.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             var response = await client.PostAsync(BaseUrl + "/Client/VerifyUserHashAndObtainAuth", jsonBody).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
-            authString = JsonConvert.DeserializeObject<VerifyUserHashResponse>(response);
-            return authString;
+            return JsonConvert.DeserializeObject<VerifyUserHashResponse>(response);
         }
 
         public async Task<LogOnConfirmedEmailResponse> LogOnConfirmedEmail(string appId, string email, string phoneId, string password)
         {
-            LogOnConfirmedEmailResponse responseString = new LogOnConfirmedEmailResponse();
-
             var client = new HttpClient();
             var jsonBody = new StringContent(JsonConvert.SerializeObject(new
             {
@@ -3589,8 +3563,7 @@ namespace EventApp
             jsonBody.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             var response = await client.PostAsync(BaseUrl + "/Client/LogOnConfirmedEmail", jsonBody).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
             JObject obj = JObject.Parse(response);
-            responseString = JsonConvert.DeserializeObject<LogOnConfirmedEmailResponse>(response);
-            return responseString;
+            return JsonConvert.DeserializeObject<LogOnConfirmedEmailResponse>(response);
         }
     }
 }
