@@ -47,8 +47,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                var result = conn.Table<ProgramCustomCategories>().Where(c => c.programId == programId && c.eventId == eventId).ToList();
-                return result;
+                return conn.Table<ProgramCustomCategories>().Where(c => c.programId == programId && c.eventId == eventId).ToList();
             }
         }
 
@@ -56,8 +55,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                var result = conn.Table<ProgramCustomCategories>().Where(c => c.programId == programId && c.eventId == eventId && c.CustomCategoryId == customCategoryId).FirstOrDefault();
-                return result;
+                return conn.Table<ProgramCustomCategories>().Where(c => c.programId == programId && c.eventId == eventId && c.CustomCategoryId == customCategoryId).FirstOrDefault();
             }
         }
 
@@ -65,8 +63,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                var result = conn.Table<ProgramTags>().Where(c => c.tagId == tagId && c.programId == programId).FirstOrDefault();
-                return result;
+                return conn.Table<ProgramTags>().Where(c => c.tagId == tagId && c.programId == programId).FirstOrDefault();
             }
         }
 
@@ -74,8 +71,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                var result = conn.Table<ProgramTags>().Where(c => c.tagId == tagId && c.programId == programId).FirstOrDefault();
-                return result;
+                return conn.Table<ProgramTags>().Where(c => c.tagId == tagId && c.programId == programId).FirstOrDefault();
             }
         }
 
@@ -83,8 +79,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                var result = conn.Table<ProgramCustomCategories>().Where(c => c.CustomCategoryId == customCategoryId && c.eventId == eventId).ToList();
-                return result;
+                return conn.Table<ProgramCustomCategories>().Where(c => c.CustomCategoryId == customCategoryId && c.eventId == eventId).ToList();
             }
         }
 
