@@ -176,8 +176,8 @@ namespace EventApp.Adapter
                     }
                     if (isExpanded)
                     {
-                        (this.txtDescription.LayoutParameters as Android.Widget.RelativeLayout.LayoutParams).Height = mTxtDec.LayoutParameters.Height + (this.txtDescription as Android.Views.ViewGroup).GetChildAt(1).LayoutParameters.Height;
-                        ((this.txtDescription as Android.Views.ViewGroup).GetChildAt(0) as EllipsizeTextView).SetTextColor(Android.Graphics.Color.Black);
+                        (this.txtDescription.LayoutParameters as Android.Widget.RelativeLayout.LayoutParams).Height = mTxtDec.LayoutParameters.Height + this.txtDescription.GetChildAt(1).LayoutParameters.Height;
+                        (this.txtDescription.GetChildAt(0) as EllipsizeTextView).SetTextColor(Android.Graphics.Color.Black);
                     }
                 }
                 catch (Exception e)
@@ -191,8 +191,8 @@ namespace EventApp.Adapter
         {
             var html = (DialoguelistItems.Description ?? string.Empty).Replace("\r\n", "<br><br>").Replace("\n", "<br><br>");
             html = html.Replace("<br><br><br><br>", "<br><br>");
-            ((vh.txtDescription as Android.Views.ViewGroup).GetChildAt(0) as EllipsizeTextView).SetTypeface(FontFactory.GetFontRegular(ctx), TypefaceStyle.Normal);
-            ((vh.txtDescription as Android.Views.ViewGroup).GetChildAt(0) as EllipsizeTextView).SetTextColor(Android.Graphics.Color.ParseColor("#666666"));
+            (vh.txtDescription.GetChildAt(0) as EllipsizeTextView).SetTypeface(FontFactory.GetFontRegular(ctx), TypefaceStyle.Normal);
+            (vh.txtDescription.GetChildAt(0) as EllipsizeTextView).SetTextColor(Android.Graphics.Color.ParseColor("#666666"));
 
             if (string.IsNullOrEmpty(DialoguelistItems.ThumbnailUrl))
             {
@@ -229,7 +229,7 @@ namespace EventApp.Adapter
             {
                 if (!string.IsNullOrEmpty(DialoguelistItems.ThumbnailUrl) && !string.IsNullOrEmpty(DialoguelistItems.Description))
                 {
-                    Display display = (ctx as Activity).WindowManager.DefaultDisplay;
+                    Display display = ctx.WindowManager.DefaultDisplay;
                     vh.txtDescription.Text = "";
                     (vh.txtDescription.LayoutParameters as Android.Widget.RelativeLayout.LayoutParams).AddRule(Android.Widget.LayoutRules.RightOf, vh.imgThumbUrl.Id);
                     new FlowTextHelper(ctx).tryFlowText(frag, html, vh.imgThumbUrl, vh.txtDescription, display, 12);
@@ -238,15 +238,15 @@ namespace EventApp.Adapter
                 }
                 else
                 {
-                    Display display = (ctx as Activity).WindowManager.DefaultDisplay;
+                    Display display = ctx.WindowManager.DefaultDisplay;
                     new FlowTextHelper(ctx).tryFlowTextWithoutImage(frag, html, vh.imgThumbUrl, vh.txtDescription, display, 20);
                 }
 
-                ((vh.txtDescription as Android.Views.ViewGroup).GetChildAt(0) as EllipsizeTextView).AutoLinkMask = MatchOptions.All;
+                (vh.txtDescription.GetChildAt(0) as EllipsizeTextView).AutoLinkMask = MatchOptions.All;
                 vh.txtThumbIcon.BringToFront();
                 if (!string.IsNullOrEmpty(DialoguelistItems.Description))
                 {
-                    Util.SetTextViewHTML((vh.txtDescription as Android.Views.ViewGroup).GetChildAt(0) as EllipsizeTextView, ctx, DialoguelistItems.Description);
+                    Util.SetTextViewHTML(vh.txtDescription.GetChildAt(0) as EllipsizeTextView, ctx, DialoguelistItems.Description);
                 }
             }
             catch (Exception ex)
@@ -281,7 +281,7 @@ namespace EventApp.Adapter
                 vh.txtDescription.SetOnExpandStateChangeListener(vh);
                 vh.txtDescription.Post(() =>
                 {
-                    var txtDesc = ((vh.txtDescription as Android.Views.ViewGroup).GetChildAt(0) as EllipsizeTextView);
+                    var txtDesc = (vh.txtDescription.GetChildAt(0) as EllipsizeTextView);
                     if (txtDesc.LineCount > 6)
                     {
                         txtDesc.SetMaxLines(6);
