@@ -106,7 +106,7 @@ namespace EventApp
             _file1 = new Java.IO.File(_dir, ImageFileName);
             txtDwnIcon.Click += (sender, e) =>
             {
-                if ((int)CheckCallingOrSelfPermission(Android.Manifest.Permission.WriteExternalStorage) == (int)Permission.Granted)
+                if (CheckCallingOrSelfPermission(Android.Manifest.Permission.WriteExternalStorage) == Permission.Granted)
                     Util.DownloadPhotos(this, OriginalUrl);
                 else
                 {
