@@ -74,8 +74,8 @@ namespace EventApp
             Util.StatusBarColor(this);
 
             EQIDs = Intent.GetStringExtra("EQIDs");
-            programItemId = Convert.ToInt32(Intent.GetIntExtra("programItemId", 0));
-            eventId = Convert.ToInt32(Intent.GetIntExtra("eventId", 0));
+            programItemId = Intent.GetIntExtra("programItemId", 0);
+            eventId = Intent.GetIntExtra("eventId", 0);
             AuthToken = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken"));
             string globalEventId = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventId"));
             GlobleEventId = Convert.ToInt32(globalEventId);
@@ -443,7 +443,7 @@ namespace EventApp
                         });
 
                         IUserStateManagement objUserStateManagement = new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_API_KEY"));
-                        objUserStateManagement.PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                        objUserStateManagement.PostStateEntityToServer(AuthToken, GlobleEventId);
                     }
                     else
                     {
