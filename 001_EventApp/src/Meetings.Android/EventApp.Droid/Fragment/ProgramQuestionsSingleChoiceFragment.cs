@@ -343,7 +343,7 @@ namespace EventApp
                     SingleChoiceResponse.ProgramId = programId;
                     if (selectedRows.Count >= 0)
                     {
-                        System.Int32.TryParse(selectedRows[0].ToString(), out Int32 optionId);
+                        int optionId = selectedRows[0];
                         SingleChoiceResponse.ProgramQuestionId = mProgramQuestion.Id;
                         SingleChoiceResponse.OptionId = optionId;
                         SingleChoiceResponse.OptionIds = selectedRows;
@@ -359,7 +359,7 @@ namespace EventApp
                                     DialogHelper.ShowSuccessMsg(ctx, GetString(Resource.String.toast_success), Resources.GetString(Resource.String.message_sent), HandleClicked, true);
                                 });
 
-                               new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "STATE_API_KEY_PLACEHOLDER")).PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                               new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "STATE_API_KEY_PLACEHOLDER")).PostStateEntityToServer(AuthToken, GlobleEventId);
                             }
                         });
                     }

@@ -264,7 +264,7 @@ namespace EventApp
                                            {
                                                SQLClient.getInstance().SaveProgramQuestionResponse(TextResponse);
                                                DialogHelper.ShowSuccessMsg(ctx, GetString(Resource.String.toast_success), Resources.GetString(Resource.String.message_sent), HandleClicked, true);
-                                               new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "STATE_API_KEY_PLACEHOLDER")).PostStateEntityToServer(AuthToken, Convert.ToInt32(GlobleEventId));
+                                               new StateManager(new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "STATE_API_KEY_PLACEHOLDER")).PostStateEntityToServer(AuthToken, GlobleEventId);
                                            }
                                        });
                                    });
