@@ -78,7 +78,7 @@ namespace EventApp
                     await APIClient.getInstance().GetNotifications(authToken, eventId);
                     var stateManagerParams = new StateManagerParams(new UserStateLocalDB(), APIClient.UserStateBaseUrl, "YOUR_STATE_API_KEY");
                     IUserStateManagement stateManager = new StateManager(stateManagerParams);
-                    await stateManager.GetStateEntityFromServer(authToken, Convert.ToInt32(eventId));
+                    await stateManager.GetStateEntityFromServer(authToken, eventId);
                     stateManager.PostStateEntityToServer(authToken, eventId);
                 }
                   
