@@ -472,8 +472,8 @@ namespace EventApp
                     Android.Views.View decorView = ctx.Window.DecorView;
 
                     Color fore_Color = Color.ParseColor(Utils.topNavForegroundColor);
-                    var isynxColorDark = Utils.IsColorDark(fore_Color.R, fore_Color.G, fore_Color.B);
-                    if (isynxColorDark == true)
+                    var isForegroundDark = Utils.IsColorDark(fore_Color.R, fore_Color.G, fore_Color.B);
+                    if (isForegroundDark == true)
                     {
                         //set to Light-colored top bar
                         decorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.LightStatusBar;
@@ -662,16 +662,16 @@ namespace EventApp
         /// <param name="message"></param>
         public static void AnnounceTheEvent(Context ctx, string message)
         {
-            var vibrateService = (AccessibilityManager)ctx.GetSystemService(Context.AccessibilityService);
-            if (vibrateService != null && vibrateService.IsEnabled)
+            var accessibilityManager = (AccessibilityManager)ctx.GetSystemService(Context.AccessibilityService);
+            if (accessibilityManager != null && accessibilityManager.IsEnabled)
             {
                 var acEvent = AccessibilityEvent.Obtain();
                 acEvent.EventType = EventTypes.Announcement;
                 acEvent.Text.Add(new Java.Lang.String(message));
 
-                if (vibrateService != null && vibrateService.IsEnabled)
+                if (accessibilityManager != null && accessibilityManager.IsEnabled)
                 {
-                    vibrateService.SendAccessibilityEvent(acEvent);
+                    accessibilityManager.SendAccessibilityEvent(acEvent);
                 }
             }
         }
