@@ -35,20 +35,20 @@ namespace EventApp.Core.HelperClasses.UserStateAPI
 
 		public async Task UpdateUserStateGuid(string guid, int eventId)
 		{
-			var storedGuid = await SQLClient.getInstance().getUserStateStore(eventId);
-			if (storedGuid != null)
+			var userStateStore = await SQLClient.getInstance().getUserStateStore(eventId);
+			if (userStateStore != null)
 			{
-				storedGuid.StateGuid = guid;
-                storedGuid.eventid = eventId;
+				userStateStore.StateGuid = guid;
+                userStateStore.eventid = eventId;
 			}
 			else
 			{
-				storedGuid = new UserStateStore();
-				storedGuid.StateGuid = guid;
-                storedGuid.eventid = eventId;
+				userStateStore = new UserStateStore();
+				userStateStore.StateGuid = guid;
+                userStateStore.eventid = eventId;
 			}
 
-			SQLClient.getInstance().SetUserStateStore(storedGuid);
+			SQLClient.getInstance().SetUserStateStore(userStateStore);
 		}
 
 		public async Task WriteUserStateToDB(EventUserStateResponse eventUserStateResponse, int eventId)
