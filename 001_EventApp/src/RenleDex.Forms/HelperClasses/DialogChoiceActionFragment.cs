@@ -312,23 +312,23 @@ namespace EventApp
 
                     }
 
-                    bool isAnsweredOnce;
+                    bool enableAnswers;
                     if (DialoguelistItems.IsRespondOnlyOnce && isAnswered)
                     {
-                        isAnsweredOnce = false;
+                        enableAnswers = false;
                     }
                     else
                     {
-                        isAnsweredOnce = true;
+                        enableAnswers = true;
                     }
 
                     if (DialoguelistItems.ParentQuestionnaireId > 0 && !SurveyUtility.CheckIfSurveyAnswered())
                     {
-                        isAnsweredOnce = true;
+                        enableAnswers = true;
                     }
 
 
-                    adapter = new DialogOptionListAdapter(ctx, tableItems, isAnsweredOnce);
+                    adapter = new DialogOptionListAdapter(ctx, tableItems, enableAnswers);
                     if (DialoguelistItems.IsRespondOnlyOnce && isAnswered)
                     {
                         mTxtMyResponse.Visibility = ViewStates.Visible;
@@ -346,12 +346,12 @@ namespace EventApp
 
                   
                         adapter = null;
-                        adapter = new DialogsUnSelectedAdapter(ctx, tableItems, isAnsweredOnce);
+                        adapter = new DialogsUnSelectedAdapter(ctx, tableItems, enableAnswers);
                         if (DialoguelistItems.ParentQuestionnaireId > 0 && !SurveyUtility.CheckIfSurveyAnswered())
                         {
                             mTxtMyResponse.Visibility = ViewStates.Gone;
                             adapter = null;
-                            adapter = new DialogOptionListAdapter(ctx, tableItems, isAnsweredOnce);
+                            adapter = new DialogOptionListAdapter(ctx, tableItems, enableAnswers);
                         }
                     }
                     ListDialogItem.Adapter = adapter;

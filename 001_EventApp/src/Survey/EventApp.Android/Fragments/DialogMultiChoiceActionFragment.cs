@@ -296,21 +296,21 @@ namespace EventApp
                             Selected = isSelect
                         });
                     }
-                    bool isAuthorised;
+                    bool enableAnswers;
                     if (DialoguelistItems.IsRespondOnlyOnce && isAnswered)
-                        isAuthorised = false;
+                        enableAnswers = false;
                     else
-                        isAuthorised = true;
+                        enableAnswers = true;
 
                     if (DialoguelistItems.ParentQuestionnaireId > 0)
                     {
                         if (!SurveyUtility.CheckIfSurveyAnswered())
                         {
-                            isAuthorised = true;
+                            enableAnswers = true;
                         }
                     }
 
-                    adapter = new DialogOptionListAdapter(Activity, tableItems, isAuthorised);
+                    adapter = new DialogOptionListAdapter(Activity, tableItems, enableAnswers);
                     if (DialoguelistItems.IsRespondOnlyOnce && isAnswered)
                     {
                         mTxtMyResponse.Visibility = ViewStates.Visible;
@@ -324,14 +324,14 @@ namespace EventApp
                         else
                             mLinBottom.Visibility = ViewStates.Visible;
                         adapter = null;
-                        adapter = new DialogsUnSelectedAdapter(Activity, tableItems, isAuthorised);
+                        adapter = new DialogsUnSelectedAdapter(Activity, tableItems, enableAnswers);
                         if (DialoguelistItems.ParentQuestionnaireId > 0)
                         {
                             if (!SurveyUtility.CheckIfSurveyAnswered())
                             {
                                 mTxtMyResponse.Visibility = ViewStates.Gone;
                                 adapter = null;
-                                adapter = new DialogOptionListAdapter(Activity, tableItems, isAuthorised);
+                                adapter = new DialogOptionListAdapter(Activity, tableItems, enableAnswers);
 
                             }
                         }
