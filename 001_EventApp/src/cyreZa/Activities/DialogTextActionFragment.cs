@@ -176,12 +176,12 @@ namespace EventApp
                         txtDialogTitle.Post(new Action(() =>
                         {
 
-                            String noOfChar = txtDialogTitle.Text.ToString().Trim().Replace("\n", "");
-                            int charCount = noOfChar.Length;
+                            String trimmedTitle = txtDialogTitle.Text.ToString().Trim().Replace("\n", "");
+                            int charCount = trimmedTitle.Length;
 
-                            string getWordCount = txtDialogTitle.Text.ToString().Trim().Replace("\n", "");
+                            string titleToSplit = txtDialogTitle.Text.ToString().Trim().Replace("\n", "");
                             // string[] returns each words as an array
-                            string[] wordsarr = getWordCount.Split(new char[] { ' ' });
+                            string[] wordsarr = titleToSplit.Split(new char[] { ' ' });
 
 
                             float getDeviceResolution = base.Resources.DisplayMetrics.Density;
