@@ -199,10 +199,10 @@ namespace EventApp
         {
             lock (conn)
             {
-                var customcategoryMedias = conn.Table<LinkedPrograms>().Where(v => v.ProgramId == lp.ProgramId && v.eventId == lp.eventId).ToList();
-                if (customcategoryMedias != null && customcategoryMedias.Count > 0)
+                var linkedPrograms = conn.Table<LinkedPrograms>().Where(v => v.ProgramId == lp.ProgramId && v.eventId == lp.eventId).ToList();
+                if (linkedPrograms != null && linkedPrograms.Count > 0)
                 {
-                    LinkedPrograms obj = customcategoryMedias[0];
+                    LinkedPrograms obj = linkedPrograms[0];
                     obj.ProgramId = lp.ProgramId;
                     obj.eventId = lp.eventId;
                     obj.customCategoryItemId = lp.customCategoryItemId;
