@@ -519,28 +519,28 @@ namespace EventApp
                 {
                     return;
                 }
-                LayoutInflater promptView = base.LayoutInflater;
-                codeView = promptView.Inflate(EventApp.Resource.Layout.dialogpasswordview, null, false);
+                LayoutInflater layoutInflater = base.LayoutInflater;
+                codeView = layoutInflater.Inflate(EventApp.Resource.Layout.dialogpasswordview, null, false);
                 Button mBtnAccessCode = codeView.FindViewById<Button>(EventApp.Resource.Id.btnAccessCode);
                 mEdtCode = codeView.FindViewById<EditText>(EventApp.Resource.Id.edtAccessCode);
                 RelativeLayout mRelCode = codeView.FindViewById<RelativeLayout>(EventApp.Resource.Id.relTitle);
-                TextView emailbackButton = codeView.FindViewById<TextView>(EventApp.Resource.Id.txtBack);
-                TextView emailHeading = codeView.FindViewById<TextView>(EventApp.Resource.Id.txtHeading);
+                TextView codeBackIcon = codeView.FindViewById<TextView>(EventApp.Resource.Id.txtBack);
+                TextView codeHeading = codeView.FindViewById<TextView>(EventApp.Resource.Id.txtHeading);
                 TextView mTxtCode = codeView.FindViewById<TextView>(EventApp.Resource.Id.txtCode);
                 TextView mTxtDes = codeView.FindViewById<TextView>(EventApp.Resource.Id.txtDes);
 
                 mEdtCode.SetTextColor(Android.Graphics.Color.Black);
-                emailbackButton.Text = "\uF104";
-                emailbackButton.SetTypeface(FontFactory.GetFontAwesome(ctx), Android.Graphics.TypefaceStyle.Normal);
+                codeBackIcon.Text = "\uF104";
+                codeBackIcon.SetTypeface(FontFactory.GetFontAwesome(ctx), Android.Graphics.TypefaceStyle.Normal);
                 mTxtCode.Text = "\uF023";
                 mTxtCode.SetTypeface(FontFactory.GetFontAwesome(ctx), Android.Graphics.TypefaceStyle.Normal);
 
                 mTxtDes.SetTypeface(FontFactory.GetFontLight(ctx), Android.Graphics.TypefaceStyle.Normal);
                 mRelCode.SetBackgroundColor(Android.Graphics.Color.ParseColor(Utils.topNavBackgroundColor));
-                emailbackButton.SetTextColor(Android.Graphics.Color.ParseColor(Utils.topNavForegroundColor));
-                emailHeading.SetTextColor(Android.Graphics.Color.ParseColor(Utils.topNavForegroundColor));
-                emailHeading.SetTypeface(FontFactory.GetFontBold(ctx), Android.Graphics.TypefaceStyle.Normal);
-                emailbackButton.Click += (sender, e) =>
+                codeBackIcon.SetTextColor(Android.Graphics.Color.ParseColor(Utils.topNavForegroundColor));
+                codeHeading.SetTextColor(Android.Graphics.Color.ParseColor(Utils.topNavForegroundColor));
+                codeHeading.SetTypeface(FontFactory.GetFontBold(ctx), Android.Graphics.TypefaceStyle.Normal);
+                codeBackIcon.Click += (sender, e) =>
                 {
                     (ctx as Activity).OnBackPressed();
                 };
