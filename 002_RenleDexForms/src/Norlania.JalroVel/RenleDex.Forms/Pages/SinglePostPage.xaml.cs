@@ -879,8 +879,8 @@ namespace RenleDex.Forms.Pages
 		protected override void OnDisappearing()
 		{
 			base.OnDisappearing();
-			var popUpStackCount = PopupNavigation.Instance.PopupStack;
-			if (Device.RuntimePlatform == "iOS" && popUpStackCount.Count > 0)
+			var popupStack = PopupNavigation.Instance.PopupStack;
+			if (Device.RuntimePlatform == "iOS" && popupStack.Count > 0)
 			{
 				MessagingCenter.Send(new ChatStartMessage(), "ClosePopUp");
 			}
