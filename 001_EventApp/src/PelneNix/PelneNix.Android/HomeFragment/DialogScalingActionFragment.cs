@@ -251,7 +251,7 @@ namespace EventApp
                 txtDialogTitle.SetTypeface(FontFactory.GetFontRegular(ctx), Android.Graphics.TypefaceStyle.Normal);
 
                 mTxtAnonymous.SetTypeface(FontFactory.GetFontBold(ctx), Android.Graphics.TypefaceStyle.Bold);
-                ((TextView)((ViewGroup)txtDescription).GetChildAt(0)).SetTypeface(FontFactory.GetFontRegular(ctx), Android.Graphics.TypefaceStyle.Normal);
+                ((TextView)txtDescription.GetChildAt(0)).SetTypeface(FontFactory.GetFontRegular(ctx), Android.Graphics.TypefaceStyle.Normal);
                 SendResponce.SetTypeface(FontFactory.GetFontMedium(ctx), Android.Graphics.TypefaceStyle.Normal);
                 ViewResponce.SetTypeface(FontFactory.GetFontMedium(ctx), Android.Graphics.TypefaceStyle.Normal);
                 txtThumbIcon.SetTypeface(FontFactory.GetFontAwesome(ctx), Android.Graphics.TypefaceStyle.Normal);
@@ -371,10 +371,10 @@ namespace EventApp
                 //check if description is shortened
                 txtDescription.Post(() =>
                 {
-                    var txtlCount = ((TextView)((ViewGroup)txtDescription).GetChildAt(0)).LineCount;
+                    var txtlCount = ((TextView)txtDescription.GetChildAt(0)).LineCount;
                     if (txtlCount > 6)
                     {
-                        TextView textView = (TextView)((ViewGroup)txtDescription).GetChildAt(0);
+                        TextView textView = (TextView)txtDescription.GetChildAt(0);
                         textView.SetMaxLines(6);
                         textView.Ellipsize = TextUtils.TruncateAt.End;
                     }
@@ -438,7 +438,7 @@ namespace EventApp
                     Android.Net.Uri data = Android.Net.Uri.Parse(DialoguelistItems.ThumbnailUrl);
                     myIntent.SetDataAndType(data, "image/*");
                     ctx.StartActivity(myIntent);
-                    (ctx as Activity).OverridePendingTransition(Resource.Animation.pull_in_right, Resource.Animation.push_out_left);
+                    ctx.OverridePendingTransition(Resource.Animation.pull_in_right, Resource.Animation.push_out_left);
                 };
                 imgThumbUrl.Click += (sender, e) =>
                 {
@@ -446,11 +446,11 @@ namespace EventApp
                     Android.Net.Uri data = Android.Net.Uri.Parse(DialoguelistItems.ImageUrl);
                     myIntent.SetDataAndType(data, "image/*");
                     ctx.StartActivity(myIntent);
-                    (ctx as Activity).OverridePendingTransition(Resource.Animation.pull_in_right, Resource.Animation.push_out_left);
+                    ctx.OverridePendingTransition(Resource.Animation.pull_in_right, Resource.Animation.push_out_left);
                 };
                 txtBackIcon.Click += (sender, e) =>
                 {
-                    (ctx as Activity).OnBackPressed();
+                    ctx.OnBackPressed();
                 };
 
 
@@ -542,7 +542,7 @@ namespace EventApp
                 codeHeading.SetTypeface(FontFactory.GetFontBold(ctx), Android.Graphics.TypefaceStyle.Normal);
                 codeBackIcon.Click += (sender, e) =>
                 {
-                    (ctx as Activity).OnBackPressed();
+                    ctx.OnBackPressed();
                 };
 
                 mBtnAccessCode.Click += Code_SendBtn_Click;
@@ -608,11 +608,11 @@ namespace EventApp
                     new FlowTextHelper(ctx).tryFlowTextWithoutImage(this, description, imgThumbUrl, txtDescription, display, 20);
                 }
 
-                ((TextView)((ViewGroup)txtDescription).GetChildAt(0)).AutoLinkMask = MatchOptions.All;
+                ((TextView)txtDescription.GetChildAt(0)).AutoLinkMask = MatchOptions.All;
                 txtThumbIcon.BringToFront();
                 if (!string.IsNullOrEmpty(DialoguelistItems.Description))
                 {
-                    Util.SetTextViewHTML((TextView)((ViewGroup)txtDescription).GetChildAt(0), ctx, DialoguelistItems.Description);
+                    Util.SetTextViewHTML((TextView)txtDescription.GetChildAt(0), ctx, DialoguelistItems.Description);
                 }
             }
             catch (Exception) { }
@@ -629,7 +629,7 @@ namespace EventApp
                     await APIClient.getInstance().ViewResponses(AuthToken, NotificationId, "").ContinueWith((t1) =>
                     {
 
-                        (ctx as Activity).RunOnUiThread(() =>
+                        ctx.RunOnUiThread(() =>
                         {
 
                             if (string.IsNullOrEmpty(t1.Result))
@@ -646,7 +646,7 @@ namespace EventApp
                                 intent.PutExtra("title", DialoguelistItems.Title);
                                 intent.PutExtra("isAnonymous", DialoguelistItems.EnableResponseAnonymously);
                                 StartActivity(intent);
-                                (ctx as Activity).OverridePendingTransition(Resource.Animation.pull_in_right, Resource.Animation.push_out_left);
+                                ctx.OverridePendingTransition(Resource.Animation.pull_in_right, Resource.Animation.push_out_left);
                             }
                         });
 
@@ -686,7 +686,7 @@ namespace EventApp
                     await APIClient.getInstance().PostScalingDialougeFeedback(AuthToken, responses, NotificationId).ContinueWith((t1) =>
                     {
 
-                        (ctx as Activity).RunOnUiThread(() =>
+                        ctx.RunOnUiThread(() =>
                         {
                             if (t1.Result == "success")
                             {
@@ -731,7 +731,7 @@ namespace EventApp
                                     instance.SavePointsToDB(4, GlobleEventId, Convert.ToString(NotificationId), true, 1);
                                     if (instance.IsAThresHoldAchieved(GlobleEventId))
                                     {
-                                        CustomToastMessageRewards.DisplayRewardsToast(ctx as Activity);
+                                        CustomToastMessageRewards.DisplayRewardsToast(ctx);
                                     }
                                 }
 
@@ -794,7 +794,7 @@ namespace EventApp
 
                 if (isExpanded)
                 {
-                    ((RelativeLayout.LayoutParams)txtDescription.LayoutParameters).Height = mTxtDec.LayoutParameters.Height + ((ViewGroup)txtDescription).GetChildAt(1).LayoutParameters.Height;
+                    ((RelativeLayout.LayoutParams)txtDescription.LayoutParameters).Height = mTxtDec.LayoutParameters.Height + txtDescription.GetChildAt(1).LayoutParameters.Height;
                 }
             }
             catch (Exception)
@@ -807,8 +807,8 @@ namespace EventApp
         {
             if (isClick == true)
             {
-                (ctx as Activity).Finish();
-                (ctx as Activity).OverridePendingTransition(Resource.Animation.pull_in_left, Resource.Animation.push_out_right);
+                ctx.Finish();
+                ctx.OverridePendingTransition(Resource.Animation.pull_in_left, Resource.Animation.push_out_right);
             }
 
         }
@@ -841,8 +841,8 @@ namespace EventApp
                 {
                     if (DialoguelistItems.IsRespondOnlyOnce && SurveyUtility.CheckIfSurveyAnswered())
                     {
-                        (ctx as Activity).Finish();
-                        (ctx as Activity).OverridePendingTransition(Resource.Animation.pull_in_left, Resource.Animation.push_out_right);
+                        ctx.Finish();
+                        ctx.OverridePendingTransition(Resource.Animation.pull_in_left, Resource.Animation.push_out_right);
                     }
                     else
                     {
@@ -857,7 +857,7 @@ namespace EventApp
                             await Task.Run(async () =>
                             {
                                 EventApp.Core.Model.DialogueResponse resp = await APIClient.getInstance().PostSurveyResponse(AuthToken, DialogActivity.surveyResponseList);
-                                (ctx as Activity).RunOnUiThread(() =>
+                                ctx.RunOnUiThread(() =>
                                 {
                                     if (!resp.ErrorOccured)
                                     {
@@ -902,10 +902,10 @@ namespace EventApp
                 {
                     Models.Dialogue dialogue = DialoguelistItems;
                     dialogue = SurveyUtility.GetNextIdentityDialog(DialoguelistItems.IndentityId);
-                    Intent Intent = new EventApp.HelperClasses.DialogueFactory(ctx as Activity).GetDialogActivityIntent(dialogue.NotificationType, dialogue.NotificationId.ToString());
+                    Intent Intent = new EventApp.HelperClasses.DialogueFactory(ctx).GetDialogActivityIntent(dialogue.NotificationType, dialogue.NotificationId.ToString());
                     StartActivity(Intent);
-                    (ctx as Activity).OverridePendingTransition(Resource.Animation.pull_in_right, Resource.Animation.push_out_left);
-                    (ctx as Activity).Finish();
+                    ctx.OverridePendingTransition(Resource.Animation.pull_in_right, Resource.Animation.push_out_left);
+                    ctx.Finish();
                 }
             }
             catch (Exception)
@@ -924,10 +924,10 @@ namespace EventApp
                 Models.Dialogue dialogue = DialoguelistItems;
 
                 dialogue = SurveyUtility.GetPreviousIdentityDIalog(DialoguelistItems.IndentityId);
-                Intent Intent = new EventApp.HelperClasses.DialogueFactory(ctx as Activity).GetDialogActivityIntent(dialogue.NotificationType, dialogue.NotificationId.ToString());
+                Intent Intent = new EventApp.HelperClasses.DialogueFactory(ctx).GetDialogActivityIntent(dialogue.NotificationType, dialogue.NotificationId.ToString());
                 StartActivity(Intent);
-                (ctx as Activity).OverridePendingTransition(Resource.Animation.pull_in_left, Resource.Animation.push_out_right);
-                (ctx as Activity).Finish();
+                ctx.OverridePendingTransition(Resource.Animation.pull_in_left, Resource.Animation.push_out_right);
+                ctx.Finish();
             }
             catch (Exception)
             {
@@ -1009,7 +1009,7 @@ namespace EventApp
                 {
                     int visibleItemCount = layoutManager.ChildCount;
                     int totalItemCount = layoutManager.ItemCount;
-                    if (((ViewGroup)v).GetChildAt(0).Bottom <= v.Height + v.ScrollY + ((ViewGroup)ListDialogItem).GetChildAt(listItems.Count - 1).MeasuredHeight / 2)
+                    if (v.GetChildAt(0).Bottom <= v.Height + v.ScrollY + ListDialogItem.GetChildAt(listItems.Count - 1).MeasuredHeight / 2)
                     {
                         IslastItemVisible = true;
                     }
