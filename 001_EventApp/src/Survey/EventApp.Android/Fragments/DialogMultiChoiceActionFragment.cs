@@ -239,7 +239,7 @@ namespace EventApp
                 txtDialogIcon.SetTypeface(FontFactory.GetFontAwesome(ctx), TypefaceStyle.Normal);
                 txtThumbIcon.SetTypeface(FontFactory.GetFontAwesome(ctx), TypefaceStyle.Normal);
                 txtDialogTitle.SetTypeface(FontFactory.GetFontRegular(ctx), TypefaceStyle.Normal);
-                ((EllipsizeTextView)((ViewGroup)txtDescription).GetChildAt(0)).SetTypeface(FontFactory.GetFontRegular(ctx), TypefaceStyle.Normal);
+                ((EllipsizeTextView)txtDescription.GetChildAt(0)).SetTypeface(FontFactory.GetFontRegular(ctx), TypefaceStyle.Normal);
 
                 mTxtAnonymous.SetTypeface(FontFactory.GetFontBold(ctx), TypefaceStyle.Normal);
                 SendResponce.SetTypeface(FontFactory.GetFontMedium(ctx), TypefaceStyle.Normal);
@@ -349,7 +349,7 @@ namespace EventApp
                 {
                     string msgSelected = string.Empty;
                     if (isTextExpanded)
-                        ((ViewGroup)txtDescription).GetChildAt(1).PerformClick();
+                        txtDescription.GetChildAt(1).PerformClick();
                     if (DialoguelistItems.IsRespondOnlyOnce && isAnswered)
                     {
                         if (DialoguelistItems.ParentQuestionnaireId <= 0 || SurveyUtility.CheckIfSurveyAnswered())
@@ -405,9 +405,9 @@ namespace EventApp
 
                 txtDescription.Post(() =>
                 {
-                    if (((EllipsizeTextView)((ViewGroup)txtDescription).GetChildAt(0)).LineCount > 6)
+                    if (((EllipsizeTextView)txtDescription.GetChildAt(0)).LineCount > 6)
                     {
-                        EllipsizeTextView mDescTextView = (EllipsizeTextView)((ViewGroup)txtDescription).GetChildAt(0);
+                        EllipsizeTextView mDescTextView = (EllipsizeTextView)txtDescription.GetChildAt(0);
                         mDescTextView.SetMaxLines(6);
                         mDescTextView.Ellipsize = TextUtils.TruncateAt.End;
                     }
@@ -518,7 +518,7 @@ namespace EventApp
                         codeView = layoutInflater.Inflate(Resource.Layout.codeScreenLayout, null, false);
                         Button mBtnerrormsgOK = codeView.FindViewById<Button>(Resource.Id.mBtnErrorMsgOK);
                         mEdtCode = codeView.FindViewById<EditText>(Resource.Id.mEdtCode);
-                        RelativeLayout RelativeTopNav = (RelativeLayout)codeView.FindViewById<RelativeLayout>(Resource.Id.topBar);
+                        RelativeLayout RelativeTopNav = codeView.FindViewById<RelativeLayout>(Resource.Id.topBar);
                         TextView txtBackIcon = codeView.FindViewById<TextView>(Resource.Id.TopBar_BackIcon);
                         TextView mTxtCode = codeView.FindViewById<TextView>(Resource.Id.mTxtCode);
                         TextView mTxtCodeMsg = codeView.FindViewById<TextView>(Resource.Id.mTxtCodeMsg);
@@ -561,9 +561,9 @@ namespace EventApp
         {
             try
             {
-                if (!string.IsNullOrEmpty(((TextView)mEdtCode).Text.ToString()))
+                if (!string.IsNullOrEmpty(mEdtCode.Text.ToString()))
                 {
-                    if (((TextView)mEdtCode).Text.ToString() == DialoguelistItems.Code)
+                    if (mEdtCode.Text.ToString() == DialoguelistItems.Code)
                     {
                         DialoguesDetailActivity.codeStatusDict[NotificationId] = true;
                         MainLayout.RemoveView(codeView);
@@ -574,7 +574,7 @@ namespace EventApp
                     else
                     {
                         Toast.MakeText(ctx, Resource.String.toast_actionaccess_code_does_not_match, ToastLength.Long).Show();
-                        ((TextView)mEdtCode).Text = string.Empty;
+                        mEdtCode.Text = string.Empty;
                     }
                 }
                 else
@@ -608,10 +608,10 @@ namespace EventApp
                 }
 
                 txtThumbIcon.BringToFront();
-                ((EllipsizeTextView)((ViewGroup)txtDescription).GetChildAt(0)).AutoLinkMask = Android.Text.Util.MatchOptions.All;
+                ((EllipsizeTextView)txtDescription.GetChildAt(0)).AutoLinkMask = Android.Text.Util.MatchOptions.All;
                 if (!string.IsNullOrEmpty(DialoguelistItems.Description))
                 {
-                    Util.SetTextViewHTML((EllipsizeTextView)((ViewGroup)txtDescription).GetChildAt(0), ctx, DialoguelistItems.Description);
+                    Util.SetTextViewHTML((EllipsizeTextView)txtDescription.GetChildAt(0), ctx, DialoguelistItems.Description);
                 }
 
             }
@@ -707,7 +707,7 @@ namespace EventApp
 
                                 if (GamificationClass.Instance.GetIfGamificationEnabled(GlobleEventId))
                                 {
-                                    GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerDialogue, (int)GlobleEventId, Convert.ToString(NotificationId), true, 1);
+                                    GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerDialogue, GlobleEventId, Convert.ToString(NotificationId), true, 1);
 
                                     if (GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
                                     {
@@ -768,7 +768,7 @@ namespace EventApp
 
                 if (isExpanded)
                 {
-                    ((RelativeLayout.LayoutParams)txtDescription.LayoutParameters).Height = mTxtDec.LayoutParameters.Height + ((ViewGroup)txtDescription).GetChildAt(1).LayoutParameters.Height;
+                    ((RelativeLayout.LayoutParams)txtDescription.LayoutParameters).Height = mTxtDec.LayoutParameters.Height + txtDescription.GetChildAt(1).LayoutParameters.Height;
 
                 }
             }
