@@ -568,7 +568,7 @@ namespace EventApp
 
                         await APIClient.getInstance().ViewResponses(AuthToken, NotificationId, Resources.GetString(Resource.String.DialogSubmissions)).ContinueWith((t1) =>
                         {
-                            ((Activity)ctx).RunOnUiThread(() =>
+                            ctx.RunOnUiThread(() =>
                             {
 
                                 if (string.IsNullOrEmpty(t1.Result))
@@ -584,7 +584,7 @@ namespace EventApp
                         });
                         await APIClient.getInstance().ViewMyResponses(AuthToken, NotificationId, Resources.GetString(Resource.String.current_user)).ContinueWith((t1) =>
                         {
-                            ((Activity)ctx).RunOnUiThread(() =>
+                            ctx.RunOnUiThread(() =>
                             {
 
                                 if (string.IsNullOrEmpty(t1.Result))
@@ -611,7 +611,7 @@ namespace EventApp
                                     intent.PutExtra("isMultiple", isMultipleResponse);
                                     intent.PutExtra("CanSeeResp", listItems.EnableClientShowResults);
                                     StartActivity(intent);
-                                    ((Activity)ctx).OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_top_down);
+                                    ctx.OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_top_down);
                                     CustomAndHudDialog.Shared.Dismiss();
                                 }
                             });
@@ -627,7 +627,7 @@ namespace EventApp
 
                         await APIClient.getInstance().ViewMyResponses(AuthToken, NotificationId, Resources.GetString(Resource.String.current_user)).ContinueWith((t1) =>
                         {
-                            ((Activity)ctx).RunOnUiThread(() =>
+                            ctx.RunOnUiThread(() =>
                             {
 
                                 if (string.IsNullOrEmpty(t1.Result))
@@ -648,7 +648,7 @@ namespace EventApp
                                     intent.PutExtra("isMultiple", isMultipleResponse);
                                     intent.PutExtra("CanSeeResp", listItems.EnableClientShowResults);
                                     StartActivity(intent);
-                                    ((Activity)ctx).OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_top_down);
+                                    ctx.OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_top_down);
                                 }
                             });
                         });
@@ -663,7 +663,7 @@ namespace EventApp
 
                         await APIClient.getInstance().ViewResponses(AuthToken, NotificationId, Resources.GetString(Resource.String.DialogSubmissions)).ContinueWith((t1) =>
                         {
-                            ((Activity)ctx).RunOnUiThread(() =>
+                            ctx.RunOnUiThread(() =>
                             {
 
                                 if (string.IsNullOrEmpty(t1.Result))
@@ -684,7 +684,7 @@ namespace EventApp
                                     intent.PutExtra("isMultiple", isMultipleResponse);
                                     intent.PutExtra("CanSeeResp", listItems.EnableClientShowResults);
                                     StartActivity(intent);
-                                    ((Activity)ctx).OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_top_down);
+                                    ctx.OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_top_down);
                                 }
                             });
                         });
@@ -699,7 +699,7 @@ namespace EventApp
 
                         await APIClient.getInstance().ViewMyResponses(AuthToken, NotificationId, Resources.GetString(Resource.String.current_user)).ContinueWith((t1) =>
                         {
-                            ((Activity)ctx).RunOnUiThread(() =>
+                            ctx.RunOnUiThread(() =>
                             {
 
                                 if (string.IsNullOrEmpty(t1.Result))
@@ -720,7 +720,7 @@ namespace EventApp
                                     intent.PutExtra("isMultiple", isMultipleResponse);
                                     intent.PutExtra("CanSeeResp", listItems.EnableClientShowResults);
                                     StartActivity(intent);
-                                    ((Activity)ctx).OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_top_down);
+                                    ctx.OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_top_down);
                                 }
                             });
                         });
@@ -740,7 +740,7 @@ namespace EventApp
             {
                 if (!string.IsNullOrEmpty(listItems.ThumbnailUrl) && !string.IsNullOrEmpty(listItems.Description))
                 {
-                    Android.Views.Display display = ((Activity)ctx).WindowManager.DefaultDisplay;
+                    Android.Views.Display display = ctx.WindowManager.DefaultDisplay;
                     txtDescription.Text = "";
                     ((RelativeLayout.LayoutParams)txtDescription.LayoutParameters).AddRule(LayoutRules.RightOf, Resource.Id.imgThumbUrl);
                     FlowTextHelper helper = new FlowTextHelper(ctx);
@@ -750,7 +750,7 @@ namespace EventApp
                 }
                 else
                 {
-                    Android.Views.Display display = ((Activity)ctx).WindowManager.DefaultDisplay;
+                    Android.Views.Display display = ctx.WindowManager.DefaultDisplay;
                     FlowTextHelper helper = new FlowTextHelper(ctx);
                     helper.tryFlowTextWithoutImage(this, description, imgThumbUrl, txtDescription, display, 20);
                 }
@@ -775,7 +775,7 @@ namespace EventApp
 
                     await APIClient.getInstance().PostTextFeedback(AuthToken, NotificationId, txtAnswer.Text).ContinueWith((t1) =>
                     {
-                        ((Activity)ctx).RunOnUiThread(() =>
+                        ctx.RunOnUiThread(() =>
                         {
 
                             if (t1.Result == "success")
@@ -810,7 +810,7 @@ namespace EventApp
                                     GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerDialogue, GlobleEventId, Convert.ToString(NotificationId), true);
                                     if (GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
                                     {
-                                        CustomToastMessageRewards.DisplayRewardsToast((Activity)ctx);
+                                        CustomToastMessageRewards.DisplayRewardsToast(ctx);
                                     }
                                 }
                                 #endregion
@@ -890,7 +890,7 @@ namespace EventApp
                 if (isExpanded)
                 {
                     txtDescription.LayoutParameters.Height = mTxtDec.LayoutParameters.Height
-                       + ((LinearLayout)txtDescription).GetChildAt(1).LayoutParameters.Height;
+                       + txtDescription.GetChildAt(1).LayoutParameters.Height;
 
 
                 }
