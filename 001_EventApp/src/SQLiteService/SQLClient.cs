@@ -204,7 +204,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                return (int)conn.Insert(utility);
+                return conn.Insert(utility);
             }
         }
         #endregion
