@@ -159,7 +159,7 @@ namespace EventApp
                             //added to trigger the gamification service call to claim reward
                             if (GamificationClass.Instance.GetIfGamificationEnabled(globalEventId))
                             {
-                                var activeConnection = ((ConnectivityManager)((Context)((ContextWrapper)context)).GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
+                                var activeConnection = ((ConnectivityManager)((ContextWrapper)context).GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
                                 if ((activeConnection != null) && activeConnection.IsConnected)
                                 {
                                     //run activity earn Point for ad in thread                                                                        
@@ -177,7 +177,7 @@ namespace EventApp
 
                                 }
                             }                            
-                            var activeConnection2 = ((ConnectivityManager)((Context)((ContextWrapper)context)).GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
+                            var activeConnection2 = ((ConnectivityManager)((ContextWrapper)context).GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
                             if ((activeConnection2 != null) && activeConnection2.IsConnected)
                             {
                                 Task.Run(async () =>
