@@ -848,7 +848,7 @@ namespace EventApp
             base.OnResume();
             try
             {
-                ProgramListItem = SQLClient.getInstance().GetItemFromProgramList(Convert.ToInt32(ProgramId));
+                ProgramListItem = SQLClient.getInstance().GetItemFromProgramList(ProgramId);
                 if (ProgramListItem != null)
                 {
                     if (ProgramListItem.IsEvaluated == true)
