@@ -87,8 +87,7 @@ namespace EventApp
                 else
                 {
                     var currentapp = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
-                    var AuthToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(currentapp), "AuthToken"));
-                    authToken = AuthToken;
+                    authToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(currentapp), "AuthToken"));
                 }
 
                 var taskRunner = Task.Run(() =>

@@ -60,8 +60,7 @@ namespace EventApp
             var evtId = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventId"));
             Event_id = System.Convert.ToInt32(evtId);
 
-            var evtCode = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventCode"));
-            privateEventCode = evtCode;
+            privateEventCode = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "GlobalEventCode"));
 
             liveDtoObj = SQLClient.getInstance().GetLiveStreamingInfoForEvent(Event_id);
 
