@@ -575,9 +575,7 @@ namespace EventApp
 
                 if (!string.IsNullOrEmpty(Description)) //Set Program Description
                 {
-                    string strwithoutyoutubelink = Description;
-
-                    FinalHTML = strwithoutyoutubelink.Replace("\r\n", "<br>");
+                    FinalHTML = Description.Replace("\r\n", "<br>");
 
                     Util.SetTextViewHTML(txtProgramDesc, this, Utils.MarkPhoneAndEmails(FinalHTML));
 
