@@ -900,8 +900,7 @@ namespace EventApp
                 }
                 else
                 {
-                    Models.Dialogue dialogue = DialoguelistItems;
-                    dialogue = SurveyUtility.GetNextIdentityDialog(DialoguelistItems.IndentityId);
+                    Models.Dialogue dialogue = SurveyUtility.GetNextIdentityDialog(DialoguelistItems.IndentityId);
                     Intent Intent = new EventApp.HelperClasses.DialogueFactory(ctx).GetDialogActivityIntent(dialogue.NotificationType, dialogue.NotificationId.ToString());
                     StartActivity(Intent);
                     ctx.OverridePendingTransition(Resource.Animation.pull_in_right, Resource.Animation.push_out_left);
@@ -921,9 +920,7 @@ namespace EventApp
             try
             {
 
-                Models.Dialogue dialogue = DialoguelistItems;
-
-                dialogue = SurveyUtility.GetPreviousIdentityDIalog(DialoguelistItems.IndentityId);
+                Models.Dialogue dialogue = SurveyUtility.GetPreviousIdentityDIalog(DialoguelistItems.IndentityId);
                 Intent Intent = new EventApp.HelperClasses.DialogueFactory(ctx).GetDialogActivityIntent(dialogue.NotificationType, dialogue.NotificationId.ToString());
                 StartActivity(Intent);
                 ctx.OverridePendingTransition(Resource.Animation.pull_in_left, Resource.Animation.push_out_right);
