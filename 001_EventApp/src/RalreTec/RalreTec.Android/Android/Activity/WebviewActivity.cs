@@ -364,10 +364,9 @@ namespace EventApp
 
                             fileName = externalUrl.Split("/", StringSplitOptions.None).Last();
 
-                            var strPdfUrl = pdfUrl;
                             File pdfFileName = new File(context.CacheDir, fileName);
 
-                            var cn = new Java.Net.URL(strPdfUrl).OpenConnection();
+                            var cn = new Java.Net.URL(pdfUrl).OpenConnection();
                             await cn.ConnectAsync();
 
                             System.IO.Stream stream = cn.InputStream;
