@@ -13,8 +13,7 @@ namespace EventApp {
 
         public List<Utility> GetAllUtilityEvents() {
             lock (conn) {
-                var eventList = conn.Table<Utility>().Where(c => c.utilityId != 1).ToList();
-                return eventList;
+                return conn.Table<Utility>().Where(c => c.utilityId != 1).ToList();
             }
         }
 

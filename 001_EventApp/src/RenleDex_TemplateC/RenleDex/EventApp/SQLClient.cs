@@ -19,8 +19,7 @@ namespace EventApp
             {
                 try
                 {
-                    var result = conn.GetAllWithChildren<VirtualMeetingDetails>(c => c.ProgramId == programId, true).FirstOrDefault();
-                    return result;
+                    return conn.GetAllWithChildren<VirtualMeetingDetails>(c => c.ProgramId == programId, true).FirstOrDefault();
                 }
                 catch (Exception)
                 {
@@ -64,12 +63,11 @@ namespace EventApp
 
             lock (conn)
             {
-                List<Models.Programs> list = conn.Table<Models.Programs>().Where(c => c.Track == track && c.eventId == eventId)
+                return conn.Table<Models.Programs>().Where(c => c.Track == track && c.eventId == eventId)
                     .OrderBy(c => c.dateTime)
                     .OrderBy(c => c.Title)
                     .OrderBy(c => c.Track, StringComparer.OrdinalIgnoreCase)
                     .ToList().Where(p => p.dateTime.Day == date.Day).ToList();
-                return list;
             }
         }
         public List<Programs> GetProgramTrackList(string track, int eventId, DateTime dt)
@@ -77,15 +75,12 @@ namespace EventApp
 
             lock (conn)
             {
-                List<Models.Programs> list = conn.Table<Models.Programs>().Where(c => c.Track == track && c.eventId == eventId)
+                return conn.Table<Models.Programs>().Where(c => c.Track == track && c.eventId == eventId)
                     .OrderBy(c => c.dateTime)
                     .ToList()
                     .OrderBy(c => c.Title, StringComparer.OrdinalIgnoreCase)
                     .ToList()
                     .OrderBy(c => c.Track, StringComparer.OrdinalIgnoreCase).Where(p => p.dateTime.Day == dt.Day).ToList();
-
-
-                return list;
             }
         }
 
@@ -93,8 +88,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                List<ProgramTrack> progTrack = conn.Table<ProgramTrack>().Where(c => (c.trackId == trackId && c.eventId == eventId)).ToList();
-                return progTrack;
+                return conn.Table<ProgramTrack>().Where(c => (c.trackId == trackId && c.eventId == eventId)).ToList();
             }
         }
 
@@ -197,8 +191,7 @@ namespace EventApp
 
         public List<ProgramTrack> GetProgramTracksForEvent(int eventId)
         {
-            var tracksList = conn.Table<ProgramTrack>().Where(x => x.eventId == eventId).ToList();
-            return tracksList;
+            return conn.Table<ProgramTrack>().Where(x => x.eventId == eventId).ToList();
         }
 
         internal int SaveProgramQuestions(List<ProgramQuestion> programQuestions, int eventId)
@@ -228,8 +221,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                var questions = conn.GetAllWithChildren<ProgramQuestion>().Where(x => x.EventId == eventId).ToList();
-                return questions;
+                return conn.GetAllWithChildren<ProgramQuestion>().Where(x => x.EventId == eventId).ToList();
             }
         }
 

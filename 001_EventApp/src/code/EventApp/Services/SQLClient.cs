@@ -33,8 +33,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                var informationlist = conn.Query<CustomCategories>("SELECT * FROM CustomCategories where folderId = " + folderId + " And eventId = " + EventId + " ORDER BY SortOrder, Name COLLATE NOCASE asc;").Select(CustomCategories => CustomCategories.customCategoryItemId.ToString()).ToList();
-                return informationlist;
+                return conn.Query<CustomCategories>("SELECT * FROM CustomCategories where folderId = " + folderId + " And eventId = " + EventId + " ORDER BY SortOrder, Name COLLATE NOCASE asc;").Select(CustomCategories => CustomCategories.customCategoryItemId.ToString()).ToList();
             }
 
         }
@@ -52,9 +51,7 @@ namespace EventApp
         {
             lock (conn)
             {
-                var informationlistTitle = conn.Query<CustomCategories>("SELECT * FROM CustomCategories where folderId = " + folderId + " And eventId = " + EventId + " ORDER BY SortOrder, Name COLLATE NOCASE asc;");
-
-                return informationlistTitle;
+                return conn.Query<CustomCategories>("SELECT * FROM CustomCategories where folderId = " + folderId + " And eventId = " + EventId + " ORDER BY SortOrder, Name COLLATE NOCASE asc;");
             }
 
         }
@@ -295,10 +292,7 @@ namespace EventApp
             lock (conn)
             {
 
-                var NotificationIds = conn.Query<Dialogue>("SELECT * FROM Dialogue where ParentQuestionnaireId=" + ParentSurveyId).Select(x => x.NotificationId).ToList();
-                if (NotificationIds != null)
-                    return NotificationIds;
-                return null;
+                return conn.Query<Dialogue>("SELECT * FROM Dialogue where ParentQuestionnaireId=" + ParentSurveyId).Select(x => x.NotificationId).ToList();
             }
 
         }
@@ -320,8 +314,7 @@ namespace EventApp
             {
                 lock (conn)
                 {
-                    var list = conn.Table<Dialogue>().Where(c => c.Group == group).OrderBy(c => c.SortOrder).OrderByDescending(c => c.Created).ToList();
-                    return list;
+                    return conn.Table<Dialogue>().Where(c => c.Group == group).OrderBy(c => c.SortOrder).OrderByDescending(c => c.Created).ToList();
                 }
             }
             catch (Exception e)
@@ -341,8 +334,7 @@ namespace EventApp
             {
                 lock (conn)
                 {
-                    var list = conn.Table<Dialogue>().Where(c => c.Group == group && c.eventId == eventId).OrderBy(c => c.SortOrder).OrderByDescending(c => c.Created).ToList();
-                    return list;
+                    return conn.Table<Dialogue>().Where(c => c.Group == group && c.eventId == eventId).OrderBy(c => c.SortOrder).OrderByDescending(c => c.Created).ToList();
                 }
             }
             catch (Exception e)

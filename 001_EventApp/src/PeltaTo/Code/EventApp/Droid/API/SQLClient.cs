@@ -70,8 +70,7 @@ namespace EventApp
 
             var tagResults = conn.Query<ProgramTags>($"Select * FROM ProgramTags WHERE tagId IN ({String.Join(", ", matchedInterests.Select(item => item.Id))})");
 
-            var results = conn.Query<ProgramVT>("SELECT * FROM programsvt WHERE programsvt MATCH ?", matchExpression);
-            return results;
+            return conn.Query<ProgramVT>("SELECT * FROM programsvt WHERE programsvt MATCH ?", matchExpression);
         }
 
         // The full-text tables that SearchFTS reads and FillFTS fills.
