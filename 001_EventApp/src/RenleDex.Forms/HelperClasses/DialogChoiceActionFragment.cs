@@ -737,7 +737,7 @@ namespace EventApp
 
                                  if (GamificationClass.Instance.GetIfGamificationEnabled(GlobleEventId))
                                  {
-                                     GamificationClass.Instance.SavePointsToDB(4, GlobleEventId, Convert.ToString(NotificationId), true, 1);
+                                     GamificationClass.Instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerDialogue, GlobleEventId, Convert.ToString(NotificationId), true, 1);
                                      if (GamificationClass.Instance.IsAThresHoldAchieved(GlobleEventId))
                                      {
                                          CustomToastMessageRewards.DisplayRewardsToast(ctx);

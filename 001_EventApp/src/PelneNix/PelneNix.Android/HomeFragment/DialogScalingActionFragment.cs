@@ -728,7 +728,7 @@ namespace EventApp
                                 bool enableGamification = instance.GetIfGamificationEnabled(GlobleEventId);
                                 if (enableGamification)
                                 {
-                                    instance.SavePointsToDB(4, GlobleEventId, Convert.ToString(NotificationId), true, 1);
+                                    instance.SavePointsToDB((int)Core.Model.GamificationRule.AnswerDialogue, GlobleEventId, Convert.ToString(NotificationId), true, 1);
                                     if (instance.IsAThresHoldAchieved(GlobleEventId))
                                     {
                                         CustomToastMessageRewards.DisplayRewardsToast(ctx);
