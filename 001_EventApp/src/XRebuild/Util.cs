@@ -165,7 +165,7 @@ namespace EventApp
                                     //run activity earn Point for ad in thread                                                                        
                                     Task.Run(async () =>
                                     {
-                                        var result = await GamificationClass.Instance.EarnPoints(authToken, 10, eventAdvertisements[random].AdvertisementsId, globalEventId);
+                                        var result = await GamificationClass.Instance.EarnPoints(authToken, (int)Core.Model.GamificationRule.BannerAdClick, eventAdvertisements[random].AdvertisementsId, globalEventId);
                                         ((Activity)context).RunOnUiThread(() =>
                                         {
                                             if (GamificationClass.Instance.IsAThresHoldAchieved(globalEventId))
