@@ -271,7 +271,7 @@ namespace EventApp
                 txtShareIcon.Click += delegate
                 {
                     string[] items = { "Share", "Open in Browser", "Cancel" };
-                    Android.App.AlertDialog.Builder b = new Android.App.AlertDialog.Builder(this, 3);
+                    Android.App.AlertDialog.Builder b = new Android.App.AlertDialog.Builder(this, Android.App.AlertDialog.ThemeHoloLight);
                     b.SetTitle("Select action");
                     b.SetItems(items, (innersender, innerargs) =>
                     {
