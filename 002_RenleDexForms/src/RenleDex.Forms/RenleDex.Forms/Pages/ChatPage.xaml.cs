@@ -270,8 +270,8 @@ namespace RenleDex.Forms.Pages
 
         private void SortChatList()
         {
-            var lo = _list.OrderBy(mylist => mylist.Timestamp).GroupBy(mylist => mylist.Timestamp.Date.ToString("dddd, dd MMMM")).Select(listviewgroup => new Grouping<string, ChatMessageViewModel>(listviewgroup.Key, listviewgroup));
-            groupedlist = new ObservableCollection<Grouping<string, ChatMessageViewModel>>(lo);
+            var groups = _list.OrderBy(mylist => mylist.Timestamp).GroupBy(mylist => mylist.Timestamp.Date.ToString("dddd, dd MMMM")).Select(listviewgroup => new Grouping<string, ChatMessageViewModel>(listviewgroup.Key, listviewgroup));
+            groupedlist = new ObservableCollection<Grouping<string, ChatMessageViewModel>>(groups);
         }
 
         private void ShowSendFailed()
@@ -471,11 +471,11 @@ namespace RenleDex.Forms.Pages
             if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 1)
             {
                 var pageModel = new BasePageModel { Title = DependencyService.Get<ITranslationManager>().GetText("Messaging"), OverrideBackButton = false, OverrideRightButton = -1 };
-                var temp = new ChatMainPage
+                var chatMainPage = new ChatMainPage
                 {
                     BindingContext = pageModel
                 };
-                Navigation.InsertPageBefore(temp, this);
+                Navigation.InsertPageBefore(chatMainPage, this);
             }
 
             renderedListHeight = 0;
