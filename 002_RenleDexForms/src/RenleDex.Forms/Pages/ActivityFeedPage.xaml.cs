@@ -484,7 +484,7 @@ namespace RenleDex.Forms.Pages
                     inputContainer.SetValue(AutomationProperties.NameProperty, DependencyService.Get<ITranslationManager>().GetText("FeedCreateProfile"));
                 }
 
-                var profileUpdateLabel = new BoxView()
+                var separatorLine = new BoxView()
                 {
                     HeightRequest = 1,
                     VerticalOptions = LayoutOptions.StartAndExpand,
@@ -530,7 +530,7 @@ namespace RenleDex.Forms.Pages
                         VerticalOptions = (Device.RuntimePlatform == Device.iOS) ? LayoutOptions.EndAndExpand : LayoutOptions.End,
                         Padding = Device.OnPlatform(new Thickness(0, 6, 0, 6 ), droidThickness, new Thickness(0)) ,
                         Spacing = 0,
-                        Children = { noFeedTxt, activityIndicator,statusLine, postingStatus, activityListView, profileUpdateLabel, inputContainer }
+                        Children = { noFeedTxt, activityIndicator,statusLine, postingStatus, activityListView, separatorLine, inputContainer }
                     };
 					Content = innerContent;
 					Content.SetDynamicResource(VisualElement.BackgroundColorProperty, "SecondarybackgroundColor");
@@ -1040,22 +1040,22 @@ namespace RenleDex.Forms.Pages
 
                     try
                     {
-                        var participants = DependencyService.Get<IFeedClient>().GetFeedInteractions().Result;
+                        var interactions = DependencyService.Get<IFeedClient>().GetFeedInteractions().Result;
                         //retrieving the count from the database to check the count of unviewed feed's in feed-page
                         RecentActivityCount countObj = DependencyService.Get<IChatSQLClient>().GetInteractionsCount();
-                        if (participants != null)
+                        if (interactions != null)
                         {
 
-                            participants.RemoveAll(x => x.ParticipantId == myInfo.participantId);
-                            if (participants != null && participants.Count > 0)
+                            interactions.RemoveAll(x => x.ParticipantId == myInfo.participantId);
+                            if (interactions != null && interactions.Count > 0)
                             {
                                 if (countObj != null)
                                 {
-                                    newFeedCount = participants.Count(x => x.Id > countObj.Id);
+                                    newFeedCount = interactions.Count(x => x.Id > countObj.Id);
                                 }
                                 else
                                 {
-                                    newFeedCount = participants.Count;
+                                    newFeedCount = interactions.Count;
                                 }
                                 if (newFeedCount > 0)
                                 {
