@@ -78,7 +78,7 @@ namespace RenleDex.Forms.Pages
                     iconTextButton.SetBinding(Button.TextProperty, "ParticipantInitials");
                     iconTextButton.SetBinding(VisualElement.IsVisibleProperty, "HasNoParticipantImage");
 
-                    CachedImage post = new CachedImage
+                    CachedImage participantImage = new CachedImage
                     {
                         Aspect = Aspect.AspectFit,
                         HorizontalOptions = LayoutOptions.EndAndExpand,
@@ -87,12 +87,12 @@ namespace RenleDex.Forms.Pages
                         HeightRequest = 55,
                         Transformations = new List<FFImageLoading.Work.ITransformation> { new CircleTransformation() }
                     };
-                    post.SetBinding(CachedImage.SourceProperty, "ParticipantImage");
+                    participantImage.SetBinding(CachedImage.SourceProperty, "ParticipantImage");
                     Grid gridParticipantImage = new Grid
                     {
                         WidthRequest = 50,
                         HeightRequest = 50,
-                        Children = { post, iconTextButton }
+                        Children = { participantImage, iconTextButton }
                     };
                     grid.Children.Add(gridParticipantImage, 0, 0);
                     StackLayout verrticalStackLayout = new StackLayout()
@@ -157,7 +157,7 @@ namespace RenleDex.Forms.Pages
                 {
                     if (interactionModels.Count > 0)
                     {
-                        var groupbyPosts = interactionModels.Select(postid => new { postid.ActivityFeedId, postid.CommentTypeId })
+                        var groupbyPosts = interactionModels.Select(interaction => new { interaction.ActivityFeedId, interaction.CommentTypeId })
                                                           .Distinct()
                                        .ToList();
                         recentList = new ObservableCollection<RecentActivityViewModel>();
