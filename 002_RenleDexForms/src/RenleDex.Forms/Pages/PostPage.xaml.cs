@@ -106,13 +106,13 @@ namespace RenleDex.Forms.Pages
 			editor.SetBinding(Editor.TextProperty, "EditText");
 			editor.SetDynamicResource(BackgroundColorProperty, "backgroundColor");
 
-			var grid2 = new Grid();
-			grid2.Children.Add(editor);
-			grid2.HeightRequest = DependencyService.Get<IDeviceInfo>().GetHeight() * 0.35;
+			var editorGrid = new Grid();
+			editorGrid.Children.Add(editor);
+			editorGrid.HeightRequest = DependencyService.Get<IDeviceInfo>().GetHeight() * 0.35;
 
 			scrollStack = new StackLayout { Orientation = StackOrientation.Vertical };
 
-			var editorFrame = new Frame { Content = grid2, Padding = 10, Margin = new Thickness(10), HasShadow = false };
+			var editorFrame = new Frame { Content = editorGrid, Padding = 10, Margin = new Thickness(10), HasShadow = false };
 			editorFrame.SetDynamicResource(Frame.OutlineColorProperty, "TextSecondaryColor");
 			editorFrame.SetDynamicResource(BackgroundColorProperty, "backgroundColor");
 			scrollStack.Children.Add(editorFrame);
@@ -167,13 +167,13 @@ namespace RenleDex.Forms.Pages
 
 			attachStack.SetBinding(IsVisibleProperty, "Attach");
 
-			float x = 0;
+			float navigationBarHeight = 0;
 			if (Device.RuntimePlatform == "Android")
 			{
 				if (DependencyService.Get<ICheckSoftKeys>().HasSoftKeys())
 				{
-					x = DependencyService.Get<ICheckSoftKeys>().CalculateNavigationBarHeight();
-					droidThickness = new Thickness(0, 0, 0, x);
+					navigationBarHeight = DependencyService.Get<ICheckSoftKeys>().CalculateNavigationBarHeight();
+					droidThickness = new Thickness(0, 0, 0, navigationBarHeight);
 				}
 				else
 				{
