@@ -35,7 +35,7 @@ namespace RenleDex.Forms.Pages
 
                 StackLayout stackLayout = new StackLayout {Padding = new Thickness(3, 0,3, 3), Orientation = StackOrientation.Horizontal };
 
-                Button transparantClickabllLabel = new Button
+                Button initialsButton = new Button
                 {
                     TextColor = DependencyService.Get<Interfaces.IColorManager>().GetThemedForegroundColor(),
                     BackgroundColor = DependencyService.Get<Interfaces.IColorManager>().GetThemedBackgroundColor(),
@@ -46,8 +46,8 @@ namespace RenleDex.Forms.Pages
                     IsEnabled = true
                 };
                 if (Device.RuntimePlatform == "Android")
-                    transparantClickabllLabel.CornerRadius = 30;
-                transparantClickabllLabel.SetBinding(Button.TextProperty, "ParticipantInitials");
+                    initialsButton.CornerRadius = 30;
+                initialsButton.SetBinding(Button.TextProperty, "ParticipantInitials");
 
                 FFImageLoading.Forms.CachedImage participantImage = new FFImageLoading.Forms.CachedImage
                 {
@@ -60,11 +60,11 @@ namespace RenleDex.Forms.Pages
                 };
 
                 participantImage.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, "ParticipantImage");
-                Grid grid1 = new Grid() { WidthRequest = 41, HeightRequest = 30 };
-                grid1.Children.Add(participantImage);
-                grid1.Children.Add(transparantClickabllLabel);
-                stackLayout.Children.Add(grid1);
-                transparantClickabllLabel.SetBinding(IsVisibleProperty, "HasNoParticipantImage");
+                Grid participantImageGrid = new Grid() { WidthRequest = 41, HeightRequest = 30 };
+                participantImageGrid.Children.Add(participantImage);
+                participantImageGrid.Children.Add(initialsButton);
+                stackLayout.Children.Add(participantImageGrid);
+                initialsButton.SetBinding(IsVisibleProperty, "HasNoParticipantImage");
 
                 StackLayout nameTimeLayout = new StackLayout
                 {
