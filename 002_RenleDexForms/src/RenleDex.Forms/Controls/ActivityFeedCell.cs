@@ -57,7 +57,7 @@ namespace RenleDex.Forms.Controls
            var viewProfileTapRecognizer = new TapGestureRecognizer();
             viewProfileTapRecognizer.Tapped += ViewProfileGestureRecognizer_Tapped;
             imgLayout.GestureRecognizers.Add(viewProfileTapRecognizer);
-            var addBtn = new Button
+            var initialsButton = new Button
             {
                 TextColor = DependencyService.Get<IColorManager>().GetThemedForegroundColor(),
                 BackgroundColor = DependencyService.Get<IColorManager>().GetThemedBackgroundColor(),
@@ -69,12 +69,12 @@ namespace RenleDex.Forms.Controls
             };
             if (Xamarin.Forms.Device.RuntimePlatform == "Android")
             {
-                addBtn.CornerRadius = 30;
+                initialsButton.CornerRadius = 30;
             }
 
 
-            addBtn.SetBinding(Button.TextProperty, nameof(ActivityFeedViewModel.ParticipantInitials));
-            addBtn.Clicked += ViewProfileGestureRecognizer_Tapped; ;
+            initialsButton.SetBinding(Button.TextProperty, nameof(ActivityFeedViewModel.ParticipantInitials));
+            initialsButton.Clicked += ViewProfileGestureRecognizer_Tapped; ;
 
             var profileImg = new CachedImage()
             {
@@ -97,11 +97,11 @@ namespace RenleDex.Forms.Controls
                 HeightRequest = 41
             };
             imgGridTopItems.Children.Add(profileImg);
-            imgGridTopItems.Children.Add(addBtn);
+            imgGridTopItems.Children.Add(initialsButton);
 
             imgLayout.Children.Add(imgGridTopItems);
 
-            addBtn.SetBinding(VisualElement.IsVisibleProperty, nameof(ActivityFeedViewModel.HasNoParticipantImage));
+            initialsButton.SetBinding(VisualElement.IsVisibleProperty, nameof(ActivityFeedViewModel.HasNoParticipantImage));
             // The grid subelement that shows the participant name and title/company name
             StackLayout stackLayout = new StackLayout
             {
@@ -147,7 +147,7 @@ namespace RenleDex.Forms.Controls
             };
 
             // label for the fa icon
-            FontAwesomeLabel editLike = new FontAwesomeLabel
+            FontAwesomeLabel editIcon = new FontAwesomeLabel
             {
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 LineBreakMode = LineBreakMode.NoWrap,
@@ -155,21 +155,21 @@ namespace RenleDex.Forms.Controls
                 Text = char.Parse(char.ConvertFromUtf32(0xf141)).ToString(),
                 Margin = new Thickness(0, 0, 10, 0)
             };
-            editLike.SetBinding(VisualElement.IsVisibleProperty, nameof(ActivityFeedViewModel.IsMyPost));
-            editLike.SetDynamicResource(Label.TextColorProperty, "TextPrimaryColor");
+            editIcon.SetBinding(VisualElement.IsVisibleProperty, nameof(ActivityFeedViewModel.IsMyPost));
+            editIcon.SetDynamicResource(Label.TextColorProperty, "TextPrimaryColor");
             TapGestureRecognizer editTapRecognizer = new TapGestureRecognizer();
             editTapRecognizer.Tapped += EditGestureRecognizer_Tapped;
-            editLike.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
+            editIcon.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
             if (Device.RuntimePlatform == Device.iOS)
             {
-                editLike.SetValue(AutomationProperties.NameProperty, DependencyService.Get<ITranslationManager>().GetText("EditPost"));
+                editIcon.SetValue(AutomationProperties.NameProperty, DependencyService.Get<ITranslationManager>().GetText("EditPost"));
             }
 
             else
             {
-                editLike.AutomationId = DependencyService.Get<ITranslationManager>().GetText("EditPost");
+                editIcon.AutomationId = DependencyService.Get<ITranslationManager>().GetText("EditPost");
             }
-            editLike.GestureRecognizers.Add(editTapRecognizer);
+            editIcon.GestureRecognizers.Add(editTapRecognizer);
 
             // Label for the date
             TextLabel dateLabel = new TextLabel
@@ -182,7 +182,7 @@ namespace RenleDex.Forms.Controls
             dateLabel.SetBinding(Label.TextProperty, nameof(ActivityFeedViewModel.TimeSinceLastPost));
             dateLabel.SetDynamicResource(Label.TextColorProperty, "TextSecondaryColor");
             dateLabel.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
-            dateLayout.Children.Add(editLike);
+            dateLayout.Children.Add(editIcon);
             dateLayout.Children.Add(dateLabel);
 
             dateLayout.GestureRecognizers.Add(editTapRecognizer);
