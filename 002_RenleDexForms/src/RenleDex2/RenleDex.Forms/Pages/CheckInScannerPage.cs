@@ -126,9 +126,9 @@ namespace RenleDex.Forms.Pages
                 });
 
                 var resultString = result?.ToString();
-                var splChar = resultString?.Split(new string[] { "||" }, System.StringSplitOptions.None);
+                var codeParts = resultString?.Split(new string[] { "||" }, System.StringSplitOptions.None);
 
-                if (splChar != null && splChar.Count() == 2 && splChar.ElementAt(0) == AppID && splChar.ElementAt(1) == EventID)
+                if (codeParts != null && codeParts.Count() == 2 && codeParts.ElementAt(0) == AppID && codeParts.ElementAt(1) == EventID)
                 {
                     await Task.Run(new System.Action(async () =>
                     {
