@@ -452,9 +452,7 @@ namespace RenleDex.Forms.Controls
                 commentLabel.TextColor = Color.Gray;
             }
 
-            var s= new ContentView { Content = layout, Padding = new Thickness(0, 10) };
-
-            View = s;
+            View = new ContentView { Content = layout, Padding = new Thickness(0, 10) };
             View.SetDynamicResource(VisualElement.BackgroundColorProperty, "SecondarybackgroundColor");
         }
 
@@ -531,7 +529,7 @@ namespace RenleDex.Forms.Controls
         {
             try
             {
-                int participantId = (int)((sender as View).BindingContext as ActivityFeedViewModel).ParticipantId;
+                int participantId = ((sender as View).BindingContext as ActivityFeedViewModel).ParticipantId;
                 DependencyService.Get<IUserProfileInformationHelper>().OpenUserProfileInformation(participantId, (ActivityFeedPage)this.Parent.Parent.Parent);
 
             }
