@@ -525,14 +525,13 @@ namespace RenleDex.Forms.Pages
 				}
 				else
 				{ 
-                    StackLayout innerContent = new StackLayout
+                    Content = new StackLayout
                     {
                         VerticalOptions = (Device.RuntimePlatform == Device.iOS) ? LayoutOptions.EndAndExpand : LayoutOptions.End,
                         Padding = Device.OnPlatform(new Thickness(0, 6, 0, 6 ), droidThickness, new Thickness(0)) ,
                         Spacing = 0,
                         Children = { noFeedTxt, activityIndicator,statusLine, postingStatus, activityListView, separatorLine, inputContainer }
                     };
-					Content = innerContent;
 					Content.SetDynamicResource(VisualElement.BackgroundColorProperty, "SecondarybackgroundColor");
 				}
 
