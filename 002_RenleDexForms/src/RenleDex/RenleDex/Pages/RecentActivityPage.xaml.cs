@@ -208,12 +208,10 @@ namespace RenleDex.Forms.Pages
                         recentListView.HasUnevenRows = true;
                         recentListView.SeparatorColor = Color.Gray;
                         recentListView.SeparatorVisibility = SeparatorVisibility.Default;
-                        StackLayout stackLayout = new StackLayout
+                        Content = new StackLayout
                         {
                             Children = { recentListView }
                         };
-
-                        Content = stackLayout;
                         Content.SetDynamicResource(VisualElement.BackgroundColorProperty, "backgroundColor");
 
                         recentListView.ItemTapped +=ListView_ItemTappedAsync;
@@ -230,8 +228,7 @@ namespace RenleDex.Forms.Pages
         async void ListView_ItemTappedAsync(object sender, ItemTappedEventArgs e)
         {
             var recentActivityVM = (RecentActivityViewModel)((ListView)sender).SelectedItem;
-            ActivityFeedModel activityFeedModel = new ActivityFeedModel();
-            activityFeedModel = await DependencyService.Get<IFeedClient>().GetActivityFeed(recentActivityVM.PostId);
+            ActivityFeedModel activityFeedModel = await DependencyService.Get<IFeedClient>().GetActivityFeed(recentActivityVM.PostId);
             if (activityFeedModel != null)
             {
                 ParticipantInfo participantInfo = DependencyService.Get<IDBManager>().GetMyInfo();
