@@ -9,7 +9,7 @@ namespace RenleDex.Forms.Helpers
 
         public int Compare(LikeCommentViewModel x, LikeCommentViewModel y)
         {
-            return (x).CreatedOn.CompareTo((y).CreatedOn);
+            return x.CreatedOn.CompareTo(y.CreatedOn);
         }
     }
 }
