@@ -470,7 +470,7 @@ namespace RenleDex.Forms.Pages
             }
             if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 1)
             {
-                var pageModel = new BasePageModel { Title = DependencyService.Get<ITranslationManager>().GetText("Messaging"), OverrideBackButton = false, OverrideRightButton = -1 };
+                var pageModel = new BasePageModel { Title = DependencyService.Get<ITranslationManager>().GetText("Messaging"), OverrideBackButton = false, OverrideRightButton = (int)RightButtonDisplay.NoIcon };
                 var chatMainPage = new ChatMainPage
                 {
                     BindingContext = pageModel
@@ -560,12 +560,12 @@ namespace RenleDex.Forms.Pages
 
 		private async void BlockController(int value)
 		{
-			if (value == -1) return;
+			if (value == (int)RightButtonDisplay.NoIcon) return;
 			string token = DependencyService.Get<IUserSettingsManager>().GetMyAuthToken();
 
 			int participantId = ((ChatPageModel)this.BindingContext).ChatParticipantId;
 
-			if (value == 0)
+			if (value == (int)RightButtonDisplay.Default)
 			{
 				var response = await DependencyService.Get<IChatAPIClient>().BlockParticipant(token, participantId);
 				if (response.Success)
@@ -578,7 +578,7 @@ namespace RenleDex.Forms.Pages
 					});
 				}
 			}
-			else if (value == 1)
+			else if (value == (int)RightButtonDisplay.BlockedFromChat)
 			{
 				var response = await DependencyService.Get<IChatAPIClient>().UnblockParticipant(token, participantId);
 				if (response.Success)
