@@ -823,7 +823,7 @@ namespace RenleDex.Forms.Pages
                     {
                         this.BindingContext = new ActivityFeedPageModel
                         {
-                            OverrideRightButton = 2, //feed button
+                            OverrideRightButton = (int)RightButtonDisplay.BadgeCounter,
                             OverrideBackButton = false,
                             Title = DependencyService.Get<ITranslationManager>().GetText("Slider_ActivityFeed")
                         };
