@@ -1012,8 +1012,8 @@ namespace EventApp
 		}
 		public async void RegisterDevice()
 		{
-			MyNewPushClient.CheckDevice(this);
-			MyNewPushClient.CheckManifest(this);
+			GcmClient.CheckDevice(this);
+			GcmClient.CheckManifest(this);
 
 			var currentAppId = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
 
@@ -1022,7 +1022,7 @@ namespace EventApp
             var myFCMToken = await AndroidSecureStorage.GetInstance().GetFCMToken();
 
 			APIClient.getInstance().RegisterAndroidFCM(authToken, myFCMToken);
-			MyNewPushClient.GetRegistrationId(this);
+			GcmClient.GetRegistrationId(this);
         }
 		public void HandleService(bool isClick)
 		{

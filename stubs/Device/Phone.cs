@@ -128,7 +128,7 @@ namespace Device
                     break;
                 case "push":
                     // a push message with the values given (key=value ...): the push service's RECEIVE broadcast
-                    var push = new Android.Content.Intent(EventApp.MyNewPushService.ActionReceive);
+                    var push = new Android.Content.Intent(EventApp.GcmServiceBase.ActionReceive);
                     foreach (var pair in System.Text.RegularExpressions.Regex.Split(rest, @"\s+(?=\w+=)").Select(p => p.Split('=', 2)))
                     {
                         push.PutExtra(pair[0], pair[1]);

@@ -535,15 +535,15 @@ namespace EventApp
         public void RegisterDevice()
         {
 
-            MyNewPushClient.CheckDevice(this);
-            MyNewPushClient.CheckManifest(this);
+            GcmClient.CheckDevice(this);
+            GcmClient.CheckManifest(this);
 
             int appId = AndroidSecureStorage.GetInstance().GetCurrentAppId().Result;
             string fcmToken = AndroidSecureStorage.GetInstance().GetFCMToken().Result;
 
             AuthToken = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken")).Result;
             APIClient.getInstance().RegisterAndroidFCM(this.AuthToken, fcmToken);
-            MyNewPushClient.GetRegistrationId(this);
+            GcmClient.GetRegistrationId(this);
 
         }
 

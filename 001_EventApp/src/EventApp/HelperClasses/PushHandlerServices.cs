@@ -17,14 +17,14 @@ namespace EventApp
     [IntentFilter(new[] { "com.google.android.c2dm.intent.RECEIVE" }, Categories = new[] { "@PACKAGE_NAME@" })]
     [IntentFilter(new[] { "com.google.android.c2dm.intent.REGISTRATION" }, Categories = new[] { "@PACKAGE_NAME@" })]
     [IntentFilter(new[] { "com.google.android.gcm.intent.RETRY" }, Categories = new[] { "@PACKAGE_NAME@" })]
-    public class PushHandlerBroadcastReceiver : MyNewPushBroadcastRecieverBase<PushHandlerService>
+    public class PushHandlerBroadcastReceiver : GcmBroadcastReceiverBase<PushHandlerService>
     {
         public const string TAG = "PushSharp-GCM";
         public static string[] SENDER_IDS = new string[] { "YOUR_GCM_SENDER_ID" };
     }
 
     [Service(Exported = true, Permission = "android.permission.BIND_JOB_SERVICE")]
-    public class PushHandlerService : MyNewPushService
+    public class PushHandlerService : GcmServiceBase
     {
         string GlobleEventId;
         int eventId;

@@ -558,8 +558,8 @@ namespace EventApp {
 
         public void RegisterDevice () {
 
-            MyNewPushClient.CheckDevice (this);
-            MyNewPushClient.CheckManifest (this);
+            GcmClient.CheckDevice (this);
+            GcmClient.CheckManifest (this);
 
             string authtoken = AndroidSecureStorage.GetInstance().GetString (AndroidSecureStorage.GetFormattedAppString (Convert.ToInt32 (AppId), "AuthToken")).Result;
 
@@ -567,7 +567,7 @@ namespace EventApp {
 
             APIClient.getInstance ().RegisterAndroidFCM (authtoken, regids);
 
-            MyNewPushClient.GetRegistrationId (this);
+            GcmClient.GetRegistrationId (this);
         }
 
         protected override void AttachBaseContext (Context @base) {

@@ -348,13 +348,13 @@ namespace EventApp
 
         public async void RegisterDevice()
         {
-            MyNewPushClient.CheckDevice(this);
-            MyNewPushClient.CheckManifest(this);
+            GcmClient.CheckDevice(this);
+            GcmClient.CheckManifest(this);
             int appId = await AndroidSecureStorage.GetInstance().GetCurrentAppId();
             string authToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken"));
             string currentToken = await AndroidSecureStorage.GetInstance().GetFCMToken();
             APIClient.getInstance().RegisterAndroidFCM(authToken, currentToken);
-            MyNewPushClient.GetRegistrationId(this);
+            GcmClient.GetRegistrationId(this);
         }
 
         protected override void AttachBaseContext(Context @base)

@@ -9,7 +9,7 @@ namespace EventApp
     // The device's side of the push service: its registration id for this app (kept in the secure storage, where
     // GetFCMToken reads it to register the device with the event platform) and the delivery of the service's
     // intents to the app's push service (PushHandlerService).
-    public static class MyNewPushClient
+    public static class GcmClient
     {
         private const string RegistrationIdKey = "PushRegistrationId";
 
@@ -34,7 +34,7 @@ namespace EventApp
                 registrationId = Guid.NewGuid().ToString("N");
                 AndroidSecureStorage.GetInstance().SetString(key, registrationId).Wait();
 
-                var intent = new Intent(MyNewPushService.ActionRegistration);
+                var intent = new Intent(GcmServiceBase.ActionRegistration);
                 intent.PutExtra("registration_id", registrationId);
                 context.SendBroadcast(intent);
             }
@@ -43,7 +43,7 @@ namespace EventApp
     }
 
     // Hands the push service's broadcasts (registration, messages) to the app's push service.
-    public abstract class MyNewPushBroadcastRecieverBase<TService> : BroadcastReceiver where TService : MyNewPushService
+    public abstract class GcmBroadcastReceiverBase<TService> : BroadcastReceiver where TService : GcmServiceBase
     {
         public override void OnReceive(Context context, Intent intent)
         {
@@ -53,14 +53,14 @@ namespace EventApp
         }
     }
 
-    public abstract class MyNewPushService : Service
+    public abstract class GcmServiceBase : Service
     {
         public const string ActionRegistration = "com.google.android.c2dm.intent.REGISTRATION";
         public const string ActionReceive = "com.google.android.c2dm.intent.RECEIVE";
 
         protected readonly string[] SenderIds;
 
-        protected MyNewPushService(params string[] senderIds)
+        protected GcmServiceBase(params string[] senderIds)
         {
             SenderIds = senderIds;
         }
