@@ -61,7 +61,6 @@ namespace EventApp
 		bool enableAnswers;
 		public MyItemTouchHelper mItemTouchHelper;
 		private int AppId;
-		private static readonly Dictionary<int, Core.Model.SurveyDialogueModel> addedSurveyResponses = new Dictionary<int, Core.Model.SurveyDialogueModel>();
 
 		public DialogRankingActionFragment(int NotificationId, string DialogTextIcon)
 		{
@@ -629,13 +628,8 @@ namespace EventApp
 					rankingDialougeResponses.Add(response);
 				}
 				SQLClient.getInstance().SaveRankDialogueResponse(listItems);
-				var surveyDialogueResponse = new Core.Model.SurveyDialogueModel(NotificationId, rankingDialougeResponses);
-				if (addedSurveyResponses.TryGetValue(NotificationId, out var previousResponse))
-				{
-					DialogActivity.surveyResponseList.questionnaireResponse.Remove(previousResponse);
-				}
-				DialogActivity.surveyResponseList.questionnaireResponse.Add(surveyDialogueResponse);
-				addedSurveyResponses[NotificationId] = surveyDialogueResponse;
+				DialogActivity.surveyResponseList.questionnaireResponse.RemoveAll(x => x.NotificationId == NotificationId);
+				DialogActivity.surveyResponseList.questionnaireResponse.Add(new Core.Model.SurveyDialogueModel(NotificationId, rankingDialougeResponses));
 				if (isLastItem)
 				{
 					if (DialoguelistItems.IsRespondOnlyOnce)

@@ -184,7 +184,7 @@ namespace RenleDex.Forms.Pages
                                             TimeSinceLastPost = FeedHelper.GetTimeSinceLastPost(distinctRecentModel.TimeStamp.ToLocalTime()),
                                             PostId = distinctRecentModel.ActivityFeedId,
                                             HasNoParticipantImage = string.IsNullOrWhiteSpace(participant.IconUrl),
-                                            ParticipantInitials = (string.IsNullOrEmpty(participant.FirstName) ? string.Empty : participant.FirstName.ToUpper().Substring(0, 1)) + (string.IsNullOrEmpty(participant.LastName) ? string.Empty : participant.LastName.ToUpper().Substring(0, 1))
+                                            ParticipantInitials = FeedHelper.GetNameInitials(participant.FirstName, participant.LastName)
                                         });
                                     }
                                 }
