@@ -21,7 +21,7 @@ using Bumptech.Glide;
 
 namespace EventApp
 {
-    [Activity(Label = "", ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
+    [Activity(Label = "", ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait, Exported = false)]
     [IntentFilter(new[] { Intent.ActionView }, Categories = new[] { Intent.CategoryBrowsable }, DataScheme = "msteams")]
     public class InformationItemDetailWebViewActivity : Activity
     {
