@@ -492,12 +492,12 @@ namespace EventApp
                 if (deletedTags is not null
                         && !string.IsNullOrEmpty(resObj[Constants.JsonKeys.DeletedTags].ToString()))
                 {
-                    JArray arrDeletedTags = JArray.Parse(resObj[Constants.JsonKeys.DeletedETags].ToString());
+                    JArray arrDeletedTags = JArray.Parse(resObj[Constants.JsonKeys.DeletedTags].ToString());
                     if (arrDeletedTags.Count() > 0)
                     {
                         for (int i = 0; i < arrDeletedTags.Count; i++)
                         {
-                            _sqlClient.DeleteEvaluationQuestionByID(arrDeletedTags[i].ToString());
+                            _sqlClient.DeleteApplicationInstanceTagsnByID(arrDeletedTags[i].ToString());
                         }
                     }
                 }
