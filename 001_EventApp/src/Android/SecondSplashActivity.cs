@@ -278,7 +278,7 @@ namespace EventApp
                 string AuthToken;
                 AuthToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken"));
                 var myUsername = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "MyUserName"));
-                var myPassword = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "AuthToken"));
+                var myPassword = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "MyPassword"));
                 var appId1 = Utils.SetAppId();
                 string myUniqueId = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "MyUniqueId"));
                 if (string.IsNullOrWhiteSpace(myUniqueId)) { myUniqueId = Guid.NewGuid().ToString(); AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(appId, "MyUniqueId"), myUniqueId); }
