@@ -50,6 +50,7 @@ ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
         List<Dialogue> TempDialogueItems = new List<Dialogue>();
         TextView mTxtRefreshIcon;
         int AppId;
+        bool hasResumed;
         protected async override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -131,7 +132,8 @@ ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
             DialogActivity.isBackFromDialogue = true;
             DialogueId = Intent.GetStringExtra("DialogueId");
             PushEvent = Intent.GetStringExtra("ComeFrom");
-
+            if (hasResumed)
+                await setValues(1);
         }
 
         void SetTabletFontScaling()
@@ -157,7 +159,9 @@ ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
         protected override void OnResume()
         {
             base.OnResume();
-            setValues(1);
+            hasResumed = true;
+            if (pollsListview != null)
+                setValues(1);
         }
 
         async void HandleRefresh(object sender, EventArgs e)
@@ -238,10 +242,6 @@ ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
         {
             try
             {
-                var connectivityManager = (ConnectivityManager)GetSystemService(ConnectivityService);
-                NetworkInfo activeConnection = connectivityManager.ActiveNetworkInfo;
-                if (activeConnection != null && activeConnection.IsConnected)
-                {
                     Task.Run(() => { RunOnUiThread(() => { DialogueItems = SQLClient.getInstance().GetItemFromDialoguesByGroupName(GroupName,GlobalEventId).Where(x => x.ParentQuestionnaireId == 0).ToList(); TempDialogueItems = SQLClient.getInstance().GetDialogues(GlobalEventId); PollsListItems.Clear(); if (DialogueItems != null) { for (int i = 0; i < DialogueItems.Count; i++) { PollsListItems.Add(new DialogActivityItems { NotificationId = DialogueItems[i].NotificationId, Title = DialogueItems[i].Title, ThumbnailUrl = DialogueItems[i].ThumbnailUrl, NotificationType = DialogueItems[i].NotificationType, Group = DialogueItems[i].Group, ComeFrom = "Sub", Code = DialogueItems[i].Code, EnableClientShowResults = Convert.ToInt32(DialogueItems[i].EnableClientShowResults), EnableResponseAnonymously = Convert.ToInt32(DialogueItems[i].EnableResponseAnonymously), isRead = DialogueItems[i].isRead, ParentQuestionnaireId = DialogueItems[i].ParentQuestionnaireId, IndentityId = DialogueItems[i].IndentityId }); } }
                                 if (PushEvent == "Push" && !string.IsNullOrWhiteSpace(DialogueId) && DialogueId != "0")
                                 {
@@ -265,15 +265,13 @@ ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
                                     pollsListview.Visibility = ViewStates.Visible;
                                     emptyList.Visibility = ViewStates.Gone;
                                 }
+                                if (PushEvent == "Push" && pushPosition > -1)
+                                {
+                                    pollsListview.PerformItemClick(pollsListview.Adapter.GetView(pushPosition, null, null), pushPosition, pushPosition);
+                                }
                             });
 
                     });
-
-                }
-                if (PushEvent == "Push" && pushPosition > -1)
-                {
-                    pollsListview.PerformItemClick(pollsListview.Adapter.GetView(pushPosition, null, null), pushPosition, pushPosition);
-                }
             }
             catch (Exception e)
             {

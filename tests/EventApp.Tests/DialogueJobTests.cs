@@ -72,6 +72,7 @@ namespace EventApp.Tests
             Assert.Equal(4, Value(Answer("Notification", 504), 10));
         }
 
+        // (off line, a group's list shows the dialogues kept on the phone)
         [Fact]
         public void QuestionnairesAndGroupedDialoguesRunQuestionByQuestion()
         {
@@ -84,7 +85,9 @@ namespace EventApp.Tests
             Assert.Contains("\"Sent successfully.\"", phone.Do("tap Send", "DialogTextActionActivity"));
             phone.Do("tap Thank you!", "DialogActivity");
 
+            phone.Do("network off", "DialogActivity");
             Assert.Contains("[1] Venue survey", phone.Do("item pollsListview 0", "DialogSubListActivity"));
+            phone.Do("network on", "DialogSubListActivity");
             Assert.Contains("The cloakroom is by the main entrance", phone.Do("item pollsListview 0", "DialoguesDetailActivity"));
             phone.Do("back", "DialogSubListActivity");
             phone.Do("item pollsListview 1", "DialogNoActionActivity");
