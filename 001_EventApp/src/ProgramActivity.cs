@@ -270,43 +270,11 @@ namespace EventApp
                         Toggle();
                     };
 
-                    ProgramTabAll.RefreshProgramCount += (xxx) =>
-                    {
-                        IncrementMyProgramCount();
-                    };
-
-                    EventApp.ProgramTabMyProgram.RefreshProgramCount += (xxx) =>
-                    {
-                        IncrementMyProgramCount();
-                    };
-
-                    ProgramFragment.RefreshProgramCount += (xxx) =>
-                    {
-                        IncrementMyProgramCount();
-
-                        isBackFromProgram = false;
-                        TrackItemActivity.isBack = false;
-
-                        if (statusMyProg == "1")
-                        {
-                            EventApp.Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackRemoveFromMyProgram(programId, AuthToken);
-                            statusMyProg = "0";
-                        }
-                        else
-                        {
-                            EventApp.Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackAddToMyProgram(programId, AuthToken);
-                            statusMyProg = "1";
-                        }
-                    };
-
-                    TrackItemAdapter.RefreshProgramCount += (xxx) =>
-                    {
-                        IncrementMyProgramCount();
-                    };
-                    ProgramListSearchAdapter.RefreshProgramCount += (xxx) =>
-                    {
-                        IncrementMyProgramCount();
-                    };
+                    ProgramTabAll.RefreshProgramCount += OnRefreshProgramCount;
+                    EventApp.ProgramTabMyProgram.RefreshProgramCount += OnRefreshProgramCount;
+                    ProgramFragment.RefreshProgramCount += OnProgramFragmentRefreshProgramCount;
+                    TrackItemAdapter.RefreshProgramCount += OnRefreshProgramCount;
+                    ProgramListSearchAdapter.RefreshProgramCount += OnRefreshProgramCount;
 
                     int findTagsCount = 0;
                     listTags = SQLClient.getInstance().GetAllTagsForEvent(GlobleEventId);
@@ -654,6 +622,40 @@ namespace EventApp
         {
             Intent intent = new Intent(this, typeof(AddMyProgramActivity));
             this.StartActivity(intent);
+        }
+
+        void OnRefreshProgramCount(string xxx)
+        {
+            IncrementMyProgramCount();
+        }
+
+        void OnProgramFragmentRefreshProgramCount(string xxx)
+        {
+            IncrementMyProgramCount();
+
+            isBackFromProgram = false;
+            TrackItemActivity.isBack = false;
+
+            if (statusMyProg == "1")
+            {
+                EventApp.Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackRemoveFromMyProgram(programId, AuthToken);
+                statusMyProg = "0";
+            }
+            else
+            {
+                EventApp.Core.HelperClasses.APICalls.AnalyticsClient.Instance.TrackAddToMyProgram(programId, AuthToken);
+                statusMyProg = "1";
+            }
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            ProgramTabAll.RefreshProgramCount -= OnRefreshProgramCount;
+            EventApp.ProgramTabMyProgram.RefreshProgramCount -= OnRefreshProgramCount;
+            ProgramFragment.RefreshProgramCount -= OnProgramFragmentRefreshProgramCount;
+            TrackItemAdapter.RefreshProgramCount -= OnRefreshProgramCount;
+            ProgramListSearchAdapter.RefreshProgramCount -= OnRefreshProgramCount;
         }
 
         public void IncrementMyProgramCount()

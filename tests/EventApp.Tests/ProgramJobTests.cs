@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using EventApp.Core.Model;
 using Newtonsoft.Json.Linq;
+using SQLite;
 using Xunit;
 
 namespace EventApp.Tests
@@ -37,11 +40,21 @@ namespace EventApp.Tests
             Assert.Contains("11:00 | Building with AI", filtered);
         }
 
+        static string[] TrackedItemIds(DeviceProcess phone, string action)
+        {
+            var database = Directory.GetFiles(phone.DataFolder, "EventApp_*.sqlite", SearchOption.AllDirectories).Single();
+            using var conn = new SQLiteConnection(database);
+            return conn.Query<UsageData>("SELECT * FROM UsageData WHERE Action = ?", action).Select(u => u.ItemId).ToArray();
+        }
+
+        // (the program screen that the menu closed when it opened the program again no longer counts the change)
         [Fact]
         public void AProgramsPageAddsItToMyProgramAndItsStarTakesItOut()
         {
             using var phone = DeviceProcess.AtEventMenu();
             phone.Do("tap Program", "ProgramActivity");
+            phone.Do("back", "ProgramActivity");
+            phone.Do("tap lblProgram", "ProgramActivity");
             var page = phone.Do("tap Opening keynote", "ProgramDetailsSlideActivity");
             Assert.Contains("[0] Opening keynote | Mon 10 Jun, 09:00 - 10:00 (1 hr)", page);
             Assert.Contains("The year in technology. | Media", page);
@@ -49,6 +62,7 @@ namespace EventApp.Tests
             Assert.Contains("Linked programs", page);
             Assert.Contains("| Program added |", phone.Do("tap Add to My Program", "ProgramDetailsSlideActivity"));
             Assert.Contains(1000, AnnasMyPrograms());
+            Assert.Equal(new[] { "1000" }, TrackedItemIds(phone, "AddToMyProgram"));
             Assert.Contains("[0] Secure by design | Tue 11 Jun, 09:30 - 10:30 (1 hr)", phone.Do("swipe viewPagerProgramDetailSlider 1", "ProgramDetailsSlideActivity"));
             Assert.Contains("#MyProgramBtn \"My Program (1)\"", phone.Do("back", "ProgramActivity"));
             var mine = phone.Do("tap MyProgramBtn", "ProgramActivity");
